@@ -1,0 +1,10 @@
+namespace astudio
+{
+    public class PtoolRhythm : PtoolSeq
+    {
+        public PtoolRhythm()
+        {
+            m_fRhythm = true;
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using Microsoft.Win32;
+using System.Windows.Forms;
+
+using AsBase;
+using asioLib;
+using asiousewin;
+using asiomatrix;
+
+
+using AsOfficeAddinBase;
+using asio;
+namespace albedex
+{
+	/// <summary>
+	/// Plain data holder; public fields with no checks or defaults beyond zero.
+	/// </summary>
+	public class LoopInfo
+	{
+		public bool		fIsLoop;
+		public int		iTrackSave;
+		public short	iTrackLoop;
+		public string	strViewInfo;
+		public short	iTagPersist;
+	}
+}
