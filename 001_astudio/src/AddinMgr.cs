@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using AsBase;
 
 namespace astudio {
-  public sealed class AddinMgr {
+  public sealed partial class AddinMgr {
     public static Studio g_studio = null;
     public static string STR_ADDINS2 = "addins2";
     public static string SZ_LastCatVisit = "CatVis";

@@ -5,7 +5,7 @@ using System;
 
 namespace astudio
 {
-    public sealed class AudSubsys
+    public sealed partial class AudSubsys
     {
         public static int State()
         {

@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 
 using AsBase;
 using AsNative;
-using AsUiCtrls;
 
 namespace astudio {
 

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace astudio
 {
     [StructLayout(LayoutKind.Sequential)]
-    public struct Chord
+    public partial struct Chord
     {
         private int m_chord;
         private int m_octaveMask;

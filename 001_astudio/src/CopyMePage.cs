@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using IAddins;
 
 using AsBase;
-using asNative;
 using addUtil;
 
 namespace astudio

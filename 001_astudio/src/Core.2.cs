@@ -9,15 +9,12 @@ using System.Runtime.InteropServices;
 
 using AsBase;
 using AsNative;
-using AStudio;
 using asUiCtrls;
 using IAddins2;
-using Shell32;
 
 namespace astudio
 {
 	public partial class Core:
-		System.Windows.Forms.Form, 
 		IAddins.IAsEditForm,
 		AsNative.IAsNativeEventHandler
 	{

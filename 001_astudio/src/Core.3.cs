@@ -789,7 +789,7 @@ namespace astudio
         /// Only runs its setup before the application state passes 1. A later load is asserted and
         /// skipped.
         /// </summary>
-        public override void OnLoad(System.EventArgs e)
+        protected override void OnLoad(System.EventArgs e)
         {
             m_fLoaded = true;
             if (g.State() > 1)
@@ -818,19 +818,19 @@ namespace astudio
             base.OnLoad(e);
         }
 
-        public override void OnDeactivate(System.EventArgs e)
+        protected override void OnDeactivate(System.EventArgs e)
         {
             ComboListBoxHide(false);
             base.OnDeactivate(e);
         }
 
-        public override void OnMouseUp(System.Windows.Forms.MouseEventArgs e)
+        protected override void OnMouseUp(System.Windows.Forms.MouseEventArgs e)
         {
             VolTrack(null, 0);
             base.OnMouseUp(e);
         }
 
-        public override void OnFormClosed(System.Windows.Forms.FormClosedEventArgs e)
+        protected override void OnFormClosed(System.Windows.Forms.FormClosedEventArgs e)
         {
             KillSndVol32();
             PageMgr.FormIsUnloaded(0);
@@ -838,7 +838,7 @@ namespace astudio
         }
 
         // Distinguish shortcut keys shared with plug-ins.
-        public override bool ProcessDialogKey(Keys keyData)
+        protected override bool ProcessDialogKey(Keys keyData)
         {
             if (MDI.IsInputKeyShared(keyData))
             {

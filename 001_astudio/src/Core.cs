@@ -10,7 +10,7 @@ using IAddins;
 
 namespace astudio
   {
-  public partial class Core : System.Windows.Forms.Form, IAsEditForm, IAsNativeEventHandler 
+  public partial class Core : IAsEditForm, IAsNativeEventHandler 
     {
     #region Consts
     

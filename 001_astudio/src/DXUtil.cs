@@ -7,7 +7,7 @@ namespace astudio
     using System.Windows.Forms;
     using Microsoft.Win32;
 
-    public sealed class DXUtil
+    public sealed partial class DXUtil
     {
         public static string SZ_AsProps0 = "AsProps0";
         public static int TAG_VST = -1;

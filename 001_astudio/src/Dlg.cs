@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using AsBase;
 using static AsBase.UiCtrl;
-using static LocalizeGen;
+using static astudio.LocalizeGen;
 
 namespace astudio
 {
@@ -12,7 +12,7 @@ namespace astudio
     /// Dialog that names a riff for the selected notes: a typed name makes a new riff, a picked
     /// existing name replaces that riff.
     /// </summary>
-    public class DlgRiffCopy : Form
+    public partial class DlgRiffCopy : Form
     {
         private ComboBox ShortcutCombo;
         private Button Cancel;
@@ -185,7 +185,7 @@ namespace astudio
     /// <summary>
     /// Dialog that picks an existing riff to insert.
     /// </summary>
-    public class DlgRiffInsert : Form
+    public partial class DlgRiffInsert : Form
     {
         private Button Cancel;
         private Button OK;

@@ -2,9 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using asIaddins;
 using System.Runtime.InteropServices;
-using AsHelp;
 using AsBase;
 using AsNative;
 

@@ -7,7 +7,6 @@ namespace astudio {
 	using System.ComponentModel;
 	using System.Drawing;
 	using System.Windows.Forms;
-	using interopAsNative;
 
 	public class DlgCtrlRec : Form {
 

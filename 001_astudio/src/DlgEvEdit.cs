@@ -5,7 +5,6 @@ using Microsoft.VisualC;
 using System.Windows.Forms;
 using AsBase;
 using AsNative;
-using AsUiCtrls;
 
 namespace astudio
 	{

@@ -870,14 +870,14 @@ namespace astudio
 				}
 			}
 
-			if (SeqMgr.ParseTime(TimeOfEvent.Text, 0, fLegalEventTime: true, fLegalLoopTime: false) < 0)
+			if (SeqMgr.ParseTime(TimeOfEvent.Text, 0, fReportErrs: true, fOffset: false) < 0)
 			{
 				UiCtrl.SetCtrlFocus(TimeOfEvent);
 				return;
 
 			}
 
-			ticksEvent = SeqMgr.ParseTime(TimeOfEvent.Text, 0, fLegalEventTime: true, fLegalLoopTime: false);
+			ticksEvent = SeqMgr.ParseTime(TimeOfEvent.Text, 0, fReportErrs: true, fOffset: false);
 
 			if (ticksEvent < 0)
 				return;

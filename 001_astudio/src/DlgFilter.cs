@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using AsBase;
 using asUiCtrls;
-using SWD;
 
 namespace astudio
 {
@@ -18,9 +17,9 @@ namespace astudio
 		private System.Windows.Forms.Button CmdHelp;
 		private System.Windows.Forms.ListBox KindCombo;
 		private System.Windows.Forms.Button CmdClose;
-		private SWD.UiFrame1 FrameVolume;
-		private SWD.UiFrame1 FrameFilter;
-		private SWD.UiFrame1 FrameFastBest;
+		private UiFrame1 FrameVolume;
+		private UiFrame1 FrameFilter;
+		private UiFrame1 FrameFastBest;
 		private System.Windows.Forms.Button CmdApply;
 		private System.Windows.Forms.Label Label1;
 		private System.Windows.Forms.Label Label2;
@@ -32,7 +31,7 @@ namespace astudio
 		private System.Windows.Forms.Label Label3;
 		private System.Windows.Forms.Label LabelVolume;
 		private System.Windows.Forms.Label Label5;
-		private SWD.UiFrame1 FramePitch;
+		private UiFrame1 FramePitch;
 		private System.Windows.Forms.CheckBox HalfStepCheck;
 		private System.Windows.Forms.Label PitchLabel;
 		private System.Windows.Forms.Label LabelUnits;
@@ -97,8 +96,8 @@ namespace astudio
 			this.KindCombo = new System.Windows.Forms.ListBox();
 			this.CmdClose = new System.Windows.Forms.Button();
 			this.CmdApply = new System.Windows.Forms.Button();
-			this.FrameFilter = new SWD.UiFrame1();
-			this.FrameFastBest = new SWD.UiFrame1();
+			this.FrameFilter = new UiFrame1();
+			this.FrameFastBest = new UiFrame1();
 			this.QualitySlider = new asUiCtrls.Slider();
 			this.Label1 = new System.Windows.Forms.Label();
 			this.Label2 = new System.Windows.Forms.Label();
@@ -108,11 +107,11 @@ namespace astudio
 			this.LabelLow = new System.Windows.Forms.Label();
 			this.LabelHigh = new System.Windows.Forms.Label();
 			this.Label3 = new System.Windows.Forms.Label();
-			this.FrameVolume = new SWD.UiFrame1();
+			this.FrameVolume = new UiFrame1();
 			this.SliderVolume = new asUiCtrls.Slider();
 			this.LabelVolume = new System.Windows.Forms.Label();
 			this.Label5 = new System.Windows.Forms.Label();
-			this.FramePitch = new SWD.UiFrame1();
+			this.FramePitch = new UiFrame1();
 			this.HalfStepCheck = new System.Windows.Forms.CheckBox();
 			this.SliderPitch = new asUiCtrls.Slider();
 			this.PitchLabel = new System.Windows.Forms.Label();

@@ -5,13 +5,7 @@ namespace astudio
    using System.Drawing;
    using System.Windows.Forms;
    using AsBase;
-   using AsMidi;
-   using AsMidiBld;
-   using AsMidiWin;
    using AsNative;
-   using AsUiOper;
-   using AsUiCtrls;
-   using AudioStudio;
    using Microsoft.VisualC;
 
    public class DlgFilterEvents: System.Windows.Forms.Form

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using AsBase;
-using SharedDlgUtil;
 using addUtil;
 
 namespace astudio

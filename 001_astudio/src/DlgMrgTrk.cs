@@ -13,7 +13,7 @@ namespace astudio
 /// for the events to include; ShowDlg returns the choices through its ref arguments only when the
 /// dialog is not cancelled.
 /// </summary>
-public class DlgMrgTrk : Form
+public partial class DlgMrgTrk : Form
 {
 	private Button CmdOK;
 	private ComboBox ComboMrgTrack;

@@ -12,7 +12,7 @@ namespace astudio
     // Dialog with tabs for notes, dynamics, mark expresssion. 
     // Can be modeless while Edit.DlgNoteProps is active.
 
-    public class DlgNoteProps : IAsEditForm
+    public partial class DlgNoteProps : IAsEditForm
     {
         /// <summary>
         /// Constructor runs designer setup then builds the hosted NoteProps; if either step throws,

@@ -836,7 +836,7 @@ namespace astudio
                     break;
 
                 case 9:
-                    asUiCtrls.TrkUtil.FillTrackCombo(m_rgCombo[iProp],
+                    TrkUtil.FillTrackCombo(m_rgCombo[iProp],
                                                                    3);
 
                     AsBase.UiCtrl.SetListIndexOfItemData(

@@ -2,12 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using asConstants;
-using asLocalizeGen;
-using asPageMgr;
-using asRegAs;
-using asSeqMgr;
-using asSynthMgr;
 using asUiCtrls;
 using AsBase;
 
@@ -590,7 +584,7 @@ namespace astudio
 			SliderRndDragOrPush.Maximum = 50;
 			SliderRndDragOrPush.Value = s_iRndDragOrPush;
 
-            textDurSel.Text = asSeqMgr.SeqMgr.FormatTimeOfTicks(ticksDurSel, true, 0);
+            textDurSel.Text = SeqMgr.FormatTimeOfTicks(ticksDurSel, true, 0);
 
             // store incoming param values in fields that will later be used by CmdOk_Click computation
 
@@ -684,7 +678,7 @@ namespace astudio
                 // The duration is parsed again here because the text may not have been parsed
                 // through the change handler. A negative result means the text is invalid, so
                 // focus returns to the field and the dialog stays open.
-                int ticksDurNew = asSeqMgr.SeqMgr.ParseTime1(textDurSel.Text, 0, true, true, 0);
+                int ticksDurNew = SeqMgr.ParseTime1(textDurSel.Text, 0, true, true, 0);
                 m_ticksDurSelCur = ticksDurNew;
                 if (ticksDurNew < 0)
                 {
@@ -891,7 +885,7 @@ namespace astudio
             // Unlike CmdOk_Click, this parse passes false in the third argument, and only a
             // positive result updates the fraction fields. Zero or a parse failure leaves the last
             // fraction showing, while m_ticksDurSelCur still takes the new value.
-            int ticksDurNew = asSeqMgr.SeqMgr.ParseTime1(textDurSel.Text, 0, false, true, 0);
+            int ticksDurNew = SeqMgr.ParseTime1(textDurSel.Text, 0, false, true, 0);
             m_ticksDurSelCur = ticksDurNew;
             if (ticksDurNew > 0)
             {
@@ -977,7 +971,7 @@ namespace astudio
                 // to 1 to 30000, so the scale stays between 1/30000 and 30000.
                 int ticksDurNew = (int)((double)m_ticksDurSelOrig * (double)iScaleNum / (double)iScaleDenom);
                 m_ticksDurSelCur = ticksDurNew;
-                textDurSel.Text = asSeqMgr.SeqMgr.FormatTimeOfTicks(ticksDurNew, true, 0);
+                textDurSel.Text = SeqMgr.FormatTimeOfTicks(ticksDurNew, true, 0);
                 m_fIgnoreEvents = false;
             }
 

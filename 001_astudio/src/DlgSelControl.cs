@@ -12,23 +12,17 @@ using System.Windows.Forms;
 
 using AsBase;
 
-using AsLib;
 
-using AsUiCtrls;
 
-using AsUiCtrls.AsUiUtils;
 
 using addUtil;
 
-using AsStudioLib;
 
 using IAddins;
 
 using IAddins2;
 
-using interopAsNative;
 
-using interopShell;
 
 
 

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using AsBase;
-using AsUiCtrls;
 
 namespace astudio
 {

@@ -4,9 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using AsBase;
-using audio;
 
-using asMath;
 
 using asUiCtrls;
 

@@ -3,6 +3,8 @@ namespace astudio
     using AsBase;
     using IAddins;
     using System;
+    using asUiCtrls;
+    using AsNative;
     using System.ComponentModel;
     using System.Drawing;
     using System.Runtime.InteropServices;

@@ -4,10 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using AsBase;
-using WordsSvc;
-using Multimedia;
-using AStudioNative;
-using uiAStudioNative;
 
 namespace astudio
 {

@@ -2,10 +2,7 @@ using System;
 using System.IO;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
-using AsMidiIo;
 using AsBase;
-using AsWin;
-using AsCtrls;
 using AsNative;
 
 namespace astudio

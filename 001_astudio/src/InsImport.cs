@@ -3,7 +3,6 @@ using System;
 using System.IO;
 
 using AsBase;
-using AsUiCtrls;
 
 namespace astudio
 {

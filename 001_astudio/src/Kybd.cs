@@ -182,7 +182,7 @@ namespace astudio
 
 		}
 
-		public override void OnFormClosed(System.Windows.Forms.FormClosedEventArgs e) {
+		protected override void OnFormClosed(System.Windows.Forms.FormClosedEventArgs e) {
 			// The player-piano event state is updated on close, and the active-form pointer is
 			// cleared so the static callers see no form.
 			SynthMgr.EnableDisablePlayerPianoEvents();
@@ -191,7 +191,7 @@ namespace astudio
 			base.OnFormClosed(e);
 		}
 
-		public override void OnMouseDown(MouseEventArgs e)
+		protected override void OnMouseDown(MouseEventArgs e)
 		{
 			ContextMenuStrip = null;
 			if (s_percMap != null) 
@@ -202,14 +202,14 @@ namespace astudio
 				FretOnMouseDown(e);
 			base.OnMouseDown(e);
 		}
-		public override void OnDoubleClick(EventArgs e)
+		protected override void OnDoubleClick(EventArgs e)
 		{
 			// A double click sends a second note-on for the last note pressed.
 			if (m_iNoteOnPrev != -1)
 				SynthMgr.HandleMidiEvent(0x9000, 0, m_iNoteOnPrev, 64);
 			base.OnDoubleClick(e);
 		}
-		public override void OnMouseMove(MouseEventArgs e)
+		protected override void OnMouseMove(MouseEventArgs e)
 		{
 			if (s_percMap != null) 
 				PercOnMouseMove(e);
@@ -219,7 +219,7 @@ namespace astudio
 				FretOnMouseMove(e);
 			base.OnMouseMove(e);
 		}
-		public override void OnMouseUp(MouseEventArgs e)
+		protected override void OnMouseUp(MouseEventArgs e)
 		{
 			if (s_percMap != null) 
 				PercOnMouseUp(e);
@@ -229,14 +229,14 @@ namespace astudio
 				FretOnMouseUp(e);
 			base.OnMouseUp(e);
 		}
-		public override void OnMouseLeave(EventArgs e)
+		protected override void OnMouseLeave(EventArgs e)
 		{
 			if (TrkStaff.IsEditFormVisible() && PageMgr.PageActive() == astudioPgType.FullScore) {
 				TrkStaff.Active().MouseOverKybdKey(-1);
 			}
 			base.OnMouseLeave(e);
 		}
-		public override void OnPaint(PaintEventArgs epaint)
+		protected override void OnPaint(PaintEventArgs epaint)
 		{
 			base.OnPaint(epaint);
 			if (s_percMap != null) {
@@ -249,16 +249,16 @@ namespace astudio
 				FretDrawFgAndBg(epaint.Graphics);
 			}
 		}
-		public override void OnGiveFeedback(GiveFeedbackEventArgs e)
+		protected override void OnGiveFeedback(GiveFeedbackEventArgs e)
 		{
 			e.UseDefaultCursors = false;
 			Cursor.Current = Cursors.Cross;
 		}
-		public override void OnQueryContinueDrag(QueryContinueDragEventArgs e)
+		protected override void OnQueryContinueDrag(QueryContinueDragEventArgs e)
 		{
 			PageMgr.DragDropSrc_QueryContinueDrag(e);
 		}
-		public override void OnDragOver(DragEventArgs e)
+		protected override void OnDragOver(DragEventArgs e)
 		{
 			if (!e.Data.GetDataPresent(typeof(string)))
 				e.Effect = DragDropEffects.None;
@@ -270,7 +270,7 @@ namespace astudio
 			base.OnDragOver(e);
 		}
 
-		public override void OnDragDrop(DragEventArgs e)
+		protected override void OnDragDrop(DragEventArgs e)
 		{
 			if (s_fInDragDrop) {
 				int iDrumOnMouseUp;

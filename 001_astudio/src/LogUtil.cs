@@ -14,7 +14,7 @@ namespace astudio
 	/// Logging goes either to a file or to an in-memory ring of 2001 entries. Memory entries are
 	/// written to the file once LogOpen gets a path.
 	/// </summary>
-	public sealed class LogUtil
+	public sealed partial class LogUtil
 		{
 		/// <summary>
 		/// The high bits are flags. The low 12 bits hold the indent width used by LogDllVersion.
@@ -849,7 +849,7 @@ namespace astudio
 	/// <summary>
 	/// Form, control and coded log helpers. All of them write only while a file log is open.
 	/// </summary>
-	public sealed class LogUtil1
+	public sealed partial class LogUtil1
 		{
 		#region m_lMachineSpeed
 		public static int m_lMachineSpeed;

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using Microsoft.Win32;
 using AsBase;
 using AsNative;
-using AsUiCtrls;
 
 namespace astudio
 {
@@ -1488,7 +1487,7 @@ namespace astudio
 
 			if(AddinMgr.g_handlerMultiView != null && (flags & (int) FILLLOOPNAMES_IncludeTracks) != 0) {
 				for(int i = (SeqMgr.g_fHideTrack1+1); i <= g.Tracks.Count(); i++) {
-					if(i != iTrackSave && TrkUtil.TrackKind(i) != TRKKIND.TRKKIND_ControlTrack) {
+					if(i != iTrackSave && TrkUtil.TrackKind(i) != (short)TRKKIND.TRKKIND_ControlTrack) {
 						byte fCheckViews = (byte)((flags >> 0) & 0x01);
 						CbAddTrack(cb, i, fCheckViews != 0, true);
 					}
@@ -1996,7 +1995,7 @@ namespace astudio
 		}
 
 		public static void LoadViews(int iTrackSave) {
-            Profile.FuncEnter((uint)CallGraphToken.CGT_LOOPMGR_LOADVIEWS, iTrackSave);
+            Profile.FuncEnter((int)CallGraphToken.CGT_LOOPMGR_LOADVIEWS, iTrackSave);
 			// Main entries are loaded before loops.
 			for(int fIsLoop = 0; fIsLoop <= 1; fIsLoop++) {
 				for(int i = 0; i < m_cLoops; i++) {
@@ -2005,7 +2004,7 @@ namespace astudio
 					}
 				}
 			}
-			Profile.FuncExit((uint)CallGraphToken.CGT_LOOPMGR_LOADVIEWS);
+			Profile.FuncExit((int)CallGraphToken.CGT_LOOPMGR_LOADVIEWS);
 		}
 
 		public static string GetLoopViewInfo(int iLoop) {

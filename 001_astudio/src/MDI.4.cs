@@ -9,8 +9,6 @@ using AsBase;
 using addUtil;  //MsgUtl,RegUtil,DlgCloseSave,LogUtil,Wv,Perf,StatSnd
 using IAddins;  //IAsEditForm
 using IAddins2; //IHelpForm,IHelpForm2
-using AddinUtl; //MdiMgr
-using AddinLib;
 using astudio;
 using Microsoft.Win32; // for Registry
 

@@ -1,7 +1,6 @@
 using addUtil;
 using AsBase;
 using IAddins;
-using interopShell;
 using Microsoft.VisualC;
 using Microsoft.Win32;
 using System;

@@ -14,7 +14,7 @@ using addUtil;
 
 namespace astudio
 {
-public class Mxline : IAddins.IAsEditForm
+public partial class Mxline : IAddins.IAsEditForm
 	{
 	private UiFrame1 FrameMixLine;
 	private System.Windows.Forms.ComboBox ComboAudioPort;
@@ -856,7 +856,7 @@ public class Mxline : IAddins.IAsEditForm
 		return s_mxlineViewState;
 		}
 
-	public override void OnFormClosed(FormClosedEventArgs e)
+	protected override void OnFormClosed(FormClosedEventArgs e)
 		{
 		PageMgr.FormIsUnloaded((int)mpfidMx1.fidMx1);
 		base.OnFormClosed(e);

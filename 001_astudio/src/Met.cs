@@ -105,13 +105,13 @@ namespace astudio
 		}
 
 
-		public override void OnFormClosed(FormClosedEventArgs e)
+		protected override void OnFormClosed(FormClosedEventArgs e)
 		{
 			PageMgr.FormIsUnloaded(5);
 			base.OnFormClosed(e);
 		}
 
-		public override void OnKeyPress(KeyPressEventArgs e)
+		protected override void OnKeyPress(KeyPressEventArgs e)
 		{
 			if (e.KeyChar == ' ')
 			{

@@ -6,7 +6,6 @@ using System.Security;
 
 using AsBase;
 using AsNative;
-using AddUtil;
 
 
 namespace astudio

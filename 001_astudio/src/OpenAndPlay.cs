@@ -11,7 +11,7 @@ namespace astudio
     /// Window that lists the .mid files of one folder and opens and plays the one clicked. The
     /// folder is static, so every instance shares it.
     /// </summary>
-    public class OpenAndPlay : IAsEditForm
+    public partial class OpenAndPlay : IAsEditForm
     {
         // ShowHide() flags
         private const int SHOWHIDE_SHOW = 2;

@@ -28,7 +28,7 @@ namespace astudio {
 		private const int TICKS_PER_QNOTE_MAX = 15360;
 		private const int TICKS_PER_QNOTE_DEFAULT = 960;
 
-		public override void OnKeyDown(KeyEventArgs e)
+		protected override void OnKeyDown(KeyEventArgs e)
 		{
 			if(this.ActiveControl==ComboActionKybd
 					&& e.KeyCode!=Keys.ControlKey) {

@@ -14,7 +14,7 @@ using IAddins;
 using Graphics = System.Drawing.Graphics;
 namespace astudio
 {
-    public sealed class PageMgr
+    public sealed partial class PageMgr
     {
         public static string G_STR_AsNativeCtrlCurVer = "Willow.Midi\\CurVer";
 

@@ -16,14 +16,14 @@ namespace astudio
 		// These functions are all in logical alphabetical order by the first point of use.
 		//==============================
 
-		public override void OnEnter(EventArgs e)
+		protected override void OnEnter(EventArgs e)
 		{
 			// Whatever we mouse down'ed earlier doesn't matter now...
 			IgnoreMouseUp();
 			base.OnEnter(e);
 		}
 
-		public override void OnMouseMove(MouseEventArgs e)
+		protected override void OnMouseMove(MouseEventArgs e)
 		{
 			int x, y, iWidPreview, iWhere = 0;
 			Cursor cursRsrc;
@@ -102,7 +102,7 @@ namespace astudio
 		breakout:;
 		}
 
-		public override void OnMouseDown(MouseEventArgs e)
+		protected override void OnMouseDown(MouseEventArgs e)
 		{
 			int x, y;
 			int iWhere = 0;
@@ -137,7 +137,7 @@ namespace astudio
 		breakout:;
 		}
 
-		public override void OnMouseUp(MouseEventArgs e)
+		protected override void OnMouseUp(MouseEventArgs e)
 		{
 			int x, y, iWidSrc, iWhere = 0, iWidDst;
 			Graphics canvas;
@@ -249,13 +249,13 @@ namespace astudio
 		breakout:;
 		}
 
-		public override void OnClick(EventArgs e)
+		protected override void OnClick(EventArgs e)
 		{
 			WarnIfRunning();
 			base.OnClick(e);
 		}
 
-		public override void OnPaint(PaintEventArgs epaint)
+		protected override void OnPaint(PaintEventArgs epaint)
 		{
 			Graphics g;
 			int iLink;

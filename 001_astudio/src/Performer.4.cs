@@ -1,4 +1,5 @@
 using System;
+using IAddins;
 using System.Windows.Forms;
 using AsNative;
 using AsBase;

@@ -9,7 +9,7 @@ namespace astudio
 	/// <summary>
 	/// A static class that manages musical position during recording and playback.
 	/// </summary>
-	public sealed class PosMgr
+	public sealed partial class PosMgr
 	{
 		/// <summary> Constant</summary>
         public static int SETPOS_None = 0;

@@ -8,7 +8,7 @@ using AsBase;
 
 namespace astudio
 {
-    public sealed class Profile
+    public sealed partial class Profile
     {
         public static Byte g_iKeysPressedAtStartup;
 

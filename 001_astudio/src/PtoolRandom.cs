@@ -9,7 +9,7 @@ namespace astudio
 	/// <summary>
 	/// Summary description for PtoolRandom.
 	/// </summary>
-	public class PtoolRandom : IPtool
+	public partial class PtoolRandom : IPtool
 	{
 		const int C_fileVersion = 1;
 

@@ -2,7 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using AsNative;
 using AsBase;
-using AsUiCtrls;
 
 namespace astudio
 {

@@ -1,9 +1,8 @@
 using System;
+using AsNative;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
-using AsOutCtl;
-using AsUiCtrls;
 
 namespace astudio {
 public sealed partial class RecPlay {

@@ -11,7 +11,7 @@ namespace astudio
 // Contents:
 // Miscellaneous supporting functions.
 
-public sealed class RegUtilAs1
+public sealed partial class RegUtilAs1
 {
 	/// <summary>
 	/// Cached keys are released before the tree is deleted so nothing keeps a handle into the
@@ -568,7 +568,7 @@ public sealed class RegUtilAs1
             {
                 if (id >= 0)
                 {
-                    SynthMgr.SetDevInFlags(id, (AsNative.DEVINFLG)((int)AsNative.DEVINFLG.DEVINFLG_DevDoRecord | (int)AsNative.DEVINFLG.DEVINFLG_DevEnable));
+                    SynthMgr.SetDevInFlags(id, ((int)AsNative.DEVINFLG.DEVINFLG_DevDoRecord | (int)AsNative.DEVINFLG.DEVINFLG_DevEnable));
                 }
             }
             else
@@ -681,7 +681,7 @@ public sealed class RegUtilAs1
             }
             lOption |= (int)AsNative.DEVINFLG.DEVINFLG_DoAdjustForLatency;
         }
-        SynthMgr.SetDevInFlags(iDev, (AsNative.DEVINFLG)lOption);
+        SynthMgr.SetDevInFlags(iDev, lOption);
     }
 
     static public void SaveMidiInDevProps(int iDev)

@@ -5,7 +5,7 @@ using AsNative;
 using System.Runtime.InteropServices;
 namespace astudio
 {
-    public sealed class RewireUtil
+    public sealed partial class RewireUtil
     {
         public static int STYLE_MidiBank;
         public static int STYLE_MidiChannel;

@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 using AsBase;
 using AsNative;
 using addUtil;
-using interopAsNative;
 using asUiCtrls;
 namespace astudio
 {

@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using AsNative;
 using AsBase;
 using astudio;
-using AsUiCtrls;
 
 namespace astudio
 {

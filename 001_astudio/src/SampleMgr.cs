@@ -1,6 +1,5 @@
 using System;
 using AsBase;
-using AsUiCtrls;
 using AsNative;
 using System.IO;
 using System.Windows.Forms;
@@ -14,7 +13,7 @@ namespace astudio
     /// Static store for the song's samples. Slots 0..m_cSamples-1 are live and slot i always uses
     /// wave Wvm.g_rgWave[g_iwaveSample0 + i], so both arrays must be reordered together.
     /// </summary>
-    public sealed class SampleMgr
+    public sealed partial class SampleMgr
     {
         public static int FLAG_FILL_SAMPLES_IncludeNone;
         public static int INOTE_SAMPLE_MIN;

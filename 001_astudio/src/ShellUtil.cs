@@ -7,7 +7,7 @@ namespace astudio
 /// <summary>
 /// Static helpers for locating application and user shell folders.
 /// </summary>
-public sealed class ShellUtil
+public sealed partial class ShellUtil
 	{
 	public static string SZ_LNK="LNK";
 	public static string SZ_Personal="Personal";

@@ -8,7 +8,7 @@ namespace astudio {
 	/// Host object handed to add-ins; each member forwards to the application's managers, so the
 	/// add-in sees only this interface and not the managers.
 	/// </summary>
-	public class Studio : IAddins2.IStudio2{
+	public partial class Studio : IAddins2.IStudio2{
 	protected DialogResult m_iReplyAddinFileOpen;
 
 	protected Form m_formAddinModalDialog = null;
@@ -892,7 +892,7 @@ namespace astudio {
 
     public virtual void PlayAudioPitch(int iFreq, double Seconds)
     {
-        bool fDirty = g.Seq.Modified;
+        bool fDirty = g.Seq.Modified != 0;
         WaveLab pW = (WaveLab)PageMgr.FormOf(15);
         pW.SetWaveKindCosine();
         pW.SetDuration(Seconds);

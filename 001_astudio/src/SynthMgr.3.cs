@@ -5,7 +5,6 @@ using Microsoft.Win32;
 using AsBase;
 using AsNative;
 using IAddins;
-using IAddinsAs;
 using IAddins2;
 
 namespace astudio
@@ -262,7 +261,7 @@ namespace astudio
                 }
 
                 // set the midi handler to default per registry
-                SetMidiHandler1((int)MidiHandler.AppDefined, (int)SetMidiHandlerFlags.CheckMidiInState);
+                SetMidiHandler1((int)AsNative.MidiHandler.AppDefined, (int)SetMidiHandlerFlags.CheckMidiInState);
 
                 // remove midi devices from service
                 Met.Stop(); // make sure we don't try to output in the middle of closing
@@ -763,37 +762,37 @@ namespace astudio
             if (SyncMode.RespondToSlaveStartStop())
             {
                 // in this state, we just respond to slave time, we don't send out anything
-                m_iMidiHandlerDefault = (int)MidiHandler.SyncInput_MidiOut;
+                m_iMidiHandlerDefault = (int)AsNative.MidiHandler.SyncInput_MidiOut;
             }
             else if (CanEchoToActiveTracksSynth())
             {
                 // in this state, keyboard input is echoed to the active track's synth
-                m_iMidiHandlerDefault = (int)MidiHandler.RtInput_ActiveTracksSynth;
+                m_iMidiHandlerDefault = (int)AsNative.MidiHandler.RtInput_ActiveTracksSynth;
             }
             else if (MidiMacroEnabled())
             {
-                m_iMidiHandlerDefault = (int)MidiHandler.MacroKeyPad;
+                m_iMidiHandlerDefault = (int)AsNative.MidiHandler.MacroKeyPad;
             }
             else if ((SeqMgr.SeqSummary() & SeqMgr.MIDI_FEEDBACK_PROBLEM) == 0)
             {
                 // no feedback is the default, it is also the mode we use when nobody needs the midi input (e.g. background track capture)
                 if (DuplexTest((int)MidiDuplexRequest.DuplexInputRequest | (int)MidiDuplexRequest.DuplexOutputRequest))
                 {
-                    m_iMidiHandlerDefault = (int)MidiHandler.MidiClock;
+                    m_iMidiHandlerDefault = (int)AsNative.MidiHandler.MidiClock;
                 }
                 else
                 {
-                    m_iMidiHandlerDefault = (int)MidiHandler.MidiClock_MidiOut;
+                    m_iMidiHandlerDefault = (int)AsNative.MidiHandler.MidiClock_MidiOut;
                 }
             }
             else
             {
-                m_iMidiHandlerDefault = (int)MidiHandler.MidiClock;
+                m_iMidiHandlerDefault = (int)AsNative.MidiHandler.MidiClock;
             }
 
             if (fSetMidiHandler)
             {
-                SetMidiHandler1((int)MidiHandler.AppDefined, (int)SetMidiHandlerFlags.CheckMidiInState);
+                SetMidiHandler1((int)AsNative.MidiHandler.AppDefined, (int)SetMidiHandlerFlags.CheckMidiInState);
             }
         }
 
@@ -805,7 +804,7 @@ namespace astudio
         // revert to the default - call after something has changed or an app message has changed
         public static void SetMidiHandlerDefault()
         {
-            SetMidiHandler1((int)MidiHandler.AppDefined, (int)SetMidiHandlerFlags.CheckMidiInState);
+            SetMidiHandler1((int)AsNative.MidiHandler.AppDefined, (int)SetMidiHandlerFlags.CheckMidiInState);
         }
 
         // call if the midi handler has been set somewhere else - just recheck the MIDI In state
@@ -839,22 +838,22 @@ namespace astudio
                     m_fInSetMidiHandler = true;
 
                     // compute what handler we should be in
-                    if (iMidiHandlerNew == (int)MidiHandler.AppDefined)
+                    if (iMidiHandlerNew == (int)AsNative.MidiHandler.AppDefined)
                     {
                         if (Performer.IsActive())
                         {
-                            iMidiHandlerNew = (int)MidiHandler.Performer;
+                            iMidiHandlerNew = (int)AsNative.MidiHandler.Performer;
                         }
                         else if (TrkCompose.IsEditFormVisible() || TrkRoll.Active() != null)
                         {
-                            iMidiHandlerNew = (int)MidiHandler.PianoRollWindow;
+                            iMidiHandlerNew = (int)AsNative.MidiHandler.PianoRollWindow;
                         }
                         else if (Autom.IsViewMixerAutomationActive() || TrkWave.Active() != null)
                         {
                             if (AutomationUtil.ModeUI() >= (int)AutomationMode.Overdubbing &&
                                 AutomationUtil.AnyCtrlsAssignedToMidiEvents())
                             {
-                                iMidiHandlerNew = (int)MidiHandler.PianoRollWindow;
+                                iMidiHandlerNew = (int)AsNative.MidiHandler.PianoRollWindow;
                             }
                         }
                         else
@@ -864,7 +863,7 @@ namespace astudio
                     }
 
                     // the midi clock alone never echoes to the active track's synth
-                    fCanEchoToActiveTracksSynthPrev = (iMidiHandlerNew != (int)MidiHandler.MidiClock) && CanEchoToActiveTracksSynth();
+                    fCanEchoToActiveTracksSynthPrev = (iMidiHandlerNew != (int)AsNative.MidiHandler.MidiClock) && CanEchoToActiveTracksSynth();
 
                     // move to new state & invalidate what's required if changed
                     if (iMidiHandlerNew != m_iMidiHandler ||
@@ -875,8 +874,8 @@ namespace astudio
                         bool fEnableMidiIn;
                         bool fMidiOutRecEnabled = false;
                         bool fIsSoundOutputDataValid;
-                        fEnableMidiIn = !(iMidiHandlerNew == (int)MidiHandler.MidiClock || iMidiHandlerNew == (int)MidiHandler.MidiOutput);
-                        if (iMidiHandlerNew == (int)MidiHandler.MidiOutput)
+                        fEnableMidiIn = !(iMidiHandlerNew == (int)AsNative.MidiHandler.MidiClock || iMidiHandlerNew == (int)AsNative.MidiHandler.MidiOutput);
+                        if (iMidiHandlerNew == (int)AsNative.MidiHandler.MidiOutput)
                         {
                             if (fCanEchoToActiveTracksSynthPrev || SyncMode.IsSlave() || PageMgr.GetKeyHandler() == (int)PageMgr.KeyHandler.PianoRoll || MidiMacroEnabled())
                             {
@@ -888,30 +887,30 @@ namespace astudio
                                 fEnableMidiIn = true;
                             }
                         }
-                        else if (iMidiHandlerNew == (int)MidiHandler.MidiClock_MidiOut
-                            || iMidiHandlerNew == (int)MidiHandler.Performer
-                            || iMidiHandlerNew == (int)MidiHandler.AppDefinedMidiInPortsRoutOut
-                            || iMidiHandlerNew == (int)MidiHandler.MidiMgr
-                            || iMidiHandlerNew == (int)MidiHandler.RtInput_ActiveTracksSynth)
+                        else if (iMidiHandlerNew == (int)AsNative.MidiHandler.MidiClock_MidiOut
+                            || iMidiHandlerNew == (int)AsNative.MidiHandler.Performer
+                            || iMidiHandlerNew == (int)AsNative.MidiHandler.AppDefinedMidiInPortsRoutOut
+                            || iMidiHandlerNew == (int)AsNative.MidiHandler.MidiMgr
+                            || iMidiHandlerNew == (int)AsNative.MidiHandler.RtInput_ActiveTracksSynth)
                         {
                             fMidiOutRecEnabled = true;
                         }
                         if (fCanEchoToActiveTracksSynthPrev
-                            && (iMidiHandlerNew == (int)MidiHandler.PianoRollWindow || iMidiHandlerNew == (int)MidiHandler.AutomationWavesEdit || iMidiHandlerNew == (int)MidiHandler.SyncInput_MidiOut || iMidiHandlerNew == (int)MidiHandler.SyncInput_MidiThru || iMidiHandlerNew == (int)MidiHandler.RtInput_MidiOut || iMidiHandlerNew == (int)MidiHandler.MidiOutput))
+                            && (iMidiHandlerNew == (int)AsNative.MidiHandler.PianoRollWindow || iMidiHandlerNew == (int)AsNative.MidiHandler.AutomationWavesEdit || iMidiHandlerNew == (int)AsNative.MidiHandler.SyncInput_MidiOut || iMidiHandlerNew == (int)AsNative.MidiHandler.SyncInput_MidiThru || iMidiHandlerNew == (int)AsNative.MidiHandler.RtInput_MidiOut || iMidiHandlerNew == (int)AsNative.MidiHandler.MidiOutput))
                         {
                             fMidiOutRecEnabled = true;
                         }
 
-                        fIsSoundOutputDataValid = (iMidiHandlerNew == (int)MidiHandler.MidiClock_MidiOut
-                            || iMidiHandlerNew == (int)MidiHandler.Performer
-                            || iMidiHandlerNew == (int)MidiHandler.AppDefinedMidiInPortsRoutOut
-                            || iMidiHandlerNew == (int)MidiHandler.MidiMgr
-                            || iMidiHandlerNew == (int)MidiHandler.RtInput_ActiveTracksSynth
-                            || iMidiHandlerNew == (int)MidiHandler.AutomationWavesEdit
-                            || iMidiHandlerNew == (int)MidiHandler.SyncInput_MidiOut
-                            || iMidiHandlerNew == (int)MidiHandler.SyncInput_MidiThru
-                            || iMidiHandlerNew == (int)MidiHandler.RtInput_MidiOut
-                            || iMidiHandlerNew == (int)MidiHandler.MidiOutput);
+                        fIsSoundOutputDataValid = (iMidiHandlerNew == (int)AsNative.MidiHandler.MidiClock_MidiOut
+                            || iMidiHandlerNew == (int)AsNative.MidiHandler.Performer
+                            || iMidiHandlerNew == (int)AsNative.MidiHandler.AppDefinedMidiInPortsRoutOut
+                            || iMidiHandlerNew == (int)AsNative.MidiHandler.MidiMgr
+                            || iMidiHandlerNew == (int)AsNative.MidiHandler.RtInput_ActiveTracksSynth
+                            || iMidiHandlerNew == (int)AsNative.MidiHandler.AutomationWavesEdit
+                            || iMidiHandlerNew == (int)AsNative.MidiHandler.SyncInput_MidiOut
+                            || iMidiHandlerNew == (int)AsNative.MidiHandler.SyncInput_MidiThru
+                            || iMidiHandlerNew == (int)AsNative.MidiHandler.RtInput_MidiOut
+                            || iMidiHandlerNew == (int)AsNative.MidiHandler.MidiOutput);
 
                         // While recording, all three flags are forced off, so ports opened for
                         // input handling are closed and only the record path drives MIDI.
@@ -936,7 +935,7 @@ namespace astudio
 
                         // This registry bit keeps output enabled for every handler except
                         // MidiClock.
-                        if (iMidiHandlerNew != (int)MidiHandler.MidiClock && RegUtilAs.TestRegBit(RegUtilAs.RKeyDisableMidiInStates))
+                        if (iMidiHandlerNew != (int)AsNative.MidiHandler.MidiClock && RegUtilAs.TestRegBit(RegUtilAs.RKeyDisableMidiInStates))
                         {
                             fMidiOutRecEnabled = true;
                             fIsSoundOutputDataValid = true;
@@ -979,7 +978,7 @@ namespace astudio
                                 if (AddinMgr.g_handlerMidiMgr == null)
                                 {
                                     // tombstones only, no devices
-                                    if (jDevMidiIn != m_iDevMidiInDefault && iMidiHandlerNew != (int)MidiHandler.MidiMgr)
+                                    if (jDevMidiIn != m_iDevMidiInDefault && iMidiHandlerNew != (int)AsNative.MidiHandler.MidiMgr)
                                         fMidiInMyDevAndMyMode = false;
                                 }
                                 else
@@ -1042,7 +1041,7 @@ namespace astudio
                                     fOutputMine = true;
                                 }
                                 else if (!PortIsMapper(iPortOut) &&
-                                    !(ISynthFirstOfPort(iPortOut) == -1 && iMidiHandlerNew != (int)MidiHandler.MidiMgr && (m_iMidiHandler != (int)MidiHandler.MidiMgr || fMidiOutRecEnabled)))
+                                    !(ISynthFirstOfPort(iPortOut) == -1 && iMidiHandlerNew != (int)AsNative.MidiHandler.MidiMgr && (m_iMidiHandler != (int)AsNative.MidiHandler.MidiMgr || fMidiOutRecEnabled)))
                                 {
                                     if (PortMidiThru(iPortOut))
                                     {
@@ -1065,7 +1064,7 @@ namespace astudio
                                     }
 
                                     // put back, now that routing by tracks needs it
-                                    if (iMidiHandlerNew != (int)MidiHandler.MidiClock && (SyncMode.Mode() & 0x10F) == 0x102
+                                    if (iMidiHandlerNew != (int)AsNative.MidiHandler.MidiClock && (SyncMode.Mode() & 0x10F) == 0x102
                                             && PortIsExtMidi(iPortOut))
                                     {
                                         fOutputMine = true;

@@ -7,10 +7,7 @@ using System.Runtime.InteropServices;
 using AsBase;
 using System.Windows.Forms;
 
-using AsBaseUi;
 using IAddins;
-using TmInfo;
-using US428Lib;
 
 namespace astudio
 {
@@ -472,7 +469,7 @@ public partial class SynthMgr
 
 
 
-public sealed class UpgradeWeb
+public sealed partial class UpgradeWeb
 {
 	// Return Yes => OK
 	// Return No  => Cancel

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using AsBase;
-using AsWinForms;
 using AsNative;
 using IAddins;
 using System.IO;

@@ -6,19 +6,6 @@ namespace astudio
 {
 	public partial class SynthMgr
 	{
-        public static bool m_fDuplexFreeze;
-		private static MidiInPort[]						m_rgPortIn;
-		private static MidiOutPortType[]				m_rgPortOut;
-		static SynthInstance[]					m_rgSynthInst;
-		static int								m_cPortsOut;
-		static int								m_cMidiInDevices;
-		static int								m_cMidiOutDevices;
-		private static int						m_cNonMapperMidiOutDevices;
-		private static int						m_iDevMidiInDefault;						// The current default MIDI-in device, or -1 or -2
-		private static bool						m_fInvalidateMidiHandler;
-		private static bool						m_fWaitingForEchoedNoteOff;
-		private static int						m_iChanActiveTrack;
-		private static bool						m_fSynced;
 
 
 		///////////////////////////////////////////////////////

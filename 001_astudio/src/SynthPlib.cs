@@ -5,7 +5,7 @@ using System.Windows.Forms;
 
 namespace astudio
 {
-    public class SynthPlib : SynthBase
+    public partial class SynthPlib : SynthBase
     {
         private AsNative.MidiOutPort m_port;
         private int m_cbPatch;

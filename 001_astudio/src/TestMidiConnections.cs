@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using AsNative;
 using AsBase;
-using AsUiCtrls;
 using addUtil;
 
 namespace astudio
@@ -381,7 +380,7 @@ namespace astudio
     	/// Stops the note timer so no further ticks send notes or read status while the form
     	/// closes.
     	/// </summary>
-    	public override void OnFormClosing(FormClosingEventArgs e)
+    	protected override void OnFormClosing(FormClosingEventArgs e)
     		{
     			Timer1.Enabled = false;
     		}

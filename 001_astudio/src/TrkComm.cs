@@ -300,7 +300,7 @@ namespace astudio
 		}
 		#endregion
 
-		public override void OnFormClosed( FormClosedEventArgs e )
+		protected override void OnFormClosed( FormClosedEventArgs e )
 		{
 			PageMgr.FormIsUnloaded( (int) ASPAGE.TRACK_INFO );
 			base.OnFormClosed(e);

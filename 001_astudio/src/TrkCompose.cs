@@ -660,7 +660,7 @@ public static void NewSong()
 }
 
 
-public override void OnFormClosed(FormClosedEventArgs e)
+protected override void OnFormClosed(FormClosedEventArgs e)
 {
     PageMgr.FormIsUnloaded(10);
     base.OnFormClosed(e);
@@ -668,7 +668,7 @@ public override void OnFormClosed(FormClosedEventArgs e)
 
 // This implements the Edit Userface code for the edit form iForm.
 //
-public override void OnKeyPress(KeyPressEventArgs e)
+protected override void OnKeyPress(KeyPressEventArgs e)
 {
 char ch;
     ch = e.KeyChar;

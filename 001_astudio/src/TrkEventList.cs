@@ -100,7 +100,7 @@ namespace astudio {
         /// Show edit dialog
         /// </summary>
         /// <param name="e"></param>
-        public override void OnDoubleClick(System.EventArgs e) {
+        protected override void OnDoubleClick(System.EventArgs e) {
             AsNative.MidiEvent   ev = null;
 
             // This guards against dividing by a zero or negative line height before the layout
@@ -138,7 +138,7 @@ namespace astudio {
         /// <summary>
         /// Upcall from Form because IAsEditForm. (Create)
         /// </summary>
-        public override void OnLoad(System.EventArgs e) {
+        protected override void OnLoad(System.EventArgs e) {
 
             // localize text for "controls reference by name in the designer"
             LocalizeGen.LocalizeForm(this);
@@ -149,7 +149,7 @@ namespace astudio {
         /// Click on event row
         /// </summary>
         /// <param name="e"></param>
-        public override void OnMouseUp(System.Windows.Forms.MouseEventArgs e) {
+        protected override void OnMouseUp(System.Windows.Forms.MouseEventArgs e) {
             AsNative.MidiEvent          ev = null;
 
             // The mouse Y is stored here because OnDoubleClick gets no coordinates and reads this
@@ -166,7 +166,7 @@ namespace astudio {
             base.OnMouseUp(e);
         }
 
-        public override void OnMouseWheel(System.Windows.Forms.MouseEventArgs e) {
+        protected override void OnMouseWheel(System.Windows.Forms.MouseEventArgs e) {
             int tmp;
 
             double t = (double)e.Delta;
@@ -207,7 +207,7 @@ namespace astudio {
         /// Paint the visible events
         /// </summary>
         /// <param name="epaint"></param>
-        public override void OnPaint(System.Windows.Forms.PaintEventArgs epaint) {
+        protected override void OnPaint(System.Windows.Forms.PaintEventArgs epaint) {
             bool isMetaEvent = false;
 
             AsNative.MidiEvent ev= null;
@@ -286,12 +286,12 @@ namespace astudio {
 
         #region IAsEditForm Members
 
-        public override void OnClick(System.EventArgs e) {
+        protected override void OnClick(System.EventArgs e) {
             this.Focus();
             base.OnClick(e);
         }
 
-        public override void OnFormClosed(System.Windows.Forms.FormClosedEventArgs e) {
+        protected override void OnFormClosed(System.Windows.Forms.FormClosedEventArgs e) {
             PageMgr.FormIsUnloaded(13);
             base.OnFormClosed(e);
         }

@@ -826,7 +826,7 @@ public partial class TrkRoll : IAsEditForm
 	/// then lets each view draw only inside the intersection of the clip rectangle and the views
 	/// area.
 	/// </summary>
-	public override void OnPaint(PaintEventArgs epaint)
+	protected override void OnPaint(PaintEventArgs epaint)
 	{
 		Graphics g;
 		Rectangle rectIntersection;
@@ -876,14 +876,14 @@ public partial class TrkRoll : IAsEditForm
 	      }
 	}
 
-	public override void OnFormClosed(FormClosedEventArgs e)
+	protected override void OnFormClosed(FormClosedEventArgs e)
 	{
 		PageMgr.FormIsUnloaded(11);
 
 		base.OnClosed(e);
 	}
 
-	public override void OnMouseDown(MouseEventArgs e)
+	protected override void OnMouseDown(MouseEventArgs e)
 	{
 		// While busy, mouse downs reach neither the views nor the base handler.
 		if (!m_fBusy) {
@@ -898,7 +898,7 @@ public partial class TrkRoll : IAsEditForm
 		}
 	}
 
-	public override void OnMouseMove(MouseEventArgs e)
+	protected override void OnMouseMove(MouseEventArgs e)
 	{
 		if (m_iViewSplitterDrag != -1) {
 			SplitterDragMouseMove(e);
@@ -914,7 +914,7 @@ public partial class TrkRoll : IAsEditForm
 		base.OnMouseMove(e);
 	}
 
-	public override void OnMouseUp(MouseEventArgs e)
+	protected override void OnMouseUp(MouseEventArgs e)
 	{
 		// An active splitter drag takes the mouse up even when busy, so the drag always ends.
 		if (m_iViewSplitterDrag != -1) {
@@ -935,7 +935,7 @@ public partial class TrkRoll : IAsEditForm
 		base.OnMouseUp(e);
 	}
 
-	public override void OnMouseLeave(EventArgs e)
+	protected override void OnMouseLeave(EventArgs e)
 	{
 		// Leaving the window ends any splitter drag; otherwise later mouse moves would keep
 		// resizing views.
@@ -947,7 +947,7 @@ public partial class TrkRoll : IAsEditForm
 		base.OnMouseLeave(e);
 	}
 
-	public override void OnMouseWheel(MouseEventArgs e)
+	protected override void OnMouseWheel(MouseEventArgs e)
 	{
  		PosMgr.SetPosMouseWheel(e);
 		base.OnMouseWheel(e);
@@ -1902,7 +1902,7 @@ public partial class TrkRoll : IAsEditForm
 	{
 		int iView = m_iViewActive;
 		if (iView >= 0 && iView < m_cView) {
-			return m_rgView[iView].GetSelection(ticksStart, ticksEnd, iLoop);
+			return m_rgView[iView].GetSelection(out *ticksStart, out *ticksEnd, out *iLoop);
 		}
 		*ticksStart = 0;
 		*ticksEnd = 0;

@@ -231,7 +231,7 @@ namespace astudio
 			m_zoom = zoom;
 		}
 
-		public override void OnPaint(PaintEventArgs epaint)
+		protected override void OnPaint(PaintEventArgs epaint)
 		{
 			base.OnPaint(epaint);
 			// Nothing is painted until the first view exists and g.State() is at most 1.
@@ -317,7 +317,7 @@ namespace astudio
 			}
 		}
 
-		public override void OnMouseDown(MouseEventArgs e)
+		protected override void OnMouseDown(MouseEventArgs e)
 		{
 			if (m_fMviewScrollVisible && e.Button == System.Windows.Forms.MouseButtons.Left)
 			{
@@ -349,7 +349,7 @@ namespace astudio
 			base.OnMouseDown(e);
 		}
 
-		public override void OnMouseMove(MouseEventArgs e)
+		protected override void OnMouseMove(MouseEventArgs e)
 		{
 			if (g.State() <= 1 && this.m_rgView[0] != null)
 			{
@@ -393,7 +393,7 @@ namespace astudio
 			}
 		}
 
-		public override void OnMouseUp(MouseEventArgs e)
+		protected override void OnMouseUp(MouseEventArgs e)
 		{
 			bool fResized = false;
 			if (m_fMviewScrollVisible && this.m_fTrackingResizeMview)
@@ -429,7 +429,7 @@ namespace astudio
 			base.OnMouseUp(e);
 		}
 
-		public override void OnMouseLeave(EventArgs e)
+		protected override void OnMouseLeave(EventArgs e)
 		{
 			g.Core.MousePosMsec(-1);
 			g.Core.MousePosStr(null);
@@ -437,13 +437,13 @@ namespace astudio
 			base.OnMouseLeave(e);
 		}
 
-		public override void OnMouseWheel(MouseEventArgs e)
+		protected override void OnMouseWheel(MouseEventArgs e)
 		{
 			PosMgr.SetPosMouseWheel(e);
 			base.OnMouseWheel(e);
 		}
 
-		public override void OnDoubleClick(EventArgs e)
+		protected override void OnDoubleClick(EventArgs e)
 		{
 			int iViewFocus = this.m_iViewFocus;
 			ViewStaff[] rgView = this.m_rgView;
@@ -455,14 +455,14 @@ namespace astudio
 			base.OnDoubleClick(e);
 		}
 
-		public override void OnFormClosed(FormClosedEventArgs e)
+		protected override void OnFormClosed(FormClosedEventArgs e)
 		{
 			this.m_rgView[0] = null;
 			PageMgr.FormIsUnloaded(12);
 			base.OnFormClosed(e);
 		}
 
-		public override void OnDragLeave(EventArgs e)
+		protected override void OnDragLeave(EventArgs e)
 		{
 			g.Core.MousePosStr(null);
 			this.m_strShowNoteDragPrev = null;

@@ -98,7 +98,7 @@ namespace astudio
         /// Every Y maps to view 0 because IrgViewOfY always returns 0. The old focused view clears
         /// its selection only when focus moves to a different index.
         /// </summary>
-        public override void OnMouseDown(MouseEventArgs e) {
+        protected override void OnMouseDown(MouseEventArgs e) {
             int iView;
             ViewTab viewFocus;
             iView = this.IrgViewOfY(e.Y);
@@ -113,7 +113,7 @@ namespace astudio
             base.OnMouseDown(e);
         }
 
-        public override void OnMouseUp(MouseEventArgs e) {
+        protected override void OnMouseUp(MouseEventArgs e) {
             int iView;
             iView = this.IrgViewOfY(e.Y);
             if (!(this.m_rgView[iView] == null)) {
@@ -122,7 +122,7 @@ namespace astudio
             base.OnMouseUp(e);
         }
 
-        public override void OnMouseMove(MouseEventArgs e) {
+        protected override void OnMouseMove(MouseEventArgs e) {
             int iView;
             ViewTab[] rgView = this.m_rgView;
             iView = this.IrgViewOfY(e.Y);
@@ -135,7 +135,7 @@ namespace astudio
             base.OnMouseMove(e);
         }
 
-        public override void OnMouseLeave(EventArgs e) {
+        protected override void OnMouseLeave(EventArgs e) {
             g.Core.MousePosMsec(-1);
             base.OnMouseLeave(e);
         }
@@ -145,7 +145,7 @@ namespace astudio
         /// when the song has format errors. The static flag stops re-entrant painting while a draw
         /// is already on the stack.
         /// </summary>
-        public override void OnPaint(PaintEventArgs epaint) {
+        protected override void OnPaint(PaintEventArgs epaint) {
             int ticks = 0;
             int posNext;
             Autom form;
@@ -223,7 +223,7 @@ namespace astudio
             } while (false);
         }
 
-        public override void OnFormClosed(FormClosedEventArgs e) {
+        protected override void OnFormClosed(FormClosedEventArgs e) {
             this.SetViewTrack(-1, -1);
             this.m_rgView[0] = null;
             PageMgr.FormIsUnloaded(20);

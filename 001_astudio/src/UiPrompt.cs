@@ -1,7 +1,7 @@
 namespace astudio{
 using static AsBase.Conv;
 using static ErrMgr;
-public sealed class UiPrompt{ // no inherit
+public sealed partial class UiPrompt{ // no inherit
 /// <summary>
 /// True only for values that fit a signed 16-bit integer, -32768 through 32767.
 /// </summary>

@@ -6,7 +6,7 @@ namespace astudio {
     /// <summary>
     /// Text display in shared UI pages
     /// </summary>
-    public sealed class UiText {
+    public sealed partial class UiText {
 
         #region Dice (Text)
 

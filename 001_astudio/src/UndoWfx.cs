@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using AsNative;
 using AsBase;
 using addUtil;
-using IAddinsAll;
 
 namespace astudio
 {

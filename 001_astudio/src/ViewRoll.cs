@@ -3,10 +3,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using AsNative;
 using AsBase;
-using AsMci;
-using AsCompile;
-using AsSeq;
-using AsSynth;
 using MidiEvent = AsNative.MidiEvent;
 
 namespace astudio

@@ -5,7 +5,6 @@ using AsNative;
 using AsBase;
 using IAddins;
 
-using SeqMgr = AsNative.SeqMgr;
 
 
 // **********************************************************************
@@ -16,7 +15,6 @@ using SeqMgr = AsNative.SeqMgr;
 // the "staff", and the "staff as a view" the "staff view": hence ViewStaff.
 // This routine is repsonsible primarily for rendering - drawing the staff
 // itself, and the notes, stems, ties, etc. on it.
-using AsUiCtrls;
 
 namespace astudio
 {

@@ -1,8 +1,6 @@
 using IAddins;
 using System;
 using addUtil;
-using AsEnums;
-using asui;
 using System.Windows.Forms;
 
 namespace astudio

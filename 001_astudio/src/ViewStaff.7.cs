@@ -4,57 +4,10 @@ using System.Drawing.Text;
 using System.Windows.Forms;
 
 using addUtil;
-using UIC;
 using IAddins;
 
 namespace astudio {
     public partial class ViewStaff : IViewStaffPrint {
-        private struct clefAttr {
-            public int ticksNotePrev;
-            public int flagsNotePrev;
-            public float xvNotePrev;  // x at end of previous note
-            public float xvNoteNext;   // x for next note
-            public float xvNoteEndPrev; // xv to right of current measure
-            public bool fPrevUp;
-        }
-
-        private struct NOTEATTR {   // attributes of notes on a staff 
-            public int ticksQ;
-            public int ticksDurQ;  // only used for tuplets
-            public short nlen;
-            public short flagsAttr;  // over/under/etc.
-            public short flagsForce; // x in measureview on each staff
-            public short inaTiedToPrev;
-            public short iBeam; //-1 == none 
-            public short iStaff;  // ...indep of high/lohigh
-            public short iStaffOShifted;  //iStaff w/ 8os
-            public short iMeasureKind;    // 1==start/end, 4==dbl 
-            public int ticksDrawn;
-            public int ticksNoteRaw;
-            public sbyte typeImg;
-            public short flagsEv;
-            public float xvWidth;
-            public float xvStemCipe;
-        }
-
-        struct LYRICATTR {
-            public string str;
-            public bool fLyric;
-            public int ticksEv;
-            public int ticksEvPrev;
-        };
-
-        struct BEAM_ATTR {
-            // Depends on nlen of underlying note.
-            public sbyte maskDuplets;
-            public sbyte maskTriplets;
-            public sbyte maskQuintuplets;
-            public sbyte maskSeptuplets;
-            public sbyte flags;   // bassbeam
-            public short ina1st;  // -1 if beam not in use at the time
-            public short inaLast;
-        };
-
         /// <summary>
         /// Splits a beam whose notes sit in both clefs. Notes on the side the beam does not favour
         /// move to one newly allocated beam with the opposite up flag and the same tuplet masks.

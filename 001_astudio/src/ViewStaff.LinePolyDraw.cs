@@ -2,8 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using AsNative;
-using ImgBase;
-using asBase;
+using AsBase;
 using asUiCtrls;
 
 namespace astudio

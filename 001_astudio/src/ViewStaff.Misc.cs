@@ -1,9 +1,7 @@
 using System;
 using System.Windows.Forms;
 using AsNative;
-using ImgBase;
 using IAddins;
-using asBase;
 using asUiCtrls;
 
 namespace astudio

@@ -1,8 +1,6 @@
 using System;
 using AsNative;
-using AsNative.v1108;
 using AsBase;
-using AsBase.v1108;
 using Microsoft.VisualC;
 using System.Runtime.InteropServices;
 using System.Collections.Generic;
@@ -10,12 +8,10 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using IAddins;
-using AsUiCtrls;
-using IShell;
 
 namespace astudio
 {
-    public class ViewSynthsAddin : IAsEditForm
+    public partial class ViewSynthsAddin : IAsEditForm
     {
         private UiFrame1 FrameSelSynth;
         private UiFrame1 FrameMidiPortOut;
@@ -91,7 +87,7 @@ namespace astudio
 	    private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
-            this.FrameSelSynth = new AsUiCtrls.UiFrame1();
+            this.FrameSelSynth = new UiFrame1();
             this.CmdLoadSoundFontFile = new System.Windows.Forms.Button();
             this.CmdShowPatchLib = new System.Windows.Forms.Button();
             this.CmdSetDefaultSynth = new System.Windows.Forms.Button();
@@ -113,13 +109,13 @@ namespace astudio
             this.CheckDisableForAsio = new System.Windows.Forms.CheckBox();
             this.CheckEliminateFeedback = new System.Windows.Forms.CheckBox();
             this.ListPatchLibs = new System.Windows.Forms.ListBox();
-            this.FrameMidiPortOut = new AsUiCtrls.UiFrame1();
-            this.FrameMidiPortsIn = new AsUiCtrls.UiFrame1();
+            this.FrameMidiPortOut = new UiFrame1();
+            this.FrameMidiPortsIn = new UiFrame1();
             this.MidiPortsIn = new System.Windows.Forms.CheckedListBox();
-            this.FrameSynthesizers = new AsUiCtrls.UiFrame1();
-            this.FrameAudioOut = new AsUiCtrls.UiFrame1();
-            this.FrameAudioIn = new AsUiCtrls.UiFrame1();
-            this.FrameMisc = new AsUiCtrls.UiFrame1();
+            this.FrameSynthesizers = new UiFrame1();
+            this.FrameAudioOut = new UiFrame1();
+            this.FrameAudioIn = new UiFrame1();
+            this.FrameMisc = new UiFrame1();
             this.CmdMidiRoute = new System.Windows.Forms.Button();
             this.CmdAudioSubsystem = new System.Windows.Forms.Button();
             this.LabelTipLatency = new System.Windows.Forms.Label();
@@ -761,7 +757,7 @@ namespace astudio
             m_fIgnoreEvents = fIgnoreSave;
         }
 
-        public override void OnPaint(PaintEventArgs epaint)
+        protected override void OnPaint(PaintEventArgs epaint)
         {
             base.OnPaint(epaint);
             SynthPortLineDraw(epaint);

@@ -78,7 +78,7 @@ namespace astudio
 			public string str;
 		};
 
-		struct NOTEATTR
+		partial struct NOTEATTR
 		{
 			public int xv;
 			public int yv;
@@ -107,7 +107,7 @@ namespace astudio
 
 		StaffTime m_st;
 
-		public struct clefAttr
+		public partial struct clefAttr
 		{
 			public float xNoteNext;
 		};

@@ -261,7 +261,7 @@ namespace astudio
 			ResumeLayout(false);
 			PerformLayout();
 		}
-		public override void OnFormClosed(FormClosedEventArgs e)
+		protected override void OnFormClosed(FormClosedEventArgs e)
 		{
 			m_waveCtrl = null;
 			m_pitchCtrl = null;

@@ -6,7 +6,6 @@ using IAddins;
 using addUtil;
 using Microsoft.VisualC;
 using Microsoft.Win32;
-using interopShell;
 
 namespace astudio
 {

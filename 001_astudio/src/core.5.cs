@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 using AsBase;
 using AsNative;
 using IAddins;
-using AddUtil;
 using asUiCtrls;
 
 namespace astudio

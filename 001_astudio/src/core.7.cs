@@ -12,8 +12,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Runtime.CompilerServices;
-using Trans;
-using Exports;
 using AsNative;
 using AsBase;
 using IAddins;

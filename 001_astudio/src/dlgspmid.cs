@@ -5,9 +5,7 @@ using System.Windows.Forms;
 using astudio;
 using AsBase;
 using AsNative;
-using asNativeUnmanaged;
 using asUiCtrls;
-using addInterfaces;
 
 #endregion
 

@@ -11,7 +11,7 @@ namespace astudio
 	/// Shared application state: the lifecycle state plus static references to the main subsystems.
 	/// These stay null until they are assigned elsewhere.
 	/// </summary>
-	public sealed class g
+	public sealed partial class g
 		{
 		/// <summary>
 		/// Lifecycle values run in order from 0 to 3. They are mutable statics, not constants.

@@ -376,14 +376,14 @@ namespace astudio
             this.PerformLayout();
         }
 
-        public override void OnFormClosed(FormClosedEventArgs e)
+        protected override void OnFormClosed(FormClosedEventArgs e)
         {
             if (!m_fModal)
                 PageMgr.FormIsUnloaded(FormT.TrkWave);
             base.OnFormClosed(e);
         }
 
-        public override void OnLeave(System.EventArgs e)
+        protected override void OnLeave(System.EventArgs e)
         {
             int iViewFocus = m_iViewFocus;
             if (iViewFocus >= MIN_VIEW)
@@ -392,7 +392,7 @@ namespace astudio
             base.OnLeave( e );
         }
 
-        public override void OnEnter(System.EventArgs e)
+        protected override void OnEnter(System.EventArgs e)
         {
             int iViewFocus = m_iViewFocus;
             if (iViewFocus >= MIN_VIEW)
@@ -401,7 +401,7 @@ namespace astudio
             base.OnEnter( e );
         }
 
-        public override void OnMouseDown(System.Windows.Forms.MouseEventArgs e)
+        protected override void OnMouseDown(System.Windows.Forms.MouseEventArgs e)
         {
             int iView;
             bool fTimerOn;
@@ -460,7 +460,7 @@ namespace astudio
             base.OnMouseDown( e );
         }
 
-        public override void OnMouseMove(System.Windows.Forms.MouseEventArgs e)
+        protected override void OnMouseMove(System.Windows.Forms.MouseEventArgs e)
         {
 
             int iView = IrgViewOfY(e.Y);
@@ -490,7 +490,7 @@ namespace astudio
             base.OnMouseMove( e );
         }
 
-        public override void OnMouseUp(System.Windows.Forms.MouseEventArgs e)
+        protected override void OnMouseUp(System.Windows.Forms.MouseEventArgs e)
         {
             int iView = IrgViewOfY(e.Y);
             if (iView >= MIN_VIEW && iView == m_iViewMouseDownPrev)
@@ -506,13 +506,13 @@ namespace astudio
             base.OnMouseUp(e);
         }
 
-        public override void OnMouseLeave(System.EventArgs e)
+        protected override void OnMouseLeave(System.EventArgs e)
         {
             g.Core.MousePosMsec(-1);
             base.OnMouseLeave(e);
         }
 
-        public override void OnPaint(System.Windows.Forms.PaintEventArgs epaint)
+        protected override void OnPaint(System.Windows.Forms.PaintEventArgs epaint)
         {
             System.Drawing.Graphics canvas = epaint.Graphics;
             this.EraseBackground(canvas);
@@ -529,7 +529,7 @@ namespace astudio
             }
         }
 
-        public override void OnDragOver(System.Windows.Forms.DragEventArgs e)
+        protected override void OnDragOver(System.Windows.Forms.DragEventArgs e)
         {
             DragDropEffects de = DragDropEffects.None;
             System.Drawing.Point pt = new System.Drawing.Point(e.X, e.Y);
@@ -547,7 +547,7 @@ namespace astudio
             base.OnDragOver(e);
         }
 
-        public override void OnDragDrop(System.Windows.Forms.DragEventArgs e)
+        protected override void OnDragDrop(System.Windows.Forms.DragEventArgs e)
         {
             System.Drawing.Point pt = new System.Drawing.Point(e.X, e.Y);
             System.Drawing.Point ptClient = this.PointToClient(pt);
@@ -562,7 +562,7 @@ namespace astudio
             base.OnDragDrop(e);
         }
 
-        public override void  OnDragLeave(System.EventArgs e)
+        protected override void  OnDragLeave(System.EventArgs e)
         {
             base.OnDragLeave(e);
         }

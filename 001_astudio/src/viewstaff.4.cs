@@ -5,7 +5,6 @@ using System.Drawing;
 using IAddins;
 using AsBase;
 using AsNative;
-using AsUiCtrls;
 
 
 namespace astudio

@@ -1,9 +1,9 @@
 using System;
 using System.IO;
 
-namespace albedex
+namespace astudio
 {
-    public sealed class FileUtil
+    public sealed partial class FileUtil
     {
         // KillIfFileExists: delete the file if it exists
         public static void KillIfFileExists(string szPath)

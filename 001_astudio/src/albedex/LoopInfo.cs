@@ -2,14 +2,9 @@ using Microsoft.Win32;
 using System.Windows.Forms;
 
 using AsBase;
-using asioLib;
-using asiousewin;
-using asiomatrix;
 
 
-using AsOfficeAddinBase;
-using asio;
-namespace albedex
+namespace astudio
 {
 	/// <summary>
 	/// Plain data holder; public fields with no checks or defaults beyond zero.

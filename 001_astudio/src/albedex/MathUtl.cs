@@ -1,4 +1,4 @@
-namespace albedex {
+namespace astudio {
 public sealed class MathUtl {
     /// <summary>
     /// Bit length, negated for negatives: 5 gives 3, -5 gives -3, 0 gives 0.

@@ -11,7 +11,7 @@ using System.Resources;
   Summary:   Routines to handle the Microsoft Windows registry
 =====================================================================*/
 
-namespace albedex {
+namespace astudio {
 	/// <summary>
 	/// Static registry and Windows folder helpers. The two folder fields are filled lazily on first
 	/// use and then returned unchanged for the life of the process.

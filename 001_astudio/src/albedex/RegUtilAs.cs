@@ -6,16 +6,14 @@ using Microsoft.Win32;
 using System.Runtime.InteropServices;
 using System.Resources;
 using System.IO;
-using AS2;
-using configWiz;
 // Ideal xx to have one registry utility, to avoid multiple
 // registry references with conflicting versions.
-namespace albedex {
+namespace astudio {
 	/// <summary>
 	/// Cached HKCU settings key plus 256 on/off option flags packed into eight Int32 words. The
 	/// words are persisted as settings "f1".."f8".
 	/// </summary>
-	public sealed class RegUtilAs {
+	public sealed partial class RegUtilAs {
 		public static string G_STR_SETTINGS = "Settings";
 
 		public static string SZ_DefaultIcon = "DefaultIcon";

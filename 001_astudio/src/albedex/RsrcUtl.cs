@@ -10,7 +10,7 @@ using AsBase;
 			 resources embedded in Html.dll.
 =====================================================================*/
 
-namespace albedex {
+namespace astudio {
 	// Routines to access string resources from non-stringtables .dlls.
 
 	// Warning CA1060 : Microsoft.Design : Because it calls LoadLibrary, RsrcUtl.cs:27 
@@ -113,7 +113,7 @@ namespace albedex {
 
 			FreeLibrary(m_hModuleHtml);
 			// IntPtr is a value type and never implements IDisposable, so d is always null.
-			IDisposable d = m_hModuleHtml as IDisposable;
+			IDisposable d = (object)m_hModuleHtml as IDisposable;
 			if (d != null) d.Dispose();
 			m_hModuleHtml = IntPtr.Zero;
 		} // Term dtor

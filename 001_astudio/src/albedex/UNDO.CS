@@ -2,9 +2,8 @@ using System;
 
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using g = global::albedex.Globals;
 using notf = System.Runtime.InteropServices.UnmanagedType;
-namespace albedex
+namespace astudio
 {
     public sealed class Undo
     {

@@ -3,12 +3,11 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using g = global::albedex.Globals;
 using notf = System.Runtime.InteropServices.UnmanagedType;
 
-namespace albedex
+namespace astudio
 {
-    public sealed class UiDraw
+    public sealed partial class UiDraw
     {
 
         [DllImport("gdi32.dll", ExactSpelling = true, SetLastError = true, CharSet = CharSet.Ansi)]

@@ -4,17 +4,15 @@ using System.Drawing;
 using AsNative;
 using IAddins;
 using IAddins2;
-using AsUiCtrls;
 using addUtil;
 
-using g = albedex.g;
 
-  namespace albedex
+  namespace astudio
   {
 		// Class that implements our staff view
     public partial class ViewStaff : IAddins.IViewStaffPrint
     {
-        private class ChordState {
+        private partial class ChordState {
             public int ina1st;
             public int inaLast;
             public int ina1stTreb;
@@ -157,7 +155,7 @@ using g = albedex.g;
             }
         }
     
-        struct BEAM_ATTR {
+        partial struct BEAM_ATTR {
             public int ticks0;
             public sbyte maskDuplets;
             public sbyte maskTriplets;
@@ -170,7 +168,7 @@ using g = albedex.g;
             public Int16 iStaffMax;
         };
 
-        struct clefAttr
+        partial struct clefAttr
         {
             public float xvNoteNext;
             public float xvNotePrev;
@@ -180,7 +178,7 @@ using g = albedex.g;
             public bool fPrevUp;
         }
 
-        struct NOTEATTR {
+        partial struct NOTEATTR {
             public Int32 ticksNoteRaw;
             public Int32 ticksQ;
             public Int32 ticksDrawn;
@@ -209,7 +207,7 @@ using g = albedex.g;
 
         //****
         // Image save
-        struct IMG_SAVE {
+        partial struct IMG_SAVE {
             public float xj;
             public float yv;
             public float zoomImg;
@@ -223,7 +221,7 @@ using g = albedex.g;
             public string str;
         }
 
-        struct LYRICLINEATTR
+        partial struct LYRICLINEATTR
         {
             public bool fHyphenBetweenLyrics;
         }

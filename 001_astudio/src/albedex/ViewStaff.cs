@@ -1,13 +1,11 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using AlbeDexUI;
-using IMGF = AlbeDexUI.ImgUtil.ImgFileTable;
-using PAGEID = AlbeDexUI.PageMgr.PageId;
+using PAGEID = astudio.PageMgr.PageId;
 using AsBase;
 using AsNative;
 using SJ = AsBase.StrJustify;
-namespace albedex
+namespace astudio
 {
     public partial class ViewStaff : IAddins.IViewStaffPrint
     {

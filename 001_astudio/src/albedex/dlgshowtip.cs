@@ -4,17 +4,13 @@ using System.ComponentModel;
 using System.Windows.Forms;
 
 using AsBase;
-using AsOfficeAddinBase;
-using asio;
-using asiousewin;
-using asiomatrix;
 
-namespace albedex
+namespace astudio
 {
 	/// <summary>
 	/// Summary description for tips dialog
 	/// </summary>
-	public class DlgShowTip : System.Windows.Forms.Form
+	public partial class DlgShowTip : System.Windows.Forms.Form
 	{
 		private System.Windows.Forms.Button CmdClose;
 		private System.Windows.Forms.Button CmdHelp;

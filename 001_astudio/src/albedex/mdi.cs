@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
-namespace albedex
+namespace astudio
 {
 	public sealed partial class MDI : System.Windows.Forms.Form
 	{

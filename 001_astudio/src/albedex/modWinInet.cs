@@ -1,9 +1,8 @@
 using System;
 using System.Runtime.InteropServices;
-using AsUiCtrls;
 using System.Windows.Forms;
 
-namespace albedex
+namespace astudio
 {
   public sealed class modWinInet
   {

@@ -1,0 +1,17 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using AsBase;
+using AsNative;
+using IAddins;
+
+namespace AsBase
+{
+	public class AsMgr
+	{
+		public static class PROCSTATE
+		{
+			public static int SoundFileOpen { get; set; }
+		}
+	}
+}

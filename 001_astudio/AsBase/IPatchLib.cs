@@ -1,0 +1,19 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using AsBase;
+using AsNative;
+using IAddins;
+
+namespace AsBase
+{
+	public interface IPatchLib
+	{
+		int BankCount { get; set; }
+		int BankNew(string p0, out int p1);
+		string GetBankName(short p0, out int p1);
+		int GetBankProgToPatch(short p0, short p1, out int p2);
+		int SetBankName(short p0, string p1);
+		int SetBankProgToPatch(short p0, short p1, short p2);
+	}
+}

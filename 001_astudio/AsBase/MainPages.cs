@@ -1,0 +1,14 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using AsBase;
+using AsNative;
+using IAddins;
+
+namespace AsBase
+{
+	public enum MainPages
+	{
+		PAGE_COMPOSETHEME = 0,
+	}
+}

@@ -1,0 +1,15 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using AsBase;
+using AsNative;
+using IAddins;
+
+namespace AsBase
+{
+	public enum Mxla
+	{
+		HwOut = 0,
+		SystemInput = 1,
+	}
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using AsBase;
+using AsNative;
+using IAddins;
+
+namespace AsBase
+{
+	public enum PROPTYPE
+	{
+		RELVOL = 0,
+		TRKCHANNEL = 1,
+		TRKWEIGHTEDKEY = 2,
+	}
+}

@@ -1,0 +1,17 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using AsBase;
+using AsNative;
+using IAddins;
+
+namespace AsBase
+{
+	public class PageSelect
+	{
+		public enum WHICH
+		{
+			ANY = 0,
+		}
+	}
+}

@@ -1,0 +1,20 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using AsBase;
+using AsNative;
+using IAddins;
+
+namespace AsNative
+{
+	public interface IMidi
+	{
+		public static object AS_INPUT_INACTIVE { get; set; }
+		void DevPropInStr(short p0, int p1, out string p2);
+		int DevPropOutInt(short p0, int p1, out int p2);
+		int DevPropOutStr(short p0, int p1, out string p2);
+		int LedStatus { get; set; }
+		int MsecSlaveTimeCodeOffset { get; set; }
+		void SetFlags(int p0);
+	}
+}

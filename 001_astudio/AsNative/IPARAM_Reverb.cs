@@ -1,0 +1,8 @@
+namespace AsNative
+{
+	public enum IPARAM_Reverb
+	{
+		REVERBTIME,
+		WETDRY_MIX,
+	}
+}

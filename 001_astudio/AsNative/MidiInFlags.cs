@@ -1,0 +1,15 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using AsBase;
+using AsNative;
+using IAddins;
+
+namespace AsNative
+{
+	public enum MidiInFlags
+	{
+		kfInDevIn = 0,
+		kfInDevRestartMaster = 1,
+	}
+}

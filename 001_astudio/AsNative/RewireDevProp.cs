@@ -1,0 +1,14 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using AsBase;
+using AsNative;
+using IAddins;
+
+namespace AsNative
+{
+	public enum RewireDevProp
+	{
+		ServerWaiting = 0,
+	}
+}

@@ -1,0 +1,13 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using AsBase;
+using AsNative;
+using IAddins;
+
+namespace IAddins
+{
+	public interface IViewStaffPrint
+	{
+	}
+}

@@ -1,0 +1,14 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using AsBase;
+using AsNative;
+using IAddins;
+
+namespace astudio
+{
+	public static class M_AsNative
+	{
+		public static int NOERROR { get; set; }
+	}
+}
