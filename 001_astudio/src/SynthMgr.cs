@@ -84,7 +84,8 @@ namespace astudio
 		"ControllerRetrigger",	// TRIGGER_CONTROLLER = 0x0D	
 		"TriggerChannelPressure",	// TRIGGER_CHANNEL_PRESSURE = 0x0E	
 		"TriggerPolyPressure",		// TRIGGER_POLY_PRESSURE = 0x0F	
-		"TriggerPitchBend"			// TRIGGER_PITCH_BEND = 0x10		
+		"TriggerPitchBend",			// TRIGGER_PITCH_BEND = 0x10		
+		"?", "?", "?"				// 17-19, named by Init
 		};
 		
 		// enum valid for 64-88
@@ -160,8 +161,8 @@ namespace astudio
 		static SynthInstance[] m_rgSynthInst;	// synth instances
 	
 		// file data resources
-		static String[] m_rgFamily;		// drum kit stuff
-		static String[] m_rgGmPatchName;
+		static String[] m_rgFamily = new String[16];		// drum kit stuff
+		static String[] m_rgGmPatchName = new String[128];
 		static patchFamilyValues[] m_rgGmPatchFamily;
 		static short[] m_mpDrumNote;
 	
@@ -352,9 +353,7 @@ namespace astudio
 			SyncMode.Init();	// ...determine the sync mode and set up appropriately
 			
 			int i;
-			// Fills the 16 drum family names from resources 800-815. The m_rgFamily,
-			// m_rgGmPatchName and g_rgNameOfCtrl arrays must already be large enough before Init
-			// runs, or these loops throw.
+			// Fills the 16 drum family names from resources 800-815.
 			for (i = 0; i < 16; i++)
 			m_rgFamily[i] = RsrcUtl.StringRsrc0(800+i);
 	
@@ -372,8 +371,6 @@ namespace astudio
 			for (j = 10; j <= 13; j++)
 				g_rgNameOfCtrl[j] = RsrcUtl.StringRsrc0(999+j);
 		
-			// Indexes 16-19 go past the 17-entry initializer of g_rgNameOfCtrl, so this loop
-			// throws unless the array has been replaced with a larger one.
 			for (j = 16; j <= 19; j++)
 				g_rgNameOfCtrl[j] = RsrcUtl.StringRsrc0(999+j);
 		
