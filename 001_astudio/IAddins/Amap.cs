@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace IAddins
 {
 	public static class Amap
 	{
-		public static object global_lock { get; set; }
+		// Serialises access to the shared image tables (ImgUtil) between the host and add-ins.
+		public static readonly object global_lock = new object();
 	}
 }

@@ -1,15 +1,13 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace IAddins
 {
+	// Transport state passed to IPtool.StateChange: Performer stops with 0, then starts in two
+	// phases, 1 then 2.
 	public enum EToolState
 	{
-		TOS_paused = 0,
-		TOS_playing = 1,
+		TOS_stopped = 0,
+		TOS_paused = 1,
+		TOS_playing = 2,
 	}
 }

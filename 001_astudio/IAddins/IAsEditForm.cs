@@ -1,21 +1,34 @@
 using System;
-using System.Drawing;
 using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace IAddins
 {
-	public abstract class IAsEditForm : System.Windows.Forms.Form
+	/// <summary>
+	/// Base of every page (editor window) the MDI stacks. A page that does not override a member
+	/// gets the plain behaviour: ShowHide shows on flag 2 and hides on flag 64, the other
+	/// members have nothing to follow (no track, position, scroll or selection of their own).
+	/// </summary>
+	public abstract class IAsEditForm : Form
 	{
-		public virtual void DelayScroll() { }
+		public const int SHOWHIDE_Show = 2;
+		public const int SHOWHIDE_Hide = 64;
+
+		public virtual bool ShowHide(int flags)
+		{
+			if ((flags & SHOWHIDE_Show) != 0)
+				Show();
+			if ((flags & SHOWHIDE_Hide) != 0)
+				Hide();
+			return true;
+		}
+
+		// The caller has already set the bounds and invalidates the page afterwards.
 		public virtual void Resized() { }
-		public virtual void ResumeScroll() { }
-		public virtual void SelectionClear() { }
 		public virtual void SetTrackOrLoop(int iTrackOrLoop) { }
-		public virtual bool ShowHide(int flags) { return default; }
 		public virtual void UpdatePosition(bool fForceTop) { }
 		public virtual void UpdatePosScroll(int ticksScroll) { }
+		public virtual void DelayScroll() { }
+		public virtual void ResumeScroll() { }
+		public virtual void SelectionClear() { }
 	}
 }

@@ -1,16 +1,13 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace IAddins
 {
+	// Event kinds of IPtool.InEvent: the MIDI status byte in bits 8..15 (channel in bits 8..11),
+	// as in the all-notes-off kind 0xB07B that PtoolSndMod sends itself.
 	public enum RmidEvent
 	{
-		rmidiControlChange = 0,
-		rmidiNoteOff = 1,
-		rmidiNoteOn = 2,
+		rmidiNoteOff = 0x8000,
+		rmidiNoteOn = 0x9000,
+		rmidiControlChange = 0xB000,
 	}
 }

@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace IAddins
 {
+	// Unique location codes of debug assertions raised by the tools.
 	public enum UlcAssert
 	{
-		AStudio_ToolSndMod_c = 0,
+		AStudio_ToolSndMod_c = 1417,
 	}
 }

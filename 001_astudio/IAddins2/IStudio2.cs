@@ -1,13 +1,9 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace IAddins2
 {
-	public interface IStudio2
+	// Second version of the host contract; AddinMgr hands the Studio to add-ins as IAddins.IStudio.
+	public interface IStudio2 : IAddins.IStudio
 	{
 	}
 }

@@ -1,15 +1,11 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace asUiCtrls
 {
+	// Picture shown on a slider (Slider.Image); the pictures themselves are not drawn here.
 	public static class EnumExtPics
 	{
-		public static int gear { get; set; }
-		public static int none { get; set; }
+		public const int none = 0;
+		public const int gear = 3;
 	}
 }

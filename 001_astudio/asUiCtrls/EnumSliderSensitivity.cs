@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace asUiCtrls
 {
+	// Slider.Sensitivity: drag speed, NORMAL moves the whole range over the track length.
 	public static class EnumSliderSensitivity
 	{
-		public static int NORMAL { get; set; }
+		public const int NORMAL = 50;
 	}
 }

@@ -1,14 +1,11 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace asUiCtrls
 {
+	// Slider.Style: 0 is the plain arrow-thumb slider every dialog uses (Autom lays out style 1
+	// as a square knob).
 	public static class EnumSliderStyle
 	{
-		public static int ARW_HORZ { get; set; }
+		public const int ARW_HORZ = 0;
 	}
 }

@@ -1,14 +1,9 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace asUiCtrls
 {
-	public class UiFrame : System.Windows.Forms.Control
+	// The two-colour frame; it is the program's own UiFrame1, whose defaults SetDefaultColors sets.
+	public class UiFrame : astudio.UiFrame1
 	{
-		public static void SetDefaultColors(System.Drawing.Color p0, System.Drawing.Color p1) { throw new NotImplementedException(); }
 	}
 }
