@@ -1,0 +1,120 @@
+using System;
+using System.Drawing;
+using System.Reflection;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using Xunit;
+using astudio;
+using asUiCtrls;
+using IAddins;
+
+public class AddinsUiTests
+{
+	class SliderDriven : Slider
+	{
+		public void Key(Keys k) { OnKeyDown(new KeyEventArgs(k)); }
+		public void Drag(int x0, int x1)
+		{
+			OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, x0, 5, 0));
+			OnMouseMove(new MouseEventArgs(MouseButtons.Left, 0, x1, 5, 0));
+			OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, x1, 5, 0));
+		}
+	}
+
+	[Fact]
+	public void SliderValueRaisesValueChangedAndUserMovesRaiseScroll()
+	{
+		// Wired as DlgSamples' designer wires its volume slider.
+		SliderDriven slider = new SliderDriven();
+		slider.Minimum = 0;
+		slider.Maximum = 127;
+		slider.Sensitivity = EnumSliderSensitivity.NORMAL;
+		slider.Size = new Size(135, 17);
+		int cChanged = 0, iScrollNew = -1;
+		slider.ValueChanged = (EventHandler)Delegate.Combine(slider.ValueChanged, new EventHandler((s, e) => cChanged++));
+		slider.Scroll += (s, e) => iScrollNew = e.NewValue;
+
+		slider.Value = 64;
+		Assert.Equal(1, cChanged);
+		Assert.Equal(-1, iScrollNew);		// a value set by code is not a user scroll
+		slider.Value = 64;
+		Assert.Equal(1, cChanged);
+		slider.Value = 500;
+		Assert.Equal(127, slider.Value);
+
+		slider.Key(Keys.Left);
+		Assert.Equal(126, slider.Value);
+		Assert.Equal(126, iScrollNew);
+		Assert.Equal(3, cChanged);
+
+		slider.Value = 0;
+		int xThumb = 4;
+		slider.Drag(xThumb, xThumb + (135 - 8) / 2);
+		Assert.InRange(slider.Value, 62, 65);
+		Assert.Equal(slider.Value, iScrollNew);
+	}
+
+	[Fact]
+	public void RegisteredAddinWithUserAndKeyIsNotValidNorLoaded()
+	{
+		string strKey = "software\\" + AsK.G_STR_APP_KEY_LM + "\\" + AddinMgr.STR_ADDINS2;
+		RegUtil.m_fTestedWriteAccessToLocalMachine = true;
+		// The one registration prompt of a session counts as already shown (it is modal).
+		typeof(AddinMgr).GetField("m_fNoMoreRegistrationPrompts", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
+		Registry.LocalMachine.DeleteSubKeyTree(strKey, false);
+		using (RegistryKey rk = Registry.LocalMachine.CreateSubKey(strKey))
+		{
+			rk.SetValue("u1", "Some User");
+			using (RegistryKey rkAddin = rk.CreateSubKey("Pro-Mix"))
+			{
+				rkAddin.SetValue("SetupPrefix", "pmix");
+				rkAddin.SetValue("Flags", "0");
+				rkAddin.SetValue("Copyright", "Copyright (c) 1998 by RalveVo");
+				rkAddin.SetValue("Version", "2012.01.01,2012.01.01,2012.04.02");
+				rkAddin.SetValue("u3", "0123-4567-89AB-CDEF");
+			}
+		}
+		try
+		{
+			Assert.True(AddinMgr.SetState(AsBase.AddinMgrState.PagesInitialized));
+			Assert.Equal(1, AddinMgr.CountAddins());
+			Assert.Equal("Pro-Mix", AddinMgr.Name(0), true);		// Mono keeps key names in lower case
+			Assert.Equal(0, AddinMgr.Flags(0) & (AddinMgr.ADDIN_REGFLAG_LicenseValid | AddinMgr.ADDIN_REGFLAG_LicenseFound));
+			Assert.Null(AddinMgr.CreateAddinInstance(0, typeof(IAddin)));
+			Assert.Null(AddinMgr.g_handlerPmix);
+			Assert.True(AddinMgr.RequiresRewire(ref strKey));		// the accessory's features stay locked
+		}
+		finally
+		{
+			AddinMgr.SetState(g.STATE_Uninit);
+			Registry.LocalMachine.DeleteSubKeyTree("software\\" + AsK.G_STR_APP_KEY_LM + "\\" + AddinMgr.STR_ADDINS2, false);
+		}
+		Assert.Equal(0, AddinMgr.CountAddins());
+	}
+
+	[Fact]
+	public void PageFromPageMgrIsResizedAndHiddenThroughIAsEditForm()
+	{
+		// As MDI lays out its pages: set the bounds, call Resized, then ShowHide (64 hides).
+		AsNative.MidiSequence seqSav = g.Seq;
+		g.Seq = new AsNative.MidiSequence();
+		g.Seq.Modified = 1;
+		IAsEditForm pform = PageMgr.FormOf(23);		// Open and play
+		try
+		{
+			((Control)pform).Bounds = new Rectangle(0, 0, 400, 300);
+			pform.Resized();
+			Control lb = pform.Controls["LbFiles"];
+			Assert.Equal(new Size(pform.ClientSize.Width - 15, pform.ClientSize.Height - 50), lb.Size);
+			pform.Show();
+			Assert.True(pform.ShowHide(64));
+			Assert.False(pform.Visible);
+			Assert.Equal(0, g.Seq.Modified);
+		}
+		finally
+		{
+			PageMgr.UnloadForm(pform, true);
+			g.Seq = seqSav;
+		}
+	}
+}
