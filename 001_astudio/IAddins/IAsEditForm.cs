@@ -10,8 +10,8 @@ namespace IAddins
 	/// </summary>
 	public abstract class IAsEditForm : Form
 	{
-		public const int SHOWHIDE_Show = 2;
-		public const int SHOWHIDE_Hide = 64;
+		const int SHOWHIDE_Show = 2;
+		const int SHOWHIDE_Hide = 64;
 
 		public virtual bool ShowHide(int flags)
 		{
