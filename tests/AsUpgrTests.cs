@@ -26,6 +26,8 @@ public class AsUpgrTests : IDisposable
 
 	public AsUpgrTests()
 	{
+		// Without the stand-in beside AsUpgr.exe its download shows a modal "Error:" box and the test would hang.
+		Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(typeof(asupgr.AsUpgr).Assembly.Location), "libwinapi.so")));
 		Directory.CreateDirectory(m_strDir);
 		using (RegistryKey k = Registry.CurrentUser.CreateSubKey(STR_SHELL_FOLDERS)) {
 			m_objOldLocal = k.GetValue("Local AppData");

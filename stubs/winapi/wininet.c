@@ -42,6 +42,7 @@ static int fill(hinet *p)
 	return n;
 }
 
+/* The stand-in reaches the network through plain sockets: a configured LAN. */
 int InternetGetConnectedState(int *lpdwFlags, int dwReserved)
 {
 	(void)dwReserved;
