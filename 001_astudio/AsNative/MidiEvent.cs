@@ -1,40 +1,232 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
+using System.Text;
 using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsNative
 {
+	// A position in a track: the event at a byte offset, its absolute ticks and its index.
 	public class MidiEvent : AsNative.IMidiEvent
 	{
-		public int AdvanceToNext(int p0) { throw new NotImplementedException(); }
-		public int AdvanceToNextEvent() { throw new NotImplementedException(); }
-		public int Clone(out AsNative.MidiEvent p0) { throw new NotImplementedException(); }
-		public void Clone1(out AsNative.MidiEvent p0, int p1) { throw new NotImplementedException(); }
-		public int DeleteEvent() { throw new NotImplementedException(); }
-		public static int flagValid { get; set; }
-		public int GetChan(out int p0) { throw new NotImplementedException(); }
-		public int GetDuration(out int p0) { throw new NotImplementedException(); }
-		public int GetIndex(out int p0) { throw new NotImplementedException(); }
-		public int GetKind(out int p0) { throw new NotImplementedException(); }
-		public int GetP1(out int p0) { throw new NotImplementedException(); }
-		public int GetP2(out int p0) { throw new NotImplementedException(); }
-		public string GetStringParam(out int p0) { throw new NotImplementedException(); }
-		public int GetTicks(out int p0) { throw new NotImplementedException(); }
-		public int GetTicksBefore(out int p0) { throw new NotImplementedException(); }
-		public AsNative.ITrack GetTrack(out int p0) { throw new NotImplementedException(); }
-		public static int MIDIT_NOTEOFF { get; set; }
-		public static int MIDIT_NOTEON { get; set; }
-		public static int MIDIT_TEXTEVENT { get; set; }
-		public int SeqSpecificKind() { throw new NotImplementedException(); }
-		public int SetChan(short p0) { throw new NotImplementedException(); }
-		public void SetP1(out int p0, short p1) { throw new NotImplementedException(); }
-		public void SetP2(out int p0, short p1) { throw new NotImplementedException(); }
-		public int SetTicksBefore(int p0) { throw new NotImplementedException(); }
-		public int State { get; set; }
-		public int TicksNoteDown(short p0) { throw new NotImplementedException(); }
-		public int TrackOffset { get; set; }
+		public const int flagValidBit = 16, flagSeqSpecificBit = 32;
+		internal static readonly Encoding s_enc = Encoding.GetEncoding(28591);	// bytes as chars
+
+		Trk m_trk;
+		int m_off, m_ticks, m_index;
+
+		public MidiEvent(Trk trk, int off, int ticks, int index)
+		{
+			m_trk = trk; m_off = off; m_ticks = ticks; m_index = index;
+		}
+
+		internal Trk Trk { get { return m_trk; } }
+		internal int Ticks { get { return m_ticks; } }
+		internal int Index { get { return m_index; } }
+
+		int Parse(out Trk.Parsed p) { return m_trk.Parse(m_off, 2, out p); }
+		bool AtEnd { get { Trk.Parsed p; return m_off >= m_trk.ByteCount || Parse(out p) != 0; } }
+
+		internal int Delta() { Trk.Parsed p; return Parse(out p) == 0 ? p.delta : 0; }
+
+		public static int flagValid { get { return flagValidBit; } }
+		public static int MIDIT_NOTEOFF { get { return 0x8000; } }
+		public static int MIDIT_NOTEON { get { return 0x9000; } }
+		public static int MIDIT_TEXTEVENT { get { return 0xFF01; } }
+
+		// 16: the event is a real event (not the end of the track); 32: a sequencer-specific
+		// event that has a kind
+		public int State
+		{
+			get
+			{
+				Trk.Parsed p;
+				if (m_off >= m_trk.ByteCount || Parse(out p) != 0 || Trk.KindOf(p) == Trk.KIND_END)
+					return 0;
+				return flagValidBit | (Trk.KindOf(p) == 0xFF7F && p.dataLen > 0 ? flagSeqSpecificBit : 0);
+			}
+			set { }
+		}
+
+		public int TrackOffset { get { return m_off; } set { m_off = value; } }
+
+		// moves to the next event of kind p0; S_FALSE at the end of the track
+		public int AdvanceToNext(int p0)
+		{
+			int hr, k;
+			while ((hr = AdvanceToNextEvent()) == 0)
+				if (GetKind(out k) == p0)
+					return 0;
+			return hr;
+		}
+
+		public int AdvanceToNextEvent()
+		{
+			Trk.Parsed p;
+			if (m_off >= m_trk.ByteCount)
+				return 1;
+			int hr = Parse(out p);
+			if (hr != 0)
+				return hr;
+			m_off += p.len;
+			m_index++;
+			if (m_off >= m_trk.ByteCount)
+				return 1;
+			if ((hr = Parse(out p)) != 0)
+				return hr;
+			m_ticks += p.delta;
+			return Trk.KindOf(p) == Trk.KIND_END ? 1 : 0;
+		}
+
+		public int Clone(out AsNative.MidiEvent p0)
+		{
+			p0 = new MidiEvent(m_trk, m_off, m_ticks, m_index);
+			return 0;
+		}
+
+		public void Clone1(out AsNative.MidiEvent p0, int p1) { Clone(out p0); }
+
+		// removes the event; this then refers to the event that followed, which keeps its time
+		public int DeleteEvent()
+		{
+			Trk.Parsed p;
+			if (m_off >= m_trk.ByteCount)
+				return 1;
+			int hr = m_trk.Parse(m_off, 0, out p);
+			if (hr != 0)
+				return hr;
+			int ticksPrev = m_ticks - p.delta;
+			m_trk.Replace(m_off, p.len, null);
+			if (m_off < m_trk.ByteCount && Parse(out p) == 0)
+			{
+				m_trk.SetDelta(m_off, m_ticks - ticksPrev + p.delta);
+				Parse(out p);
+				m_ticks = ticksPrev + p.delta;
+			}
+			else
+				m_ticks = ticksPrev;
+			return 0;
+		}
+
+		public int GetChan(out int p0)
+		{
+			Trk.Parsed p;
+			p0 = Parse(out p);
+			return p0 == 0 && p.status < 0xF0 ? p.status & 0xF : -1;
+		}
+
+		// ticks from this note on to its note off (0 when there is none)
+		public int GetDuration(out int p0)
+		{
+			p0 = 0;
+			MidiEvent evOff = MatchingNoteOff();
+			return evOff == null ? 0 : evOff.m_ticks - m_ticks;
+		}
+
+		MidiEvent MatchingNoteOff()
+		{
+			Trk.Parsed p, q;
+			if (Parse(out p) != 0 || (p.status & 0xF0) != 0x90 || p.p2 == 0)
+				return null;
+			MidiEvent ev = new MidiEvent(m_trk, m_off, m_ticks, m_index);
+			while (ev.AdvanceToNextEvent() == 0)
+			{
+				ev.Parse(out q);
+				if (q.p1 == p.p1 && (q.status == (0x80 | (p.status & 0xF)) || (q.status == p.status && q.p2 == 0)))
+					return ev;
+			}
+			return null;
+		}
+
+		public int GetIndex(out int p0) { p0 = 0; return m_index; }
+
+		public int GetKind(out int p0)
+		{
+			Trk.Parsed p;
+			p0 = 0;
+			if (m_off >= m_trk.ByteCount)
+				return Trk.KIND_END;
+			p0 = Parse(out p);
+			return p0 == 0 ? Trk.KindOf(p) : Trk.KIND_END;
+		}
+
+		public int GetP1(out int p0) { Trk.Parsed p; p0 = Parse(out p); return p.p1; }
+		public int GetP2(out int p0) { Trk.Parsed p; p0 = Parse(out p); return p.p2; }
+
+		// the data of a meta or sysex event, one char per byte
+		public string GetStringParam(out int p0)
+		{
+			Trk.Parsed p;
+			p0 = Parse(out p);
+			if (p0 != 0 || p.status < 0xF0)
+				return "";
+			return s_enc.GetString(m_trk.m_rgb, p.dataOff, p.dataLen);
+		}
+
+		public int GetTicks(out int p0) { p0 = 0; return m_ticks; }
+		public int GetTicksBefore(out int p0) { p0 = 0; return Delta(); }
+		public AsNative.ITrack GetTrack(out int p0) { p0 = 0; return m_trk; }
+
+		// first data byte of a sequencer-specific (FF 7F) event, -1 for other events
+		public int SeqSpecificKind()
+		{
+			Trk.Parsed p;
+			if (Parse(out p) != 0 || Trk.KindOf(p) != 0xFF7F || p.dataLen < 1)
+				return -1;
+			return m_trk.m_rgb[p.dataOff];
+		}
+
+		public int SetChan(short p0)
+		{
+			Trk.Parsed p;
+			int hr = Parse(out p);
+			if (hr != 0 || p.status >= 0xF0)
+				return hr != 0 ? hr : Trk.E_FAIL;
+			m_trk.m_rgb[p.dataOff - 1] = (byte)((p.status & 0xF0) | (p0 & 0xF));
+			m_trk.Version++;
+			return 0;
+		}
+
+		public void SetP1(out int p0, short p1) { p0 = SetData(0, p1); }
+		public void SetP2(out int p0, short p1) { p0 = SetData(1, p1); }
+
+		int SetData(int i, int v)
+		{
+			Trk.Parsed p;
+			int hr = Parse(out p);
+			if (hr != 0 || p.status >= 0xF0 || (i == 1 && (p.status & 0xE0) == 0xC0))
+				return hr != 0 ? hr : Trk.E_FAIL;
+			m_trk.m_rgb[p.dataOff + i] = (byte)v;
+			m_trk.Version++;
+			return 0;
+		}
+
+		// the event and all after it move with the new delta
+		public int SetTicksBefore(int p0)
+		{
+			if (m_off >= m_trk.ByteCount || p0 < 0)
+				return Trk.E_FAIL;
+			int d = Delta();
+			m_trk.SetDelta(m_off, p0);
+			m_ticks += p0 - d;
+			return 0;
+		}
+
+		// ticks of the note on of note p0 still held at this event, -1 when it is not down
+		public int TicksNoteDown(short p0)
+		{
+			int ticksDown = -1;
+			Trk.Parsed p;
+			int t = 0;
+			for (int off = 0; off <= m_off && off < m_trk.ByteCount && m_trk.Parse(off, 2, out p) == 0; off += p.len)
+			{
+				t += p.delta;
+				if (p.p1 != p0 || p.status >= 0xA0)
+					continue;
+				if ((p.status & 0xF0) == 0x90 && p.p2 > 0)
+					ticksDown = ticksDown < 0 ? t : ticksDown;
+				else
+					ticksDown = -1;
+			}
+			return ticksDown;
+		}
 	}
 }

@@ -1,19 +1,49 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
+using System.Collections.Generic;
 
 namespace AsNative
 {
+	// The tracks of a sequence, numbered from 1 to Count() in file order; [0] is an empty track
+	// that is never saved.
 	public class Tracks : ITracks
 	{
-		public void AddAt(int p0, out int p1) { throw new NotImplementedException(); }
-		public track this[int i] { get { throw new NotImplementedException(); } }
-		public int Count() { throw new NotImplementedException(); }
-		public static short KIND_AUDIO { get; set; }
-		public void Remove(int p0) { throw new NotImplementedException(); }
-		public static int TRACK_NONE { get; set; }
+		public const short KIND_AUDIO_ = 2;
+		internal List<track> m_rg = new List<track>();
+		track m_trk0 = new track();
+
+		public track this[int i] { get { return i == 0 ? m_trk0 : m_rg[i - 1]; } }
+
+		public int Count() { return m_rg.Count; }
+
+		public static short KIND_AUDIO { get { return KIND_AUDIO_; } }
+		public static int TRACK_NONE { get { return -1; } }
+
+		// a new empty track at index p0; the tracks from there on move up by one
+		public void AddAt(int p0, out int p1)
+		{
+			p1 = 0;
+			if (p0 < 1 || p0 > m_rg.Count + 1)
+			{
+				p1 = unchecked((int)0x80070057);	// E_INVALIDARG
+				return;
+			}
+			m_rg.Insert(p0 - 1, new track());
+			Renumber();
+		}
+
+		public void Remove(int p0)
+		{
+			if (p0 >= 1 && p0 <= m_rg.Count)
+				m_rg.RemoveAt(p0 - 1);
+			Renumber();
+		}
+
+		internal void Clear() { m_rg.Clear(); }
+
+		void Renumber()
+		{
+			for (int i = 0; i < m_rg.Count; i++)
+				m_rg[i].Index = i + 1;
+		}
 	}
 }
