@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsNative
 {
+	// automation modes (AutomationUtil.Mode)
 	public static class AUTO_MODES
 	{
-		public static int START_TO_END { get; set; }
+		public const int START_TO_END = 2;
 	}
 }

@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsNative
 {
+	// log entry categories
 	public static class EK
 	{
-		public static int UTIL { get; set; }
+		public const int UTIL = 7;
 	}
 }

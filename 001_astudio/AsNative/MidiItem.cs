@@ -1,14 +1,9 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsNative
 {
 	public static class MidiItem
 	{
-		public static int iWave { get; set; }
+		public const int iWave = 2;	// the audio track kind
 	}
 }

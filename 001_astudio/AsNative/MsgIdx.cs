@@ -1,16 +1,12 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsNative
 {
+	// log entry codes of the window stack
 	public static class MsgIdx
 	{
-		public static object mdiHideShow { get; set; }
-		public static object msgMdiDlOpn { get; set; }
-		public static object msgMdiShow { get; set; }
+		public static readonly object msgMdiDlOpn = 1;
+		public static readonly object msgMdiShow = 2;
+		public static readonly object mdiHideShow = 3;
 	}
 }

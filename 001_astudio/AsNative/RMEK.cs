@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsNative
 {
+	// registry bits of the reverb dialog
 	public static class RMEK
 	{
-		public static object NO_REVERB_INTENSITY_WARNING { get; set; }
+		public static readonly object NO_REVERB_INTENSITY_WARNING = 245;
 	}
 }

@@ -1,27 +1,23 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsNative
 {
+	// log, assertion and message codes of the port code
 	public static class Res
 	{
-		public static int Err_DebugAssertFalse_dn_error { get; set; }
-		public static int Err_DebugAssertFalse_null_prt { get; set; }
-		public static int Err_DebugAssertFalse_PortReuse { get; set; }
-		public static int FuncEnter_PortAdd { get; set; }
-		public static int FuncEnter_SetDefaultMidiDevIdIn { get; set; }
-		public static int LogAPI_hr2_iPort { get; set; }
-		public static int LogPort_BindDevice { get; set; }
-		public static int LogPort_CreateRewirePort { get; set; }
-		public static int LogPort_CreateVstInstrPort { get; set; }
-		public static int LogPort_HrMidiOutStart { get; set; }
-		public static int LogPort_MidiOutStop { get; set; }
-		public static int LogPort_UnbindTracksFromPort { get; set; }
-		public static object MsgErr_HResultNamed { get; set; }
-		public static int MsgWarn_hr_PortDisabled { get; set; }
+		public const int Err_DebugAssertFalse_dn_error = 9101;
+		public const int Err_DebugAssertFalse_null_prt = 9102;
+		public const int Err_DebugAssertFalse_PortReuse = 9103;
+		public const int FuncEnter_PortAdd = 9104;
+		public const int FuncEnter_SetDefaultMidiDevIdIn = 9105;
+		public const int LogAPI_hr2_iPort = 9106;
+		public const int LogPort_BindDevice = 9107;
+		public const int LogPort_CreateRewirePort = 9108;
+		public const int LogPort_CreateVstInstrPort = 9109;
+		public const int LogPort_HrMidiOutStart = 9110;
+		public const int LogPort_MidiOutStop = 9111;
+		public const int LogPort_UnbindTracksFromPort = 9112;
+		public static readonly object MsgErr_HResultNamed = 9113;
+		public const int MsgWarn_hr_PortDisabled = 9114;
 	}
 }

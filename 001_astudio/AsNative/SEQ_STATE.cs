@@ -1,15 +1,11 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsNative
 {
+	// engine states in rising order, as compared with g.State()
 	public enum SEQ_STATE
 	{
-		SEQM_RECORD = 0,
-		SEQM_STOP = 1,
+		SEQM_STOP = 2,
+		SEQM_RECORD = 4,
 	}
 }

@@ -1,18 +1,14 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsNative
 {
+	// registry bits of the main window
 	public static class SubIdx
 	{
-		public static object deceiMixerShowGM { get; set; }
-		public static object fCreateTrackWarningNewPos { get; set; }
-		public static object fCreateTrackWarningValid { get; set; }
-		public static object fShowingSplash { get; set; }
-		public static object fZoomCtrlTrack { get; set; }
+		public static readonly object fShowingSplash = 240;
+		public static readonly object fCreateTrackWarningValid = 241;
+		public static readonly object fCreateTrackWarningNewPos = 242;
+		public static readonly object deceiMixerShowGM = 243;
+		public static readonly object fZoomCtrlTrack = 244;
 	}
 }

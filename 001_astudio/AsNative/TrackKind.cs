@@ -1,15 +1,11 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsNative
 {
+	// track kinds as TrkUtil.TrackKind returns them: 0 notes, 1 percussion, 2 audio
 	public static class TrackKind
 	{
-		public static short Audio { get; set; }
-		public static short kTrackVstBus { get; set; }
+		public const short Audio = 2;
+		public const short kTrackVstBus = 4;
 	}
 }

@@ -1,15 +1,11 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsNative
 {
+	// wFormatTag of a WAVEFORMATEX
 	public enum WaveFormatValues
 	{
-		WFORMAT_TAG_PCM = 0,
-		WFORMAT_TAG_PCMFLOAT = 1,
+		WFORMAT_TAG_PCM = 1,
+		WFORMAT_TAG_PCMFLOAT = 3,
 	}
 }

@@ -1,15 +1,11 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsNative
 {
+	// the controller an event of the track pan/volume dialog changes
 	public enum midiEventKind
 	{
-		mcTrackPan = 0,
-		mcTrackVol = 1,
+		mcTrackVol = 7,
+		mcTrackPan = 10,
 	}
 }
