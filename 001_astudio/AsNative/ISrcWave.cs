@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsNative
 {
 	public interface ISrcWave
 	{
-		int SetFormat(short p0, short p1, short p2, int p3);
+		// channels, samples per second, bits per sample
+		int SetFormat(short p0, int p1, short p2, int p3);
 	}
 }

@@ -1,39 +1,246 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
+using System.Runtime.InteropServices;
 
 namespace AsNative
 {
-	public class Wave : AsNative.iWave
+	// Editing of wave data. Sample numbers count frames (one sample of every channel); a channel
+	// mask of 3 (bit 0 left, bit 1 right) picks the channels that change.
+	public class Wave : AsNative.iWave, ISrcWave
 	{
-		public int BitsPerSample { get; set; }
-		public int CbData { get; set; }
-		public int ChangeAmplitude(int p0, int p1, int p2, short p3, short p4, int p5, out int p6) { throw new NotImplementedException(); }
-		public int ChangePitch(int p0, int p1, int p2, short p3, short p4, int p5) { throw new NotImplementedException(); }
-		public short Channels { get; set; }
-		public int ClipAttrs(ref short p0, ref short p1, ref int p2, ref int p3) { throw new NotImplementedException(); }
-		public int ClipCb { get; set; }
-		public int ClipCopy(int p0, int p1) { throw new NotImplementedException(); }
-		public int ClipPaste(int p0) { throw new NotImplementedException(); }
-		public void Close() { throw new NotImplementedException(); }
-		public string DecodeWfxFormat(object p0, int p1, out int p2) { throw new NotImplementedException(); }
-		public int DevPropOutStr(int p0, int p1, out string p2) { throw new NotImplementedException(); }
-		public int Filter1(int p0, int p1, int p2, double p3, double p4, double p5, short p6) { throw new NotImplementedException(); }
-		public int GetDevIdIn() { throw new NotImplementedException(); }
+		int m_iSamplePos;
+
 		public bool IsOpen { get; set; }
-		public int MixerDevid(short p0, short p1, out short p2) { throw new NotImplementedException(); }
-		public AsNative.MixLine MixerSet(short p0) { throw new NotImplementedException(); }
-		public string Path { get; set; }
-		public System.IntPtr ReadSummary1(int p0, int p1, int p2, int p3, ref double p4, out int p5, out int p6) { throw new NotImplementedException(); }
-		public void Reverse(int p0, int p1) { throw new NotImplementedException(); }
-		public int SamplesPerSecond { get; set; }
-		public int SetAsioProvider(AsNative.PlayAsio p0) { throw new NotImplementedException(); }
-		public void SetBitsPerSample(short p0) { throw new NotImplementedException(); }
-		public int SetCbData(int p0) { throw new NotImplementedException(); }
-		public void SetDevIdIn(short p0) { throw new NotImplementedException(); }
-		public int SetPosition(int p0) { throw new NotImplementedException(); }
+		public int ClipCb { get { return s_rgbClip == null ? 0 : s_rgbClip.Length; } }
+
+		int CbSample { get { return Math.Max(1, BitsPerSample / 8); } }
+		int CFrames { get { return CbData / BytesPerFrame; } }
+
+		bool FChan(int mask, int ch) { return Channels == 1 || (mask & (1 << ch)) != 0; }
+
+		void Range(ref int iFirst, ref int c)
+		{
+			iFirst = Math.Max(0, Math.Min(iFirst, CFrames));
+			c = Math.Max(0, Math.Min(c, CFrames - iFirst));
+		}
+
+		// multiplies by p3/p4; when the result would clip and p5 is 0, nothing changes and 1
+		// is returned so that the caller can ask; p5 = 1 applies it, clipping
+		public int ChangeAmplitude(int p0, int p1, int p2, short p3, short p4, int p5, out int p6)
+		{
+			p6 = 0;
+			if (p4 == 0)
+			{
+				p6 = E_FAIL;
+				return 0;
+			}
+			Range(ref p1, ref p2);
+			double f = (double)p3 / p4;
+			for (int pass = p5 != 0 ? 1 : 0; pass < 2; pass++)
+				for (int i = p1; i < p1 + p2; i++)
+					for (int ch = 0; ch < Channels; ch++)
+					{
+						if (!FChan(p0, ch))
+							continue;
+						int ob = i * BytesPerFrame + ch * CbSample;
+						double v = Sample(ob) * f;
+						if (pass == 0 && Math.Abs(v) > 1.0)
+							return 1;
+						if (pass == 1)
+							SetSample(ob, v);
+					}
+			return 0;
+		}
+
+		// raises the pitch by p3/p4: the range is resampled to p2 * p4 / p3 frames
+		public int ChangePitch(int p0, int p1, int p2, short p3, short p4, int p5)
+		{
+			if (p3 <= 0 || p4 <= 0)
+				return E_FAIL;
+			Range(ref p1, ref p2);
+			int cNew = (int)((long)p2 * p4 / p3), cbFrame = BytesPerFrame;
+			byte[] rgbNew = new byte[cNew * cbFrame];
+			byte[] rgbOld = m_rgb;
+			for (int i = 0; i < cNew; i++)
+			{
+				double x = (double)i * p3 / p4;
+				int i0 = Math.Min(p2 - 1, (int)x);
+				int i1 = Math.Min(p2 - 1, i0 + 1);
+				for (int ch = 0; ch < Channels; ch++)
+				{
+					int ob0 = (p1 + i0) * cbFrame + ch * CbSample, ob1 = (p1 + i1) * cbFrame + ch * CbSample;
+					double v = FChan(p0, ch) ? Sample(ob0) + (Sample(ob1) - Sample(ob0)) * (x - i0) : Sample(Math.Min(ob0, (p1 + i) * cbFrame + ch * CbSample));
+					m_rgb = rgbNew;
+					SetSample(i * cbFrame + ch * CbSample, v);
+					m_rgb = rgbOld;
+				}
+			}
+			int cbOld = CbData, obFirst = p1 * cbFrame, cbRange = p2 * cbFrame;
+			byte[] rgb = new byte[cbOld - cbRange + rgbNew.Length];
+			Array.Copy(m_rgb, 0, rgb, 0, obFirst);
+			Array.Copy(rgbNew, 0, rgb, obFirst, rgbNew.Length);
+			Array.Copy(m_rgb, obFirst + cbRange, rgb, obFirst + rgbNew.Length, cbOld - obFirst - cbRange);
+			m_rgb = rgb;
+			CbData = rgb.Length;
+			return 0;
+		}
+
+		// copies p1 bytes from offset p0 to the wave clipboard (0 bytes empties it)
+		public int ClipCopy(int p0, int p1)
+		{
+			if (p1 <= 0)
+			{
+				s_rgbClip = null;
+				return 0;
+			}
+			if (p0 < 0 || p0 + p1 > CbData)
+				return E_FAIL;
+			s_rgbClip = new byte[p1];
+			Array.Copy(m_rgb, p0, s_rgbClip, 0, p1);
+			s_bitsClip = BitsPerSample;
+			s_chanClip = Channels;
+			s_rateClip = SamplesPerSecond;
+			return 0;
+		}
+
+		// the clipboard at the position; flags & 7 mixes it into the samples there, else it
+		// replaces them; nothing is written past the end of the data
+		public int ClipPaste(int p0)
+		{
+			if (s_rgbClip == null)
+				return 1;
+			int ob = m_iSamplePos * BytesPerFrame;
+			byte[] rgbData = m_rgb;
+			for (int i = 0; i + CbSample <= s_rgbClip.Length && ob + i + CbSample <= CbData; i += CbSample)
+			{
+				m_rgb = s_rgbClip;
+				double v = Sample(i);
+				m_rgb = rgbData;
+				SetSample(ob + i, (p0 & 7) != 0 ? Sample(ob + i) + v : v);
+			}
+			return 0;
+		}
+
+		public void Close() { IsOpen = false; }
+
+		// p0 DecodeWfx.GetReceiveString: the format's name; DecodeWfx.GetSamplingRateBits: its rate,
+		// bits and channels; p1: handle of a WAVEFORMATEX
+		public string DecodeWfxFormat(object p0, int p1, out int p2)
+		{
+			IntPtr h = new IntPtr(p1);
+			short tag = Marshal.ReadInt16(h), cChan = Marshal.ReadInt16(h, 2), cBits = Marshal.ReadInt16(h, 14);
+			int rate = Marshal.ReadInt32(h, 4);
+			bool fPcm = tag == (short)WaveFormatValues.WFORMAT_TAG_PCM;
+			p2 = fPcm ? DecodeWfx.Yes : DecodeWfx.Yes + 1;
+			if (!Equals(p0, DecodeWfx.GetSamplingRateBits))
+				return fPcm ? "PCM" : tag == (short)WaveFormatValues.WFORMAT_TAG_PCMFLOAT ? "IEEE Float" : "Format " + tag;
+			return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.000} kHz, {1} Bit, {2}",
+				rate / 1000.0, cBits, cChan == 1 ? "Mono" : cChan == 2 ? "Stereo" : cChan + " Channels");
+		}
+
+		public int DevPropOutStr(int p0, int p1, out string p2) { p2 = ""; return 0; }
+
+		// adds p5 dB to the band from p3 to p4 Hz (0: open end) with a windowed-sinc filter of
+		// 2 * p6 + 1 taps
+		public int Filter1(int p0, int p1, int p2, double p3, double p4, double p5, short p6)
+		{
+			Range(ref p1, ref p2);
+			int n = Math.Max(6, (int)p6);
+			double fLo = p3 / SamplesPerSecond, fHi = p4 > 0 ? p4 / SamplesPerSecond : 0.5;
+			double[] h = new double[2 * n + 1];
+			for (int k = -n; k <= n; k++)
+			{
+				double sinc = k == 0 ? 2 * (fHi - fLo) : (Math.Sin(2 * Math.PI * fHi * k) - Math.Sin(2 * Math.PI * fLo * k)) / (Math.PI * k);
+				h[k + n] = sinc * (0.54 + 0.46 * Math.Cos(Math.PI * k / n));
+			}
+			double g = Math.Pow(10, p5 / 20) - 1;
+			for (int ch = 0; ch < Channels; ch++)
+			{
+				if (!FChan(p0, ch))
+					continue;
+				double[] x = new double[p2];
+				for (int i = 0; i < p2; i++)
+					x[i] = Sample((p1 + i) * BytesPerFrame + ch * CbSample);
+				for (int i = 0; i < p2; i++)
+				{
+					double band = 0;
+					for (int k = -n; k <= n; k++)
+						if (i - k >= 0 && i - k < p2)
+							band += h[k + n] * x[i - k];
+					SetSample((p1 + i) * BytesPerFrame + ch * CbSample, x[i] + g * band);
+				}
+			}
+			return 0;
+		}
+
+		// no mixer lines here
+		public int MixerDevid(short p0, short p1, out short p2) { p2 = -1; return E_FAIL; }
+		public new AsNative.MixLine MixerSet(short p0) { return null; }
+
+		// p3 points of p2 frames from p1, each a signed byte pair (min, max) of the channels in p0
+		public System.IntPtr ReadSummary1(int p0, int p1, int p2, int p3, ref double p4, out int p5, out int p6)
+		{
+			Range(ref p1, ref p2);
+			p6 = 0;
+			p5 = Math.Max(0, Math.Min(p3, p2));
+			IntPtr hmem = Marshal.AllocHGlobal(Math.Max(2, p5 * 2));
+			for (int pt = 0; pt < p5; pt++)
+			{
+				double min = 0, max = 0;
+				int iEnd = p1 + (int)((long)(pt + 1) * p2 / p5);
+				for (int i = p1 + (int)((long)pt * p2 / p5); i < iEnd; i++)
+					for (int ch = 0; ch < Channels; ch++)
+						if (FChan(p0, ch))
+						{
+							double v = Sample(i * BytesPerFrame + ch * CbSample);
+							min = Math.Min(min, v);
+							max = Math.Max(max, v);
+						}
+				Marshal.WriteByte(hmem, pt * 2, (byte)(sbyte)Math.Round(min * 127));
+				Marshal.WriteByte(hmem, pt * 2 + 1, (byte)(sbyte)Math.Round(max * 127));
+			}
+			return hmem;
+		}
+
+		// reverses the order of p1 frames from p0
+		public void Reverse(int p0, int p1)
+		{
+			Range(ref p0, ref p1);
+			int cb = BytesPerFrame;
+			byte[] rgbT = new byte[cb];
+			for (int i = p0, j = p0 + p1 - 1; i < j; i++, j--)
+			{
+				Array.Copy(m_rgb, i * cb, rgbT, 0, cb);
+				Array.Copy(m_rgb, j * cb, m_rgb, i * cb, cb);
+				Array.Copy(rgbT, 0, m_rgb, j * cb, cb);
+			}
+		}
+
+		public int SetAsioProvider(AsNative.PlayAsio p0) { return 0; }
+
+		public int SetCbData(int p0)
+		{
+			if (p0 < 0)
+				return E_FAIL;
+			CbData = p0;
+			return 0;
+		}
+
+		// p0: the frame ClipPaste writes at
+		public int SetPosition(int p0)
+		{
+			if (p0 < 0)
+				return E_FAIL;
+			m_iSamplePos = p0;
+			return 0;
+		}
+
+		// channels, samples per second, bits per sample
+		public int SetFormat(short p0, int p1, short p2, int p3)
+		{
+			Channels = p0;
+			SamplesPerSecond = p1;
+			BitsPerSample = p2;
+			return 0;
+		}
 	}
 }

@@ -1,27 +1,186 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
+using System.IO;
 
 namespace AsNative
 {
+	// Wave data: PCM samples in memory with their format, read from and written to a .wav file
+	// at Path. Device members answer as for a machine without audio mixer lines.
 	public class iWave
 	{
+		public const int E_FAIL = unchecked((int)0x80004005);
+		public const int hrBadWave = -2147217389;	// not a PCM .wav file
+
+		internal byte[] m_rgb = new byte[0];
+		int m_cb, m_devIdIn = -1;
+
+		public iWave()
+		{
+			Channels = 2;
+			BitsPerSample = 16;
+			SamplesPerSecond = 44100;
+		}
+
 		public short BitsPerSample { get; set; }
-		public int CbData { get; set; }
 		public short Channels { get; set; }
-		public int ClipAttrs(ref short p0, ref short p1, ref int p2, ref int p3) { throw new NotImplementedException(); }
-		public System.IntPtr DialogSelectWfxFormat(int p0, int p1, out int p2, out int p3) { throw new NotImplementedException(); }
-		public int GetDevIdIn() { throw new NotImplementedException(); }
-		public int IsConversionPossible(int p0, int p1) { throw new NotImplementedException(); }
-		public AsNative.IMixLine MixerSet(short p0) { throw new NotImplementedException(); }
 		public string Path { get; set; }
 		public int SamplesPerSecond { get; set; }
-		public void SetBitsPerSample(short p0) { throw new NotImplementedException(); }
-		public void SetClockMaster(int p0) { throw new NotImplementedException(); }
-		public int SetDevIdIn(short p0) { throw new NotImplementedException(); }
+
+		// the sample bytes; CbData of them are in use
+		public byte[] Data { get { return m_rgb; } }
+
+		public int CbData
+		{
+			get { return m_cb; }
+			set
+			{
+				if (value > m_rgb.Length)
+					Array.Resize(ref m_rgb, value);
+				else if (value < m_cb)
+					Array.Clear(m_rgb, value, m_cb - value);
+				m_cb = Math.Max(0, value);
+			}
+		}
+
+		public int BytesPerFrame { get { return Math.Max(1, Channels * BitsPerSample / 8); } }
+
+		/*---- .wav file ----*/
+		public int Load()
+		{
+			byte[] rgb;
+			try
+			{
+				rgb = File.ReadAllBytes(Path);
+			}
+			catch (IOException ex)
+			{
+				return System.Runtime.InteropServices.Marshal.GetHRForException(ex);
+			}
+			if (rgb.Length < 12 || BitConverter.ToInt32(rgb, 0) != 0x46464952 || BitConverter.ToInt32(rgb, 8) != 0x45564157)
+				return hrBadWave;
+			bool fFmt = false;
+			for (int off = 12; off + 8 <= rgb.Length; )
+			{
+				int id = BitConverter.ToInt32(rgb, off), cb = BitConverter.ToInt32(rgb, off + 4);
+				if (cb < 0 || off + 8 + cb > rgb.Length)
+					cb = rgb.Length - off - 8;	// a data chunk cut short keeps what is there
+				if (id == 0x20746D66 && cb >= 16)	// "fmt "
+				{
+					int tag = BitConverter.ToInt16(rgb, off + 8);
+					if (tag != (int)WaveFormatValues.WFORMAT_TAG_PCM && tag != (int)WaveFormatValues.WFORMAT_TAG_PCMFLOAT && tag != unchecked((short)0xFFFE))
+						return hrBadWave;
+					Channels = BitConverter.ToInt16(rgb, off + 10);
+					SamplesPerSecond = BitConverter.ToInt32(rgb, off + 12);
+					BitsPerSample = BitConverter.ToInt16(rgb, off + 22);
+					fFmt = true;
+				}
+				else if (id == 0x61746164 && fFmt)	// "data"
+				{
+					m_rgb = new byte[cb];
+					Array.Copy(rgb, off + 8, m_rgb, 0, cb);
+					m_cb = cb;
+					return 0;
+				}
+				off += 8 + cb + (cb & 1);
+			}
+			return hrBadWave;
+		}
+
+		public int Save()
+		{
+			try
+			{
+				using (BinaryWriter w = new BinaryWriter(File.Create(Path)))
+				{
+					w.Write(0x46464952); w.Write(36 + m_cb); w.Write(0x45564157);
+					w.Write(0x20746D66); w.Write(16);
+					w.Write((short)(BitsPerSample == 32 ? WaveFormatValues.WFORMAT_TAG_PCMFLOAT : WaveFormatValues.WFORMAT_TAG_PCM));
+					w.Write(Channels); w.Write(SamplesPerSecond); w.Write(SamplesPerSecond * BytesPerFrame);
+					w.Write((short)BytesPerFrame); w.Write(BitsPerSample);
+					w.Write(0x61746164); w.Write(m_cb);
+					w.Write(m_rgb, 0, m_cb);
+					if ((m_cb & 1) != 0)
+						w.Write((byte)0);
+				}
+			}
+			catch (IOException ex)
+			{
+				return System.Runtime.InteropServices.Marshal.GetHRForException(ex);
+			}
+			return 0;
+		}
+
+		/*---- samples as -1..1 ----*/
+		public double Sample(int ob)
+		{
+			switch (BitsPerSample)
+			{
+				case 8: return (m_rgb[ob] - 128) / 128.0;
+				case 16: return BitConverter.ToInt16(m_rgb, ob) / 32768.0;
+				case 24: return ((m_rgb[ob] << 8 | m_rgb[ob + 1] << 16 | m_rgb[ob + 2] << 24) >> 8) / 8388608.0;
+				default: return BitConverter.ToSingle(m_rgb, ob);
+			}
+		}
+
+		public void SetSample(int ob, double v)
+		{
+			v = Math.Max(-1.0, Math.Min(v, 1.0));
+			switch (BitsPerSample)
+			{
+				case 8: m_rgb[ob] = (byte)Math.Min(255, Math.Round(v * 128 + 128)); break;
+				case 16: Array.Copy(BitConverter.GetBytes((short)Math.Min(32767, Math.Round(v * 32768))), 0, m_rgb, ob, 2); break;
+				case 24:
+					int i = (int)Math.Min(8388607, Math.Round(v * 8388608));
+					m_rgb[ob] = (byte)i; m_rgb[ob + 1] = (byte)(i >> 8); m_rgb[ob + 2] = (byte)(i >> 16);
+					break;
+				default: Array.Copy(BitConverter.GetBytes((float)v), 0, m_rgb, ob, 4); break;
+			}
+		}
+
+		// converts the samples to p0 bits
+		public void SetBitsPerSample(short p0)
+		{
+			if (p0 == BitsPerSample)
+				return;
+			int cbSampleOld = BitsPerSample / 8, cSamples = m_cb / Math.Max(1, cbSampleOld);
+			double[] rg = new double[cSamples];
+			for (int i = 0; i < cSamples; i++)
+				rg[i] = Sample(i * cbSampleOld);
+			BitsPerSample = p0;
+			m_rgb = new byte[cSamples * (p0 / 8)];
+			m_cb = m_rgb.Length;
+			for (int i = 0; i < cSamples; i++)
+				SetSample(i * (p0 / 8), rg[i]);
+		}
+
+		/*---- clipboard shared by all waves ----*/
+		internal static byte[] s_rgbClip;
+		internal static short s_bitsClip, s_chanClip;
+		internal static int s_rateClip;
+
+		public int ClipAttrs(ref short p0, ref short p1, ref int p2, ref int p3)
+		{
+			if (s_rgbClip == null)
+				return 1;
+			p0 = s_bitsClip; p1 = s_chanClip; p2 = s_rateClip; p3 = s_rgbClip.Length;
+			return 0;
+		}
+
+		/*---- devices: none here ----*/
+		public int GetDevIdIn() { return m_devIdIn; }
+		public int SetDevIdIn(short p0) { m_devIdIn = p0; return 0; }
+		public void SetClockMaster(int p0) { }
+		public AsNative.IMixLine MixerSet(short p0) { return null; }
+
+		public System.IntPtr DialogSelectWfxFormat(int p0, int p1, out int p2, out int p3) { throw new NotImplementedException(); }
+
+		// S_OK for PCM to PCM conversions only; p0, p1: handles of the two WAVEFORMATEX
+		public int IsConversionPossible(int p0, int p1)
+		{
+			short tag0 = System.Runtime.InteropServices.Marshal.ReadInt16(new IntPtr(p0));
+			short tag1 = System.Runtime.InteropServices.Marshal.ReadInt16(new IntPtr(p1));
+			return tag0 == (short)WaveFormatValues.WFORMAT_TAG_PCM && tag1 == (short)WaveFormatValues.WFORMAT_TAG_PCM ? 0 : E_FAIL;
+		}
+
 		public int Write(int p0, int p1, out int p2) { throw new NotImplementedException(); }
 	}
 }
