@@ -12,7 +12,7 @@ namespace AsBase
 		public const int S_OK = 0, S_FALSE = 1;
 		public const int E_FAIL = unchecked((int)0x80004005);
 		public const int hrBadParm = -2147217388;	// an event data byte >= 0x80 (RepairSong)
-		public const int hrBadEvent = -2147217389;	// bytes that are no event
+		public const int hrBadEvent = -2147217388;	// CS_E_INVALID_FORMAT: bytes that are no event
 		public const int KIND_END = 0xFFFF, KIND_TEMPO = 0xFF51, KIND_TIMESIG = 0xFF58;
 
 		internal byte[] m_rgb = new byte[64];

@@ -8,7 +8,7 @@ namespace AsNative
 	// A song: its tracks, read from and written to a Standard MIDI File at Path.
 	public class MidiSequence : ISequence
 	{
-		public const int hrBadFile = -2147217389;	// not a Standard MIDI File
+		public const int hrBadFile = -2147217388;	// CS_E_INVALID_FORMAT: not a Standard MIDI File
 		const int usecDefault = 500000;
 
 		AsNative.Tracks m_tracks = new AsNative.Tracks();
@@ -109,17 +109,22 @@ namespace AsNative
 
 		static int ParseTrack(byte[] rgb, int off, int offLim, Trk trk)
 		{
-			int status = 0, delta = 0;
+			// running status: the last channel status, kept across meta and sysex events as
+			// files in use have it
+			int statusRun = 0, delta = 0;
 			while (off < offLim)
 			{
 				int d = VarLen(rgb, ref off, offLim);
 				if (d < 0 || off >= offLim)
 					return hrBadFile;
 				delta += d;
+				int status = statusRun;
 				if (rgb[off] >= 0x80)
 					status = rgb[off++];
-				else if (status == 0 || status >= 0xF0)
+				else if (status == 0)
 					return hrBadFile;	// running status without a status
+				if (status < 0xF0)
+					statusRun = status;
 				if (status == 0xFF || status == 0xF0 || status == 0xF7)
 				{
 					int meta = status == 0xFF && off < offLim ? rgb[off++] : 0;
@@ -133,7 +138,6 @@ namespace AsNative
 					if (status == 0xFF && meta == 0x2F)
 						break;
 					trk.Append(delta, kind, 0, 0, rgbData);
-					status = 0;
 				}
 				else if (status >= 0xF0)
 					return hrBadFile;

@@ -8,7 +8,7 @@ namespace AsNative
 	public class iWave
 	{
 		public const int E_FAIL = unchecked((int)0x80004005);
-		public const int hrBadWave = -2147217389;	// not a PCM .wav file
+		public const int hrBadWave = -2147217388;	// CS_E_INVALID_FORMAT: not a PCM .wav file
 
 		internal byte[] m_rgb = new byte[0];
 		int m_cb, m_devIdIn = -1;
