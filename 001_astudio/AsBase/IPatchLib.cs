@@ -1,12 +1,8 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// the bank members of a patch library (AsNative.PatchLib)
 	public interface IPatchLib
 	{
 		int BankCount { get; set; }

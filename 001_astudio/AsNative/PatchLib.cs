@@ -1,38 +1,267 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.InteropServices;
 
 namespace AsNative
 {
-	public class PatchLib
+	// A synth's patch library: banks (name, data, program -> patch map) and patches (name,
+	// description, family, data), with the synth's global state, kept in a file.
+	// Handles given to the Set...Data members hold the bank/patch data size the library was made
+	// with; the global state is read with the size it last had.
+	public class PatchLib : AsBase.IPatchLib
 	{
+		const int E_FAIL = unchecked((int)0x80004005), E_INVALIDARG = unchecked((int)0x80070057);
+		const int MAGIC = 0x42494C50;	// "PLIB"
+
+		class Bank { public string strName; public byte[] rgb; public short[] rgPatch = new short[128]; }
+		class Patch { public string strName, strDesc = ""; public int family; public byte[] rgb; }
+
+		List<Bank> m_rgBank = new List<Bank>();
+		List<Patch> m_rgPatch = new List<Patch>();
+		byte[] m_rgbGlobal = new byte[0];
+		int m_cbBank, m_cbPatch;
+
+		public PatchLib() { }
+		public PatchLib(int cbBank, int cbPatch) { m_cbBank = cbBank; m_cbPatch = cbPatch; BankActive = -1; }
+
 		public int BankActive { get; set; }
-		public int BankCount { get; set; }
-		public short BankNew(string p0, out int p1) { throw new NotImplementedException(); }
-		public System.IntPtr GetBankData(short p0, out int p1, out int p2) { throw new NotImplementedException(); }
-		public string GetBankName(short p0, out int p1) { throw new NotImplementedException(); }
-		public int GetBankProgToPatch(short p0, short p1, out int p2) { throw new NotImplementedException(); }
-		public System.IntPtr GetPatchData(short p0, out int p1, out int p2) { throw new NotImplementedException(); }
-		public string GetPatchDescription(short p0, out int p1) { throw new NotImplementedException(); }
-		public int GetPatchFamily(short p0, out int p1) { throw new NotImplementedException(); }
-		public string GetPatchName(short p0, out int p1) { throw new NotImplementedException(); }
-		public System.IntPtr GetSynthGlobalState(out int p0, out int p1) { throw new NotImplementedException(); }
-		public int Load(string p0, string p1) { throw new NotImplementedException(); }
+		public int BankCount { get { return m_rgBank.Count; } set { } }
 		public int Modified { get; set; }
 		public int MsecLatency { get; set; }
-		public int PatchCount { get; set; }
-		public int PatchNew(string p0, int p1, out int p2) { throw new NotImplementedException(); }
-		public int Save(string p0, string p1) { throw new NotImplementedException(); }
-		public int SetBankData(short p0, int p1) { throw new NotImplementedException(); }
-		public int SetBankProgToPatch(int p0, int p1, short p2) { throw new NotImplementedException(); }
-		public int SetPatchData(short p0, int p1) { throw new NotImplementedException(); }
-		public int SetPatchDescription(short p0, string p1) { throw new NotImplementedException(); }
-		public int SetPatchFamily(short p0, short p1) { throw new NotImplementedException(); }
-		public int SetPatchName(short p0, string p1) { throw new NotImplementedException(); }
-		public int SetSynthGlobalState(int p0) { throw new NotImplementedException(); }
+		public int PatchCount { get { return m_rgPatch.Count; } set { } }
 		public short Transpose { get; set; }
+
+		bool FBank(int i) { return i >= 0 && i < m_rgBank.Count; }
+		bool FPatch(int i) { return i >= 0 && i < m_rgPatch.Count; }
+
+		static IntPtr Handle(byte[] rgb, out int cb, out int hr)
+		{
+			cb = rgb == null ? 0 : rgb.Length;
+			hr = 0;
+			IntPtr h = Marshal.AllocHGlobal(Math.Max(1, cb));
+			if (cb > 0)
+				Marshal.Copy(rgb, 0, h, cb);
+			return h;
+		}
+
+		static byte[] Bytes(int h, int cb)
+		{
+			byte[] rgb = new byte[cb];
+			if (cb > 0)
+				Marshal.Copy(new IntPtr(h), rgb, 0, cb);
+			return rgb;
+		}
+
+		public short BankNew(string p0, out int p1)
+		{
+			Bank bank = new Bank { strName = p0, rgb = new byte[m_cbBank] };
+			for (int i = 0; i < 128; i++)
+				bank.rgPatch[i] = -1;
+			m_rgBank.Add(bank);
+			Modified = 1;
+			p1 = 0;
+			return (short)(m_rgBank.Count - 1);
+		}
+
+		public int PatchNew(string p0, int p1, out int p2)
+		{
+			m_rgPatch.Add(new Patch { strName = p0, family = p1, rgb = new byte[m_cbPatch] });
+			Modified = 1;
+			p2 = 0;
+			return m_rgPatch.Count - 1;
+		}
+
+		int AsBase.IPatchLib.BankNew(string p0, out int p1) { return BankNew(p0, out p1); }
+		int AsBase.IPatchLib.SetBankProgToPatch(short p0, short p1, short p2) { return SetBankProgToPatch(p0, p1, p2); }
+
+		int AsBase.IPatchLib.SetBankName(short p0, string p1)
+		{
+			if (!FBank(p0)) return E_INVALIDARG;
+			m_rgBank[p0].strName = p1 ?? "";
+			Modified = 1;
+			return 0;
+		}
+
+		public System.IntPtr GetBankData(short p0, out int p1, out int p2)
+		{
+			IntPtr h = Handle(FBank(p0) ? m_rgBank[p0].rgb : null, out p1, out p2);
+			if (!FBank(p0)) p2 = E_INVALIDARG;
+			return h;
+		}
+
+		public string GetBankName(short p0, out int p1)
+		{
+			p1 = FBank(p0) ? 0 : E_INVALIDARG;
+			return FBank(p0) ? m_rgBank[p0].strName : "";
+		}
+
+		// the patch of program p1 in bank p0, -1 when none
+		public int GetBankProgToPatch(short p0, short p1, out int p2)
+		{
+			p2 = FBank(p0) && p1 >= 0 && p1 < 128 ? 0 : E_INVALIDARG;
+			return p2 == 0 ? m_rgBank[p0].rgPatch[p1] : -1;
+		}
+
+		public System.IntPtr GetPatchData(short p0, out int p1, out int p2)
+		{
+			IntPtr h = Handle(FPatch(p0) ? m_rgPatch[p0].rgb : null, out p1, out p2);
+			if (!FPatch(p0)) p2 = E_INVALIDARG;
+			return h;
+		}
+
+		public string GetPatchDescription(short p0, out int p1)
+		{
+			p1 = FPatch(p0) ? 0 : E_INVALIDARG;
+			return FPatch(p0) ? m_rgPatch[p0].strDesc : "";
+		}
+
+		public int GetPatchFamily(short p0, out int p1)
+		{
+			p1 = FPatch(p0) ? 0 : E_INVALIDARG;
+			return FPatch(p0) ? m_rgPatch[p0].family : -1;
+		}
+
+		public string GetPatchName(short p0, out int p1)
+		{
+			p1 = FPatch(p0) ? 0 : E_INVALIDARG;
+			return FPatch(p0) ? m_rgPatch[p0].strName : "";
+		}
+
+		public System.IntPtr GetSynthGlobalState(out int p0, out int p1)
+		{
+			return Handle(m_rgbGlobal, out p0, out p1);
+		}
+
+		public int SetBankData(short p0, int p1)
+		{
+			if (!FBank(p0)) return E_INVALIDARG;
+			m_rgBank[p0].rgb = Bytes(p1, m_cbBank);
+			Modified = 1;
+			return 0;
+		}
+
+		public int SetBankProgToPatch(int p0, int p1, short p2)
+		{
+			if (!FBank(p0) || p1 < 0 || p1 >= 128) return E_INVALIDARG;
+			m_rgBank[p0].rgPatch[p1] = p2;
+			Modified = 1;
+			return 0;
+		}
+
+		public int SetPatchData(short p0, int p1)
+		{
+			if (!FPatch(p0)) return E_INVALIDARG;
+			m_rgPatch[p0].rgb = Bytes(p1, m_cbPatch);
+			Modified = 1;
+			return 0;
+		}
+
+		public int SetPatchDescription(short p0, string p1)
+		{
+			if (!FPatch(p0)) return E_INVALIDARG;
+			m_rgPatch[p0].strDesc = p1 ?? "";
+			Modified = 1;
+			return 0;
+		}
+
+		public int SetPatchFamily(short p0, short p1)
+		{
+			if (!FPatch(p0)) return E_INVALIDARG;
+			m_rgPatch[p0].family = p1;
+			Modified = 1;
+			return 0;
+		}
+
+		public int SetPatchName(short p0, string p1)
+		{
+			if (!FPatch(p0)) return E_INVALIDARG;
+			m_rgPatch[p0].strName = p1 ?? "";
+			Modified = 1;
+			return 0;
+		}
+
+		public int SetSynthGlobalState(int p0)
+		{
+			m_rgbGlobal = Bytes(p0, m_rgbGlobal.Length);
+			Modified = 1;
+			return 0;
+		}
+
+		/*---- file ----*/
+		// p1: the synth's name, kept in the file
+		public int Load(string p0, string p1)
+		{
+			try
+			{
+				using (BinaryReader r = new BinaryReader(File.OpenRead(p0)))
+				{
+					if (r.ReadInt32() != MAGIC)
+						return -2147217388;	// CS_E_INVALID_FORMAT
+					r.ReadString();
+					m_cbBank = r.ReadInt32(); m_cbPatch = r.ReadInt32();
+					MsecLatency = r.ReadInt32(); Transpose = r.ReadInt16(); BankActive = r.ReadInt32();
+					m_rgbGlobal = r.ReadBytes(r.ReadInt32());
+					m_rgBank.Clear();
+					for (int c = r.ReadInt32(); c > 0; c--)
+					{
+						Bank bank = new Bank { strName = r.ReadString(), rgb = r.ReadBytes(r.ReadInt32()) };
+						for (int i = 0; i < 128; i++)
+							bank.rgPatch[i] = r.ReadInt16();
+						m_rgBank.Add(bank);
+					}
+					m_rgPatch.Clear();
+					for (int c = r.ReadInt32(); c > 0; c--)
+						m_rgPatch.Add(new Patch { strName = r.ReadString(), strDesc = r.ReadString(), family = r.ReadInt32(), rgb = r.ReadBytes(r.ReadInt32()) });
+				}
+			}
+			catch (EndOfStreamException)
+			{
+				return -2147217388;
+			}
+			catch (IOException ex)
+			{
+				return Marshal.GetHRForException(ex);
+			}
+			Modified = 0;
+			return 0;
+		}
+
+		public int Save(string p0, string p1)
+		{
+			try
+			{
+				using (BinaryWriter w = new BinaryWriter(File.Create(p0)))
+				{
+					w.Write(MAGIC); w.Write(p1 ?? "");
+					w.Write(m_cbBank); w.Write(m_cbPatch);
+					w.Write(MsecLatency); w.Write(Transpose); w.Write(BankActive);
+					w.Write(m_rgbGlobal.Length); w.Write(m_rgbGlobal);
+					w.Write(m_rgBank.Count);
+					foreach (Bank bank in m_rgBank)
+					{
+						w.Write(bank.strName ?? ""); w.Write(bank.rgb.Length); w.Write(bank.rgb);
+						foreach (short iPatch in bank.rgPatch)
+							w.Write(iPatch);
+					}
+					w.Write(m_rgPatch.Count);
+					foreach (Patch patch in m_rgPatch)
+					{
+						w.Write(patch.strName ?? ""); w.Write(patch.strDesc); w.Write(patch.family);
+						w.Write(patch.rgb.Length); w.Write(patch.rgb);
+					}
+				}
+			}
+			catch (IOException ex)
+			{
+				return Marshal.GetHRForException(ex);
+			}
+			catch (UnauthorizedAccessException)
+			{
+				return unchecked((int)0x80070005);
+			}
+			Modified = 0;
+			return 0;
+		}
 	}
 }
