@@ -39,13 +39,29 @@ namespace AsBase
 				}
 				return chan;
 			}
-			set { }
 		}
 		public int Flags { get; set; }
 		public int Index { get; set; }
 		public AsNative.PatchLib PatchLib { get; set; }
 		public int Version { get; set; }
-		public object VoiceCount { get; set; }
+
+		// most notes sounding at once
+		public int VoiceCount
+		{
+			get
+			{
+				int c = 0, cMax = 0;
+				Parsed p;
+				for (int off = 0; off < m_cb && Parse(off, 2, out p) == S_OK; off += p.len)
+				{
+					if ((p.status & 0xF0) == 0x90 && p.p2 > 0)
+						cMax = Math.Max(cMax, ++c);
+					else if ((p.status & 0xF0) == 0x80 || (p.status & 0xF0) == 0x90)
+						c = Math.Max(0, c - 1);
+				}
+				return cMax;
+			}
+		}
 
 		public int ByteCount
 		{
@@ -63,7 +79,6 @@ namespace AsBase
 					c++;
 				return c;
 			}
-			set { }
 		}
 
 		/*---- byte level ----*/

@@ -20,8 +20,8 @@ namespace AsNative
 		AsNative.ITrack GetTrack(out int p0);
 		int SeqSpecificKind();
 		int SetTicksBefore(int p0);
-		int State { get; set; }
+		int State { get; }
 		int TicksNoteDown(short p0);
-		int TrackOffset { get; set; }
+		int TrackOffset { get; }
 	}
 }

@@ -10,13 +10,13 @@ namespace AsNative
 	public interface ITrack
 	{
 		int ByteCount { get; set; }
-		int Chan { get; set; }
+		int Chan { get; }
 		void CompareTimeSig(AsNative.ITrack p0, out int p1, out int p2, out int p3);
 		int DeleteBytes(int p0, int p1);
 		void EraseTrack();
 		int Event(int p0, int p1, out AsNative.MidiEvent p2);
 		int EventAtOffset(int p0, out AsNative.MidiEvent p1);
-		int EventCount { get; set; }
+		int EventCount { get; }
 		int FirstEvent(out AsNative.MidiEvent p0);
 		int FirstEvent1(int p0, out AsNative.MidiEvent p1);
 		int FirstEventOf(int p0, int p1, out AsNative.MidiEvent p2);
@@ -31,6 +31,6 @@ namespace AsNative
 		int SplitTrack(AsNative.Tracks p0);
 		void Transpose(short p0);
 		int Version { get; set; }
-		object VoiceCount { get; set; }
+		int VoiceCount { get; }
 	}
 }

@@ -43,10 +43,9 @@ namespace AsNative
 					return 0;
 				return flagValidBit | (Trk.KindOf(p) == 0xFF7F && p.dataLen > 0 ? flagSeqSpecificBit : 0);
 			}
-			set { }
 		}
 
-		public int TrackOffset { get { return m_off; } set { m_off = value; } }
+		public int TrackOffset { get { return m_off; } }
 
 		// moves to the next event of kind p0; S_FALSE at the end of the track
 		public int AdvanceToNext(int p0)

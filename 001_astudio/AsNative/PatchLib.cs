@@ -26,10 +26,10 @@ namespace AsNative
 		public PatchLib(int cbBank, int cbPatch) { m_cbBank = cbBank; m_cbPatch = cbPatch; BankActive = -1; }
 
 		public int BankActive { get; set; }
-		public int BankCount { get { return m_rgBank.Count; } set { } }
+		public int BankCount { get { return m_rgBank.Count; } }
 		public int Modified { get; set; }
 		public int MsecLatency { get; set; }
-		public int PatchCount { get { return m_rgPatch.Count; } set { } }
+		public int PatchCount { get { return m_rgPatch.Count; } }
 		public short Transpose { get; set; }
 
 		bool FBank(int i) { return i >= 0 && i < m_rgBank.Count; }

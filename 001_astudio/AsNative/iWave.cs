@@ -33,11 +33,12 @@ namespace AsNative
 			get { return m_cb; }
 			set
 			{
+				value = Math.Max(0, value);
 				if (value > m_rgb.Length)
 					Array.Resize(ref m_rgb, value);
-				else if (value < m_cb)
-					Array.Clear(m_rgb, value, m_cb - value);
-				m_cb = Math.Max(0, value);
+				else if (value < Math.Min(m_cb, m_rgb.Length))
+					Array.Clear(m_rgb, value, Math.Min(m_cb, m_rgb.Length) - value);
+				m_cb = value;
 			}
 		}
 
