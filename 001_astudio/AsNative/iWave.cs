@@ -172,7 +172,13 @@ namespace AsNative
 		public void SetClockMaster(int p0) { }
 		public AsNative.IMixLine MixerSet(short p0) { return null; }
 
-		public System.IntPtr DialogSelectWfxFormat(int p0, int p1, out int p2, out int p3) { throw new NotImplementedException(); }
+		// the system's audio format chooser is not here: answers as if it were cancelled (p3 = 1)
+		public System.IntPtr DialogSelectWfxFormat(int p0, int p1, out int p2, out int p3)
+		{
+			p2 = 0;
+			p3 = 1;
+			return IntPtr.Zero;
+		}
 
 		// S_OK for PCM to PCM conversions only; p0, p1: handles of the two WAVEFORMATEX
 		public int IsConversionPossible(int p0, int p1)
