@@ -1,15 +1,11 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// the bank members of a patch library (AsNative.PatchLib)
 	public interface IPatchLib
 	{
-		int BankCount { get; set; }
+		int BankCount { get; }
 		int BankNew(string p0, out int p1);
 		string GetBankName(short p0, out int p1);
 		int GetBankProgToPatch(short p0, short p1, out int p2);
