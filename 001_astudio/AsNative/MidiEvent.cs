@@ -164,13 +164,14 @@ namespace AsNative
 		public int GetTicksBefore(out int p0) { p0 = 0; return Delta(); }
 		public AsNative.ITrack GetTrack(out int p0) { p0 = 0; return m_trk; }
 
-		// first data byte of a sequencer-specific (FF 7F) event, -1 for other events
+		// kind byte of a sequencer-specific (FF 7F) event, after its manufacturer id 7D 00 (the 3 byte
+		// prefix TrkUtil.SeqSpecific writes; callers read their data from offset 3); -1 for other events
 		public int SeqSpecificKind()
 		{
 			Trk.Parsed p;
-			if (Parse(out p) != 0 || Trk.KindOf(p) != 0xFF7F || p.dataLen < 1)
+			if (Parse(out p) != 0 || Trk.KindOf(p) != 0xFF7F || p.dataLen < 3)
 				return -1;
-			return m_trk.m_rgb[p.dataOff];
+			return m_trk.m_rgb[p.dataOff + 2];
 		}
 
 		public int SetChan(short p0)
