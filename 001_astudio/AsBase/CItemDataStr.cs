@@ -1,15 +1,14 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// A list or combo box item: the text shown and a string tag (e.g. a file's full path).
 	public class CItemDataStr
 	{
-		public CItemDataStr(string p0, string p1) { throw new NotImplementedException(); }
-		public string GetTag() { throw new NotImplementedException(); }
+		string m_str;
+		string m_strTag;
+		public CItemDataStr(string str, string strTag) { m_str = str; m_strTag = strTag; }
+		public string GetTag() { return m_strTag; }
+		public override string ToString() { return m_str; }
 	}
 }

@@ -1,15 +1,11 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Windows message ids.
 	public static class CmdID
 	{
-		public static int WM_KEYDOWN { get; set; }
-		public static int WM_KEYUP { get; set; }
+		public const int WM_KEYDOWN = 0x0100;
+		public const int WM_KEYUP = 0x0101;
 	}
 }

@@ -1,17 +1,13 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Bits of the shift/alt/ctrl state handed to the key handlers (UiCtrl.ShiftAltCtrlOf).
 	public static class KMASK
 	{
-		public static int Alt { get; set; }
-		public static int Ctrl { get; set; }
-		public static int KeyUp { get; set; }
-		public static int Shift { get; set; }
+		public const int Shift = 0x1;
+		public const int Ctrl = 0x2;
+		public const int Alt = 0x4;
+		public const int KeyUp = 0x8;
 	}
 }

@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Windows virtual-key codes.
 	public static class VK
 	{
-		public static object LBUTTON { get; set; }
+		public const int LBUTTON = 0x01;
 	}
 }
