@@ -1,14 +1,12 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
 	public static class AsMain
 	{
-		public static dynamic g { get; set; }
+		public static class g
+		{
+			public static astudio.Core Core { get { return astudio.g.Core; } }
+		}
 	}
 }

@@ -1,17 +1,13 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
 	public class AsMgr
 	{
+		// Program states (astudio.g.State()): work on an open sound file goes on up to Running.
 		public static class PROCSTATE
 		{
-			public static int SoundFileOpen { get; set; }
+			public const int SoundFileOpen = 1;
 		}
 	}
 }

@@ -1,17 +1,13 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
 	public class CFormPage
 	{
+		// Window ids of PageMgr.FormOf
 		public static class APAGE
 		{
-			public static int NOTE_PROPERTIES { get; set; }
+			public const int NOTE_PROPERTIES = 22;
 		}
 	}
 }

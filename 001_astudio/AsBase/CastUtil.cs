@@ -1,18 +1,15 @@
 using System;
-using System.Drawing;
 using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Checked casts: null when the object is not of the kind asked for.
 	public static class CastUtil
 	{
-		public static System.Windows.Forms.Button ButtonOfObj(System.Windows.Forms.Control p0) { throw new NotImplementedException(); }
-		public static System.Windows.Forms.ComboBox ComboBoxOfObj(object p0) { throw new NotImplementedException(); }
-		public static bool DerivesFrom(object p0, System.Type p1) { throw new NotImplementedException(); }
-		public static object FormOfObj(System.Windows.Forms.Control p0) { throw new NotImplementedException(); }
-		public static System.Windows.Forms.ListBox ListBoxOfObj(object p0) { throw new NotImplementedException(); }
+		public static Button ButtonOfObj(Control ctrl) { return ctrl as Button; }
+		public static ComboBox ComboBoxOfObj(object o) { return o as ComboBox; }
+		public static ListBox ListBoxOfObj(object o) { return o as ListBox; }
+		public static object FormOfObj(Control ctrl) { return ctrl as Form; }
+		public static bool DerivesFrom(object o, Type type) { return o != null && type.IsInstanceOfType(o); }
 	}
 }

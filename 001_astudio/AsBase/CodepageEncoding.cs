@@ -1,14 +1,12 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
+using System.Text;
 
 namespace AsBase
 {
+	// The text encoding of a font character set (UnicodeUtl.GetCodepageEncoding).
 	public class CodepageEncoding
 	{
-		public dynamic m_encoding { get; set; }
+		public Encoding m_encoding;
+		public CodepageEncoding(Encoding encoding) { m_encoding = encoding; }
 	}
 }

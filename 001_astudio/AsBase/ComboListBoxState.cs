@@ -1,14 +1,13 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
 	public static class ComboListBoxState
 	{
-		public static dynamic States { get; set; }
+		// Core.m_iStateComboListBox (Core.PLS_NONE = 0)
+		public enum States
+		{
+			None = 0,
+		}
 	}
 }

@@ -1,14 +1,12 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
 	public static class EnumDefs
 	{
-		public static dynamic midiDeviceProp { get; set; }
+		public static class midiDeviceProp
+		{
+			public const AsNative.midiDeviceProp MPOD_LOCALCONTROL = (AsNative.midiDeviceProp)10;
+		}
 	}
 }

@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Unique location codes for ErrMgr asserts.
 	public static class ErrAs
 	{
-		public static int ERR_CORE_CALLED_IN_RECURSIVELY { get; set; }
+		public const int ERR_CORE_CALLED_IN_RECURSIVELY = 1104;
 	}
 }

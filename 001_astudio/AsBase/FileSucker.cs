@@ -1,14 +1,13 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
 	public static class FileSucker
 	{
-		public static dynamic trackDestinationKind { get; set; }
+		// Which tracks TrkUtil.FillTrackCombo lists.
+		public enum trackDestinationKind
+		{
+			NotASource = 1,
+		}
 	}
 }

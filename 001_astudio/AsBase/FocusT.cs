@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Focus ids of MDI.SetFocusCutCopy (Core.iWaveForm + n)
 	public static class FocusT
 	{
-		public static int EditTrackWave { get; set; }
+		public const int EditTrackWave = 2;
 	}
 }

@@ -1,16 +1,12 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Window ids of PageMgr.FormOf
 	public static class FormT
 	{
-		public static int Autom { get; set; }
-		public static int DlgSampleProps { get; set; }
-		public static int TrkWave { get; set; }
+		public const int TrkWave = 14;
+		public const int DlgSampleProps = 15;
+		public const int Autom = 19;
 	}
 }

@@ -1,15 +1,11 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// String resource ids (RsrcUtl.StringRsrc).
 	public static class LS
 	{
-		public static dynamic lsAdvanced_YesLayout { get; set; }
-		public static dynamic lsLess_YesLayout { get; set; }
+		public const int lsAdvanced_YesLayout = 1101;
+		public const int lsLess_YesLayout = 1102;
 	}
 }

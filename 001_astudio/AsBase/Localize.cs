@@ -1,15 +1,11 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Captions and items from the string resources (as astudio.Localize1).
 	public static class Localize
 	{
-		public static void CtrlAddItemIds(System.Windows.Forms.ComboBox p0, int p1) { throw new NotImplementedException(); }
-		public static void SetCtrlCaptionIds(System.Windows.Forms.Button p0, int p1) { throw new NotImplementedException(); }
+		public static void CtrlAddItemIds(System.Windows.Forms.ComboBox cb, int ids) { astudio.Localize1.CtrlAddItemIds(cb, ids); }
+		public static void SetCtrlCaptionIds(System.Windows.Forms.Button btn, int ids) { astudio.Localize1.SetCtrlCaptionIds(btn, ids); }
 	}
 }

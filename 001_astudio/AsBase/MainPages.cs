@@ -1,14 +1,9 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
 	public enum MainPages
 	{
-		PAGE_COMPOSETHEME = 0,
+		PAGE_COMPOSETHEME = 1,
 	}
 }

@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Window ids of PageMgr.FormOf
 	public static class PageId
 	{
-		public static int TrkTab { get; set; }
+		public const int TrkTab = 20;
 	}
 }

@@ -1,14 +1,9 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
 	public enum PageKind
 	{
-		PG_OPT = 0,
+		PG_OPT = (int)AsNative.MidiHandler.MidiMgr,
 	}
 }

@@ -1,18 +1,14 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Page ids (Notes = the compose page) and window ids (PageMgr.FormOf)
 	public enum Pg
 	{
-		Loop = 0,
 		Notes = 1,
-		Roll = 2,
-		TrackNotes = 3,
-		Wave = 4,
+		Loop = 10,
+		Roll = 11,
+		TrackNotes = 12,
+		Wave = 14,
 	}
 }

@@ -1,17 +1,13 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
 	public class RsrcString
 	{
+		// String resource ids (RsrcUtl.StringRsrc).
 		public enum RKEY
 		{
-			DlgAutoTipLowLatency = 0,
+			DlgAutoTipLowLatency = 1103,
 		}
 	}
 }

@@ -1,18 +1,14 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Windows virtual-key codes.
 	public enum VirtualKey
 	{
-		Down = 0,
-		Left = 1,
-		Right = 2,
-		Tab = 3,
-		Up = 4,
+		Tab = 0x09,
+		Left = 0x25,
+		Up = 0x26,
+		Right = 0x27,
+		Down = 0x28,
 	}
 }

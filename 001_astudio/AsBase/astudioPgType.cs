@@ -1,16 +1,12 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Page ids (PageMgr.PageActive) and window ids (PageMgr.FormOf)
 	public static class astudioPgType
 	{
-		public static int FullScore { get; set; }
-		public static int Kybd { get; set; }
-		public static int TrkTab { get; set; }
+		public const int FullScore = 1;
+		public const int Kybd = 4;
+		public const int TrkTab = 20;
 	}
 }
