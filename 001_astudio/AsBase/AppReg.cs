@@ -1,17 +1,13 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Registry bits (RegUtilAs.TestRegBit)
 	public static class AppReg
 	{
-		public static object BIT_MIGRATED_TO_MUSIC_PATH { get; set; }
-		public static object BIT_NEW_SETTINGS { get; set; }
-		public static object BIT_NO_VU_PLAY_DRAW { get; set; }
-		public static object BIT_SHOW_VU_ONLY_ON_AUDIO_VIEW { get; set; }
+		public const int BIT_NEW_SETTINGS = 59;
+		public const int BIT_MIGRATED_TO_MUSIC_PATH = 60;
+		public const int BIT_SHOW_VU_ONLY_ON_AUDIO_VIEW = 61;
+		public const int BIT_NO_VU_PLAY_DRAW = 63;
 	}
 }

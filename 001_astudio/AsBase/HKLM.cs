@@ -1,18 +1,14 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Registry bits (RegUtilAs.TestRegBit); AppBackgroundColor is colour 9 (RegUtilAs1.GetRegColor)
 	public enum HKLM
 	{
-		AppBackgroundColor = 0,
-		MouseDownOnWindowActivates = 1,
-		MultipleTrackView = 2,
-		NoAutoVCRange = 3,
-		NoZoomDefaultForLargeChunk = 4,
+		AppBackgroundColor = 9,
+		MouseDownOnWindowActivates = 77,
+		MultipleTrackView = 79,
+		NoAutoVCRange = 57,
+		NoZoomDefaultForLargeChunk = 80,
 	}
 }

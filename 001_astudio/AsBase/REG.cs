@@ -1,17 +1,13 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
 	public class REG
 	{
+		// Registry bits (RegUtilAs.TestRegBit)
 		public enum BI
 		{
-			SHOW_ALL_CC = 0,
+			SHOW_ALL_CC = 81,
 		}
 	}
 }

@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Registry bits (RegUtilAs.TestRegBit)
 	public static class REG_BITS
 	{
-		public static object F_NO_LOOPS_EDIT { get; set; }
+		public const int F_NO_LOOPS_EDIT = 64;
 	}
 }

@@ -1,15 +1,11 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Colours of RegUtilAs1.GetRegColor (7 active, 8 inactive track)
 	public enum REG_COLOR
 	{
-		TRACK_FG_ACTIVE = 0,
-		TRACK_FG_INACTIVE = 1,
+		TRACK_FG_ACTIVE = 7,
+		TRACK_FG_INACTIVE = 8,
 	}
 }

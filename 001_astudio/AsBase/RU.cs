@@ -1,52 +1,48 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Registry bits (RegUtilAs.TestRegBit: 256 bits in the words "f1".."f8") of the options page.
 	public static class RU
 	{
-		public static int bitAsLog { get; set; }
-		public static int bitAutoTie { get; set; }
-		public static int bitCheckForNewVersionAtStartup { get; set; }
-		public static object bitChkAudioSubsysChangedSF { get; set; }
-		public static int bitClipWndTNotes { get; set; }
-		public static int bitDefaultAudioStereoOut { get; set; }
-		public static int bitDelayRecording { get; set; }
-		public static int bitDisableBeam { get; set; }
-		public static int bitDisableDuplex { get; set; }
-		public static int bitDisshowRests { get; set; }
-		public static int bitDoNotUseMidiOutAllowMidiFiles { get; set; }
-		public static int bitDoPlaybackVuTracks { get; set; }
-		public static int bitFloatingPointMixing { get; set; }
-		public static object bitHiddenAsLogPrompted { get; set; }
-		public static object bitHiddenCheckedForNewVerAtStartupPrompted { get; set; }
-		public static int bitLitClicksToClefChg { get; set; }
-		public static int bitMonitorAudioEffects { get; set; }
-		public static int bitMonitorAudioSrc { get; set; }
-		public static int bitMonoAudio { get; set; }
-		public static object bitMultiFileRec { get; set; }
-		public static int bitNoGraphAliasing { get; set; }
-		public static int bitnoHelp { get; set; }
-		public static int bitNoRecordVuTracks { get; set; }
-		public static int bitNoSound { get; set; }
-		public static int bitNoTemplate { get; set; }
-		public static int bitNoTimeLimitWarning { get; set; }
-		public static int bitRecAndPlaySysex { get; set; }
-		public static int bitRecNoOverlapRests { get; set; }
-		public static int bitRecNoRests { get; set; }
-		public static int bitRecProgChg { get; set; }
-		public static int bitRecTracksFromChnnls { get; set; }
-		public static int bitReload { get; set; }
-		public static int bitSFDisabled { get; set; }
-		public static int bitSongFolderIsLastFolder { get; set; }
-		public static int bitStaffUseDoReMi { get; set; }
-		public static int bitStopSendsAllNotesOff { get; set; }
-		public static int bitUseRewire { get; set; }
-		public static int bitVol127 { get; set; }
-		public static int bitVuMeterPlayMasterDisable { get; set; }
+		public const int bitAsLog = 1;
+		public const int bitAutoTie = 2;
+		public const int bitCheckForNewVersionAtStartup = 3;
+		public const int bitChkAudioSubsysChangedSF = 5;
+		public const int bitDefaultAudioStereoOut = 8;
+		public const int bitDelayRecording = 9;
+		public const int bitClipWndTNotes = 10;
+		public const int bitDisableBeam = 12;
+		public const int bitDisableDuplex = 13;
+		public const int bitDisshowRests = 14;
+		public const int bitDoNotUseMidiOutAllowMidiFiles = 15;
+		public const int bitFloatingPointMixing = 16;
+		public const int bitHiddenAsLogPrompted = 18;
+		public const int bitHiddenCheckedForNewVerAtStartupPrompted = 20;
+		public const int bitLitClicksToClefChg = 21;
+		public const int bitSFDisabled = 25;
+		public const int bitNoRecordVuTracks = 26;
+		public const int bitDoPlaybackVuTracks = 29;
+		public const int bitMonitorAudioEffects = 31;
+		public const int bitMonitorAudioSrc = 34;
+		public const int bitMonoAudio = 35;
+		public const int bitMultiFileRec = 37;
+		public const int bitNoGraphAliasing = 39;
+		public const int bitNoSound = 40;
+		public const int bitNoTemplate = 42;
+		public const int bitNoTimeLimitWarning = 43;
+		public const int bitRecAndPlaySysex = 44;
+		public const int bitRecNoOverlapRests = 45;
+		public const int bitRecNoRests = 46;
+		public const int bitRecProgChg = 47;
+		public const int bitRecTracksFromChnnls = 48;
+		public const int bitReload = 49;
+		public const int bitSongFolderIsLastFolder = 51;
+		public const int bitVol127 = 53;
+		public const int bitStaffUseDoReMi = 54;
+		public const int bitStopSendsAllNotesOff = 55;
+		public const int bitVuMeterPlayMasterDisable = 56;
+		public const int bitnoHelp = 161;
+		public const int bitUseRewire = 199;
 	}
 }

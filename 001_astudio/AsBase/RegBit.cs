@@ -1,15 +1,11 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Registry bits (RegUtilAs.TestRegBit)
 	public static class RegBit
 	{
-		public static object ExportTooBig { get; set; }
-		public static object NoMonitorMsgs { get; set; }
+		public const int ExportTooBig = 65;
+		public const int NoMonitorMsgs = 66;
 	}
 }

@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Registry bits (RegUtilAs.TestRegBit)
 	public static class RegInfo
 	{
-		public static object bQuant_fAdvanced { get; set; }
+		public const int bQuant_fAdvanced = 67;
 	}
 }
