@@ -23,7 +23,7 @@ namespace asupgr
 	{
 		//--------------------------------------------------------------------- const
 
-		const string G_STR_APP_TITLE = "Anvil Studio";
+		public const string G_STR_APP_TITLE = "Anvil Studio";
 
 		const string SZ_AppData = "AppData";
 		const string SZ_LocalAppData = "Local AppData"; // win 2000 only 
