@@ -1,15 +1,11 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Event State bits: 16 marks an event with a duration (a note)
 	public enum ADDORDER
 	{
-		ADDMMF_HasSeqSpecificKind = 0,
-		ADDMMF_IsEvDur = 1,
+		ADDMMF_IsEvDur = 16,
+		ADDMMF_HasSeqSpecificKind = 32,
 	}
 }

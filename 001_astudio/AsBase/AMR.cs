@@ -1,35 +1,31 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Toolbar command ids (Core.m_rgToolIds) and mixer column captions (Core.m_rgColMixrNames).
 	public static class AMR
 	{
-		public static short IdTool_Ctrl { get; set; }
-		public static short IdTool_EchoSyn { get; set; }
-		public static short IdTool_fx { get; set; }
-		public static short IdTool_Help { get; set; }
-		public static short IdTool_Met { get; set; }
-		public static short IdTool_PortSettings { get; set; }
-		public static short IdTool_Swipe { get; set; }
-		public static short IdTool_Sync { get; set; }
-		public static short IdTool_SynthProps { get; set; }
-		public static short IdTool_Tempo { get; set; }
-		public static short IdTool_TrkNotes { get; set; }
-		public static string S_col_chan { get; set; }
-		public static string S_col_device { get; set; }
-		public static string S_col_fx { get; set; }
-		public static string S_col_kind { get; set; }
-		public static string S_col_notes { get; set; }
-		public static string S_col_Offset { get; set; }
-		public static string S_col_pan { get; set; }
-		public static string S_col_program { get; set; }
-		public static string S_col_trk { get; set; }
-		public static string S_col_vol { get; set; }
-		public static int S_unknownViewState { get; set; }
+		public const short IdTool_Tempo = 1;
+		public const short IdTool_Met = 2;
+		public const short IdTool_Sync = 3;
+		public const short IdTool_fx = 4;
+		public const short IdTool_PortSettings = 5;
+		public const short IdTool_TrkNotes = 6;
+		public const short IdTool_Swipe = 7;
+		public const short IdTool_SynthProps = 8;
+		public const short IdTool_EchoSyn = 9;
+		public const short IdTool_Ctrl = 10;
+		public const short IdTool_Help = 11;
+		public const string S_col_trk = "trk";
+		public const string S_col_kind = "kind";
+		public const string S_col_device = "device";
+		public const string S_col_chan = "chan";
+		public const string S_col_program = "program";
+		public const string S_col_vol = "vol";
+		public const string S_col_pan = "pan";
+		public const string S_col_fx = "fx";
+		public const string S_col_Offset = "offset";
+		public const string S_col_notes = "notes";
+		public const int S_unknownViewState = -1;
 	}
 }

@@ -1,16 +1,12 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Program states (g.State(): 0 starting, 1 running, 2 maybe ending, 3 ending)
 	public static class ASState
 	{
-		public static int Closing { get; set; }
-		public static int StateActive { get; set; }
-		public static int StateRun { get; set; }
+		public const int StateActive = 1;
+		public const int StateRun = 1;
+		public const int Closing = 2;
 	}
 }

@@ -1,28 +1,24 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Automation sources: MIDI controllers 0..127, then pitch bend and the US-428 faders (descending).
 	public class AUTOMATION
 	{
-		public const int NONE = 1;
-		public const int PITCH_BEND_WHEEL = 2;
-		public const int U428FADER1 = 3;
-		public const int U428FADER2 = 4;
-		public const int U428FADER3 = 5;
-		public const int U428FADER4 = 6;
-		public const int U428FADER5 = 7;
-		public const int U428FADER6 = 8;
-		public const int U428FADER7 = 9;
-		public const int U428FADER8 = 10;
-		public const int U428FADER9 = 11;
+		public const int NONE = -1;
+		public const int PITCH_BEND_WHEEL = 128;
+		public const int U428FADER1 = 137;
+		public const int U428FADER2 = 136;
+		public const int U428FADER3 = 135;
+		public const int U428FADER4 = 134;
+		public const int U428FADER5 = 133;
+		public const int U428FADER6 = 132;
+		public const int U428FADER7 = 131;
+		public const int U428FADER8 = 130;
+		public const int U428FADER9 = 129;
 		public static class MODE
 		{
-			public static int UNHIDDEN { get; set; }
+			public const int UNHIDDEN = 1;
 		}
 	}
 }

@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Functions an accessory unlocks (AddinMgr.RequiresAccessory)
 	public static class AddinFuncs
 	{
-		public static int MultiAudio1 { get; set; }
+		public const int MultiAudio1 = 1;
 	}
 }

@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// AddinMgr.SetState states
 	public static class AddinMgrState
 	{
-		public static object PagesInitialized { get; set; }
+		public const int PagesInitialized = 1;
 	}
 }

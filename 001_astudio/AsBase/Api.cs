@@ -1,19 +1,15 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// LED status bits of the engine; VST filter info ids (DXUtil.VstFilterInfo*)
 	public static class Api
 	{
-		public static int FINF_ParamName { get; set; }
-		public static int FINF_Params { get; set; }
-		public static int LEDS_APP_LAGS { get; set; }
-		public static int LEDS_CAN_ECHO { get; set; }
-		public static int LEDS_OUTPUT_TOO_SLOW { get; set; }
-		public static int LEDS_SYN_THEY_CAN_ECHO { get; set; }
+		public const int LEDS_APP_LAGS = 1;
+		public const int LEDS_OUTPUT_TOO_SLOW = 2;
+		public const int LEDS_CAN_ECHO = 4;
+		public const int LEDS_SYN_THEY_CAN_ECHO = 8;
+		public const int FINF_Params = 2;
+		public const int FINF_ParamName = 3;
 	}
 }

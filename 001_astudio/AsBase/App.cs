@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Program states (g.State()): nothing is saved while still starting
 	public static class App
 	{
-		public static int STATE_Idle { get; set; }
+		public const int STATE_Idle = 0;
 	}
 }

@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Program states (g.State())
 	public static class AppState
 	{
-		public static int Ready { get; set; }
+		public const int Ready = 1;
 	}
 }

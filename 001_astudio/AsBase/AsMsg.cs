@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// String resource ids (ErrMgr.MsgWarning*)
 	public static class AsMsg
 	{
-		public static int ERR_CANT_SET_UP_SBANKS { get; set; }
+		public const int ERR_CANT_SET_UP_SBANKS = 1105;
 	}
 }

@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Automation modes (AutomationUtil.ModeUI: 0 off, 2 and up record)
 	public enum AutomationMode
 	{
-		Overdubbing = 0,
+		Overdubbing = 2,
 	}
 }

@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Event kinds: the MIDI status in the high byte (CtrlUtl: 36864 is note on)
 	public static class EV
 	{
-		public static int NOTE_ON { get; set; }
+		public const int NOTE_ON = 36864;
 	}
 }

@@ -1,16 +1,12 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Log entry codes (LogUtil1.LogEntryCoded)
 	public static class EventLogId
 	{
-		public static int sAssertUlc { get; set; }
-		public static int sMdiAdd { get; set; }
-		public static int sMdiStack { get; set; }
+		public const int sMdiAdd = 1106;
+		public const int sMdiStack = 1107;
+		public const int sAssertUlc = 1108;
 	}
 }

@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Event State bits
 	public enum EventState
 	{
-		flSnapshot = 0,
+		flSnapshot = 64,
 	}
 }

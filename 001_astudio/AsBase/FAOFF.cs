@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Font classes (RegUtilAs.GetRegFontAttrs)
 	public enum FAOFF
 	{
-		ScaleNumbers = 0,
+		ScaleNumbers = 6,
 	}
 }

@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Font classes (RegUtilAs1.GetRegFontAttrs); 0 is the main font
 	public static class FontId
 	{
-		public static int RECORD { get; set; }
+		public const int RECORD = 0;
 	}
 }

@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Track index meaning all tracks (track indices are >= 0, -1 is none)
 	public static class GLOBALS
 	{
-		public static int TRACKALL { get; set; }
+		public const int TRACKALL = -2;
 	}
 }

@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Unique location codes (LogUtil.LogExceptionUlc)
 	public static class LSem
 	{
-		public static int Err { get; set; }
+		public const int Err = 1113;
 	}
 }

@@ -1,17 +1,13 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Log entry codes (LogUtil1.LogEntryCoded)
 	public static class LogCode
 	{
-		public static int pos_delay_update_pos { get; set; }
-		public static int pos_delay_update_pos_to_0 { get; set; }
-		public static int pos_resume_update_pos { get; set; }
-		public static int pos_resume_update_pos_to_0 { get; set; }
+		public const int pos_delay_update_pos = 1109;
+		public const int pos_delay_update_pos_to_0 = 1110;
+		public const int pos_resume_update_pos = 1111;
+		public const int pos_resume_update_pos_to_0 = 1112;
 	}
 }

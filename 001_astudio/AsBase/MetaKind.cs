@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Meta event kinds (MIDI: 0x7F sequencer specific)
 	public enum MetaKind
 	{
-		META_TrackerKind = 0,
+		META_TrackerKind = 127,
 	}
 }

@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// DlgMsg kinds
 	public static class MsgKind
 	{
-		public static int OkCancel { get; set; }
+		public const int OkCancel = 1;
 	}
 }

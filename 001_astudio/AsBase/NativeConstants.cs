@@ -1,27 +1,23 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Windows mixer line component types (MIXERLINE_COMPONENTTYPE_*).
 	public static class NativeConstants
 	{
-		public const int MIXERLINE_COMPONENTTYPE_DST_HEADPHONES = 1;
-		public const int MIXERLINE_COMPONENTTYPE_DST_LINE = 2;
-		public const int MIXERLINE_COMPONENTTYPE_DST_MONITOR = 3;
-		public const int MIXERLINE_COMPONENTTYPE_DST_SPEAKERS = 4;
-		public const int MIXERLINE_COMPONENTTYPE_DST_TELEPHONE = 5;
-		public const int MIXERLINE_COMPONENTTYPE_DST_VOICEIN = 6;
-		public const int MIXERLINE_COMPONENTTYPE_DST_WAVEIN = 7;
-		public const int MIXERLINE_COMPONENTTYPE_SRC_COMPACTDISC = 8;
-		public const int MIXERLINE_COMPONENTTYPE_SRC_LINE = 9;
-		public const int MIXERLINE_COMPONENTTYPE_SRC_MICROPHONE = 10;
-		public const int MIXERLINE_COMPONENTTYPE_SRC_PCSPEAKER = 11;
-		public const int MIXERLINE_COMPONENTTYPE_SRC_SYNTHESIZER = 12;
-		public const int MIXERLINE_COMPONENTTYPE_SRC_TELEPHONE = 13;
-		public static int MIXERLINE_COMPONENTTYPE_SRC_WAVEOUT { get; set; }
+		public const int MIXERLINE_COMPONENTTYPE_DST_LINE = 0x2;
+		public const int MIXERLINE_COMPONENTTYPE_DST_MONITOR = 0x3;
+		public const int MIXERLINE_COMPONENTTYPE_DST_SPEAKERS = 0x4;
+		public const int MIXERLINE_COMPONENTTYPE_DST_HEADPHONES = 0x5;
+		public const int MIXERLINE_COMPONENTTYPE_DST_TELEPHONE = 0x6;
+		public const int MIXERLINE_COMPONENTTYPE_DST_WAVEIN = 0x7;
+		public const int MIXERLINE_COMPONENTTYPE_DST_VOICEIN = 0x8;
+		public const int MIXERLINE_COMPONENTTYPE_SRC_LINE = 0x1002;
+		public const int MIXERLINE_COMPONENTTYPE_SRC_MICROPHONE = 0x1003;
+		public const int MIXERLINE_COMPONENTTYPE_SRC_SYNTHESIZER = 0x1004;
+		public const int MIXERLINE_COMPONENTTYPE_SRC_COMPACTDISC = 0x1005;
+		public const int MIXERLINE_COMPONENTTYPE_SRC_TELEPHONE = 0x1006;
+		public const int MIXERLINE_COMPONENTTYPE_SRC_PCSPEAKER = 0x1007;
+		public const int MIXERLINE_COMPONENTTYPE_SRC_WAVEOUT = 0x1008;
 	}
 }

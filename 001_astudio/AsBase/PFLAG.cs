@@ -1,15 +1,11 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Performer widget flags
 	public static class PFLAG
 	{
-		public static sbyte LOOPABLE { get; set; }
-		public static sbyte TIMER { get; set; }
+		public const sbyte TIMER = 1;
+		public const sbyte LOOPABLE = 2;
 	}
 }

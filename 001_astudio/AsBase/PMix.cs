@@ -1,17 +1,13 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
 	public class PMix
 	{
+		// Track kinds (TrkUtil.TrackKind: 2 is audio)
 		public enum TRACKTYPE
 		{
-			AUDIO = 0,
+			AUDIO = 2,
 		}
 	}
 }

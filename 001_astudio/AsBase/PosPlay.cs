@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Program states (g.State())
 	public static class PosPlay
 	{
-		public static int State_Loaded { get; set; }
+		public const int State_Loaded = 1;
 	}
 }

@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Profiler function ids (Profile.FuncEnter)
 	public static class ProfFunc
 	{
-		public static int MenuExportActiveTrack { get; set; }
+		public const int MenuExportActiveTrack = 1114;
 	}
 }

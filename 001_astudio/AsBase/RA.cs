@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Registry bits: 53 is the 0..127 volume scale
 	public static class RA
 	{
-		public static object HeliumVol { get; set; }
+		public const int HeliumVol = 53;
 	}
 }

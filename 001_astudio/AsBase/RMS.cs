@@ -1,16 +1,12 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// ShowHide flags of the forms: 2 show, 4 invalidate, 8 tip, 16 update, 32 close, 64 hide
 	public enum RMS
 	{
-		F_CLOSE = 0,
-		F_OWNEW = 1,
 		F_SHOW = 2,
+		F_OWNEW = 4,
+		F_CLOSE = 64,
 	}
 }

@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Event kinds: 65535 is the null (end) event
 	public static class ResKindEv
 	{
-		public static int NULL_EV { get; set; }
+		public const int NULL_EV = 65535;
 	}
 }

@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Track kinds (TrkUtil.TrackKind: 0 notes, 1 drums, 2 audio)
 	public static class ResKindTrk
 	{
-		public static short TRK_TEMPO { get; set; }
+		public const short TRK_TEMPO = 4;
 	}
 }

@@ -1,18 +1,14 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// ShowHide flags of the forms: 2 show, 4 invalidate, 8 tip, 16 update, 32 close, 64 hide
 	public static class SHFLAG
 	{
-		public static int HideCancel { get; set; }
-		public static int HideHide { get; set; }
-		public static int HideNoCancel { get; set; }
-		public static int NoReshow { get; set; }
-		public static int Show { get; set; }
+		public const int NoReshow = 1;
+		public const int Show = 2;
+		public const int HideCancel = 32;
+		public const int HideNoCancel = 64;
+		public const int HideHide = 256;
 	}
 }

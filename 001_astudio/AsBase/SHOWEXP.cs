@@ -1,20 +1,16 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Export audio dialog flags
 	public static class SHOWEXP
 	{
-		public static int Format { get; set; }
-		public static int MixLineIn { get; set; }
-		public static int MixSrc { get; set; }
-		public static int MixSynth { get; set; }
-		public static int MixSynthAndWave { get; set; }
-		public static int Ok { get; set; }
-		public static int Wav { get; set; }
+		public const int Ok = 1;
+		public const int Wav = 2;
+		public const int Format = 4;
+		public const int MixSrc = 8;
+		public const int MixSynth = 16;
+		public const int MixSynthAndWave = 32;
+		public const int MixLineIn = 64;
 	}
 }

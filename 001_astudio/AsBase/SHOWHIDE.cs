@@ -1,16 +1,12 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// ShowHide flags of the forms: 2 show, 4 invalidate, 8 tip, 16 update, 32 close, 64 hide
 	public static class SHOWHIDE
 	{
-		public static int Hide { get; set; }
-		public static int Show { get; set; }
-		public static int TipOnce { get; set; }
+		public const int Show = 2;
+		public const int TipOnce = 8;
+		public const int Hide = 64;
 	}
 }

@@ -1,16 +1,12 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// What a song holds (bits)
 	public static class SSMASK
 	{
-		public static int HasAudio { get; set; }
-		public static int HasMidiNotes { get; set; }
-		public static int IsStereo { get; set; }
+		public const int HasMidiNotes = 1;
+		public const int HasAudio = 2;
+		public const int IsStereo = 4;
 	}
 }

@@ -1,15 +1,11 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Staff styles (DlgSelInstr: 25 is a drum style)
 	public enum SSTYLE
 	{
-		SSTYLE_DrumMideum = 0,
-		SSTYLE_DrumTab = 1,
+		SSTYLE_DrumMideum = 24,
+		SSTYLE_DrumTab = 25,
 	}
 }

@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// ViewStaff.m_flagsDrawStaff bits: 8 flushes the decorations at the end
 	public enum STAFFFLAG
 	{
-		EndOfNotes = 0,
+		EndOfNotes = 8,
 	}
 }

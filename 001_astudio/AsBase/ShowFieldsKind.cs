@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Core.m_maskShowFields bits
 	public enum ShowFieldsKind
 	{
-		TrackLabel = 0,
+		TrackLabel = 1024,
 	}
 }

@@ -1,18 +1,14 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// ShowHide flags of the forms: 2 show, 4 invalidate, 8 tip, 16 update, 32 close, 64 hide
 	public static class ShowHideFlags
 	{
-		public const int hide = 0;
-		public const int iActivigtate = 1;
-		public const int minimize = 2;
-		public const int show = 3;
-		public const int update = 4;
+		public const int show = 2;
+		public const int iActivigtate = 8;
+		public const int update = 16;
+		public const int hide = 32;
+		public const int minimize = 64;
 	}
 }

@@ -1,15 +1,11 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// ShowHide flags of the forms: 2 show, 4 invalidate, 8 tip, 16 update, 32 close, 64 hide
 	public static class ShowHideMessage
 	{
-		public static int HideOnly { get; set; }
-		public static int ShowOnly { get; set; }
+		public const int ShowOnly = 2;
+		public const int HideOnly = 64;
 	}
 }

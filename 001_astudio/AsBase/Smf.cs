@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Time fields (measure, beat, tick ...) of DlgTime
 	public enum Smf
 	{
-		kcField = 0,
+		kcField = 4,
 	}
 }

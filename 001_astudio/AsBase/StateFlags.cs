@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Program states (g.State())
 	public static class StateFlags
 	{
-		public static int STATE_EDIT { get; set; }
+		public const int STATE_EDIT = 1;
 	}
 }

@@ -1,19 +1,15 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Performer tool plug results and key property flags
 	public static class TFLAGS
 	{
-		public static int HEARTBEAT { get; set; }
-		public static int KEY_MAJ { get; set; }
-		public static int KEY_UP { get; set; }
-		public static int T_NEW_TOOL { get; set; }
-		public static int T_NO_CHG { get; set; }
-		public static int T_SELECTED { get; set; }
+		public const int T_NO_CHG = 0;
+		public const int T_SELECTED = 1;
+		public const int HEARTBEAT = 2;
+		public const int KEY_MAJ = 256;
+		public const int KEY_UP = 512;
+		public const int T_NEW_TOOL = 1024;
 	}
 }

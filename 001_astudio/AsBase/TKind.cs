@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Track kinds (TrkUtil.TrackKind: 2 is audio)
 	public enum TKind
 	{
-		tkTrkWave = 0,
+		tkTrkWave = 2,
 	}
 }

@@ -1,18 +1,14 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Track kinds (TrkUtil.TrackKind: 0 notes, 1 drums, 2 audio)
 	public enum TRKKIND
 	{
-		TRKKIND_ControlTrack = 0,
+		TRKKIND_NoteTrack = 0,
+		TRKKIND_Melody = 0,
 		TRKKIND_DrumKit = 1,
-		TRKKIND_Melody = 2,
-		TRKKIND_NoteTrack = 3,
-		TRKKIND_Percussion = 4,
+		TRKKIND_Percussion = 1,
+		TRKKIND_ControlTrack = 3,
 	}
 }

@@ -1,21 +1,17 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Sequencer-specific event ids (apart from those the code names by number)
 	public enum TRKMETASTATE
 	{
-		PMSG_Lyric = 0,
-		PMSG_RgbViewInfoNtvsRgb = 1,
-		PMSG_RgbViewInfoNtvsStr = 2,
-		PMSG_SampleRef = 3,
-		PMSG_TrackEnd = 4,
-		PMSG_TrackLoop = 5,
-		PMSG_TrackLoopBack = 6,
-		TMSG_RiffRef = 7,
+		PMSG_Lyric = 60,
+		PMSG_RgbViewInfoNtvsRgb = 61,
+		PMSG_RgbViewInfoNtvsStr = 62,
+		PMSG_SampleRef = 63,
+		PMSG_TrackEnd = 64,
+		PMSG_TrackLoop = 65,
+		PMSG_TrackLoopBack = 66,
+		TMSG_RiffRef = 67,
 	}
 }

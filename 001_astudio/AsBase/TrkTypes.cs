@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Track kinds (TrkUtil.TrackKind: 2 is audio)
 	public static class TrkTypes
 	{
-		public static short TrkAudio { get; set; }
+		public const short TrkAudio = 2;
 	}
 }

@@ -1,15 +1,11 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Pending update bits of Core.m_maskUpdate1 (Core.UpdateTapeButtons, InvalidateCueList)
 	public enum UpdateMask
 	{
-		Cues = 0,
-		TapeButtons = 1,
+		TapeButtons = 16,
+		Cues = 2048,
 	}
 }

@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Selection keys (virtual-key codes)
 	public static class VpKeyEv
 	{
-		public static object K_right { get; set; }
+		public const int K_right = 39;
 	}
 }
