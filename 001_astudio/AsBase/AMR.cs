@@ -2,20 +2,20 @@ using System;
 
 namespace AsBase
 {
-	// Toolbar command ids (Core.m_rgToolIds) and mixer column captions (Core.m_rgColMixrNames).
+	// Toolbar command ids (Core.m_rgToolIds: the same as the TOOL_ slot, as UpdateToolbarImage takes them) and mixer column captions (Core.m_rgColMixrNames).
 	public static class AMR
 	{
-		public const short IdTool_Tempo = 1;
-		public const short IdTool_Met = 2;
-		public const short IdTool_Sync = 3;
-		public const short IdTool_fx = 4;
-		public const short IdTool_PortSettings = 5;
-		public const short IdTool_TrkNotes = 6;
-		public const short IdTool_Swipe = 7;
-		public const short IdTool_SynthProps = 8;
-		public const short IdTool_EchoSyn = 9;
-		public const short IdTool_Ctrl = 10;
-		public const short IdTool_Help = 11;
+		public const short IdTool_Tempo = 0;
+		public const short IdTool_Met = 1;
+		public const short IdTool_Sync = 2;
+		public const short IdTool_fx = 3;
+		public const short IdTool_PortSettings = 4;
+		public const short IdTool_TrkNotes = 5;
+		public const short IdTool_Swipe = 6;
+		public const short IdTool_SynthProps = 7;
+		public const short IdTool_EchoSyn = 8;
+		public const short IdTool_Ctrl = 9;
+		public const short IdTool_Help = 10;
 		public const string S_col_trk = "trk";
 		public const string S_col_kind = "kind";
 		public const string S_col_device = "device";

@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// No MIDI channel (channels are 0..15)
 	public enum ChanNotSpecified
 	{
-		kUntargeted = 0,
+		kUntargeted = -1,
 	}
 }

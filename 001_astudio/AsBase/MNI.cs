@@ -1,28 +1,24 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// File menu item Tags (FileMenu_* in the MDI designer; recent files 21..30) as the performer page takes them
 	public static class MNI
 	{
-		public const int FilePerformExit = 1;
-		public const int FilePerformFile10 = 2;
-		public const int FilePerformFile11 = 3;
-		public const int FilePerformFile12 = 4;
-		public const int FilePerformFile3 = 5;
-		public const int FilePerformFile4 = 6;
-		public const int FilePerformFile5 = 7;
-		public const int FilePerformFile6 = 8;
-		public const int FilePerformFile7 = 9;
-		public const int FilePerformFile8 = 10;
-		public const int FilePerformFile9 = 11;
-		public const int FilePerformNewSource = 12;
-		public const int FilePerformOpenSource = 13;
-		public const int FilePerformSave = 14;
-		public const int FilePerformSaveAs = 15;
+		public const int FilePerformNewSource = 0;
+		public const int FilePerformOpenSource = 1;
+		public const int FilePerformSave = 4;
+		public const int FilePerformSaveAs = 5;
+		public const int FilePerformFile3 = 21;
+		public const int FilePerformFile4 = 22;
+		public const int FilePerformFile5 = 23;
+		public const int FilePerformFile6 = 24;
+		public const int FilePerformFile7 = 25;
+		public const int FilePerformFile8 = 26;
+		public const int FilePerformFile9 = 27;
+		public const int FilePerformFile10 = 28;
+		public const int FilePerformFile11 = 29;
+		public const int FilePerformFile12 = 30;
+		public const int FilePerformExit = 32;
 	}
 }

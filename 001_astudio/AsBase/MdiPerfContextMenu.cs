@@ -1,20 +1,16 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Perc map context menu item Tags (mnuPercMapContext_* in the MDI designer)
 	public static class MdiPerfContextMenu
 	{
-		public const int Add = 1;
-		public const int AddPlay = 2;
-		public const int ChangeNotes = 3;
+		public const int Properties = 0;
+		public const int Delete = 1;
+		public const int Add = 3;
 		public const int Copy = 4;
-		public const int Delete = 5;
-		public const int Paste = 6;
-		public const int Properties = 7;
+		public const int Paste = 5;
+		public const int ChangeNotes = 6;
+		public const int AddPlay = 7;
 	}
 }

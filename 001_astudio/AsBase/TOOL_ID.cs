@@ -1,24 +1,20 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Toolbar tools, in the order of Core.m_rgToolIds (AMR.IdTool_*)
 	public enum TOOL_ID
 	{
-		TOOBJ_AUDIO_EFX = 0,
-		TOOBJ_AUTOMATION = 1,
-		TOOBJ_ECHO_SYNTH = 2,
-		TOOBJ_ENABLE_SWIPE = 3,
-		TOOBJ_HELP = 4,
-		TOOBJ_METRONOME = 5,
-		TOOBJ_SYNTH = 6,
+		TOOBJ_TEMPO = 0,
+		TOOBJ_METRONOME = 1,
+		TOOBJ_TIME_UNITS = 2,
+		TOOBJ_AUDIO_EFX = 3,
+		TOOBJ_SYNTH = 4,
+		TOOBJ_ZOOM = 5,
+		TOOBJ_ENABLE_SWIPE = 6,
 		TOOBJ_SYNTH_PROPS = 7,
-		TOOBJ_TEMPO = 8,
-		TOOBJ_TIME_UNITS = 9,
-		TOOBJ_ZOOM = 10,
+		TOOBJ_ECHO_SYNTH = 8,
+		TOOBJ_AUTOMATION = 9,
+		TOOBJ_HELP = 10,
 	}
 }

@@ -1,12 +1,8 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Track attributes (TrkUtil.GetTrackAttr1: 0 is the name)
 	public enum TRKATTR
 	{
 		AS1_NAME = 0,

@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// Program states (g.State(): 1 running)
 	public enum astate
 	{
-		ON = 0,
+		ON = 1,
 	}
 }
