@@ -1,15 +1,11 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// String resource ids of the OK button captions
 	public enum AsUiSz
 	{
-		AsUiSz_OK = 0,
-		AsUiSz_Retry = 1,
+		AsUiSz_OK = 1115,
+		AsUiSz_Retry = 1116,
 	}
 }

@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// DlgMsg flags: 2 shows the "don't show again" box
 	public enum DLG_MSG
 	{
-		DLG_SHOWOK = 0,
+		DLG_SHOWOK = 2,
 	}
 }

@@ -1,14 +1,10 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace AsBase
 {
+	// DlgMsg flags: 8 makes the text editable
 	public enum DlgTemplateIds
 	{
-		DlgMsgOneText = 0,
+		DlgMsgOneText = 8,
 	}
 }

@@ -2,9 +2,9 @@ using System;
 
 namespace AsBase
 {
-	// DlgMsg kinds
+	// DlgMsg flags: 1 adds the Cancel button
 	public static class MsgKind
 	{
-		public const int OkCancel = 1;
+		public const int OkCancel = 0x1;
 	}
 }
