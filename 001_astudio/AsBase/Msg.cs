@@ -9,6 +9,6 @@ namespace AsBase
 {
 	public enum Msg
 	{
-		One_Track_Time_Short = 0,
+		One_Track_Time_Short = 1104,
 	}
 }
