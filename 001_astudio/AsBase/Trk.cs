@@ -359,10 +359,7 @@ namespace AsBase
 		public System.IntPtr GetBytes(int p0, int p1, out int p2)
 		{
 			p2 = Math.Max(0, Math.Min(p1, m_cb - p0));
-			IntPtr h = Marshal.AllocHGlobal(Math.Max(1, p2));
-			if (p2 > 0)
-				Marshal.Copy(m_rgb, p0, h, p2);
-			return h;
+			return InteropUtil.HandleOfRgb(m_rgb, p0, p2);
 		}
 
 		// copies p3 bytes from handle p0 into the track at offset p1 (the caller sized ByteCount)
@@ -371,7 +368,7 @@ namespace AsBase
 			if (p1 < 0 || p3 < 0)
 				return E_FAIL;
 			Reserve(p1 + p3);
-			Marshal.Copy(new IntPtr(p0), m_rgb, p1, p3);
+			Buffer.BlockCopy(InteropUtil.RgbOfHandle(new IntPtr(p0), p3), 0, m_rgb, p1, p3);
 			m_cb = Math.Max(m_cb, p1 + p3);
 			Version++;
 			return S_OK;

@@ -39,18 +39,12 @@ namespace AsNative
 		{
 			cb = rgb == null ? 0 : rgb.Length;
 			hr = 0;
-			IntPtr h = Marshal.AllocHGlobal(Math.Max(1, cb));
-			if (cb > 0)
-				Marshal.Copy(rgb, 0, h, cb);
-			return h;
+			return AsBase.InteropUtil.HandleOfRgb(rgb ?? new byte[0]);
 		}
 
 		static byte[] Bytes(int h, int cb)
 		{
-			byte[] rgb = new byte[cb];
-			if (cb > 0)
-				Marshal.Copy(new IntPtr(h), rgb, 0, cb);
-			return rgb;
+			return AsBase.InteropUtil.RgbOfHandle(new IntPtr(h), cb);
 		}
 
 		public short BankNew(string p0, out int p1)
@@ -183,7 +177,7 @@ namespace AsNative
 
 		public int SetSynthGlobalState(int p0)
 		{
-			m_rgbGlobal = Bytes(p0, m_rgbGlobal.Length);
+			m_rgbGlobal = Bytes(p0, -1);
 			Modified = 1;
 			return 0;
 		}

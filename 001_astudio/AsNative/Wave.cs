@@ -126,9 +126,9 @@ namespace AsNative
 		// bits and channels; p1: handle of a WAVEFORMATEX
 		public string DecodeWfxFormat(object p0, int p1, out int p2)
 		{
-			IntPtr h = new IntPtr(p1);
-			short tag = Marshal.ReadInt16(h), cChan = Marshal.ReadInt16(h, 2), cBits = Marshal.ReadInt16(h, 14);
-			int rate = Marshal.ReadInt32(h, 4);
+			byte[] wfx = AsBase.InteropUtil.RgbOfHandle(new IntPtr(p1), 16);
+			short tag = BitConverter.ToInt16(wfx, 0), cChan = BitConverter.ToInt16(wfx, 2), cBits = BitConverter.ToInt16(wfx, 14);
+			int rate = BitConverter.ToInt32(wfx, 4);
 			bool fPcm = tag == (short)WaveFormatValues.WFORMAT_TAG_PCM;
 			p2 = fPcm ? DecodeWfx.Yes : DecodeWfx.Yes + 1;
 			if (!Equals(p0, DecodeWfx.GetSamplingRateBits))
@@ -182,7 +182,7 @@ namespace AsNative
 			Range(ref p1, ref p2);
 			p6 = 0;
 			p5 = Math.Max(0, Math.Min(p3, p2));
-			IntPtr hmem = Marshal.AllocHGlobal(Math.Max(2, p5 * 2));
+			byte[] rgb = new byte[p5 * 2];
 			for (int pt = 0; pt < p5; pt++)
 			{
 				double min = 0, max = 0;
@@ -195,10 +195,10 @@ namespace AsNative
 							min = Math.Min(min, v);
 							max = Math.Max(max, v);
 						}
-				Marshal.WriteByte(hmem, pt * 2, (byte)(sbyte)Math.Round(min * 127));
-				Marshal.WriteByte(hmem, pt * 2 + 1, (byte)(sbyte)Math.Round(max * 127));
+				rgb[pt * 2] = (byte)(sbyte)Math.Round(min * 127);
+				rgb[pt * 2 + 1] = (byte)(sbyte)Math.Round(max * 127);
 			}
-			return hmem;
+			return AsBase.InteropUtil.HandleOfRgb(rgb);
 		}
 
 		// reverses the order of p1 frames from p0

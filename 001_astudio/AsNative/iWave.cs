@@ -183,11 +183,23 @@ namespace AsNative
 		// S_OK for PCM to PCM conversions only; p0, p1: handles of the two WAVEFORMATEX
 		public int IsConversionPossible(int p0, int p1)
 		{
-			short tag0 = System.Runtime.InteropServices.Marshal.ReadInt16(new IntPtr(p0));
-			short tag1 = System.Runtime.InteropServices.Marshal.ReadInt16(new IntPtr(p1));
+			short tag0 = BitConverter.ToInt16(AsBase.InteropUtil.RgbOfHandle(new IntPtr(p0), 2), 0);
+			short tag1 = BitConverter.ToInt16(AsBase.InteropUtil.RgbOfHandle(new IntPtr(p1), 2), 0);
 			return tag0 == (short)WaveFormatValues.WFORMAT_TAG_PCM && tag1 == (short)WaveFormatValues.WFORMAT_TAG_PCM ? 0 : E_FAIL;
 		}
 
-		public int Write(int p0, int p1, out int p2) { throw new NotImplementedException(); }
+		// copies the block of handle p0 into the samples at byte p1, growing them as needed; p2: bytes written
+		public int Write(int p0, int p1, out int p2)
+		{
+			byte[] rgb = AsBase.InteropUtil.RgbOfHandle(new IntPtr(p0), -1);
+			p2 = 0;
+			if (p1 < 0)
+				return E_FAIL;
+			if (p1 + rgb.Length > m_cb)
+				CbData = p1 + rgb.Length;
+			Buffer.BlockCopy(rgb, 0, m_rgb, p1, rgb.Length);
+			p2 = rgb.Length;
+			return 0;
+		}
 	}
 }
