@@ -9,6 +9,6 @@ namespace AsNative
 {
 	public static class HD_CLOCK
 	{
-		public static object HDCP_FPS { get; set; }
+		public const int HDCP_FPS = 1;	// clock parameter: external frame rate
 	}
 }

@@ -9,6 +9,6 @@ namespace AsNative
 {
 	public static class HSND_PROP
 	{
-		public static object HSND_PROP_SET_AS_DEFAULT_MPLAYER { get; set; }
+		public const int HSND_PROP_SET_AS_DEFAULT_MPLAYER = 20;
 	}
 }

@@ -1,5 +1,8 @@
 using System;
-using System.Drawing;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
 using System.Windows.Forms;
 using AsBase;
 using AsNative;
@@ -7,33 +10,257 @@ using IAddins;
 
 namespace AsNative
 {
+	// The sound engine: the clock, the MIDI engine, properties, and the events it sends the program.
 	public class HostSound : AsNative.IHostSound
 	{
-		public int ClockGetParam(object p0) { throw new NotImplementedException(); }
-		public void ClockSetParam(object p0, int p1) { throw new NotImplementedException(); }
-		public void CreateMidi(out AsNative.Midi p0) { throw new NotImplementedException(); }
-		public int CreatePlayAsio(out AsNative.PlayAsio p0) { throw new NotImplementedException(); }
-		public int CreatePlayCoreAudio(out AsNative.IPlayWave p0) { throw new NotImplementedException(); }
-		public int CreatePlayDirShow(out AsNative.IPlayDirShow p0) { throw new NotImplementedException(); }
-		public int CreatePlayWaveOut(out AsNative.IPlayWave p0) { throw new NotImplementedException(); }
-		public int CreateSequence(out AsNative.MidiSequence p0) { throw new NotImplementedException(); }
-		public int get_BufsAlloc(int p0) { throw new NotImplementedException(); }
-		public int get_BufsMax(int p0) { throw new NotImplementedException(); }
-		public int GetPropInt(object p0) { throw new NotImplementedException(); }
-		public void SetEventHandler(astudio.Core p0) { throw new NotImplementedException(); }
-		public int SetPropInt(object p0, object p1) { throw new NotImplementedException(); }
-		public string StrOfHresult(int p0) { throw new NotImplementedException(); }
-		public static object WE_CLK_MSEC { get; set; }
-		public static object WE_CLK_REC_START { get; set; }
-		public static object WE_CLK_SAMPLE { get; set; }
-		public static object WE_CLK_SET_SAMPLE { get; set; }
-		public static object WE_CLK_TICKS { get; set; }
-		public int BackgroundErr(out int p0, out int p1) { throw new NotImplementedException(); }
-		public int CopyFileRange(string p0, string p1, int p2, int p3, int p4, int p5, int p6, int p7) { throw new NotImplementedException(); }
+		// Clock parameters (1 frame rate, 2 transport mask, 3 active track, 10 clock source, 11 time signature, 12 tempo)
+		public const int WE_CLK_SET_SAMPLE = 4, WE_CLK_MSEC = 5, WE_CLK_TICKS = 6, WE_CLK_SAMPLE = 7, WE_CLK_REC_START = 15;
+		const int CLK_FPS = 1, CLK_TRANSPORT = 2, CLK_TIMESIG = 11, CLK_TEMPO = 12;
+		const int msecTimer = 50;
+
+		IAsNativeEventHandler m_handler;
+		Midi m_midi;
+		IAsRewire m_rewire;
+		readonly Dictionary<int, int> m_dictProp = new Dictionary<int, int>();
+		readonly Dictionary<int, int> m_dictClk = new Dictionary<int, int>();
+		readonly int[] m_rgBufsMax = new int[8];
+		System.Threading.Timer m_timer;
+		int m_fTimerQueued, m_evf;
+		// the clock: song msec at the last set, running while MIDI plays or the transport runs (bit 4, not held by bit 2)
+		readonly Stopwatch m_swClk = new Stopwatch();
+		double m_msecClk;
+		bool m_fMidiRuns;
+		int m_iSamplesPerSec = 44100;
+
+		public HostSound()
+		{
+			m_dictClk[CLK_FPS] = 30;
+		}
+
+		internal IAsNativeEventHandler Handler { get { return m_handler; } }
+
+		// Runs a handler call on the handler's thread (a form's), or here when the handler is no control
+		internal void Post(Action<IAsNativeEventHandler> act)
+		{
+			IAsNativeEventHandler h = m_handler;
+			Control ctl = h as Control;
+			if (h == null)
+				return;
+			if (ctl == null)
+			{
+				act(h);
+				return;
+			}
+			if (!ctl.IsHandleCreated || ctl.IsDisposed)
+				return;
+			try
+			{
+				ctl.BeginInvoke(act, h);
+			}
+			catch (InvalidOperationException)
+			{
+			}
+		}
+
+		public void SetEventHandler(astudio.Core p0)
+		{
+			m_handler = p0;
+			if (m_timer != null)
+				m_timer.Dispose();
+			m_timer = null;
+			if (p0 != null)
+				m_timer = new System.Threading.Timer(s => TimerTick(), null, msecTimer, msecTimer);
+		}
+
+		void TimerTick()
+		{
+			if (Interlocked.CompareExchange(ref m_fTimerQueued, 1, 0) == 0)
+				Post(h => { m_fTimerQueued = 0; h.Handle_Timer(); });
+		}
+
+		public void CreateMidi(out AsNative.Midi p0)
+		{
+			if (m_midi == null)
+				m_midi = new Midi(this);
+			p0 = m_midi;
+		}
+
+		public int CreateSequence(out AsNative.MidiSequence p0)
+		{
+			p0 = new MidiSequence();
+			return 0;
+		}
+
+		/*---- clock ----*/
+		double MsecClock()
+		{
+			return m_msecClk + m_swClk.Elapsed.TotalMilliseconds;
+		}
+
+		// MIDI playback starts (at msec) or stops the clock
+		internal void ClockRun(double msec, bool fRun)
+		{
+			if (fRun)
+				SetMsecClock(msec);
+			m_fMidiRuns = fRun;
+			UpdateClockRun();
+		}
+
+		void SetMsecClock(double msec)
+		{
+			m_msecClk = msec;
+			if (m_swClk.IsRunning)
+				m_swClk.Restart();
+			else
+				m_swClk.Reset();
+		}
+
+		void UpdateClockRun()
+		{
+			int mask;
+			m_dictClk.TryGetValue(CLK_TRANSPORT, out mask);
+			bool fRun = m_fMidiRuns || ((mask & 4) != 0 && (mask & 2) == 0);
+			if (fRun && !m_swClk.IsRunning)
+				m_swClk.Start();
+			else if (!fRun && m_swClk.IsRunning)
+			{
+				m_msecClk = MsecClock();
+				m_swClk.Reset();
+			}
+		}
+
+		MidiSequence Seq { get { return m_midi != null ? m_midi.Sequence : null; } }
+
+		public int ClockGetParam(int p0)
+		{
+			int iVal;
+			switch (p0)
+			{
+				case WE_CLK_MSEC:
+					return (int)MsecClock();
+				case WE_CLK_SAMPLE:
+					return (int)(MsecClock() * m_iSamplesPerSec / 1000.0);
+				case WE_CLK_TICKS:
+					return Seq != null ? Midi.TicksOfMsec(Seq, MsecClock()) : 0;
+				case CLK_TIMESIG:
+					return (4 << 8) | 4;
+				case CLK_TEMPO:
+					int tempo = 500000, ticksTempo = 0;
+					if (Seq != null)
+						Seq.FindTempoAt(ClockGetParam(WE_CLK_TICKS), ref tempo, ref ticksTempo);
+					return tempo;
+			}
+			m_dictClk.TryGetValue(p0, out iVal);
+			return iVal;
+		}
+
+		public void ClockSetParam(int p0, int p1)
+		{
+			if (p0 == WE_CLK_SET_SAMPLE)
+			{
+				SetMsecClock(p1 * 1000.0 / m_iSamplesPerSec);
+				return;
+			}
+			m_dictClk[p0] = p1;
+			if (p0 == CLK_TRANSPORT)
+				UpdateClockRun();
+		}
+
+		/*---- properties ----*/
+		public int GetPropInt(int p0)
+		{
+			int iVal;
+			switch (p0)
+			{
+				case IHostSound.CKB_MEM_AVAIL:
+					return KbMemInfo("MemAvailable:");
+				case IHostSound.CKB_MEM_FREE:
+					return KbMemInfo("MemFree:");
+				case 12:	// device counts: MIDI out, MIDI in, audio out, audio in
+					return MidiOutDev.Count | MidiInDev.Count << 4 | 1 << 8 | 1 << 12;
+			}
+			m_dictProp.TryGetValue(p0, out iVal);
+			return iVal;
+		}
+
+		static int KbMemInfo(string strKey)
+		{
+			if (File.Exists("/proc/meminfo"))
+				foreach (string strLine in File.ReadAllLines("/proc/meminfo"))
+					if (strLine.StartsWith(strKey))
+						return (int)Math.Min(int.MaxValue, long.Parse(strLine.Substring(strKey.Length).Trim().Split(' ')[0]));
+			return 0;
+		}
+
+		public int SetPropInt(int p0, int p1)
+		{
+			m_dictProp[p0] = p1;
+			return 0;
+		}
+
+		public int get_BufsAlloc(int p0) { return 0; }
+		public int get_BufsMax(int p0) { return m_rgBufsMax[p0]; }
+		public void set_BufsMax(int p0, int p1) { m_rgBufsMax[p0] = p1; }
+
+		public string StrOfHresult(int p0)
+		{
+			switch (p0)
+			{
+				case Midi.E_BADDEVICEID: return "The MIDI device is not available.";
+				case Midi.E_NOTSUPPORTED: return "Not supported by the device.";
+				case Midi.E_FILEFORMAT: return "There is no song to play.";
+			}
+			return "Error 0x" + p0.ToString("X8");
+		}
+
+		// No background (audio) work runs here, so no error comes from it
+		public int BackgroundErr(out int p0, out int p1)
+		{
+			p0 = 0;
+			p1 = -1;
+			return 0;
+		}
+
+		// Flags gathered since the last call
+		public int EventFlags() { return Interlocked.Exchange(ref m_evf, 0); }
+
+		// The engine keeps no log of its own
+		public System.IntPtr LogBuf(out int p0)
+		{
+			p0 = 0;
+			return IntPtr.Zero;
+		}
+
+		// Copies p4:p5 bytes (high 30-bit part, low part) from p0 at p2:p3 into p1 at p6:p7
+		public int CopyFileRange(string p0, string p1, int p2, int p3, int p4, int p5, int p6, int p7)
+		{
+			long cb = ((long)p4 << 30) | (uint)p5;
+			using (FileStream fsSrc = File.OpenRead(p0))
+			using (FileStream fsDst = File.OpenWrite(p1))
+			{
+				fsSrc.Position = ((long)p2 << 30) | (uint)p3;
+				fsDst.Position = ((long)p6 << 30) | (uint)p7;
+				byte[] rgb = new byte[65536];
+				while (cb > 0)
+				{
+					int cbRead = fsSrc.Read(rgb, 0, (int)Math.Min(cb, rgb.Length));
+					if (cbRead <= 0)
+						return unchecked((int)0x80004005);
+					fsDst.Write(rgb, 0, cbRead);
+					cb -= cbRead;
+				}
+			}
+			return 0;
+		}
+
+		public void SetRewire(AsNative.IAsRewire p0) { m_rewire = p0; }
+
+		/*---- audio players ----*/
 		public void CreateMix(out AsNative.Mix p0) { throw new NotImplementedException(); }
-		public int EventFlags() { throw new NotImplementedException(); }
-		public System.IntPtr LogBuf(out int p0) { throw new NotImplementedException(); }
-		public void set_BufsMax(int p0, int p1) { throw new NotImplementedException(); }
-		public void SetRewire(AsNative.IAsRewire p0) { throw new NotImplementedException(); }
+		// No ASIO driver, no DirectShow and no Core Audio here
+		public int CreatePlayAsio(out AsNative.PlayAsio p0) { p0 = null; return Midi.E_NOTSUPPORTED; }
+		public int CreatePlayCoreAudio(out AsNative.IPlayWave p0) { p0 = null; return Midi.E_NOTSUPPORTED; }
+		public int CreatePlayDirShow(out AsNative.IPlayDirShow p0) { p0 = null; return Midi.E_NOTSUPPORTED; }
+		public int CreatePlayWaveOut(out AsNative.IPlayWave p0) { throw new NotImplementedException(); }
 	}
 }

@@ -9,7 +9,7 @@ namespace AsNative
 {
 	public interface IMidi
 	{
-		public static object AS_INPUT_INACTIVE { get; set; }
+		public const int AS_INPUT_INACTIVE = 0x100;	// status off, MIDI in ports closed too
 		void DevPropInStr(short p0, int p1, out string p2);
 		int DevPropOutInt(short p0, int p1, out int p2);
 		int DevPropOutStr(short p0, int p1, out string p2);

@@ -1,33 +1,435 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Threading;
 using AsBase;
 using AsNative;
 using IAddins;
 
 namespace AsNative
 {
-	public class Midi
+	// The MIDI engine: devices, ports, routing, the current sequence's playback and the metronome.
+	public class Midi : AsNative.IMidi
 	{
-		public int AddRouting(AsNative.MidiInPort p0, int p1, int p2, int p3, AsNative.MidiOutPort p4, int p5) { throw new NotImplementedException(); }
-		public void DeleteAllRouting() { throw new NotImplementedException(); }
-		public int DevPropInInt(short p0, short p1, out int p2) { throw new NotImplementedException(); }
-		public int DevPropInStr(short p0, short p1, out string p2) { throw new NotImplementedException(); }
-		public int DevPropOutInt(short p0, short p1, out int p2) { throw new NotImplementedException(); }
-		public int DevPropOutStr(short p0, short p1, out string p2) { throw new NotImplementedException(); }
-		public AsNative.MidiInPort GetMidiInPort(out int p0) { throw new NotImplementedException(); }
-		public AsNative.MidiOutPort GetMidiOutPortForDev(short p0, out int p1) { throw new NotImplementedException(); }
-		public AsNative.MidiOutPort GetMidiOutPortForRewire(int p0, out int p1) { throw new NotImplementedException(); }
-		public AsNative.MidiOutPort GetMidiOutPortForVSTi(AsNative.VstEffect p0, out int p1) { throw new NotImplementedException(); }
-		public int GetStatus() { throw new NotImplementedException(); }
-		public int PlayerPianoStatus { get; set; }
+		public const int E_NOTSUPPORTED = unchecked((int)0x8004100E);
+		public const int E_BADDEVICEID = unchecked((int)0x80041015);	// also "port needs to be attached"
+		public const int E_PORT_NOT_STARTED = E_BADDEVICEID;
+		public const int E_FILEFORMAT = unchecked((int)0x80041014);
+		public const int S_NO_SYSEX = unchecked((int)0x80041018);
+		const int DEVPROP_IsRouteSource = 10;
+		const int ST_STOPPED = 1, ST_PAUSED = 2, ST_PREROLLING = 3, ST_PREROLLED = 4, ST_PLAYING = 5, ST_MASK = 0xFF;
+
+		struct PlayEv
+		{
+			public double msec;	// from the start of playing
+			public int ticks, dw, iTrack;
+			public MidiOutPort port;
+		}
+
+		class Route
+		{
+			public MidiInPort portIn;
+			public MidiOutPort portOut;	// null: every started port
+			public int mask, p1, p2, parms;
+		}
+
+		readonly HostSound m_hsnd;
+		readonly List<MidiOutPort> m_rgPortOut = new List<MidiOutPort>();
+		readonly List<MidiInPort> m_rgPortIn = new List<MidiInPort>();
+		readonly List<Route> m_rgRoute = new List<Route>();
+		readonly Queue<int> m_qPlayerPiano = new Queue<int>();
+		int m_iStatus, m_flags, m_iTrackPlayerPiano = -1, m_iSyncMode;
+		List<PlayEv> m_rgPlay;
+		int m_ticksPlayFrom;
+		double m_msecPlayFrom;
+		Thread m_thPlay;
+		volatile bool m_fStopPlay;
+		// metronome
+		MidiOutPort m_portMet;
+		int m_msecMetLatency, m_iMetState = (int)METSTATE_TYPE.STOP;
+		short m_iChanMet = 9, m_volMet = 100, m_cTicksLeadin, m_iNoteLeadin = 37, m_iNoteAccent = 76, m_iNoteBeat = 77;
+
+		internal Midi(HostSound hsnd)
+		{
+			m_hsnd = hsnd;
+		}
+
 		public AsNative.MidiSequence Sequence { get; set; }
-		public void SetFlags(int p0) { throw new NotImplementedException(); }
-		public int SetMetDevice(AsNative.MidiOutPort p0, AsNative.Mix p1, int p2) { throw new NotImplementedException(); }
-		public int SetMetParms(short p0, short p1, short p2, short p3, short p4, short p5) { throw new NotImplementedException(); }
-		public int SetMetState(int p0) { throw new NotImplementedException(); }
-		public int SetMetWave(int p0, int p1) { throw new NotImplementedException(); }
-		public int SetStatus(object p0) { throw new NotImplementedException(); }
-		public void SetSyncMode(short p0) { throw new NotImplementedException(); }
+		public int LedStatus { get; set; }
+		public int MsecSlaveTimeCodeOffset { get; set; }
+		internal bool IsPlaying { get { return m_iStatus >= ST_PLAYING; } }
+
+		// Set: the track whose notes are shown; get: the next queued key (bit 7 down, low 7 bits note), -1 when none
+		public int PlayerPianoStatus
+		{
+			get { lock (m_qPlayerPiano) return m_qPlayerPiano.Count > 0 ? m_qPlayerPiano.Dequeue() : -1; }
+			set { m_iTrackPlayerPiano = value; }
+		}
+
+		/*---- devices ----*/
+		// Out device -1 is the MIDI mapper, 0 the stand-in port; properties as in MIDIOUTCAPS:
+		// 1 manufacturer, 2 product, 3 driver version, 4 technology, 5 voices, 6 notes, 7 channel mask, 8 support
+		public int DevPropOutInt(short p0, short p1, out int p2)
+		{
+			p2 = 0;
+			if (p0 < -1 || p0 >= MidiOutDev.Count)
+				return E_BADDEVICEID;
+			switch (p1)
+			{
+				case 3: p2 = 0x100; break;
+				case 4: p2 = p0 == -1 ? midiDeviceTechnology.kkMidiDevOut_MAPPER : 1 /* MOD_MIDIPORT */; break;
+				case 7: p2 = 0xFFFF; break;
+			}
+			return 0;
+		}
+
+		public int DevPropOutStr(short p0, short p1, out string p2)
+		{
+			p2 = null;
+			if (p0 < -1 || p0 >= MidiOutDev.Count)
+				return E_BADDEVICEID;
+			p2 = p0 == -1 ? "MIDI Mapper" : MidiOutDev.Name;
+			return 0;
+		}
+
+		// In properties as in MIDIINCAPS: 1 manufacturer, 2 product, 3 driver version, 8 support; 10 source of a routing
+		public int DevPropInInt(short p0, short p1, out int p2)
+		{
+			p2 = 0;
+			if (p0 < 0 || p0 >= MidiInDev.Count)
+				return E_BADDEVICEID;
+			if (p1 >= 4 && p1 <= 7)
+				return E_NOTSUPPORTED;
+			if (p1 == 3)
+				p2 = 0x100;
+			else if (p1 == DEVPROP_IsRouteSource)
+				lock (m_rgRoute)
+					p2 = m_rgRoute.Exists(r => r.portIn.DevIdIn == p0) ? 1 : 0;
+			return 0;
+		}
+
+		public int DevPropInStr(short p0, short p1, out string p2)
+		{
+			p2 = null;
+			if (p0 < 0 || p0 >= MidiInDev.Count)
+				return E_BADDEVICEID;
+			p2 = MidiInDev.Name;
+			return 0;
+		}
+
+		void IMidi.DevPropInStr(short p0, int p1, out string p2) { DevPropInStr(p0, (short)p1, out p2); }
+		int IMidi.DevPropOutInt(short p0, int p1, out int p2) { return DevPropOutInt(p0, (short)p1, out p2); }
+		int IMidi.DevPropOutStr(short p0, int p1, out string p2) { return DevPropOutStr(p0, (short)p1, out p2); }
+
+		public AsNative.MidiInPort GetMidiInPort(out int p0)
+		{
+			MidiInPort port = new MidiInPort(this);
+			m_rgPortIn.Add(port);
+			p0 = 0;
+			return port;
+		}
+
+		public AsNative.MidiOutPort GetMidiOutPortForDev(short p0, out int p1)
+		{
+			MidiOutPort port = new MidiOutPort(this, p0);
+			m_rgPortOut.Add(port);
+			p1 = 0;
+			return port;
+		}
+
+		// No ReWire host and no VST instruments here
+		public AsNative.MidiOutPort GetMidiOutPortForRewire(int p0, out int p1) { p1 = E_NOTSUPPORTED; return null; }
+		public AsNative.MidiOutPort GetMidiOutPortForVSTi(AsNative.VstEffect p0, out int p1) { p1 = E_NOTSUPPORTED; return null; }
+
+		public void SetFlags(int p0) { m_flags = p0; }
+		public void SetSyncMode(short p0) { m_iSyncMode = p0; }
+
+		/*---- routing ----*/
+		// p1 mask (1 on, 8 transpose down, 1024 controllers, 2048 notes p2..p3), p5 transpose << 16 | chan to << 8 | chan from (16 any)
+		public int AddRouting(AsNative.MidiInPort p0, int p1, int p2, int p3, AsNative.MidiOutPort p4, int p5)
+		{
+			if (p0 == null)
+				return E_BADDEVICEID;
+			lock (m_rgRoute)
+				m_rgRoute.Add(new Route { portIn = p0, mask = p1, p1 = p2, p2 = p3, portOut = p4, parms = p5 });
+			return 0;
+		}
+
+		public void DeleteAllRouting()
+		{
+			lock (m_rgRoute)
+				m_rgRoute.Clear();
+		}
+
+		// Sends what matches a routing of the port on; returns whether a routing took it
+		bool RouteEvent(MidiInPort portIn, int dw)
+		{
+			int status = dw & 0xFF, p1 = dw >> 8 & 0x7F, p2 = dw >> 16 & 0x7F;
+			if (status < 0x80 || status >= 0xF0)
+				return false;
+			bool fRouted = false;
+			lock (m_rgRoute)
+			{
+				foreach (Route r in m_rgRoute)
+				{
+					if (r.portIn != portIn || (r.mask & 1) == 0)
+						continue;
+					int cmd = status & 0xF0, iChanFrom = r.parms & 0xFF, iChanTo = r.parms >> 8 & 0xFF, iTranspose = r.parms >> 16 & 0xFF;
+					bool fNote = cmd == 0x80 || cmd == 0x90 || cmd == 0xA0;
+					if ((r.mask & 3072) == 2048 && (!fNote || p1 < r.p1 || p1 > r.p2))
+						continue;
+					if ((r.mask & 3072) == 1024 && cmd != 0xB0)
+						continue;
+					if (iChanFrom != 16 && (status & 15) != iChanFrom)
+						continue;
+					int q1 = p1;
+					if (fNote)
+						q1 = Math.Max(0, Math.Min(127, p1 + ((r.mask & 8) != 0 ? -iTranspose : iTranspose)));
+					int statusOut = cmd | (iChanTo != 16 ? iChanTo : status & 15);
+					foreach (MidiOutPort port in r.portOut != null ? new List<MidiOutPort> { r.portOut } : m_rgPortOut)
+						if (port.GetOutStart() != 0)
+							port.Send(port.DevMsec, statusOut, q1, p2);
+					fRouted = true;
+				}
+			}
+			return fRouted;
+		}
+
+		// From a started MIDI in port: msec is Environment.TickCount when it arrived
+		internal void MidiIn(MidiInPort port, int msec, int dw)
+		{
+			if (RouteEvent(port, dw))
+				return;
+			int msecSinceRecStarted = msec - m_hsnd.ClockGetParam(HostSound.WE_CLK_REC_START);
+			int idevIn = port.DevIdIn;
+			m_hsnd.Post(h => h.Handle_MidiEvent(idevIn, msecSinceRecStarted, dw));
+		}
+
+		/*---- status and playback ----*/
+		public int GetStatus() { return m_iStatus; }
+
+		// The low byte is the state: 0 off, 1 stopped, 2 paused, 3 prerolling, 4 prerolled, 5 playing
+		public int SetStatus(int p0)
+		{
+			int iState = p0 & ST_MASK;
+			if (p0 == IMidi.AS_INPUT_INACTIVE)
+				foreach (MidiInPort port in m_rgPortIn)
+					port.SetInStart(0);
+			if (iState < ST_PREROLLING)
+			{
+				StopPlaying(iState < ST_PAUSED);
+				m_iStatus = iState;
+				return 0;
+			}
+			if (m_iStatus >= ST_PLAYING)
+				return 0;
+			if (m_iStatus != ST_PREROLLED || iState == ST_PREROLLING)
+			{
+				int hr = Preroll();
+				if (hr != 0)
+					return hr;
+				m_iStatus = ST_PREROLLED;
+			}
+			if (iState >= ST_PLAYING)
+			{
+				m_fStopPlay = false;
+				m_hsnd.ClockRun(m_msecPlayFrom, true);
+				m_thPlay = new Thread(Play);
+				m_thPlay.IsBackground = true;
+				m_iStatus = iState;
+				m_thPlay.Start();
+			}
+			return 0;
+		}
+
+		// Lists the sequence's channel events from the clock's position on, each with its time and its track's port
+		int Preroll()
+		{
+			if (Sequence == null)
+				return E_FILEFORMAT;
+			m_msecPlayFrom = m_hsnd.ClockGetParam(HostSound.WE_CLK_MSEC);
+			m_ticksPlayFrom = TicksOfMsec(Sequence, m_msecPlayFrom);
+			List<PlayEv> rg = new List<PlayEv>();
+			Dictionary<int, MidiOutPort> dictPort = new Dictionary<int, MidiOutPort>();
+			ISequence seq = (ISequence)Sequence;
+			int ticks = 0, kind = 0, dw = 0;
+			short iTrack = 0;
+			seq.Rewind();
+			while (seq.GetNextEvent1(ref ticks, ref kind, ref dw, ref iTrack) == 0 && kind != 0xFFFF)
+			{
+				int cmd = dw & 0xF0;
+				// Meta events and system exclusive are not sent; before the start only the channel state is (no notes)
+				if (kind >= 0xF000 || cmd < 0x80 || (ticks < m_ticksPlayFrom && (cmd == 0x80 || cmd == 0x90 || cmd == 0xA0)))
+					continue;
+				MidiOutPort port;
+				if (!dictPort.TryGetValue(iTrack, out port))
+					dictPort[iTrack] = port = PortOfTrack(iTrack);
+				if (port == null)
+					continue;
+				rg.Add(new PlayEv { ticks = ticks, iTrack = iTrack, dw = dw, port = port,
+					msec = ticks < m_ticksPlayFrom ? 0 : MsecOfTicks(Sequence, ticks) - m_msecPlayFrom });
+			}
+			if (rg.Count > 0 && !rg.Exists(ev => ev.port.GetOutStart() != 0))
+				return E_PORT_NOT_STARTED;
+			m_rgPlay = rg;
+			return 0;
+		}
+
+		// The program's port for the track, else the first started port
+		MidiOutPort PortOfTrack(int iTrack)
+		{
+			MidiOutPort port = null;
+			if (m_hsnd.Handler is astudio.Core && Sequence == astudio.g.Seq)
+				port = astudio.SynthMgr.GetMidiOutPort(astudio.TrkUtil.TrackPort(iTrack));
+			return port ?? m_rgPortOut.Find(p => p.GetOutStart() != 0);
+		}
+
+		void StopPlaying(bool fStopClock)
+		{
+			Thread th = m_thPlay;
+			if (th != null)
+			{
+				m_fStopPlay = true;
+				if (th != Thread.CurrentThread)
+					th.Join();
+				m_thPlay = null;
+				foreach (MidiOutPort port in m_rgPortOut)
+					if (port.GetOutStart() != 0)
+						port.AllNotesOff(port.DevMsec);
+			}
+			m_hsnd.ClockRun(0, false);
+		}
+
+		// Sends each event at its time; metronome clicks on every beat while it is on; end of song told once
+		void Play()
+		{
+			Stopwatch sw = Stopwatch.StartNew();
+			foreach (MidiOutPort port in m_rgPortOut)
+				port.m_msecPlayBase = port.DevMsec;
+			List<PlayEv> rg = m_rgPlay;
+			int iEv = 0, tpq = Math.Max(Sequence.TimeDivision, 1);
+			int ticksClick = (m_ticksPlayFrom + tpq - 1) / tpq * tpq;
+			bool fDone = false;
+			while (!m_fStopPlay)
+			{
+				bool fClick = m_iMetState != (int)METSTATE_TYPE.STOP && m_iMetState != (int)METSTATE_TYPE.LEADIN
+					&& (iEv >= rg.Count || ticksClick <= rg[iEv].ticks);
+				if (!fClick && iEv >= rg.Count)
+				{
+					if (!fDone)
+						m_hsnd.Post(h => h.Handle_DonePlayingMidi());
+					fDone = true;
+					Thread.Sleep(5);
+					continue;
+				}
+				double msec = fClick ? MsecOfTicks(Sequence, ticksClick) - m_msecPlayFrom : rg[iEv].msec;
+				while (!m_fStopPlay && sw.Elapsed.TotalMilliseconds < msec)
+					Thread.Sleep(1);
+				if (m_fStopPlay)
+					break;
+				if (fClick)
+				{
+					Click(ticksClick % (4 * tpq) == 0 ? m_iNoteAccent : m_iNoteBeat, msec);
+					ticksClick += tpq;
+					continue;
+				}
+				PlayEv ev = rg[iEv++];
+				ev.port.Send(ev.port.m_msecPlayBase + (long)Math.Round(ev.msec), ev.dw & 0xFF, ev.dw >> 8 & 0x7F, ev.dw >> 16 & 0x7F);
+				int cmd = ev.dw & 0xF0;
+				if ((m_flags & 4) != 0 && ev.iTrack == m_iTrackPlayerPiano && (cmd == 0x80 || cmd == 0x90))
+				{
+					lock (m_qPlayerPiano)
+						m_qPlayerPiano.Enqueue((ev.dw >> 8 & 0x7F) | (cmd == 0x90 && (ev.dw >> 16 & 0x7F) != 0 ? 128 : 0));
+					m_hsnd.Post(h => h.Handle_PlayerPianoEvent());
+				}
+			}
+		}
+
+		/*---- metronome ----*/
+		// A click on the metronome's port (a short note), told to the handler
+		void Click(int iNote, double msec)
+		{
+			MidiOutPort port = m_portMet;
+			if (port != null && port.GetOutStart() != 0)
+			{
+				long msecDev = port.m_msecPlayBase + (long)Math.Round(msec);
+				port.Send(msecDev, 0x90 | m_iChanMet, iNote, m_volMet);
+				port.Send(msecDev, 0x80 | m_iChanMet, iNote, 0);
+			}
+			m_hsnd.Post(h => h.Handle_MetronomeClick());
+		}
+
+		// p0 null: clicks are audio (mixed by p1), so only the handler hears them; p2 latency in msec
+		public int SetMetDevice(AsNative.MidiOutPort p0, AsNative.Mix p1, int p2)
+		{
+			m_portMet = p0;
+			m_msecMetLatency = p2;
+			return 0;
+		}
+
+		public int SetMetParms(short p0, short p1, short p2, short p3, short p4, short p5)
+		{
+			m_iChanMet = p0;
+			m_volMet = p1;
+			m_cTicksLeadin = p2;
+			m_iNoteLeadin = p3;
+			m_iNoteAccent = p4;
+			m_iNoteBeat = p5;
+			return 0;
+		}
+
+		// Lead-in clicks one beat apart at the tempo of the position, before playing starts
+		public int SetMetState(int p0)
+		{
+			m_iMetState = p0;
+			if (p0 == (int)METSTATE_TYPE.LEADIN && Sequence != null)
+			{
+				int tempo = 500000, ticksTempo = 0, cClicks = m_cTicksLeadin + 1;
+				Sequence.FindTempoAt(m_hsnd.ClockGetParam(HostSound.WE_CLK_TICKS), ref tempo, ref ticksTempo);
+				if (m_portMet != null)
+					m_portMet.m_msecPlayBase = m_portMet.DevMsec;
+				Thread th = new Thread(() =>
+				{
+					Stopwatch sw = Stopwatch.StartNew();
+					for (int i = 0; i < cClicks && m_iMetState == (int)METSTATE_TYPE.LEADIN; i++)
+					{
+						double msec = i * tempo / 1000.0;
+						while (sw.Elapsed.TotalMilliseconds < msec)
+							Thread.Sleep(1);
+						Click(m_iNoteLeadin, msec);
+					}
+				});
+				th.IsBackground = true;
+				th.Start();
+			}
+			return 0;
+		}
+
+		// Audio clicks are mixed by the program (SetMetDevice's mix); nothing to keep here
+		public int SetMetWave(int p0, int p1) { return 0; }
+
+		/*---- time ----*/
+		internal static double MsecOfTicks(MidiSequence seq, int ticks)
+		{
+			double msec;
+			int ticksLeft = 0;
+			if (seq.MillisecsOfTicks1(ticks, ref ticksLeft, out msec) != 0)
+				return 0;
+			if (ticksLeft > 0)
+			{
+				int tempo = 500000, ticksTempo = 0;
+				seq.FindTempoAt(ticks, ref tempo, ref ticksTempo);
+				msec += (double)tempo * ticksLeft / (Math.Max(seq.TimeDivision, 1) * 1000.0);
+			}
+			return msec;
+		}
+
+		internal static int TicksOfMsec(MidiSequence seq, double msec)
+		{
+			int ticks = 0, ticksLeft = 0;
+			if (msec <= 0 || seq.TicksOfMillisecs((int)msec, ref ticksLeft, out ticks) != 0)
+				return 0;
+			return ticks + ticksLeft;
+		}
 	}
 }

@@ -7,25 +7,141 @@ using IAddins;
 
 namespace AsNative
 {
-	public class MidiOutPort
+	// A MIDI output port: a device (SetDevIdOut), a VSTi or a ReWire device; only the device kind has hardware here.
+	public class MidiOutPort : AsNative.IMidiOutPort
 	{
+		readonly Midi m_midi;
+		int m_idevOut = -1;
+		MidiOutDev m_dev;
+		short m_volL = -1, m_volR = -1;
+		byte[] m_rgbSysex = new byte[0];
+		int m_cbSysex;
+		bool m_fSysexStarted;
+		internal long m_msecPlayBase;	// device msec when the song started playing
+
+		internal MidiOutPort(Midi midi, int idevOut)
+		{
+			m_midi = midi;
+			m_idevOut = idevOut;
+		}
+
 		public int EliminateFeedback { get; set; }
 		public int Flags { get; set; }
-		public int GetDevIdOut() { throw new NotImplementedException(); }
-		public int GetOutStart() { throw new NotImplementedException(); }
-		public AsNative.PatchLib GetPatchlibUtil(string p0, int p1, object p2) { throw new NotImplementedException(); }
-		public int GetPropInt(int p0) { throw new NotImplementedException(); }
-		public int GetSysexOutStart() { throw new NotImplementedException(); }
-		public int GetVolumeOut(out short p0, out short p1) { throw new NotImplementedException(); }
-		public void OutEvent(short p0, int p1, int p2) { throw new NotImplementedException(); }
-		public int OutEventLater(int p0, short p1, short p2, short p3) { throw new NotImplementedException(); }
-		public void SetDevIdOut(short p0) { throw new NotImplementedException(); }
-		public int SetOutStart(sbyte p0) { throw new NotImplementedException(); }
-		public int SetSysexOutStart(sbyte p0) { throw new NotImplementedException(); }
-		public int SetVolumeOut(short p0, short p1) { throw new NotImplementedException(); }
-		public void SysexOutByte(short p0) { throw new NotImplementedException(); }
-		public void SysexOutInit() { throw new NotImplementedException(); }
-		public void SysexOutPut() { throw new NotImplementedException(); }
-		public void SysexOutWait() { throw new NotImplementedException(); }
+		public int GetDevIdOut() { return m_idevOut; }
+		public int GetOutStart() { return m_dev != null ? 1 : 0; }
+		// No SoundFont card here, so no SoundFont patch library
+		public AsNative.PatchLib GetPatchlibUtil(string p0, int p1, object p2) { return null; }
+
+		public int GetPropInt(int p0)
+		{
+			int iVal;
+			m_midi.DevPropOutInt((short)m_idevOut, (short)p0, out iVal);
+			return iVal;
+		}
+
+		public int GetSysexOutStart() { return m_fSysexStarted ? 1 : 0; }
+
+		public int GetVolumeOut(out short p0, out short p1)
+		{
+			p0 = m_volL;
+			p1 = m_volR;
+			return m_volL < 0 ? Midi.E_NOTSUPPORTED : 0;
+		}
+
+		// A short message now: p0 status, p1 and p2 data bytes
+		public void OutEvent(short p0, int p1, int p2)
+		{
+			if (m_dev != null)
+				Send(m_dev.Msec, p0, p1, p2);
+		}
+
+		// A short message p0 msec from now; status -1 only keeps the port busy for that time
+		public int OutEventLater(int p0, short p1, short p2, short p3)
+		{
+			if (m_dev == null)
+				return Midi.E_PORT_NOT_STARTED;
+			if (p1 != -1)
+				Send(m_dev.Msec + Math.Max(p0, 0), p1, p2, p3);
+			return 0;
+		}
+
+		internal void Send(long msec, int status, int p1, int p2)
+		{
+			int cb = status >= 0xF0 ? 1 : ((status & 0xF0) == 0xC0 || (status & 0xF0) == 0xD0) ? 2 : 3;
+			if (m_dev != null)
+				m_dev.Send(msec, new byte[] { (byte)status, (byte)p1, (byte)p2 }, cb);
+		}
+
+		internal long DevMsec { get { return m_dev != null ? m_dev.Msec : 0; } }
+
+		public void SetDevIdOut(short p0)
+		{
+			bool fStarted = m_dev != null;
+			SetOutStart(0);
+			m_idevOut = p0;
+			if (fStarted)
+				SetOutStart(1);
+		}
+		void IMidiOutPort.SetDevIdOut(int p0) { SetDevIdOut((short)p0); }
+
+		// Opens (1) or closes (0) the device; closing sends all notes off first
+		public int SetOutStart(sbyte p0)
+		{
+			if (p0 != 0)
+			{
+				if (m_dev == null)
+				{
+					if (m_idevOut < 0 || m_idevOut >= MidiOutDev.Count)
+						return Midi.E_BADDEVICEID;
+					m_dev = new MidiOutDev();
+				}
+			}
+			else if (m_dev != null)
+			{
+				AllNotesOff(m_dev.Msec);
+				m_dev = null;
+			}
+			return 0;
+		}
+
+		internal void AllNotesOff(long msec)
+		{
+			for (int iChan = 0; iChan < 16; iChan++)
+			{
+				Send(msec, 0xB0 | iChan, 64, 0);
+				Send(msec, 0xB0 | iChan, 123, 0);
+			}
+		}
+
+		public int SetSysexOutStart(sbyte p0)
+		{
+			m_fSysexStarted = p0 != 0;
+			return m_dev == null && m_fSysexStarted ? Midi.E_PORT_NOT_STARTED : 0;
+		}
+
+		public int SetVolumeOut(short p0, short p1)
+		{
+			m_volL = p0;
+			m_volR = p1;
+			return 0;
+		}
+
+		public void SysexOutByte(short p0)
+		{
+			if (m_cbSysex == m_rgbSysex.Length)
+				Array.Resize(ref m_rgbSysex, m_cbSysex + 64);
+			m_rgbSysex[m_cbSysex++] = (byte)p0;
+		}
+
+		public void SysexOutInit() { m_cbSysex = 0; }
+
+		public void SysexOutPut()
+		{
+			if (m_dev != null && m_cbSysex > 0)
+				m_dev.Send(m_dev.Msec, m_rgbSysex, m_cbSysex);
+			m_cbSysex = 0;
+		}
+
+		public void SysexOutWait() { }
 	}
 }

@@ -9,6 +9,9 @@ namespace AsNative
 {
 	public static class SynthNative
 	{
-		public static dynamic midiStatus { get; set; }
+		public static class midiStatus
+		{
+			public const astudio.midiStatus None = 0;
+		}
 	}
 }

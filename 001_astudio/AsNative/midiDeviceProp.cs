@@ -7,17 +7,18 @@ using IAddins;
 
 namespace AsNative
 {
+	// Device properties: 0 name, then as in MIDIOUTCAPS (1 manufacturer .. 8 support), 9 type and 10 subtype
 	public enum midiDeviceProp
 	{
 		MDP_NAME = 0,
-		dwOptions = 1,
-		kiDevOut_NAME = 2,
-		kiDevOut_SUBTYPE = 3,
+		kiDevOut_NAME = 0,
 		kiDevOut_TECHNOLOGY = 4,
-		kiDevOut_TYPE = 5,
-		midiAudioChannelMask = 6,
-		midiAudioPolyphony = 7,
-		midiAudioVoices = 8,
-		midiAudioVolumeSupport = 9,
+		midiAudioVoices = 5,
+		midiAudioPolyphony = 6,
+		midiAudioChannelMask = 7,
+		midiAudioVolumeSupport = 8,
+		dwOptions = 8,
+		kiDevOut_TYPE = 9,
+		kiDevOut_SUBTYPE = 10,
 	}
 }

@@ -9,6 +9,7 @@ namespace AsNative
 {
 	public enum midiDeviceType
 	{
-		kkMidiDevOut_WAVE = 0,
+		kkMidiDevOut_MIDI = 0,
+		kkMidiDevOut_WAVE = 1,
 	}
 }
