@@ -62,7 +62,7 @@ namespace AsNative
 			}
 		}
 
-		public void SetEventHandler(astudio.Core p0)
+		public void SetEventHandler(AsNative.IAsNativeEventHandler p0)
 		{
 			m_handler = p0;
 			if (m_timer != null)

@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using AsNative;
+using Xunit;
+
+// The engine (HostSound, Midi) playing a song to the MIDI out stand-in and recording from the MIDI in stand-in.
+// The stand-ins read MIDIOUT_LOG / MIDIIN_FILE from the environment, so the tests run one at a time.
+[Collection("AsNativeEngine")]
+public class AsNativeEngineTests : IAsNativeEventHandler, IDisposable
+{
+	readonly string m_dir = Path.Combine(Path.GetTempPath(), "asnative" + Guid.NewGuid().ToString("N"));
+	readonly ManualResetEvent m_evDone = new ManualResetEvent(false);
+	readonly List<int[]> m_rgIn = new List<int[]>();
+
+	public AsNativeEngineTests() { Directory.CreateDirectory(m_dir); }
+	public void Dispose() { Directory.Delete(m_dir, true); }
+
+	// Two tracks at 500 ticks per quarter and the default 120 bpm, so a tick is a millisecond
+	string WriteSong()
+	{
+		var rgb = new List<byte> { 0x4D, 0x54, 0x68, 0x64, 0, 0, 0, 6, 0, 1, 0, 2, 0x01, 0xF4 };
+		Action<byte[]> track = rgbTrk =>
+		{
+			rgb.AddRange(new byte[] { 0x4D, 0x54, 0x72, 0x6B, 0, 0, 0, (byte)(rgbTrk.Length + 4) });
+			rgb.AddRange(rgbTrk);
+			rgb.AddRange(new byte[] { 0, 0xFF, 0x2F, 0 });
+		};
+		// note 60 at 0 for 500 ticks, note 64 at 500 for 250
+		track(new byte[] { 0, 0x90, 60, 100, 0x83, 0x74, 0x80, 60, 0, 0, 0x90, 64, 90, 0x81, 0x7A, 0x80, 64, 0 });
+		// channel 2: program 5 at 0, note 67 at 250 for 500
+		track(new byte[] { 0, 0xC1, 5, 0x81, 0x7A, 0x91, 67, 80, 0x83, 0x74, 0x81, 67, 0 });
+		string strPath = Path.Combine(m_dir, "song.mid");
+		File.WriteAllBytes(strPath, rgb.ToArray());
+		return strPath;
+	}
+
+	// Plays the song from the clock's position; returns the logged lines as (msec, hex)
+	List<Tuple<long, string>> Play(int msecFrom)
+	{
+		string strLog = Path.Combine(m_dir, "out.log");
+		Environment.SetEnvironmentVariable("MIDIOUT_LOG", strLog);
+		HostSound hsnd = new HostSoundClass();
+		Midi midi;
+		MidiSequence seq;
+		int hr;
+		hsnd.CreateMidi(out midi);
+		hsnd.CreateSequence(out seq);
+		seq.Path = WriteSong();
+		Assert.Equal(0, seq.Load());
+		midi.Sequence = seq;
+		hsnd.SetEventHandler(this);
+		MidiOutPort port = midi.GetMidiOutPortForDev(0, out hr);
+		Assert.Equal(0, port.SetOutStart(1));
+		hsnd.ClockSetParam(HostSound.WE_CLK_SET_SAMPLE, msecFrom * 441 / 10);
+		Assert.Equal(0, midi.SetStatus(3));
+		Assert.Equal(0, midi.SetStatus(5));
+		Assert.True(m_evDone.WaitOne(20000));
+		Assert.True(hsnd.ClockGetParam(HostSound.WE_CLK_TICKS) >= 750);
+		midi.SetStatus(1);
+		hsnd.SetEventHandler(null);
+		Environment.SetEnvironmentVariable("MIDIOUT_LOG", null);
+		return File.ReadAllLines(strLog).Select(s => s.Split(' ')).Select(rg => Tuple.Create(long.Parse(rg[0]), rg[2])).ToList();
+	}
+
+	[Fact]
+	public void PlaySendsEventsAtTheirTicksThenNotesOff()
+	{
+		var rg = Play(0);
+		var rgNotes = rg.Take(7).ToList();
+		Assert.Equal(new[] { "903C64", "C105", "914350", "803C00", "90405A", "804000", "814300" }, rgNotes.Select(t => t.Item2));
+		long msec0 = rgNotes[0].Item1;
+		Assert.Equal(new long[] { 0, 0, 250, 500, 500, 750, 750 }, rgNotes.Select(t => t.Item1 - msec0));
+		Assert.Contains("B07B00", rg.Skip(7).Select(t => t.Item2));
+		Assert.Contains("B17B00", rg.Skip(7).Select(t => t.Item2));
+	}
+
+	[Fact]
+	public void PlayFromPositionSkipsEarlierNotesButKeepsTheProgram()
+	{
+		var rg = Play(400);
+		Assert.Equal(new[] { "C105", "803C00", "90405A", "804000", "814300" }, rg.Take(5).Select(t => t.Item2));
+		long msec0 = rg[0].Item1;
+		Assert.Equal(new long[] { 0, 100, 100, 350, 350 }, rg.Take(5).Select(t => t.Item1 - msec0));
+	}
+
+	[Fact]
+	public void RecordHandsMidiInToTheHandlerStampedSinceRecordingStarted()
+	{
+		string strIn = Path.Combine(m_dir, "in.txt");
+		File.WriteAllLines(strIn, new[] { "100 90 3C 64", "350 803C00" });
+		Environment.SetEnvironmentVariable("MIDIIN_FILE", strIn);
+		HostSound hsnd = new HostSoundClass();
+		Midi midi;
+		int hr;
+		hsnd.CreateMidi(out midi);
+		hsnd.SetEventHandler(this);
+		MidiInPort port = midi.GetMidiInPort(out hr);
+		Assert.Equal(0, port.SetDevIdIn(0));
+		hsnd.ClockSetParam(HostSound.WE_CLK_REC_START, Environment.TickCount);
+		Assert.Equal(0, port.SetInStart(1));
+		Assert.True(m_evDone.WaitOne(20000));
+		port.SetInStart(0);
+		hsnd.SetEventHandler(null);
+		Environment.SetEnvironmentVariable("MIDIIN_FILE", null);
+		Assert.Equal(0x643C90, m_rgIn[0][2]);
+		Assert.Equal(0x003C80, m_rgIn[1][2]);
+		Assert.True(m_rgIn[0][1] >= 100);
+		Assert.Equal(250, m_rgIn[1][1] - m_rgIn[0][1]);
+	}
+
+	void IAsNativeEventHandler.Handle_MidiEvent(int idevidIn, int msecSinceRecStarted, int dwEvent)
+	{
+		m_rgIn.Add(new[] { idevidIn, msecSinceRecStarted, dwEvent });
+		if (m_rgIn.Count == 2)
+			m_evDone.Set();
+	}
+	void IAsNativeEventHandler.Handle_DonePlayingMidi() { m_evDone.Set(); }
+	void IAsNativeEventHandler.Handle_MetronomeClick() { }
+	void IAsNativeEventHandler.Handle_Timer() { }
+	void IAsNativeEventHandler.Handle_DonePlayingWave() { }
+	void IAsNativeEventHandler.Handle_MidiLongEvent() { }
+	void IAsNativeEventHandler.Handle_Progress(short percent) { }
+	void IAsNativeEventHandler.Handle_MidiSlaveSmptePos(int msecPos) { }
+	void IAsNativeEventHandler.Handle_PlayerPianoEvent() { }
+	void IAsNativeEventHandler.Handle_EventFlags() { }
+	void IAsNativeEventHandler.Handle_EffectAutomation(int tagEffect, int index, float value) { }
+}
