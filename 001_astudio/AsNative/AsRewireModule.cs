@@ -9,6 +9,6 @@ namespace AsNative
 {
 	public static class AsRewireModule
 	{
-		public static AsNative.IAsRewire NewAsRewire() { throw new NotImplementedException(); }
+		public static AsNative.IAsRewire NewAsRewire() { return new RewireHostNone(); }
 	}
 }

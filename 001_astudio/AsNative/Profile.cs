@@ -9,6 +9,7 @@ namespace AsNative
 {
 	public static class Profile
 	{
-		public static bool IsLoggingActive() { throw new NotImplementedException(); }
+		// The engine logs when the program does
+		public static bool IsLoggingActive() { return astudio.Profile.IsLoggingActive(); }
 	}
 }
