@@ -257,10 +257,17 @@ namespace AsNative
 
 		/*---- audio players ----*/
 		public void CreateMix(out AsNative.Mix p0) { throw new NotImplementedException(); }
-		// No ASIO driver, no DirectShow and no Core Audio here
+		// No ASIO driver and no DirectShow here
 		public int CreatePlayAsio(out AsNative.PlayAsio p0) { p0 = null; return Midi.E_NOTSUPPORTED; }
-		public int CreatePlayCoreAudio(out AsNative.IPlayWave p0) { p0 = null; return Midi.E_NOTSUPPORTED; }
+
 		public int CreatePlayDirShow(out AsNative.IPlayDirShow p0) { p0 = null; return Midi.E_NOTSUPPORTED; }
-		public int CreatePlayWaveOut(out AsNative.IPlayWave p0) { throw new NotImplementedException(); }
+		// Both open the one audio output
+		public int CreatePlayWaveOut(out AsNative.IPlayWave p0)
+		{
+			p0 = new PlayWave(this);
+			return 0;
+		}
+
+		public int CreatePlayCoreAudio(out AsNative.IPlayWave p0) { return CreatePlayWaveOut(out p0); }
 	}
 }
