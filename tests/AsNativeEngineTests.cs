@@ -14,6 +14,7 @@ public class AsNativeEngineTests : IAsNativeEventHandler, IDisposable
 	readonly string m_dir = Path.Combine(Path.GetTempPath(), "asnative" + Guid.NewGuid().ToString("N"));
 	readonly ManualResetEvent m_evDone = new ManualResetEvent(false);
 	readonly List<int[]> m_rgIn = new List<int[]>();
+	int m_cClicks;
 
 	public AsNativeEngineTests() { Directory.CreateDirectory(m_dir); }
 	public void Dispose() { Directory.Delete(m_dir, true); }
@@ -38,7 +39,7 @@ public class AsNativeEngineTests : IAsNativeEventHandler, IDisposable
 	}
 
 	// Plays the song from the clock's position; returns the logged lines as (msec, hex)
-	List<Tuple<long, string>> Play(int msecFrom)
+	List<Tuple<long, string>> Play(int msecFrom, bool fMetronome = false)
 	{
 		string strLog = Path.Combine(m_dir, "out.log");
 		Environment.SetEnvironmentVariable("MIDIOUT_LOG", strLog);
@@ -55,6 +56,12 @@ public class AsNativeEngineTests : IAsNativeEventHandler, IDisposable
 		MidiOutPort port = midi.GetMidiOutPortForDev(0, out hr);
 		Assert.Equal(0, port.SetOutStart(1));
 		hsnd.ClockSetParam(HostSound.WE_CLK_SET_SAMPLE, msecFrom * 441 / 10);
+		if (fMetronome)
+		{
+			midi.SetMetDevice(port, null, 0);
+			midi.SetMetParms(9, 100, 0, 37, 76, 77);
+			midi.SetMetState((int)AsBase.METSTATE_TYPE.WAVE);
+		}
 		Assert.Equal(0, midi.SetStatus(3));
 		Assert.Equal(0, midi.SetStatus(5));
 		Assert.True(m_evDone.WaitOne(20000));
@@ -84,6 +91,44 @@ public class AsNativeEngineTests : IAsNativeEventHandler, IDisposable
 		Assert.Equal(new[] { "C105", "803C00", "90405A", "804000", "814300" }, rg.Take(5).Select(t => t.Item2));
 		long msec0 = rg[0].Item1;
 		Assert.Equal(new long[] { 0, 100, 100, 350, 350 }, rg.Take(5).Select(t => t.Item1 - msec0));
+	}
+
+	[Fact]
+	public void MetronomeClicksOnEveryBeatAccentingTheMeasure()
+	{
+		var rg = Play(0, true).Where(t => t.Item2.StartsWith("99") || t.Item2.StartsWith("89")).Take(3).ToList();
+		Assert.Equal(new[] { "994C64", "894C00", "994D64" }, rg.Select(t => t.Item2));
+		Assert.Equal(500, rg[2].Item1 - rg[0].Item1);
+		Assert.True(m_cClicks >= 2);
+	}
+
+	[Fact]
+	public void RoutingSendsMidiInTransposedToTheOutPortInsteadOfTheHandler()
+	{
+		string strIn = Path.Combine(m_dir, "in.txt"), strLog = Path.Combine(m_dir, "out.log");
+		File.WriteAllLines(strIn, new[] { "0 903C64", "0 B00740", "10 913C64" });
+		Environment.SetEnvironmentVariable("MIDIIN_FILE", strIn);
+		Environment.SetEnvironmentVariable("MIDIOUT_LOG", strLog);
+		HostSound hsnd = new HostSoundClass();
+		Midi midi;
+		int hr;
+		hsnd.CreateMidi(out midi);
+		hsnd.SetEventHandler(this);
+		MidiOutPort portOut = midi.GetMidiOutPortForDev(0, out hr);
+		portOut.SetOutStart(1);
+		MidiInPort port = midi.GetMidiInPort(out hr);
+		port.SetDevIdIn(0);
+		// notes 0..127 of channel 1 to channel 3, two up
+		Assert.Equal(0, midi.AddRouting(port, 1 | 2048, 0, 127, portOut, (2 << 16) | (2 << 8) | 0));
+		port.SetInStart(1);
+		for (int i = 0; i < 2000 && m_rgIn.Count < 2; i++)
+			Thread.Sleep(10);
+		port.SetInStart(0);
+		portOut.SetOutStart(0);
+		Environment.SetEnvironmentVariable("MIDIIN_FILE", null);
+		Environment.SetEnvironmentVariable("MIDIOUT_LOG", null);
+		Assert.Equal("923E64", File.ReadAllLines(strLog)[0].Split(' ')[2]);
+		Assert.Equal(new[] { 0x4007B0, 0x643C91 }, m_rgIn.Select(rgi => rgi[2]));
 	}
 
 	[Fact]
@@ -118,7 +163,7 @@ public class AsNativeEngineTests : IAsNativeEventHandler, IDisposable
 			m_evDone.Set();
 	}
 	void IAsNativeEventHandler.Handle_DonePlayingMidi() { m_evDone.Set(); }
-	void IAsNativeEventHandler.Handle_MetronomeClick() { }
+	void IAsNativeEventHandler.Handle_MetronomeClick() { m_cClicks++; }
 	void IAsNativeEventHandler.Handle_Timer() { }
 	void IAsNativeEventHandler.Handle_DonePlayingWave() { }
 	void IAsNativeEventHandler.Handle_MidiLongEvent() { }

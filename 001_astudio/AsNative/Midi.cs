@@ -312,13 +312,15 @@ namespace AsNative
 			bool fDone = false;
 			while (!m_fStopPlay)
 			{
+				if (iEv >= rg.Count && !fDone)
+				{
+					m_hsnd.Post(h => h.Handle_DonePlayingMidi());
+					fDone = true;
+				}
 				bool fClick = m_iMetState != (int)METSTATE_TYPE.STOP && m_iMetState != (int)METSTATE_TYPE.LEADIN
 					&& (iEv >= rg.Count || ticksClick <= rg[iEv].ticks);
 				if (!fClick && iEv >= rg.Count)
 				{
-					if (!fDone)
-						m_hsnd.Post(h => h.Handle_DonePlayingMidi());
-					fDone = true;
 					Thread.Sleep(5);
 					continue;
 				}
