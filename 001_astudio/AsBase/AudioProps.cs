@@ -9,6 +9,6 @@ namespace AsBase
 {
 	public static class AudioProps
 	{
-		public static byte Stereo { get; set; }
+		public const byte Stereo = 2;	// channels in a WAVEFORMATEX
 	}
 }

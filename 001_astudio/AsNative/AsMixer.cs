@@ -9,6 +9,6 @@ namespace AsNative
 {
 	public static class AsMixer
 	{
-		public static int INVAL_DEVICE_ID { get; set; }
+		public const int INVAL_DEVICE_ID = -1;
 	}
 }

@@ -7,13 +7,14 @@ using IAddins;
 
 namespace AsNative
 {
+	// Profile debug flag bits (Profile.TestFlag)
 	public static class DebugFlags
 	{
-		public static int kfFEnableMapperWithSynthAndRewire { get; set; }
-		public static int kfFEnableMidiInWithSynthAndRewire { get; set; }
-		public static int kfFEnableWaveInWithSynthAndRewire { get; set; }
-		public static int kfFEnableWaveOutWithSynthAndRewire { get; set; }
-		public static int kfFNoMidiIn { get; set; }
-		public static int kfFNoMidiOut { get; set; }
+		public const int kfFEnableMapperWithSynthAndRewire = 0x200000;
+		public const int kfFEnableMidiInWithSynthAndRewire = 0x40000;
+		public const int kfFEnableWaveInWithSynthAndRewire = 0x100000;
+		public const int kfFEnableWaveOutWithSynthAndRewire = 0x80000;
+		public const int kfFNoMidiIn = 0x10000;
+		public const int kfFNoMidiOut = 0x20000;
 	}
 }

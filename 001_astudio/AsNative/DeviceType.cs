@@ -7,8 +7,9 @@ using IAddins;
 
 namespace AsNative
 {
+	// Device kinds of ReportDeviceInUse: 0 audio in, 1 audio out, 2 MIDI in, 3 MIDI out
 	public static class DeviceType
 	{
-		public static int kDtMidiOutDevice { get; set; }
+		public const int kDtMidiOutDevice = 3;
 	}
 }

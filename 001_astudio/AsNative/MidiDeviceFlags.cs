@@ -7,15 +7,16 @@ using IAddins;
 
 namespace AsNative
 {
+	// Port flag bits the program keeps per MIDI out port (above the low bits it uses by number)
 	public static class MidiDeviceFlags
 	{
-		public static int kfPortFBypassPlayback { get; set; }
-		public static int kfPortFDisableSeqPlayback { get; set; }
-		public static int kfPortIsMicrosoftSynth { get; set; }
-		public static int kfPortIsSfontDev { get; set; }
-		public static int kfPortIsWaveMapper { get; set; }
-		public static int kfPortJustBumped { get; set; }
-		public static int kfPortJustSynced { get; set; }
-		public static int kfPortSynced { get; set; }
+		public const int kfPortFBypassPlayback = 0x8000;
+		public const int kfPortFDisableSeqPlayback = 0x10000;
+		public const int kfPortIsMicrosoftSynth = 0x80000;
+		public const int kfPortIsSfontDev = 0x40000;
+		public const int kfPortIsWaveMapper = 0x20000;
+		public const int kfPortJustBumped = 0x4000;
+		public const int kfPortJustSynced = 0x2000;
+		public const int kfPortSynced = 0x1000;
 	}
 }

@@ -9,7 +9,7 @@ namespace AsNative
 {
 	public enum MidiInFlags
 	{
-		kfInDevIn = 0,
-		kfInDevRestartMaster = 1,
+		kfInDevIn = 16,
+		kfInDevRestartMaster = 32,
 	}
 }

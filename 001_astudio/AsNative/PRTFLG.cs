@@ -9,9 +9,9 @@ namespace AsNative
 {
 	public enum PRTFLG
 	{
-		PRTFLG_PortMute = 0,
-		PRTFLG_PortPlaybackDisable = 1,
-		PRTFLG_PortPreferNotOpen = 2,
-		PRTFLG_PortRecordingDisable = 3,
+		PRTFLG_PortMute = 1,
+		PRTFLG_PortPlaybackDisable = 2,
+		PRTFLG_PortPreferNotOpen = 4,
+		PRTFLG_PortRecordingDisable = 8,
 	}
 }

@@ -9,8 +9,8 @@ namespace AsNative
 {
 	public enum SetMidiHandlerFlags
 	{
-		CheckMidiInState = 0,
-		InitChanCountsAndPortInList = 1,
-		RecomputeMidiInState = 2,
+		CheckMidiInState = 1,
+		InitChanCountsAndPortInList = 2,
+		RecomputeMidiInState = 4,
 	}
 }

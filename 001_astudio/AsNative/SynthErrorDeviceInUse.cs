@@ -9,6 +9,6 @@ namespace AsNative
 {
 	public enum SynthErrorDeviceInUse
 	{
-		InDev = 0,
+		InDev = 2,
 	}
 }
