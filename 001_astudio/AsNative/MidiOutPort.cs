@@ -91,7 +91,8 @@ namespace AsNative
 			{
 				if (m_dev == null)
 				{
-					if (m_idevOut < 0 || m_idevOut >= MidiOutDev.Count)
+					// the MIDI mapper (-1) passes everything to the one device
+					if (m_idevOut < -1 || m_idevOut >= MidiOutDev.Count)
 						return Midi.E_BADDEVICEID;
 					m_dev = new MidiOutDev();
 				}
