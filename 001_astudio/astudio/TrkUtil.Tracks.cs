@@ -860,5 +860,32 @@ namespace astudio
 						cb.SelectedIndex = cb.Items.Count - 1;
 				}
 		}
+
+		/*---- per song ----*/
+
+		// the track properties live in their events, so there is nothing to load or reset
+		public static void Init() { }
+		public static void NewSong() { }
+		public static void SaveTrackProps() { }
+
+		const int SEQSPEC_SongFlags = 2;
+		public static void SaveVersion(int flagsSong) { Save1stTrackSeqSpecificEvent(SEQSPEC_SongFlags, flagsSong.ToString()); }
+
+		// every track ends with an end-of-track event at its last event for writing the file
+		public static void SetEndOfTracks(MidiSequence seq)
+		{
+			for (int i = 1; i <= seq.Tracks.Count(); i++)
+				SetTrackBytes(seq.Tracks[i], RgbOfRawEvents(RawEvents(seq.Tracks[i])));
+		}
+
+		public static void StripEndOfTracks()
+		{
+			for (int i = 1; i <= g.Tracks.Count(); i++)
+			{
+				byte[] rgb = RgbOfRawEvents(RawEvents(g.Tracks[i]));
+				Array.Resize(ref rgb, rgb.Length - 4);
+				SetTrackBytes(g.Tracks[i], rgb);
+			}
+		}
 	}
 }

@@ -25,7 +25,6 @@ namespace astudio
 		public static int GetNoteFlagsAndLyricEv(int p0, AsNative.MidiEvent p1, ref string p2, ref string p3) { throw new NotImplementedException(); }
 		public static bool GetStaccato(AsNative.ITrack p0, int p1) { throw new NotImplementedException(); }
 		public static bool GetStaccatoEv(AsNative.MidiEvent p0) { throw new NotImplementedException(); }
-		public static void Init() { throw new NotImplementedException(); }
 		public static void InsertChordLabel(AsNative.ITrack p0, int p1, string p2) { throw new NotImplementedException(); }
 		public static void InsertDecoration1(AsNative.ITrack p0, int p1, int p2, int p3, int p4, int p5, int p6) { throw new NotImplementedException(); }
 		public static void InsertEndOfRest(int p0, int p1, bool p2) { throw new NotImplementedException(); }
@@ -45,23 +44,18 @@ namespace astudio
 		public static void MidiEditPaste(int p0, astudio.Core p1, int p2, int p3, int p4) { throw new NotImplementedException(); }
 		public static void MidiEditPaste1(AsNative.ITrack p0, object p1, int p2, int p3, int p4) { throw new NotImplementedException(); }
 		public static void MoveTrackUpInList(int p0) { throw new NotImplementedException(); }
-		public static void NewSong() { throw new NotImplementedException(); }
 		public static void NotifyTrackIndexChange(int p0, int p1, int p2) { throw new NotImplementedException(); }
 		public static int OTrkNonStartOfTrackEvent(AsNative.ITrack p0) { throw new NotImplementedException(); }
 		public static void PasteAllTracks1(object p0, int p1, int p2, int p3) { throw new NotImplementedException(); }
 		public static void RealtimeMidiPanVolFlush() { throw new NotImplementedException(); }
 		public static bool ReplaceNotes(object p0, int p1, int p2, int p3, int p4, int p5) { throw new NotImplementedException(); }
-		public static void SaveTrackProps() { throw new NotImplementedException(); }
 		public static void SaveVerseToTrack(AsNative.ITrack p0, int p1, char p2, string p3, ref bool p4) { throw new NotImplementedException(); }
-		public static void SaveVersion(int p0) { throw new NotImplementedException(); }
 		public static void SetEndOfRest1(AsNative.ITrack p0, int p1, bool p2) { throw new NotImplementedException(); }
-		public static void SetEndOfTracks(AsNative.MidiSequence p0) { throw new NotImplementedException(); }
 		public static void SetSynthBankProg(int p0, int p1, int p2) { throw new NotImplementedException(); }
 		public static void SetTieBreakEventsChan(ref AsNative.MidiEvent p0, int p1) { throw new NotImplementedException(); }
 		public static bool SetTrackAccents(int p0, int p1, int p2, int p3, int p4, int p5, bool p6) { throw new NotImplementedException(); }
 		public static void SetTrackStaffStyle(int p0, int p1, int p2) { throw new NotImplementedException(); }
 		public static void SplitTrack(int p0) { throw new NotImplementedException(); }
-		public static void StripEndOfTracks() { throw new NotImplementedException(); }
 		public static string Symbolic(AsNative.MidiEvent p0) { throw new NotImplementedException(); }
 		public static string Track1stTime0Comment(int p0) { throw new NotImplementedException(); }
 		public static void TrackAlignMeasures(int p0) { throw new NotImplementedException(); }
