@@ -27,7 +27,7 @@ namespace astudio
 
 		public const short TT_SERIAL = 1;
 		public const int TF_TRACK_UI_ENABLED = 4;
-		const int TF_RECORD = 1;
+		const int TF_RECORD = 8;
 		const int TF_SOLO = 128;
 		public const int StytFull = 0;
 		public const string SZ_Volume = "Volume";
@@ -753,19 +753,6 @@ namespace astudio
 				ExportKar(path);
 		}
 
-		// all events of one track copied to the end of another
-		public static bool CopyAllTracks1(int iTrackSrc, int iTrackDst, int ticksOffset)
-		{
-			if (!ValidTrack(iTrackSrc) || !ValidTrack(iTrackDst))
-				return false;
-			List<RawEv> rgSrc = RawEvents(g.Tracks[iTrackSrc]);
-			for (int i = 0; i < rgSrc.Count; i++)
-				rgSrc[i] = new RawEv { ticks = rgSrc[i].ticks + ticksOffset, body = rgSrc[i].body };
-			SetTrackBytes(g.Tracks[iTrackDst], RgbOfRawEvents(MergeRaw(new List<RawEv>[] { RawEvents(g.Tracks[iTrackDst]), rgSrc })));
-			SeqMgr.SetSeqModified();
-			return true;
-		}
-
 		// rewrites every track with full status bytes dropped where running status allows
 		public static void CompressAllTracks()
 		{
@@ -794,7 +781,8 @@ namespace astudio
 			DlgMrgTrk dlg = new DlgMrgTrk();
 			if (!dlg.ShowDlg(ref iTrackMerge, ref nlen) || iTrackMerge == iTrack || !ValidTrack(iTrackMerge))
 				return;
-			CopyAllTracks1(iTrackMerge, iTrack, 0);
+			int c = 0;
+			MergeTrack1(g.Tracks[iTrackMerge], g.Tracks[iTrack], 0, int.MaxValue, 0, 0, 127, 0, MERGETRACK_CopyAll & ~MT_Meta, ref c);
 			SetTrackChan1(g.Tracks[iTrack], TrackChan(iTrack));
 			RemoveTrack(iTrackMerge);
 			PosMgr.FileContentChanged();
