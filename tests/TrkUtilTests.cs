@@ -16,7 +16,7 @@ public class TrkUtilTests
 			g.Seq.Tracks = new Tracks();
 		g.Seq.TimeDivision = 480;
 		for (int i = 0; i < cTracks; i++)
-			g.Seq.Tracks.AddAt(-1, out hr);
+			g.Seq.Tracks.AddAt(g.Seq.Tracks.Count() + 1, out hr);
 		g.Tracks = g.Seq.Tracks;
 		return g.Tracks[1];
 	}
@@ -107,5 +107,83 @@ public class TrkUtilTests
 		MidiEvent ev = TrkUtil.TrackFirstEventOf1(seq.Tracks[seq.Tracks.Count()], 0xFF01);
 		Assert.True(TrkUtil.EvAdvanceToNext(ref ev, 0xFF01));
 		Assert.Equal("la", TrkUtil.EvStringParm(ev));
+	}
+
+	[Fact]
+	public void MergeCopiesRangeToDestinationAndMoveTakesItAway()
+	{
+		NewSong(2);
+		TrkUtil.NoteInsert(1, 60, 0, 100, 100, 0);
+		TrkUtil.NoteInsert(1, 62, 480, 600, 100, 0);
+		TrkUtil.NoteInsert(1, 90, 480, 100, 100, 0);
+		int c = 0;
+		TrkUtil.MergeTrack1(g.Tracks[1], g.Tracks[2], 480, 960, 1920, 0, 80, 0, TrkUtil.MERGETRACK_DEFAULT_Paste | 0x8000, ref c);
+		Assert.Equal(new[] { 1920 }, Times(g.Tracks[2], 0x9000));
+		Assert.Equal(600, TrkUtil.NoteDuration(TrkUtil.TrackFirstEventOf1(g.Tracks[2], 0x9000)));
+		Assert.Equal(new[] { 0, 480 }, Times(g.Tracks[1], 0x9000));
+		Assert.Equal(90, TrkUtil.NoteOfEvent(TrkUtil.TrackFirstEventOf1(g.Tracks[1], 0x9000, 1)));
+	}
+
+	[Fact]
+	public void DeleteSelectionWithTimeClosesTheGap()
+	{
+		ITrack trk = NewSong(1);
+		TrkUtil.NoteInsert(1, 60, 0, 100, 100, 0);
+		TrkUtil.NoteInsert(1, 62, 480, 100, 100, 0);
+		TrkUtil.NoteInsert(1, 64, 960, 100, 100, 0);
+		Sel sel = new Sel();
+		sel.SetTicks(480, 960);
+		TrkUtil.TrkDelSel1(trk, sel, true, null, null, 0, 127, true);
+		Assert.Equal(new[] { 0, 480 }, Times(trk, 0x9000));
+		Assert.Equal(64, TrkUtil.NoteOfEvent(TrkUtil.TrackFirstEventOf1(trk, 0x9000, 1)));
+	}
+
+	[Fact]
+	public void MutedAndUnsoloedTracksDoNotPlay()
+	{
+		NewSong(3);
+		TrkUtil.SetTrackFlag(1, 1, true);
+		TrkUtil.SetTrackUiSolo(3, true);
+		TrkUtil.UpdateMidiTrackEnabled();
+		Assert.Equal(new[] { 0, 0, 1 }, new[] { g.Tracks[1].Flags & 1, g.Tracks[2].Flags & 1, g.Tracks[3].Flags & 1 });
+	}
+
+	[Fact]
+	public void TrackIndexesFollowDeleteInsertAndMove()
+	{
+		int[] rg = { 2, 3, 5 };
+		for (int i = 0; i < 3; i++)
+			TrkUtil.TrackIndexUpdate(1, 3, -1, ref rg[i]);
+		Assert.Equal(new[] { 2, -1, 4 }, rg);
+		TrkUtil.TrackIndexUpdate(2, 2, -1, ref rg[0]);
+		Assert.Equal(3, rg[0]);
+		int a = 4, b = 3;
+		TrkUtil.TrackIndexUpdate(2, 4, 3, ref a);
+		TrkUtil.TrackIndexUpdate(2, 4, 3, ref b);
+		Assert.Equal(new[] { 3, 4 }, new[] { a, b });
+	}
+
+	[Fact]
+	public void VersesRoundTripThroughLyricEvents()
+	{
+		ITrack trk = NewSong(1);
+		TrkUtil.InsertMetaEvent1(trk, 0, 0xFF05, "Twin");
+		TrkUtil.InsertMetaEvent1(trk, 480, 0xFF05, "kle");
+		bool fIncomplete = false, fExists = false;
+		int cEv = 0;
+		TrkUtil.SaveVerseToTrack(trk, 1, '=', "Up=a", ref fIncomplete);
+		Assert.Equal("Twin=kle", TrkUtil.LoadVerseFromTrack(trk, 0, '=', ref fExists, -1, ref cEv));
+		Assert.Equal("Up=a", TrkUtil.LoadVerseFromTrack(trk, 1, '=', ref fExists, -1, ref cEv));
+		Assert.False(fIncomplete);
+	}
+
+	[Fact]
+	public void SwingConversionRoundTrips()
+	{
+		int q = SeqMgr.TicksPerQNote(), ticks = q / 2, dur = q / 2;
+		TrkUtil.ConvertTimeToSwing(ref ticks, ref dur, null);
+		Assert.Equal(new[] { 2 * q / 3, q / 3 }, new[] { ticks, dur });
+		TrkUtil.ConvertTimeFromSwing(ref ticks, ref dur);
+		Assert.Equal(new[] { q / 2, q / 2 }, new[] { ticks, dur });
 	}
 }

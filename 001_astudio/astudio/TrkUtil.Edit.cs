@@ -197,7 +197,7 @@ namespace astudio
 		{
 			int hr;
 			bool fAppend = iTrackNew < 1 || iTrackNew > g.Tracks.Count();
-			g.Tracks.AddAt(fAppend ? -1 : iTrackNew, out hr);
+			g.Tracks.AddAt(fAppend ? g.Tracks.Count() + 1 : iTrackNew, out hr);
 			if (ErrMgr.MsgIfHresult(hr))
 				return -1;
 			int iTrack = fAppend ? g.Tracks.Count() : iTrackNew;
@@ -244,6 +244,23 @@ namespace astudio
 			if (fActive)
 				g.Core.SetTrackActive(iTrack - 1);
 			UpdateMidiTrackEnabled();
+		}
+
+		// Split Track Using Keyboard Split Point: the active track's notes below the split note move to
+		// a new track after it, which gets the same start-of-track settings
+		public static void SplitTrack(int iNoteSplit)
+		{
+			int iTrack = Core.TrackActive();
+			if (!ValidTrack(iTrack) || !IsTrackMidi(iTrack) || iNoteSplit <= 0)
+				return;
+			int iTrackNew = TrackCreate(7, iTrack + 1);
+			if (iTrackNew < 0)
+				return;
+			PutRawEvents(g.Tracks[iTrackNew], RawEvents(g.Tracks[iTrack]).FindAll(ev => IsStartOfTrackBody(ev.body)));
+			int c = 0;
+			MergeTrack1(g.Tracks[iTrack], g.Tracks[iTrackNew], 0, int.MaxValue, 0, 0, iNoteSplit - 1, 0, MT_Notes | MT_Move, ref c);
+			g.Core.FileTrackListChanged(iTrackNew);
+			SynthMgr.SyncPortChanProgs();
 		}
 
 		/*---- merging: the kinds of events taken ----*/

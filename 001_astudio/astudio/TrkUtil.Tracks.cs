@@ -667,7 +667,7 @@ namespace astudio
 			seqNew.TimeDivision = seq.TimeDivision;
 			seqNew.Format = format;
 			for (int i = 0; i < cTracks; i++)
-				seqNew.Tracks.AddAt(-1, out hr);
+				seqNew.Tracks.AddAt(seqNew.Tracks.Count() + 1, out hr);
 			return seqNew;
 		}
 
