@@ -850,7 +850,7 @@ namespace astudio
       private void FileMenu_Click(Object sender, EventArgs e) { DoMenu(g.MENU_FILE, sender); }
       private void EditMenu_Click(Object sender, EventArgs e) { DoMenu(g.MENU_EDIT, sender); }
       private void CreateTrackMenu_Click(Object sender, EventArgs e) { DoMenu(g.MENU_TRACK_Add, sender); }
-      private void MenuViewAudioVol_Click(Object sender, EventArgs e) { DoMenu(g.MENU_VIEW_PlaybackVols, sender); }
+      private void MenuViewAudioVol_Click(Object sender, EventArgs e) { Core.StartSndVol32((int)((ToolStripItem)sender).Tag == 0); }
       private void mnuRhythmContext_Click(Object sender, EventArgs e) { DoMenu(g.MENU_RHYTHM_CONTEXT, sender); }
       private void mnuTrkListContext_Click(Object sender, EventArgs e) { DoMenu(g.MENU_TRACK_Contxt, sender); }
       

@@ -200,7 +200,7 @@ namespace astudio
         private ToolStripMenuItem ViewMenu_PolyphonicDemand;
         private ToolStripSeparator ViewMenu_sep3;
         private ToolStripSeparator ViewMenu_sep4;
-        private ToolStripMenuItem ViewMenu_AnvilStudioUpgrade;
+        private ToolStripMenuItem ViewMenu_DalleRixUpgrade;
         public ToolStripMenuItem PracticeMenuBar;
         private ToolStripMenuItem PracticeMenu_Notes;
         private ToolStripMenuItem PracticeMenu_Chords;
