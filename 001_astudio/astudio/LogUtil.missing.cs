@@ -9,27 +9,27 @@ namespace astudio
 {
 	partial class LogUtil
 	{
-		public static object C_APP_ERR { get; set; }
-		public static object C_MDI_UPDATESIZE { get; set; }
-		public static object C_MEMORY_CheckEvent { get; set; }
-		public static object C_MEMORY_EVENT { get; set; }
-		public static int CLOSEREASON_FormOwnerClosing { get; set; }
-		public static int CLOSEREASON_MdiFormClosing { get; set; }
-		public static int CLOSEREASON_otherReason { get; set; }
-		public static int CLOSEREASON_TaskManagerClosing { get; set; }
-		public static int CLOSEREASON_UserClosing { get; set; }
-		public static int CLOSEREASON_WindowsShutDown { get; set; }
-		public static object CLOSING_EVENT { get; set; }
-		public static object FLUSH_WORKING_SET_EVENT { get; set; }
-		public static void LogControlClick(System.Windows.Forms.Control p0) { throw new NotImplementedException(); }
-		public static void LogEntryCoded(object p0) { throw new NotImplementedException(); }
-		public static void LogEntryCoded(object p0, object p1) { throw new NotImplementedException(); }
-		public static void LogEntryCoded(object p0, object p1, object p2) { throw new NotImplementedException(); }
-		public static void LogEntryCoded(object p0, string p1, int p2, int p3) { throw new NotImplementedException(); }
-		public static int LOGFLAGS_AppDir { get; set; }
-		public static int LOGFLAGS_SysDir { get; set; }
-		public static object TMEMORY_EVENT { get; set; }
-		public static object WM_CLOSE_EndProg { get; set; }
-		public static object WM_CLOSE_Inform { get; set; }
+		// Log codes (LogUtil1.LogEntryCoded) of the main window's size, memory and closing entries.
+		public const int C_MDI_UPDATESIZE = 225;
+		public const int CLOSING_EVENT = 226;
+		public const int FLUSH_WORKING_SET_EVENT = 227;
+		public const int C_MEMORY_EVENT = 228;
+		public const int TMEMORY_EVENT = 229;
+		public const int C_APP_ERR = 230;
+		public const int C_MEMORY_CheckEvent = 1;
+
+		// Parameters of CLOSING_EVENT: why the window closes, then which step of the close.
+		public const int CLOSEREASON_otherReason = 0;
+		public const int CLOSEREASON_MdiFormClosing = 1;
+		public const int CLOSEREASON_FormOwnerClosing = 2;
+		public const int CLOSEREASON_TaskManagerClosing = 3;
+		public const int CLOSEREASON_UserClosing = 4;
+		public const int CLOSEREASON_WindowsShutDown = 5;
+		public const int WM_CLOSE_Inform = 1;
+		public const int WM_CLOSE_EndProg = 2;
+
+		// LogDllVersion flags: in the program's own folder (LOGDLL_Private) or in the system folder.
+		public const int LOGFLAGS_AppDir = 0x00002000;
+		public const int LOGFLAGS_SysDir = 0;
 	}
 }

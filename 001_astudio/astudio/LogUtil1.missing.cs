@@ -9,8 +9,12 @@ namespace astudio
 {
 	partial class LogUtil1
 	{
-		public static dynamic La { get; set; }
-		public static dynamic LogCode { get; set; }
-		public static dynamic LogLines { get; set; }
+		// Log codes of LogEntryCoded named by the callers.
+		public enum LogCode { WebStartNavigate = 231 }
+		public enum LogLines { MigrateSongFile = 232 }
+		public static class La
+		{
+			public const int LTIME = 233;
+		}
 	}
 }

@@ -222,7 +222,7 @@ namespace astudio
 			m_fLimitDuration = fLimitDuration;
 
 			m_fCancel = false;
-			MDI.SetTopLeftWithinMDI(this, AsMain.g.Core.TapeBtn_Rew);
+			MDI.SetTopLeftWithinMDI(this, g.Core.TapeBtn_Rew);
 			ShowDialog();
 			if (!m_fCancel)
 				msecDur = m_msecDur;

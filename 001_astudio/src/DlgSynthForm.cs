@@ -907,10 +907,10 @@ namespace astudio
             if (num9 != -1)
             {
                 this.BankSelCombo.Items.Clear();
-                Localize.CtrlAddItemIds(this.BankSelCombo, 0x184);
-                Localize.CtrlAddItemIds(this.BankSelCombo, 0x185); 
-                Localize.CtrlAddItemIds(this.BankSelCombo, 0x186);
-                Localize.CtrlAddItemIds(this.BankSelCombo, 0x187);
+                Localize1.CtrlAddItemIds(this.BankSelCombo, 0x184);
+                Localize1.CtrlAddItemIds(this.BankSelCombo, 0x185); 
+                Localize1.CtrlAddItemIds(this.BankSelCombo, 0x186);
+                Localize1.CtrlAddItemIds(this.BankSelCombo, 0x187);
                 UiCtrl.SetCtrlListIndex(this.BankSelCombo, num9);
 
             }
@@ -993,7 +993,7 @@ namespace astudio
 
         private void CmdFind_Click(object sender, EventArgs e)
         {
-          LogUtil.LogControlClick(CmdFind);
+          LogUtil1.LogControlClick(CmdFind);
           CmdFind_Click();
         }
 
@@ -1009,7 +1009,7 @@ namespace astudio
 
         private void CmdFindNext_Click(object sender, EventArgs e)
         {
-            LogUtil.LogControlClick(CmdFindNext);
+            LogUtil1.LogControlClick(CmdFindNext);
             CmdFindNext_Click();
         }
         private void CmdFindNext_Click()
@@ -1071,7 +1071,7 @@ namespace astudio
         }
         private void CmdPlayAll_Click()
         {
-            LogUtil.LogControlClick(CmdPlayAll);
+            LogUtil1.LogControlClick(CmdPlayAll);
             // The same button starts and stops playback: a click while playing falls through to
             // clear m_fPlayAll and restore the caption.
             if (!this.m_fPlayAll)
@@ -1079,7 +1079,7 @@ namespace astudio
                 do
                 {
                     this.m_fPlayAll = true;
-                    Localize.SetCtrlCaptionIds(this.CmdPlayAll, 478);
+                    Localize1.SetCtrlCaptionIds(this.CmdPlayAll, 478);
                     int iPos = this.PatchList.SelectedIndex;
                     if (iPos == -1)
                     {
@@ -1121,12 +1121,12 @@ namespace astudio
                     {
                         return;
                     }
-                    LogUtil.LogControlClick(this.CmdPlayAll);
+                    LogUtil1.LogControlClick(this.CmdPlayAll);
                 }
                 while (!this.m_fPlayAll);
             }
             this.m_fPlayAll = false;
-            Localize.SetCtrlCaptionIds(this.CmdPlayAll, 0x1ff);
+            Localize1.SetCtrlCaptionIds(this.CmdPlayAll, 0x1ff);
         }
 
 
@@ -1152,7 +1152,7 @@ namespace astudio
 
         private void BankList_SelectedIndexChanged(object sender, EventArgs e)
         {
-            LogUtil.LogControlClick(BankList);
+            LogUtil1.LogControlClick(BankList);
             // Reselecting the already active bank does nothing, so the program list is not
             // refilled needlessly.
             if (!this.m_fIgnoreEvents && (this.BankList.SelectedIndex != this.m_synth.BankActive))
@@ -1170,7 +1170,7 @@ namespace astudio
         private void AfterConstructed()
         {
             LocalizeGen.LocalizeForm(this);
-            Localize.SetCtrlCaptionIds(this.CreateOrLoadBank, 470);
+            Localize1.SetCtrlCaptionIds(this.CreateOrLoadBank, 470);
             this.ListBox.Visible = false;
             // Both arrays are indexed by MIDI channel minus one; each label's Tag holds that index
             // for ChanProgLabel_Click.
@@ -1204,7 +1204,7 @@ namespace astudio
 
         private void CreateOrLoadBank_Click(object sender, EventArgs e)
         {
-            LogUtil.LogControlClick(CreateOrLoadBank);
+            LogUtil1.LogControlClick(CreateOrLoadBank);
             if (this.m_fIsVst && PageMgr.PromptPathVst(ref this.m_strPath, 258))
             {
                 this.m_synth.LoadBank(this.m_strPath);
@@ -1254,7 +1254,7 @@ namespace astudio
 
         private void FamilyFilter_SelectedIndexChanged(object sender, EventArgs e)
         {
-            LogUtil.LogControlClick(FamilyFilter);
+            LogUtil1.LogControlClick(FamilyFilter);
             if (!this.m_fIgnoreEvents)
             {
                 this.m_iFamilyFilter = UiCtrl.ItemDataOfSelectedIndex(this.FamilyFilter);
@@ -1281,7 +1281,7 @@ namespace astudio
                 // The flag is set so that setting FamilyAttr below does not fire
                 // FamilyAttr_SelectedIndexChanged and write the family back to the synth.
                 this.m_fIgnoreEvents = true;
-                LogUtil.LogControlClick(PatchList);
+                LogUtil1.LogControlClick(PatchList);
                 int index = this.PatchList.SelectedIndex;
                 // m_iItem keeps the row being edited so PatchName_LostFocus updates that row even
                 // if the selection has moved.
@@ -1361,7 +1361,7 @@ namespace astudio
 
         private void CmdPlayNote_Click(object sender, EventArgs e)
         {
-            LogUtil.LogControlClick(CmdPlayNote);
+            LogUtil1.LogControlClick(CmdPlayNote);
             int patch = UiCtrl.ItemDataOfSelectedIndex(this.PatchList);
             if (patch != -1)
             {
@@ -1421,7 +1421,7 @@ namespace astudio
         {
             if (!this.m_fIgnoreEvents)
             {
-            LogUtil.LogControlClick(ListBox);
+            LogUtil1.LogControlClick(ListBox);
             int num = UiCtrl.ItemDataOfSelectedIndex(this.ListBox);
             // The label is only updated when the port accepted the new program; the list is closed
             // and the channel reset either way.
@@ -1443,7 +1443,7 @@ namespace astudio
 
         private void CmdSaveLib_Click(object sender, EventArgs e)
         {
-            LogUtil.LogControlClick(CmdSaveLib);
+            LogUtil1.LogControlClick(CmdSaveLib);
             this.m_synth.Save();
         }
 
@@ -1451,7 +1451,7 @@ namespace astudio
         {
             if (!this.m_fIgnoreEvents)
             {
-                LogUtil.LogControlClick(FamilyAttr);
+                LogUtil1.LogControlClick(FamilyAttr);
                 int patch = UiCtrl.ItemDataOfSelectedIndex(this.PatchList);
                 if (this.m_synth.GetPatchFamily(patch) != this.FamilyAttr.SelectedIndex)
                 {

@@ -47,7 +47,7 @@ namespace astudio
          m_mdiHeightPrev = hMdi;
          if (Profile.IsLoggingActive())
          {
-            LogUtil.LogEntryCoded(LogUtil.C_MDI_UPDATESIZE, GetHeight(), GetWidth());
+            LogUtil1.LogEntryCoded(LogUtil.C_MDI_UPDATESIZE, GetHeight(), GetWidth());
          }
          LayoutForms();
       }
@@ -77,7 +77,7 @@ namespace astudio
                case CloseReason.WindowsShutDown: ILog = LogUtil.CLOSEREASON_WindowsShutDown; break;
                default: ILog = LogUtil.CLOSEREASON_otherReason; break;
             }
-            LogUtil.LogEntryCoded(LogUtil.CLOSING_EVENT, ILog);
+            LogUtil1.LogEntryCoded(LogUtil.CLOSING_EVENT, ILog);
          }
 
          // Indicate that the form should be closed
@@ -182,13 +182,13 @@ namespace astudio
 		{
          // The close reason is logged twice, once on entry and once just before EndProgram. A log
          // holding only the first entry shows that shutdown stopped between the two.
-         LogUtil.LogEntryCoded(LogUtil.CLOSING_EVENT, e.CloseReason, LogUtil.WM_CLOSE_Inform);
+         LogUtil1.LogEntryCoded(LogUtil.CLOSING_EVENT, e.CloseReason, LogUtil.WM_CLOSE_Inform);
 
          Visible = false;
          // The recent-file list is saved before EndProgram, which releases the cached registry
          // keys.
          RecentFileListSave();
-         LogUtil.LogEntryCoded(LogUtil.CLOSING_EVENT, e.CloseReason, LogUtil.WM_CLOSE_EndProg);
+         LogUtil1.LogEntryCoded(LogUtil.CLOSING_EVENT, e.CloseReason, LogUtil.WM_CLOSE_EndProg);
          EndProgram();
 
  			base.OnFormClosed(e);
@@ -442,7 +442,7 @@ namespace astudio
 
       public static void FlushWorkingSet()
       {
-         LogUtil.LogEntryCoded(LogUtil.FLUSH_WORKING_SET_EVENT);
+         LogUtil1.LogEntryCoded(LogUtil.FLUSH_WORKING_SET_EVENT);
          //psapi.dll EmptyWorkingSet(hProc) too agressive!, causes
          //thrashing in manual tempo after a while. (iOmega external usb drive)
          GC.Collect();
@@ -458,14 +458,14 @@ namespace astudio
 
       public static int CkbMemAvail(String strLogMsg)
       {
-         LogUtil.LogEntryCoded(LogUtil.C_MEMORY_EVENT, LogUtil.C_MEMORY_CheckEvent);
+         LogUtil1.LogEntryCoded(LogUtil.C_MEMORY_EVENT, LogUtil.C_MEMORY_CheckEvent);
          // Without a host sound object, the last cached g_memCkbAvail is returned and nothing new
          // is logged.
          if (g.HSnd != null)
          {
             g_memCkbPhys = g.HSnd.GetPropInt(IHostSound.CKB_MEM_FREE);
             g_memCkbAvail = g.HSnd.GetPropInt(IHostSound.CKB_MEM_AVAIL);
-            LogUtil.LogEntryCoded(LogUtil.TMEMORY_EVENT, strLogMsg, g_memCkbPhys, g_memCkbAvail);
+            LogUtil1.LogEntryCoded(LogUtil.TMEMORY_EVENT, strLogMsg, g_memCkbPhys, g_memCkbAvail);
          }
          return g_memCkbAvail;
       }
@@ -720,7 +720,7 @@ namespace astudio
          }
          if (eFault != null)
          {
-            LogUtil.LogEntryCoded(LogUtil.C_APP_ERR, 15213, eFault.ToString());
+            LogUtil1.LogEntryCoded(LogUtil.C_APP_ERR, 15213, eFault.ToString());
          }
       }
 

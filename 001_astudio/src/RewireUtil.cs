@@ -106,7 +106,7 @@ namespace astudio
                             // device count read; the goto skips the code that clears m_pRewire.
                             if (0 == hr)
                             {
-                                ((AsNative.IHostSound)AsGlobs.g.HSnd).SetRewire(m_pRewire);
+                                ((AsNative.IHostSound)g.HSnd).SetRewire(m_pRewire);
                                 int iX;
                                 m_cDevRewire = m_pRewire.PropInt(-1, (int)ASRW.PropCDev, out iX);
                                 goto LBreakReinit;
@@ -183,7 +183,7 @@ namespace astudio
                 if (null != pDisp1)
                     pDisp1.Dispose();
                 m_pRewire = null;
-                ((AsNative.IHostSound)AsGlobs.g.HSnd).SetRewire(null);
+                ((AsNative.IHostSound)g.HSnd).SetRewire(null);
             }
             return true;
         }
@@ -542,7 +542,7 @@ namespace astudio
                 {
                     int clockSource;
                     clockSource = m_pRewire.PropInt(-1, (int)ASRW.PropClockSource, out iX);
-                    ((AsNative.IHostSound)AsGlobs.g.HSnd).ClockSetParam(10, clockSource);
+                    ((AsNative.IHostSound)g.HSnd).ClockSetParam(10, clockSource);
                 }
                 if (0 != (maskEvents & 4))
                 {
@@ -558,7 +558,7 @@ namespace astudio
                     {
                         tempoBpqXtra = m_pRewire.PropInt(-1, (int)ASRW.PropMasterTempo, out iX);
                         tempoBpq = SeqMgr.ConvertTempoBpqToUsecPerQNote((int)(tempoBpqXtra * (1.0 / 1000.0)));
-                        AsGlobs.g.Core.SetTempo(tempoBpq, false);
+                        g.Core.SetTempo(tempoBpq, false);
                     }
                 }
                 if (0 != (maskEvents & 64))
@@ -750,7 +750,7 @@ namespace astudio
             string sz;
             int cb, cbDev, cbName1, cbName2, cbExpected, ib;
             // Tracks are 1-based; track 0 and indexes past the count are rejected.
-            if (iTrack <= 0 || iTrack > AsGlobs.g.Tracks.Count())
+            if (iTrack <= 0 || iTrack > g.Tracks.Count())
             {
                 goto LNotDevice;
             }
@@ -992,7 +992,7 @@ namespace astudio
             string strMsg = null;
             if (null == m_pRewire)
                 return;
-            if (AsGlobs.g.State() > 1)
+            if (g.State() > 1)
                 return;
             fNeedSetState = false;
             if ((SeqMgr.SeqSummary() & 0x1400) != 0)
@@ -1005,7 +1005,7 @@ namespace astudio
                         int cTrack;
                         for (
                             cTrack = SeqMgr.g_fHideTrack1 + 1;
-                            cTrack <= AsGlobs.g.Tracks.Count();
+                            cTrack <= g.Tracks.Count();
                             cTrack++)
                         {
                             if (TrkUtil.IsTrkKindMidi(byteTrackKind = TrkUtil.TrackKind(cTrack)))
@@ -1218,7 +1218,7 @@ namespace astudio
             fMaster = false;
             for (
                 iTrack = SeqMgr.g_fHideTrack1 + 1;
-                iTrack <= AsGlobs.g.Tracks.Count();
+                iTrack <= g.Tracks.Count();
                 iTrack++)
             {
                 if (TrkUtil.IsTrkKindMidi(TrkUtil.TrackKind(iTrack)))
@@ -1363,7 +1363,7 @@ namespace astudio
                 return false;
             for (
                iTrack = SeqMgr.g_fHideTrack1 + 1;
-               iTrack <= AsGlobs.g.Tracks.Count();
+               iTrack <= g.Tracks.Count();
                iTrack++)
             {
                 if (TrkUtil.IsTrkKindMidi(TrkUtil.TrackKind(iTrack)))
@@ -1403,7 +1403,7 @@ namespace astudio
                 }
             LNextTrack:
                 ;
-            } // for (iTrack = SeqMgr.g_fHideTrack1 + 1; iTrack <= AsGlobs.g.Tracks.Count(); iTrack++)
+            } // for (iTrack = SeqMgr.g_fHideTrack1 + 1; iTrack <= g.Tracks.Count(); iTrack++)
             goto LNotAllAppsReady;
         LAppsAreReady:
             return true;
@@ -1722,7 +1722,7 @@ namespace astudio
             fNeedVSTiSync = false;
             for (
                 iTrack = SeqMgr.g_fHideTrack1 + 1;
-                iTrack <= AsGlobs.g.Tracks.Count();
+                iTrack <= g.Tracks.Count();
                 iTrack++)
             {
                 if (TrkUtil.TrackUiEnabled(iTrack)

@@ -1458,7 +1458,7 @@ namespace astudio
             m_rcViews.X = this.PlayBtn.Right + 5;
 
             m_faSmall = new AsBase.FontAttrs();
-            RegUtilAs.GetRegFontAttrs((int)FAOFF.ScaleNumbers, ref m_faSmall);
+            RegUtilAs1.GetRegFontAttrs((int)FAOFF.ScaleNumbers, ref m_faSmall);
             // The scale font is kept at 7 points or smaller.
             if (m_faSmall.Size > 7.0f)
                 m_faSmall.Size = 7.0f;
@@ -1477,7 +1477,7 @@ namespace astudio
 
             if (AddinMgr.g_handlerMultiView != null)
             {
-                Localize.SetCtrlCaptionIds(this.MixerBtn, 477);
+                Localize1.SetCtrlCaptionIds(this.MixerBtn, 477);
                 this.ToolTip1.SetToolTip(this.MixerBtn, "Select audio tracks to edit");
             }
         }
@@ -2080,7 +2080,7 @@ namespace astudio
             m_fPaintActive = true;
             try
             {
-                System.Drawing.Color colBackground = RegUtilAs.GetRegColor((int)HKLM.AppBackgroundColor);
+                System.Drawing.Color colBackground = RegUtilAs1.GetRegColor((int)HKLM.AppBackgroundColor);
                 penBlack = new Pen(colBackground);
                 
                 int cSamplesMax = CSamplesMaxView();
@@ -2266,7 +2266,7 @@ namespace astudio
         private void PlayBtn_Click(object sender, System.EventArgs e)
         {
             if (sender != null)
-                LogUtil.LogControlClick(this.PlayBtn);
+                LogUtil1.LogControlClick(this.PlayBtn);
             if ( ! RecPlay.IsRecording() )
             {
                 // A click while playing stops playback through the recorder; a new start is
@@ -2280,7 +2280,7 @@ namespace astudio
                         && m_rgView[iViewFocus].StartPlaying())
                     {
                         m_fPlaying = true;
-                        Localize.SetCtrlCaptionIds(PlayBtn, 478);
+                        Localize1.SetCtrlCaptionIds(PlayBtn, 478);
                         PlayBtn.BackColor = System.Drawing.Color.Cyan;
                     }
                 }
@@ -2320,7 +2320,7 @@ namespace astudio
 
         private void MixerBtn_Click(object sender, System.EventArgs e)
         {
-            LogUtil.LogControlClick(this.MixerBtn);
+            LogUtil1.LogControlClick(this.MixerBtn);
             if (AddinMgr.g_handlerMultiView != null)
                 ShowTracksDialog();
             else
@@ -2352,7 +2352,7 @@ namespace astudio
 
         private void FilterBtn_Click(object sender, System.EventArgs e)
         {
-            LogUtil.LogControlClick(this.FilterBtn);
+            LogUtil1.LogControlClick(this.FilterBtn);
             int iViewFocus = m_iViewFocus;
             if (iViewFocus >= 0 && m_rgView[iViewFocus] != null)
             {
@@ -2370,13 +2370,13 @@ namespace astudio
 
         private void CloseBtn_Click(object sender, System.EventArgs e)
         {
-            LogUtil.LogControlClick(this.CloseBtn);
+            LogUtil1.LogControlClick(this.CloseBtn);
             Hide();
         }
 
         private void LouderBtn_Click(object sender, System.EventArgs e)
         {
-            LogUtil.LogControlClick(this.LouderBtn);
+            LogUtil1.LogControlClick(this.LouderBtn);
             DoChangeVolume(2/*Amplitude multiplier*/, 1/*divisor*/);
         }
 
@@ -2387,7 +2387,7 @@ namespace astudio
 
         private void HelpBtn_Click(object sender, System.EventArgs e)
         {
-            LogUtil.LogControlClick(this.HelpBtn);
+            LogUtil1.LogControlClick(this.HelpBtn);
             PageMgr.ShowHtmlHelpInNewWindow("sampedit");
         }
 
