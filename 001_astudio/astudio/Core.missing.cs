@@ -9,70 +9,153 @@ namespace astudio
 {
 	partial class Core
 	{
-		public int ABOVE_STAFF_ROWS__TRACK1_AT_ROW { get; set; }
-		public int AUTOMATION_OFF_0 { get; set; }
-		public int AUTOMATION_PLAYBACK_RECORD_MAN_2 { get; set; }
-		public int CAP_AUTOMIXVOL { get; set; }
-		public int CAP_VOLMIX { get; set; }
-		public int COL_PAN { get; set; }
-		public int COL_VOLUME { get; set; }
-		public static int COLMIXR_METC { get; set; }
-		public static int COLMIXR_VOLINPUT { get; set; }
-		public int DEFAULT_VOL_MIX_WAVE_PLUS { get; set; }
-		public int ECHO_LINE_OK { get; set; }
-		public int ECHO_SYN_OK { get; set; }
-		public int ECHO_WIN_OK { get; set; }
-		public static int EIEFFP_TRACK_SUMMARY { get; set; }
-		public static int EIEFFP_VSTI { get; set; }
-		public static int EIHIDETRACK_PMIX { get; set; }
-		public static int EIHIDETRACK_PMIX_ALLAUTO { get; set; }
-		public static int EIHIDETRACK_Rearrange { get; set; }
-		public int ERR_SLOW_OUT { get; set; }
-		public int ERR_SLOW_RECORD { get; set; }
-		public int EVT_CTL_STATE_CHANGE { get; set; }
-		public int FOR_MASTER_WAVE_QUALITY { get; set; }
-		public static dynamic g_Core { get; set; }
-		public int IMG_15x15_MetRight { get; set; }
-		public int IMG_15x15_MetXTick { get; set; }
-		public static int iWaveForm { get; set; }
-		public void MixrPict_MouseUp(object sender, System.Windows.Forms.MouseEventArgs e) { throw new NotImplementedException(); }
-		public int PAGE_AUDIO { get; set; }
-		public int PAGE_LANDMARK { get; set; }
-		public int PAGE_METRONOME { get; set; }
-		public int PAGE_TRACK { get; set; }
-		public int SHOW_VOLMIX { get; set; }
-		public int SHOWFIELD_MASK_AudioOut { get; set; }
-		public const int TAPEBTN_PLAY = 1;
-		public const int TAPEBTN_RECORD = 2;
-		public const int TAPEBTN_REWIND = 3;
-		public const int TAPEBTN_SKIP = 4;
-		public const int TAPEBTN_STOP = 5;
-		public const int TAPEBTN_VU_MONITOR = 6;
-		public int TIMER_CONTROLLER { get; set; }
-		public int TIMER_DEVADDED_REMOVED { get; set; }
-		public int TIMER_LATENCY { get; set; }
-		public int TIMER_LOG_ANVIL_NATIVE { get; set; }
-		public int TIMER_PERFORMER { get; set; }
-		public int TIMER_SCROLLSELECT { get; set; }
-		public int TIMER_SEQ { get; set; }
-		public int TIMER_SYNTH_PROMPT { get; set; }
-		public int TIMER_TRACKING_FADER { get; set; }
-		public int TIMER_US428 { get; set; }
-		public int TIMER_WMM { get; set; }
-		public int TIMEUNIT_MSEC_2 { get; set; }
-		public int TIMEUNIT_TICK_0 { get; set; }
-		public int TOOLBAR_DX_FILTERS_ACTION_SHOW_DLG { get; set; }
-		public int TOOLBAR_DX_FILTERS_ACTION_SHOW_MENU { get; set; }
-		public int TOOLBAR_IMAGE_ECHO_SEND_OFF { get; set; }
-		public void TrkNotesAudioDraw(System.Drawing.Graphics p0, int p1, System.Drawing.Rectangle p2) { throw new NotImplementedException(); }
-		public bool TrkNotesGetWaveSel(ref AsNative.Wave p0, ref int p1, ref int p2, ref int p3, ref int p4) { throw new NotImplementedException(); }
-		public short TYPE_WAVE { get; set; }
-		public int UPDATE1_DELAY_SHOWPAGE { get; set; }
-		public int UPDATE1_SCROLL_POS { get; set; }
-		public void UpdateFreeSpace() { throw new NotImplementedException(); }
-		public int VIEWSTATE_Audio { get; set; }
+		public static Core g_Core { get { return g.Core; } }
+
+		// Mixer grid: row 1 is the first track row; columns as MixrDefaultColumns adds them.
+		public const int ABOVE_STAFF_ROWS__TRACK1_AT_ROW = 1;
+		public static readonly int COL_VOLUME = (int)MixCols.Vol;
+		public static readonly int COL_PAN = (int)MixCols.Pan;
+		public const int COLMIXR_METC = 9;				// meter column
+		public const int COLMIXR_VOLINPUT = 10;
+
+		// AutomationUtil.ModeUI() and SeqMgr.TimeUnits() values.
+		public const int AUTOMATION_OFF_0 = 0;
+		public const int AUTOMATION_PLAYBACK_RECORD_MAN_2 = 2;
+		public const int TIMEUNIT_TICK_0 = 0;
+		public const int TIMEUNIT_MSEC_2 = 2;
+
+		// CheckAutoMixVol captions (string ids).
+		public const int CAP_AUTOMIXVOL = 490;
+		public const int CAP_VOLMIX = 491;
+		public const int DEFAULT_VOL_MIX_WAVE_PLUS = 50;	// middle of SliderVolAudioMix
+
+		// m_iStateEchoSyn bits, added to the first of the 8 echo toolbar images.
+		public const int ECHO_SYN_OK = 1;
+		public const int ECHO_WIN_OK = 2;
+		public const int ECHO_LINE_OK = 4;
+		public const int TOOLBAR_IMAGE_ECHO_SEND_OFF = 37;
+		public const int IMG_15x15_MetXTick = 29;
+		public const int IMG_15x15_MetRight = 30;
+
+		// DlgSelControl item data (effect tags are >= 0) and track-combo kinds.
+		public const int EIEFFP_TRACK_SUMMARY = -1;
+		public const int EIEFFP_VSTI = -2;
+		public const int EIHIDETRACK_Rearrange = 0;
+		public const int EIHIDETRACK_PMIX = 1;
+		public const int EIHIDETRACK_PMIX_ALLAUTO = 2;
+
+		public const int ERR_SLOW_RECORD = 1;			// ErrMgr.NotFastEnoughMsg
+		public const int ERR_SLOW_OUT = 2;
+		public const int EVT_CTL_STATE_CHANGE = 234;	// log code
+		// DlgAudioQuality FLAG_ShowSampleRate|ShowOut|ShowStereoOut|ShowDevOut|UpdateWvmAndReg
+		public const int FOR_MASTER_WAVE_QUALITY = 0x2F;
+		// MDI.m_iFocusCutCopy of the wave form; the other editors follow it (DispatchEdit).
+		public const int iWaveForm = 2;
+
+		// Pages (PageMgr.PAGE_*) and windows (PageMgr.FormOf).
+		public const int PAGE_TRACK = 1;				// Compose
+		public const int PAGE_AUDIO = 4;				// Metronome page
+		public const int PAGE_LANDMARK = 3;				// Latency window
+		public const int PAGE_METRONOME = 5;			// Metronome window
+
+		// m_maskShowFields bits.
+		public const int SHOWFIELD_MASK_AudioOut = 4;
+		public const int SHOW_VOLMIX = 0x10;
+
+		// m_maskTimerHook bits, as SetTimerHook callers pass them.
+		public const int TIMER_WMM = 2;
+		public const int TIMER_PERFORMER = 4;
+		public const int TIMER_CONTROLLER = 8;
+		public const int TIMER_TRACKING_FADER = 16;
+		public const int TIMER_SYNTH_PROMPT = 32;
+		public const int TIMER_US428 = 64;
+		public const int TIMER_LOG_ANVIL_NATIVE = 128;
+		public const int TIMER_SCROLLSELECT = 256;
+		public const int TIMER_SEQ = 512;
+		public const int TIMER_LATENCY = 1024;
+		public const int TIMER_DEVADDED_REMOVED = 2048;
+
+		// DXUtil effects of the master output (track 0).
+		public const int TOOLBAR_DX_FILTERS_ACTION_SHOW_DLG = 0;
+		public const int TOOLBAR_DX_FILTERS_ACTION_SHOW_MENU = 0;
+		public const short TYPE_WAVE = 2;				// TrkUtil.TrackKind
+		public const int UPDATE1_SCROLL_POS = 4;		// m_maskUpdate1 (UpdatePosScroll)
+		public const int UPDATE1_DELAY_SHOWPAGE = 32;	// (DelayShowPage)
+		public const int VIEWSTATE_Audio = 1;			// m_iViewStateCur (0 Mixer etc.)
+
+		// Tape buttons (TapeBtnClick): Rew, Stop, Play, Rec, Vu, SkipSong, as m_rgTapeBtn orders them.
+		public const int TAPEBTN_REWIND = 0;
+		public const int TAPEBTN_STOP = 1;
+		public const int TAPEBTN_PLAY = 2;
+		public const int TAPEBTN_RECORD = 3;
+		public const int TAPEBTN_VU_MONITOR = 4;
+		public const int TAPEBTN_SKIP = 5;
 		public const int VOL_ACTION_DBLCLICK = 7;
 		public const int VOL_ACTION_DRAG = 8;
 		public const int VOL_ACTION_MOUSEUP = 9;
+
+		// Ends a column resize or fader drag begun in MixrPict_MouseDown.
+		private void MixrPict_MouseUp(object sender, System.Windows.Forms.MouseEventArgs e)
+		{
+			m_fMixrMouseDown = false;
+			if (m_iColMixrResize != -1)
+			{
+				m_iColMixrResize = -1;
+				MixrPict.Cursor = Cursors.Default;
+			}
+			StopTrackingFader();
+		}
+
+		// The audio track's extent in the Notes column of the mixer.
+		public void TrkNotesAudioDraw(System.Drawing.Graphics canvas, int iTrack, System.Drawing.Rectangle rcClip)
+		{
+			int y = 0, bottom = 0;
+			AsNative.Wave wave = Wvm.GetWaveOfTrack(iTrack);
+			if (wave == null || !MixrTrackVisible(iTrack, ref y, ref bottom))
+				return;
+			int cSamples = Wvm.CSamplesInWave(wave);
+			int xLeft = Math.Max(TrkNotesXofTicks(0), m_rgColMixr[11].left);
+			int xRight = Math.Min(TrkNotesXofTicks(SeqMgr.TicksOfSamples(cSamples)), rcClip.Right);
+			if (xRight > xLeft)
+			{
+				using (Brush br = new SolidBrush(Color.FromArgb(120, 150, 200)))
+					canvas.FillRectangle(br, xLeft, y + 2, xRight - xLeft, Math.Max(1, bottom - y - 4));
+			}
+		}
+
+		// The Notes-column selection of the selected audio track, in bytes and in samples.
+		public bool TrkNotesGetWaveSel(ref AsNative.Wave wave, ref int ob, ref int cbSel, ref int iSampleStart, ref int cSamples)
+		{
+			if (m_ticksSelEndTrkNotes == -1 || m_iTrackSelTrkNotes <= 0 || TrkUtil.TrackKind(m_iTrackSelTrkNotes) != TYPE_WAVE)
+				return false;
+			wave = Wvm.GetWaveOfTrack(m_iTrackSelTrkNotes);
+			if (wave == null)
+				return false;
+			int cbPerSample = Wvm.BytesPerSample(wave);
+			iSampleStart = SeqMgr.SamplesOfTicks(m_ticksSelStartTrkNotes);
+			cSamples = Math.Min(SeqMgr.SamplesOfTicks(m_ticksSelEndTrkNotes), Wvm.CSamplesInWave(wave)) - iSampleStart;
+			if (cSamples < 0)
+				cSamples = 0;
+			ob = iSampleStart * cbPerSample;
+			cbSel = cSamples * cbPerSample;
+			return true;
+		}
+
+		// Minutes of audio at the current quality that fit on the song's drive.
+		public void UpdateFreeSpace()
+		{
+			try
+			{
+				string strDir = SeqMgr.SongDir();
+				if (String.IsNullOrEmpty(strDir))
+					strDir = SeqMgr.GetDefaultSongFolder();
+				long cbFree = new System.IO.DriveInfo(System.IO.Path.GetPathRoot(System.IO.Path.GetFullPath(strDir))).AvailableFreeSpace;
+				long cbPerMinute = (long)Wvm.SamplesPerSec() * Wvm.WaveOutChannels() * (Wvm.WaveOutBitsPerSample() / 8) * 60;
+				if (cbPerMinute > 0)
+					LabelFreeDisk2.Text = Convert.ToString(cbFree / cbPerMinute);
+			}
+			catch (System.IO.IOException) { }
+			catch (ArgumentException) { }
+		}
 	}
 }
