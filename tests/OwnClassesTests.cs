@@ -1,0 +1,83 @@
+using System.Resources;
+using Xunit;
+using AsBase;
+using AsNative;
+using astudio;
+
+// The program's own classes as boot.cs joins them: main window, pages and the undo stack.
+[Collection("Program")]
+public class OwnClassesTests
+{
+	static bool s_fStarted;
+
+	// boot.ToString() without the message loop.
+	static void Start()
+	{
+		if (s_fStarted)
+			return;
+		s_fStarted = true;
+		g.MDI = new MDI();
+		g.MDI.AfterConstructed1();
+		RsrcUtl.Init(new ResourceManager("astudio.rsrc", typeof(MDI).Assembly));
+		ImgUtil.Init();
+		g.Core = new Core();
+		g.Core.MdiParent = g.MDI;
+		g.HSnd = new HostSoundClass();
+		g.HSnd.CreateMidi(out g.Midi);
+		AddinMgr.g_studio = new Studio();
+		RegUtilAs1.GetRegFontAttrs(FontId.RECORD, ref g.Fa);
+		MidiSequence seq;
+		g.HSnd.CreateSequence(out seq);
+		SeqMgr.SetSequenceCur(seq);
+		g.HSnd.SetEventHandler(g.Core);
+		g.MDI.AfterConstructed2();
+	}
+
+	// View menu items (designer Tag) and the page each names.
+	[Theory]
+	[InlineData(0, 0)]		// Mixer
+	[InlineData(3, 1)]		// Composer
+	[InlineData(9, 13)]		// Event List
+	[InlineData(11, 12)]	// Track Comments
+	[InlineData(14, 5)]		// Latency
+	[InlineData(15, 4)]		// Metronome + Tempo
+	[InlineData(21, 3)]		// Performer
+	[InlineData(22, 11)]	// Audio Lab
+	[InlineData(27, 6)]		// Options
+	public void ViewMenuItemShowsItsPage(int iTag, int iPage)
+	{
+		Start();
+		if (iPage == PageMgr.PAGE_Compose || iPage >= PageMgr.PAGE_Comments)
+			SeqMgr.InsertTrack(SeqMgr.InsertAtEndOfList);
+		MDI.DoMenu(g.MENU_VIEW, iTag);
+		Assert.Equal(iPage, PageMgr.PageActive());
+	}
+
+	[Fact]
+	public void SynthesizersItemShowsSynthsPage()
+	{
+		Start();
+		MDI.DispatchViewSynthesizers();
+		Assert.Equal(PageMgr.PAGE_Synths, PageMgr.PageActive());
+	}
+
+	[Fact]
+	public void UndoRemovesAndRedoRestoresInsertedNote()
+	{
+		Start();
+		SeqMgr.InsertTrack(SeqMgr.InsertAtEndOfList);
+		int iTrack = g.Tracks.Count();
+		ITrack trk = (ITrack)g.Tracks[iTrack];
+		int cEvBefore = trk.EventCount;
+
+		Undo.CaptureUndoTrack(iTrack, "Insert Note");
+		TrkUtil.InsertMidiEvent(iTrack, 0, 0x9000, 0, 60, 100);
+		int cEvAfter = trk.EventCount;
+		Assert.True(cEvAfter > cEvBefore);
+
+		Undo.UndoDispatch();
+		Assert.Equal(cEvBefore, ((ITrack)g.Tracks[iTrack]).EventCount);
+		Undo.RedoDispatch();
+		Assert.Equal(cEvAfter, ((ITrack)g.Tracks[iTrack]).EventCount);
+	}
+}
