@@ -617,7 +617,7 @@ public sealed partial class RegUtilAs1
                         if (null == AddinMgr.g_handlerMidiMgr && !string.IsNullOrEmpty(szAudioOut) && GetRegDevSetting(REG_Synth, szAudioOut, "pid")
                             == AsK.STR_PROGID_VSTi)
                         {
-                            RegUtilAs.LoadSynthsForPort(strDevName);
+                            LoadSynthsForPort(strDevName);
                         }
                         else
                         {
@@ -654,7 +654,7 @@ public sealed partial class RegUtilAs1
             }
             regkey.Close();
         }
-        if (RegUtilAs.LoadSynthsForPort(null))
+        if (LoadSynthsForPort(null))
         {
             bool1 = true;
         }
