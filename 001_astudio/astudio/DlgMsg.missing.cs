@@ -10,7 +10,17 @@ namespace astudio
 	partial class DlgMsg
 	{
 		public System.Windows.Forms.DialogResult ShowFormAt(int x, int y) { return ShowFormAt(new Point(x, y), ClientSize); }
-		public static int ICON_I { get; set; }
-		public static string InputBox(string p0, string p1) { throw new NotImplementedException(); }
+		public const int ICON_I = 0;			// a plain OK message
+
+		// Asks for one line of text (flags: Cancel button, editable text). Cancel returns "".
+		public static string InputBox(string strPrompt, string strDefault)
+		{
+			DlgMsg dlg = new DlgMsg(9);
+			dlg.SetPrompt(strPrompt);
+			dlg.AddText(strDefault);
+			string str = (dlg.ShowFormCentered() != DialogResult.Cancel) ? dlg.GetText() : "";
+			PageMgr.Dispose(dlg);
+			return str;
+		}
 	}
 }

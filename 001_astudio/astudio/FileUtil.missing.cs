@@ -9,8 +9,8 @@ namespace astudio
 {
 	partial class FileUtil
 	{
-		public static bool FileExists(string p0) { throw new NotImplementedException(); }
-		public static int mruMax { get; set; }
-		public static int mruMin { get; set; }
+		// File menu items of the recent files (MDI.RecentFileListLoad tags them 21 + i).
+		public const int mruMin = 21;
+		public const int mruMax = 30;
 	}
 }

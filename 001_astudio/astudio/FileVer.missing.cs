@@ -9,6 +9,13 @@ namespace astudio
 {
 	partial class FileVer
 	{
-		public static bool GetFileVerInfo(string p0, ref System.Diagnostics.FileVersionInfo p1) { throw new NotImplementedException(); }
+		// False when the file is not there.
+		public static bool GetFileVerInfo(string strFilename, ref System.Diagnostics.FileVersionInfo pFileVers)
+		{
+			if (!System.IO.File.Exists(strFilename))
+				return false;
+			pFileVers = System.Diagnostics.FileVersionInfo.GetVersionInfo(strFilename);
+			return true;
+		}
 	}
 }

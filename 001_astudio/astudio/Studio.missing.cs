@@ -9,7 +9,7 @@ namespace astudio
 {
 	partial class Studio
 	{
-		public dynamic MDI { get; set; }
-		public int State() { throw new NotImplementedException(); }
+		public MDI MDI { get { return g.MDI; } }
+		public int State() { return g.State(); }
 	}
 }

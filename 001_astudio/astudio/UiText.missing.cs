@@ -9,7 +9,17 @@ namespace astudio
 {
 	partial class UiText
 	{
-		public static float TextWidth(string p0, IAddins.IFontAttrs p1, System.Drawing.Graphics p2) { throw new NotImplementedException(); }
-		public static float TextWidthHeight(string p0, IAddins.IFontAttrs p1, System.Drawing.Graphics p2, ref float p3) { throw new NotImplementedException(); }
+		public static float TextWidth(string strText, IAddins.IFontAttrs fa, System.Drawing.Graphics canvas)
+		{
+			float height = 0;
+			return TextWidthHeight(strText, fa, canvas, ref height);
+		}
+
+		public static float TextWidthHeight(string strText, IAddins.IFontAttrs fa, System.Drawing.Graphics canvas, ref float height)
+		{
+			SizeF sz = canvas.MeasureString(strText ?? "", fa.Font);
+			height = sz.Height;
+			return sz.Width;
+		}
 	}
 }

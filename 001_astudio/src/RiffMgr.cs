@@ -58,7 +58,7 @@ namespace astudio
             {
                 ((ISequence) m_seqFactory).Path = ShellUtil.AppPathNoDebug() + "html\\riff.mid";
                 szUriff = ShellUtil.GetAppDataPath("URIFF.MID");
-                if (!FileUtil.FileExists(szUriff))
+                if (!BaseFileUtil.FileExists(szUriff))
                 {
                     // No per-user file yet, so start from the copy shipped beside the application;
                     // Term always saves to the per-user path.
