@@ -9,11 +9,11 @@ namespace astudio
 {
 	partial class DlgShowTip
 	{
-		public static int NOTIP_ONCE { get; set; }
-		public static int POS_RIGHT { get; set; }
-		public static void ShowTip(string p0, string p1, dynamic p2, int p3, System.Drawing.Size p4, bool p5) { throw new NotImplementedException(); }
-		public dynamic logcode { get; set; }
-		public static dynamic regbit { get; set; }
-		public dynamic result { get; set; }
+		// ShowTip's iRegbit: the registry bit that "Never show again" sets (placement is fixed).
+		public const int POS_RIGHT = 0;
+		public const int NOTIP_ONCE = 232;
+		public enum logcode { result = 235 }
+		public enum result { ALBEDEX = 0 }
+		public enum regbit { DONTSHOWTIPS = 233 }
 	}
 }
