@@ -362,7 +362,7 @@ namespace astudio
 			List<RawEv> rgDst = RawEvents(trkDst);
 			if ((flags & MT_Replace) != 0 && rgCopy.Count > 0)
 			{
-				long ticksEnd = (long)ticksDest + ((long)ticksLast - ticksFirst);
+				long ticksEnd = ticksLast == int.MaxValue ? rgCopy[rgCopy.Count - 1].ticks + 1L : (long)ticksDest + ((long)ticksLast - ticksFirst);
 				rgDst = rgDst.FindAll(ev => MergeClass(ev.body) != MT_Notes || (ev.body[0] & 0xF0) != 0x90 || ev.ticks < ticksDest || ev.ticks >= ticksEnd || ev.body[1] < iNoteLow || ev.body[1] > iNoteHigh);
 				rgDst = DropUnmatchedOffs(rgDst);
 			}
@@ -480,8 +480,6 @@ namespace astudio
 			int ticksStart = sel.TicksStart(), ticksEnd = sel.TicksEnd();
 			if (trk == null || ticksEnd <= ticksStart)
 				return;
-			int c = 0;
-			MergeTrack1(trk, trk, ticksStart, ticksEnd, ticksStart, iNoteLow, iNoteHigh, 0, 0, ref c);
 			List<RawEv> rg = RawEvents(trk);
 			rg = rg.FindAll(ev => IsStartOfTrackBody(ev.body) || ev.ticks < ticksStart || ev.ticks >= ticksEnd
 				|| (MergeClass(ev.body) == MT_Notes ? (ev.body[0] & 0xF0) != 0x90 || ev.body[2] == 0 || ev.body[1] < iNoteLow || ev.body[1] > iNoteHigh

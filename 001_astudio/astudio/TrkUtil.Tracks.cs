@@ -522,6 +522,7 @@ namespace astudio
 			if (!ValidTrack(iTrack))
 				return;
 			g.Tracks.Remove(iTrack);
+			NotifyTrackIndexChange(0, iTrack, -1);
 			SeqMgr.SetSeqModified();
 		}
 
