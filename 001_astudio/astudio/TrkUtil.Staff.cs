@@ -580,7 +580,7 @@ namespace astudio
 				case 0x8000: return "Note Off";
 				case 0x9000: return "Note On";
 				case 0xA000: return "Key Pressure";
-				case 0xB000: return (kind & 0xFF00) == 0xB000 && (kind & 0xFF) != 0 || kind == 0xB000 ? "Control " + (kind & 0x7F) : "Control";
+				case 0xB000: return "Control " + (kind & 0xFF);
 				case 0xC000: return "Program";
 				case 0xD000: return "Chan Pressure";
 				case 0xE000: return "Pitch Bend";
@@ -617,7 +617,7 @@ namespace astudio
 			int kind = ev.GetKind(out hr);
 			if (kind < 0xF000)
 			{
-				string str = EventName(kind == 0xB000 ? 0xB000 | ev.GetP1(out hr) : kind & 0xF000) + " ";
+				string str = EventName(kind & 0xF000) + " ";
 				switch (kind & 0xF000)
 				{
 					case 0x8000:
