@@ -5,8 +5,8 @@ namespace AsBase
 	// What a song holds (bits)
 	public static class SSMASK
 	{
-		public const int HasMidiNotes = 1;
-		public const int HasAudio = 2;
+		public const int HasMidiNotes = 16;
+		public const int HasAudio = 32;
 		public const int IsStereo = 4;
 	}
 }

@@ -144,7 +144,10 @@ namespace AsNative
 			if (m_off >= m_trk.ByteCount)
 				return Trk.KIND_END;
 			p0 = Parse(out p);
-			return p0 == 0 ? Trk.KindOf(p) : Trk.KIND_END;
+			if (p0 != 0)
+				return Trk.KIND_END;
+			// a controller's kind carries its number (0xB007 volume), its value is P2
+			return Trk.KindOf(p) == 0xB000 ? 0xB000 | p.p1 : Trk.KindOf(p);
 		}
 
 		public int GetP1(out int p0) { Trk.Parsed p; p0 = Parse(out p); return p.p1; }
@@ -164,7 +167,7 @@ namespace AsNative
 		public int GetTicksBefore(out int p0) { p0 = 0; return Delta(); }
 		public AsNative.ITrack GetTrack(out int p0) { p0 = 0; return m_trk; }
 
-		// kind byte of a sequencer-specific (FF 7F) event, after its manufacturer id 7D 00 (the 3 byte
+		// kind byte of a sequencer-specific (FF 7F) event, after its 05 0F id (the 3 byte
 		// prefix TrkUtil.SeqSpecific writes; callers read their data from offset 3); -1 for other events
 		public int SeqSpecificKind()
 		{

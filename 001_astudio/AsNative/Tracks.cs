@@ -22,6 +22,8 @@ namespace AsNative
 		public void AddAt(int p0, out int p1)
 		{
 			p1 = 0;
+			if (p0 == -1)
+				p0 = m_rg.Count + 1;	// -1 appends
 			if (p0 < 1 || p0 > m_rg.Count + 1)
 			{
 				p1 = unchecked((int)0x80070057);	// E_INVALIDARG

@@ -299,7 +299,7 @@ namespace astudio
 			while (i < body.Length && (body[i] & 0x80) != 0)
 				i++;
 			i++;
-			return i + 2 < body.Length && body[i] == 0x7D && body[i + 1] == 0 && IsOnlyAtStartOfTrack(body[i + 2]);
+			return i + 2 < body.Length && body[i] == 0x05 && body[i + 1] == 0x0F && IsOnlyAtStartOfTrack(body[i + 2]);
 		}
 
 		static bool HasEot(ITrack trk)

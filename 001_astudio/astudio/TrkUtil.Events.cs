@@ -8,7 +8,8 @@ namespace astudio
 	// Events of a track: walking, reading, inserting and deleting. A track keeps its events as the
 	// bytes of a Standard MIDI File track chunk (delta time, status, data); an event kind is the
 	// status shifted left 8 (0x9000 note on, 0xB000|ctrl controller, 0xFF00|type meta, 0xFFFF past
-	// the end). Sequencer-specific events (FF 7F) start with the 3 character prefix SeqSpecific(kind).
+	// the end). Sequencer-specific events (FF 7F) start with the 3 character prefix SeqSpecific(kind):
+	// 05 0F and the kind, as ChordUtil.EncodeStaffDecorParm writes it.
 	public static partial class TrkUtil
 	{
 		const int KIND_END = 0xFFFF;
@@ -326,9 +327,9 @@ namespace astudio
 
 		/*---- sequencer-specific (FF 7F) events ----*/
 
-		public static string SeqSpecific(int kind) { return "\u007D\u0000" + (char)kind; }
+		public static string SeqSpecific(int kind) { return "\u0005\u000F" + (char)kind; }
 
-		static int SeqKindOfStr(string s) { return s.Length >= 3 && s[0] == '\u007D' && s[1] == '\u0000' ? s[2] : -1; }
+		static int SeqKindOfStr(string s) { return s.Length >= 3 && s[0] == '\u0005' && s[1] == '\u000F' ? s[2] : -1; }
 
 		public static int SeqSpecificKind(MidiEvent ev)
 		{

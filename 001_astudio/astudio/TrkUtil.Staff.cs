@@ -56,7 +56,7 @@ namespace astudio
 			while (i < body.Length && (body[i] & 0x80) != 0)
 				i++;
 			i++;
-			return i + 2 < body.Length && body[i] == 0x7D && body[i + 1] == 0 ? body[i + 2] : -1;
+			return i + 2 < body.Length && body[i] == 0x05 && body[i + 1] == 0x0F ? body[i + 2] : -1;
 		}
 
 		// the first measure ends at ticks (a pick-up measure)
