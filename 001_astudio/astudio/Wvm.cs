@@ -7,31 +7,16 @@ using IAddins;
 
 namespace astudio
 {
-	public class Wvm
+	public partial class Wvm
 	{
 		public static int AllocWaveIndexForRecording(int p0, int p1, ref int p2, ref int p3) { throw new NotImplementedException(); }
 		public static bool AreViewersLockedOut() { throw new NotImplementedException(); }
-		public static void AssertValidWaveUlc(int p0, AsNative.Wave p1) { throw new NotImplementedException(); }
 		public static void AudioBuffersInSliderChange(asUiCtrls.Slider p0) { throw new NotImplementedException(); }
 		public static void AudioBuffersOutSliderChange(asUiCtrls.Slider p0) { throw new NotImplementedException(); }
-		public static void AudioInit() { throw new NotImplementedException(); }
-		public static string AudioQualityName(int p0, int p1, int p2) { throw new NotImplementedException(); }
-		public static void AudioTerm() { throw new NotImplementedException(); }
-		public static object BitsPerSampleNewTracks() { throw new NotImplementedException(); }
-		public static int BitsPerSampleOfIWave(int p0) { throw new NotImplementedException(); }
-		public static int BytesPerSample(AsNative.Wave p0) { throw new NotImplementedException(); }
-		public static bool CanChangeSampleRate(int p0) { throw new NotImplementedException(); }
-		public static void CaptureStartPlayingTime() { throw new NotImplementedException(); }
-		public static long CbMaxAudioTrack(AsNative.Wave p0) { throw new NotImplementedException(); }
-		public static bool ChangeSampleRate(int p0) { throw new NotImplementedException(); }
-		public static void ClearSamples(AsNative.Wave p0, int p1, int p2) { throw new NotImplementedException(); }
 		public static void CmdChangeDriverSettingsCallback() { throw new NotImplementedException(); }
 		public static bool ConvertWaveStereoMono(AsNative.Wave p0, short p1, bool p2) { throw new NotImplementedException(); }
 		public static void CountAudioInOutDevices(bool p0) { throw new NotImplementedException(); }
-		public static int CountOfWavesBeingRecorded() { throw new NotImplementedException(); }
-		public static int CSamplesInWave(AsNative.Wave p0) { throw new NotImplementedException(); }
 		public static object DefaultWaveDevice(bool p0) { throw new NotImplementedException(); }
-		public static void DeleteWavePathOfTrack(int p0) { throw new NotImplementedException(); }
 		public static bool DeviceSupports(byte p0, short p1) { throw new NotImplementedException(); }
 		public static void DynMixSample(int p0) { throw new NotImplementedException(); }
 		public static bool EnableDynMixing(int p0) { throw new NotImplementedException(); }
@@ -40,91 +25,41 @@ namespace astudio
 		public static void FillWavePortInCombo(System.Windows.Forms.ComboBox p0, int p1) { throw new NotImplementedException(); }
 		public static void FillWavePortOutCombo(System.Windows.Forms.ComboBox p0, int p1) { throw new NotImplementedException(); }
 		public static bool FlushRecordingWave(AsNative.Wave p0) { throw new NotImplementedException(); }
-		public static object FolderForCreatedWavFiles() { throw new NotImplementedException(); }
-		public static int g_cWaveMixin { get; set; }
-		public static int g_cWaveRec { get; set; }
-		public static int g_cWaveSample { get; set; }
-		public static int g_iwaveMet0 { get; set; }
-		public static int g_iwaveRec0 { get; set; }
-		public static int g_iwaveSample0 { get; set; }
-		public static int g_iwaveTmp0 { get; set; }
 		public static AsNative.PlayAsio g_PlayAsio { get; set; }
 		public static AsNative.IPlayWave g_PlayCore;
 		public static AsNative.IPlayDirShow g_PlayDirShow;
 		public static AsNative.IPlayWave g_PlayWaveOut;
-		public static AsNative.Wave[] g_rgWave { get; set; }
-		public static int g_ubRgWave { get; set; }
 		public static int GetMultiFileRecState() { throw new NotImplementedException(); }
-		public static AsNative.Wave GetWaveOfTrack(int p0) { throw new NotImplementedException(); }
 		public static int IMultiFileRecNext() { throw new NotImplementedException(); }
 		public static void InvalidateMonitoringAnyAudioTracksCache() { throw new NotImplementedException(); }
-		public static void InvalidateWaveMix() { throw new NotImplementedException(); }
-		public static void InvalidateWaveView(AsNative.Wave p0) { throw new NotImplementedException(); }
-		public static bool IsGeneratedPath(string p0) { throw new NotImplementedException(); }
-		public static bool IsMixinWave(AsNative.Wave p0) { throw new NotImplementedException(); }
-		public static bool IsOpenToWaveOut() { throw new NotImplementedException(); }
 		public static bool IsRecordingLoopback() { throw new NotImplementedException(); }
-		public static bool IsRenderingMixedAudio() { throw new NotImplementedException(); }
-		public static bool IsStereoMix() { throw new NotImplementedException(); }
-		public static bool IsUntitledWav(AsNative.Wave p0) { throw new NotImplementedException(); }
 		public static bool IsWaveInOpen() { throw new NotImplementedException(); }
-		public static bool IsWaveMixUpToDate() { throw new NotImplementedException(); }
-		public static int IWaveOfPath(string p0) { throw new NotImplementedException(); }
-		public static int IWaveOfTrack(int p0) { throw new NotImplementedException(); }
 		public static bool LastOpenWasVuOnly() { throw new NotImplementedException(); }
-		public static int LoadWaveFromDesc(AsNative.Wave p0, astudio.Wvm.WaveDescRec p1, bool p2) { throw new NotImplementedException(); }
 		public static void LogAudioDeviceSupports(AsNative.Wave p0) { throw new NotImplementedException(); }
 		public static void LogAudioHardware() { throw new NotImplementedException(); }
-		public static string MakeUniqueFilename(string p0) { throw new NotImplementedException(); }
-		public static object MakeWaveFilename() { throw new NotImplementedException(); }
-		public static string MakeWaveFullPath() { throw new NotImplementedException(); }
-		public static void MenuAudioSearch(int p0) { throw new NotImplementedException(); }
 		public static void MicrophoneClose() { throw new NotImplementedException(); }
 		public static int MicrophoneListenToPitch(int p0) { throw new NotImplementedException(); }
 		public static bool MicrophoneOpen() { throw new NotImplementedException(); }
 		public static int MixerDevIdOfWaveInOut(int p0, bool p1) { throw new NotImplementedException(); }
 		public static int MixerDevIdOut() { throw new NotImplementedException(); }
-		public static void MonitorDonePlaying() { throw new NotImplementedException(); }
 		public static object MonitoringAnyAudioTracks() { throw new NotImplementedException(); }
-		public static int MsecDurationWave1(bool p0) { throw new NotImplementedException(); }
-		public static int MsecDurationWaveTrack(int p0) { throw new NotImplementedException(); }
 		public static string MultiFileRecFilenameBase() { throw new NotImplementedException(); }
-		public static void NotifyCloseOut() { throw new NotImplementedException(); }
 		public static void PauseRecording() { throw new NotImplementedException(); }
 		public static AsNative.Mix PMix() { throw new NotImplementedException(); }
 		public static void RealtimeAudioPanVolFlush() { throw new NotImplementedException(); }
 		public static void ReleaseRecordingLoopback() { throw new NotImplementedException(); }
-		public static void ReloadMixinWave(int p0, short p1) { throw new NotImplementedException(); }
-		public static bool RenameWavFile(int p0, string p1) { throw new NotImplementedException(); }
-		public static int SamplesDurationWave() { throw new NotImplementedException(); }
-		public static int SamplesDurationWaveTrack(int p0) { throw new NotImplementedException(); }
-		public static short SamplesPerSec() { throw new NotImplementedException(); }
-		public static double SecDurAudioTrack(AsNative.Wave p0) { throw new NotImplementedException(); }
-		public static int SecsMaxAudioRecordTime(AsNative.Wave p0) { throw new NotImplementedException(); }
-		public static void SetBitsPerSampleNewTracks(short p0) { throw new NotImplementedException(); }
 		public static void SetMixerDevIdOut(int p0) { throw new NotImplementedException(); }
-		public static void SetMixOutBitsPerSampleDesired(int p0) { throw new NotImplementedException(); }
 		public static int SetMixPanVol(AsNative.Mix p0, int p1, int p2, int p3) { throw new NotImplementedException(); }
 		public static void SetMultiFileRecState(int p0) { throw new NotImplementedException(); }
 		public static void SetStereoIfNecessary() { throw new NotImplementedException(); }
 		public static void SetWaveDevIdIn(dynamic p0, bool p1) { throw new NotImplementedException(); }
 		public static void SetWaveDevIdOut(object p0, bool p1, bool p2) { throw new NotImplementedException(); }
-		public static void SetWaveOutBitsPerSample(int p0) { throw new NotImplementedException(); }
-		public static void SetWaveOutChannels(int p0) { throw new NotImplementedException(); }
 		public static void SliderAudioSlidersInit(asUiCtrls.Slider p0, asUiCtrls.Slider p1) { throw new NotImplementedException(); }
-		public static int SrcWaveOfIWave(int p0) { throw new NotImplementedException(); }
 		public static bool StartRecordingWave(int p0, int p1, int p2, bool p3) { throw new NotImplementedException(); }
 		public static void StopRecording(bool p0) { throw new NotImplementedException(); }
 		public static void StopRecordingWave(int p0, int p1, ref string p2, ref string p3, ref bool p4, int p5) { throw new NotImplementedException(); }
-		public static void StoreLinkToWaveCtl(int p0, AsNative.Wave p1) { throw new NotImplementedException(); }
-		public static object SZ_CAudBufsIn { get; set; }
-		public static object SZ_CAudBufsOut { get; set; }
-		public static string SZ_MfrPerF { get; set; }
-		public static string SZ_MfrTot { get; set; }
-		public static object SZ_QltyDev { get; set; }
 		public static void TimerHook(int p0) { throw new NotImplementedException(); }
 		public static bool TrackAlreadyBeingPlayedByMultitimbralVsti(AsNative.IVstEffect p0, int p1) { throw new NotImplementedException(); }
-		public static int TrackOfIWave(int p0) { throw new NotImplementedException(); }
 		public static void UnloadTrack(int p0) { throw new NotImplementedException(); }
 		public static void UpdateMixerDevIdOut() { throw new NotImplementedException(); }
 		public static void UpdateRegWfxFormat() { throw new NotImplementedException(); }
@@ -132,16 +67,10 @@ namespace astudio
 		public static bool WarnIfNoAudioIn(bool p0) { throw new NotImplementedException(); }
 		public static bool WarnIfNoAudioOut(bool p0) { throw new NotImplementedException(); }
 		public static bool WarnIfTrackPanVolEdited(int p0, bool p1) { throw new NotImplementedException(); }
-		public static AsNative.ISrcWave Wave(int p0) { throw new NotImplementedException(); }
 		public static void WaveCloseIn(AsNative.Wave p0) { throw new NotImplementedException(); }
-		public static void WaveCloseOut() { throw new NotImplementedException(); }
-		public static bool WaveDeleteBytes(AsNative.Wave p0, int p1, int p2) { throw new NotImplementedException(); }
 		public static byte WaveDevIdIn() { throw new NotImplementedException(); }
 		public static dynamic WaveDevIdOfKey(bool p0, string p1) { throw new NotImplementedException(); }
 		public static byte WaveDevIdOut() { throw new NotImplementedException(); }
-		public static void WaveDonePlaying() { throw new NotImplementedException(); }
-		public static string WaveFilenameBase() { throw new NotImplementedException(); }
-		public static string WaveFilenameOfTrack(int p0) { throw new NotImplementedException(); }
 		public static int WaveInDeviceCount() { throw new NotImplementedException(); }
 		public static string WaveNameIn(int p0) { throw new NotImplementedException(); }
 		public static string WaveNameOrKeyIn() { throw new NotImplementedException(); }
@@ -150,17 +79,7 @@ namespace astudio
 		public static string WaveNameOutCur() { throw new NotImplementedException(); }
 		public static bool WaveOpenIn(AsNative.Wave p0, int p1) { throw new NotImplementedException(); }
 		public static int WaveOpenInErr() { throw new NotImplementedException(); }
-		public static short WaveOutBitsPerSample() { throw new NotImplementedException(); }
-		public static int WaveOutBytesPerSample() { throw new NotImplementedException(); }
-		public static short WaveOutChannels() { throw new NotImplementedException(); }
 		public static int WaveOutDeviceCount() { throw new NotImplementedException(); }
-		public static void WaveOutUnload() { throw new NotImplementedException(); }
-		public static string WavePathOfTrack(int p0) { throw new NotImplementedException(); }
-		public static bool WaveSend(AsNative.ISrcWave p0, int p1, int p2) { throw new NotImplementedException(); }
-		public static bool WaveSendMixedWave(AsNative.ISrcWave p0, int p1, int p2, int p3) { throw new NotImplementedException(); }
-		public static bool WaveSetCb(AsNative.Wave p0, int p1) { throw new NotImplementedException(); }
-		public static void WaveUnload(AsNative.Wave p0) { throw new NotImplementedException(); }
-		public static void WaveUnloadAndReset(AsNative.Wave p0) { throw new NotImplementedException(); }
 		public class WaveDescRec
 		{
 			public int bitsPerSample { get; set; }

@@ -1,0 +1,690 @@
+using System;
+using System.IO;
+using AsBase;
+using AsNative;
+
+namespace astudio
+{
+	// The audio manager: the wave slots, the wave data of audio tracks (each audio track
+	// keeps its samples in a .wav file, linked by the track's FILE_PATH attribute), the
+	// output format, import/export helpers, mixing and the audio search.
+	public partial class Wvm
+	{
+	#region Globals
+		public static int g_iwaveTmp0 = 0;		// 2 scratch waves
+		public static int g_iwaveMet0 = 2;		// 3 metronome waves
+		public static int g_iwaveRec0 = 5;
+		public static int g_cWaveRec = 4;
+		public static int g_iwaveSample0 = 9;
+		public static int g_cWaveSample = 16;
+		static int m_iwaveMixin0 = 25;
+		public static int g_cWaveMixin = 2;	// audio tracks mixed without the Multi-Audio accessory
+		public static int g_ubRgWave = 26;
+		public static AsNative.Wave[] g_rgWave;
+
+		public static string SZ_CAudBufsIn = "CAudBufsIn";
+		public static string SZ_CAudBufsOut = "CAudBufsOut";
+		public static string SZ_MfrPerF = "MfrPerF";
+		public static string SZ_MfrTot = "MfrTot";
+		public static string SZ_QltyDev = "QltyDev";
+
+		const string SZ_GeneratedPrefix = "Audio";
+		const int SEC_MAX_FREE = 60;			// free version: 60 second audio tracks
+
+		static int m_cSamplesPerSec = 44100;
+		static int m_cChannelsOut = 2;
+		static int m_cBitsPerSampleOut = 16;
+		static int m_cBitsPerSampleNewTracks = 16;
+		static int m_cBitsPerSampleMixOut = 0;
+		static bool m_fWaveMixValid = false;
+		static bool m_fRenderingMix = false;
+		static bool m_fOpenToWaveOut = false;
+		static AsNative.Wave m_waveMix;
+	#endregion
+
+		public static void AudioInit()
+			{
+			g_rgWave = new AsNative.Wave[g_ubRgWave + 1];
+			for (int i = 0; i <= g_ubRgWave; i++)
+				g_rgWave[i] = new AsNative.Wave();
+			m_waveMix = new AsNative.Wave();
+			m_fWaveMixValid = false;
+			}
+
+		public static void AudioTerm()
+			{
+			WaveCloseOut();
+			m_fWaveMixValid = false;
+			}
+
+		public static AsNative.ISrcWave Wave(int iWave)
+			{
+			return (AsNative.ISrcWave) (object) g_rgWave[iWave];
+			}
+
+		public static int SrcWaveOfIWave(int iWave)
+			{
+			return (iWave >= 0 && iWave <= g_ubRgWave) ? iWave : -1;
+			}
+
+		public static void AssertValidWaveUlc(int ulc, AsNative.Wave wave)
+			{
+			if (wave == null || (wave.CbData % BytesPerSample(wave)) != 0)
+				ErrMgr.DebugAssertFalseUlc(ulc);
+			}
+
+	/*---- Output format ----*/
+
+		public static short SamplesPerSec()			{ return (short) m_cSamplesPerSec; }
+		public static short WaveOutChannels()		{ return (short) m_cChannelsOut; }
+		public static short WaveOutBitsPerSample()	{ return (short) (m_cBitsPerSampleMixOut != 0 ? m_cBitsPerSampleMixOut : m_cBitsPerSampleOut); }
+		public static int WaveOutBytesPerSample()	{ return (WaveOutBitsPerSample() >> 3) * m_cChannelsOut; }
+		public static bool IsStereoMix()			{ return m_cChannelsOut == 2; }
+		public static object BitsPerSampleNewTracks()	{ return m_cBitsPerSampleNewTracks; }
+		public static void SetBitsPerSampleNewTracks(short cBits) { m_cBitsPerSampleNewTracks = cBits; }
+		public static void SetMixOutBitsPerSampleDesired(int cBits) { m_cBitsPerSampleMixOut = cBits; InvalidateWaveMix(); }
+
+		public static void SetWaveOutChannels(int cChannels)
+			{
+			if (cChannels == 1 || cChannels == 2)
+				m_cChannelsOut = cChannels;
+			InvalidateWaveMix();
+			}
+
+		public static void SetWaveOutBitsPerSample(int cBits)
+			{
+			// 24-bit (and wider) audio needs the Multi-Audio accessory
+			if (cBits > 16 && AddinMgr.RequiresMaudio24BitTracks())
+				return;
+			m_cBitsPerSampleOut = cBits;
+			InvalidateWaveMix();
+			}
+
+		public static bool CanChangeSampleRate(int cSamplesPerSec)
+			{
+			return cSamplesPerSec == m_cSamplesPerSec || SampleMgr.CanChangeSampleRate(cSamplesPerSec);
+			}
+
+		public static bool ChangeSampleRate(int cSamplesPerSec)
+			{
+			if (cSamplesPerSec <= 0)
+				return false;
+			if (cSamplesPerSec > 48000 && AddinMgr.RequiresMaudio48SampleRate())
+				return false;
+			if (cSamplesPerSec != m_cSamplesPerSec) {
+				m_cSamplesPerSec = cSamplesPerSec;
+				InvalidateWaveMix();
+				}
+			return true;
+			}
+
+		public static string AudioQualityName(int cSamplesPerSec, int cBitsPerSample, int cChannels)
+			{
+			return (cSamplesPerSec / 1000.0).ToString("0.0##") + " kHz, " + cBitsPerSample + " Bit, "
+				+ ((cChannels == 2) ? "Stereo" : "Mono");
+			}
+
+	/*---- Wave objects ----*/
+
+		public static int BytesPerSample(AsNative.Wave wave)
+			{
+			int cb = (wave.BitsPerSample >> 3) * wave.Channels;
+			return (cb > 0) ? cb : 1;
+			}
+
+		public static int BitsPerSampleOfIWave(int iWave)	{ return g_rgWave[iWave].BitsPerSample; }
+		public static int CSamplesInWave(AsNative.Wave wave)	{ return (wave == null) ? 0 : wave.CbData / BytesPerSample(wave); }
+
+		public static double SecDurAudioTrack(AsNative.Wave wave)
+			{
+			return (wave.SamplesPerSecond > 0) ? CSamplesInWave(wave) / (double) wave.SamplesPerSecond : 0;
+			}
+
+		public static int SecsMaxAudioRecordTime(AsNative.Wave wave)
+			{
+			return (AddinMgr.g_handlerMAudio1 == null) ? SEC_MAX_FREE : 3600;
+			}
+
+		public static long CbMaxAudioTrack(AsNative.Wave wave)
+			{
+			int cSamplesPerSec = (wave.SamplesPerSecond > 0) ? wave.SamplesPerSecond : m_cSamplesPerSec;
+			return (long) SecsMaxAudioRecordTime(wave) * cSamplesPerSec * BytesPerSample(wave);
+			}
+
+		// Fills in the format fields of a wave from its file; both the Wave and iWave views are set.
+		static bool LoadWavePath(AsNative.Wave wave, string fullpath)
+			{
+			int ob = 0, cb = 0, cBits = 0, cRate = 0, cChannels = 0, iFormat = 0;
+			if (!File.Exists(fullpath) || !WaveConv.ReadWavHeader(fullpath, ref ob, ref cb, ref cBits,
+					ref cRate, ref cChannels, ref iFormat, false))
+				return false;
+			SetWaveFields(wave, fullpath, cChannels, cBits, cRate, cb);
+			return true;
+			}
+
+		static void SetWaveFields(AsNative.Wave wave, string fullpath, int cChannels, int cBits, int cRate, int cb)
+			{
+			AsNative.iWave iw = wave;
+			wave.Path = fullpath; iw.Path = fullpath;
+			wave.Channels = (short) cChannels; iw.Channels = (short) cChannels;
+			wave.BitsPerSample = cBits; iw.BitsPerSample = (short) cBits;
+			wave.SamplesPerSecond = cRate; iw.SamplesPerSecond = cRate;
+			wave.CbData = cb; iw.CbData = cb;
+			}
+
+		public static int LoadWaveFromDesc(AsNative.Wave wave, WaveDescRec desc, bool fReportErrors)
+			{
+			string fullpath = FullPathOfName(desc.filename);
+			if (!LoadWavePath(wave, fullpath)) {
+				if (fReportErrors)
+					ErrMgr.MsgWarningFileNotFound(fullpath);
+				return 1;
+				}
+			desc.bitsPerSample = wave.BitsPerSample;
+			desc.channels = wave.Channels;
+			desc.cbData = wave.CbData;
+			return 0;
+			}
+
+		public static void WaveUnload(AsNative.Wave wave)
+			{
+			if (wave != null)
+				SetWaveFields(wave, null, wave.Channels, wave.BitsPerSample, wave.SamplesPerSecond, 0);
+			}
+
+		public static void WaveUnloadAndReset(AsNative.Wave wave)
+			{
+			if (wave != null)
+				SetWaveFields(wave, null, m_cChannelsOut, m_cBitsPerSampleOut, m_cSamplesPerSec, 0);
+			}
+
+		public static bool IsUntitledWav(AsNative.Wave wave)
+			{
+			return string.IsNullOrEmpty(wave.Path) || IsGeneratedPath(System.IO.Path.GetFileName(wave.Path));
+			}
+
+		public static bool IsMixinWave(AsNative.Wave wave)
+			{
+			for (int i = 0; i < g_cWaveMixin; i++)
+				if (g_rgWave[m_iwaveMixin0 + i] == wave)
+					return true;
+			return false;
+			}
+
+		public static int IWaveOfPath(string fullpath)
+			{
+			for (int i = 0; i <= g_ubRgWave; i++)
+				if (g_rgWave[i] != null && string.Equals(g_rgWave[i].Path, fullpath, StringComparison.OrdinalIgnoreCase))
+					return i;
+			return -1;
+			}
+
+		public static void ReloadMixinWave(int iWave, short iTrack)
+			{
+			if (iWave >= 0)
+				LoadWavePath(g_rgWave[iWave], WavePathOfTrack(iTrack));
+			InvalidateWaveMix();
+			}
+
+		public static void InvalidateWaveMix()			{ m_fWaveMixValid = false; }
+		public static bool IsWaveMixUpToDate()			{ return m_fWaveMixValid; }
+		public static bool IsRenderingMixedAudio()		{ return m_fRenderingMix; }
+		public static int CountOfWavesBeingRecorded()	{ return 0; }
+
+		public static void InvalidateWaveView(AsNative.Wave wave)
+			{
+			TrkWave trkwave = TrkWave.Active();
+			if (trkwave != null)
+				trkwave.InvalidateWaveView(wave);
+			}
+
+	/*---- Audio tracks and their files ----*/
+
+		public static string FolderForCreatedWavFiles()	{ return SeqMgr.SongDir(); }
+		public static string WaveFilenameBase()		{ return SZ_GeneratedPrefix; }
+
+		static string FullPathOfName(string name)
+			{
+			if (string.IsNullOrEmpty(name) || System.IO.Path.IsPathRooted(name))
+				return name;
+			return System.IO.Path.Combine(FolderForCreatedWavFiles(), name);
+			}
+
+		public static bool IsGeneratedPath(string name)
+			{
+			name = System.IO.Path.GetFileNameWithoutExtension(name);
+			int n;
+			return name.StartsWith(SZ_GeneratedPrefix, StringComparison.OrdinalIgnoreCase)
+				&& int.TryParse(name.Substring(SZ_GeneratedPrefix.Length), out n);
+			}
+
+		public static string MakeUniqueFilename(string fullpath)
+			{
+			string dir = System.IO.Path.GetDirectoryName(fullpath);
+			string name = System.IO.Path.GetFileNameWithoutExtension(fullpath);
+			string ext = System.IO.Path.GetExtension(fullpath);
+			for (int i = 2; File.Exists(fullpath); i++)
+				fullpath = System.IO.Path.Combine(dir, name + i + ext);
+			return fullpath;
+			}
+
+		public static string MakeWaveFilename()
+			{
+			for (int i = 1; ; i++) {
+				string name = WaveFilenameBase() + i + ".wav";
+				if (!File.Exists(FullPathOfName(name)) && IWaveOfPath(FullPathOfName(name)) < 0)
+					return name;
+				}
+			}
+
+		public static string MakeWaveFullPath()			{ return FullPathOfName(MakeWaveFilename()); }
+
+		public static string WaveFilenameOfTrack(int iTrack)
+			{
+			return TrkUtil.GetTrackAttr(iTrack, TrackAttr.FILE_PATH);
+			}
+
+		public static string WavePathOfTrack(int iTrack)	{ return FullPathOfName(WaveFilenameOfTrack(iTrack)); }
+
+		// The track keeps the file name relative to the song folder when the file is in it.
+		public static void StoreLinkToWaveCtl(int iTrack, AsNative.Wave wave)
+			{
+			string name = wave.Path ?? "";
+			string dir = FolderForCreatedWavFiles();
+			if (!string.IsNullOrEmpty(dir) && string.Equals(System.IO.Path.GetDirectoryName(name),
+					System.IO.Path.GetFullPath(dir).TrimEnd('\\', '/'), StringComparison.OrdinalIgnoreCase))
+				name = System.IO.Path.GetFileName(name);
+			TrkUtil.SetTrackAttr(iTrack, TrackAttr.FILE_PATH, name);
+			InvalidateWaveMix();
+			}
+
+		public static void DeleteWavePathOfTrack(int iTrack)
+			{
+			string fullpath = WavePathOfTrack(iTrack);
+			if (!string.IsNullOrEmpty(fullpath) && IsGeneratedPath(fullpath)) {
+				int iWave = IWaveOfPath(fullpath);
+				if (iWave >= 0)
+					WaveUnload(g_rgWave[iWave]);
+				PageMgr.KillIfFileExists1(fullpath);
+				}
+			}
+
+		public static bool RenameWavFile(int iTrack, string fullpathOld)
+			{
+			string fullpathNew = MakeWaveFullPath();
+			try {
+				File.Move(fullpathOld, fullpathNew);
+				}
+			catch (Exception) {
+				return false;
+				}
+			AsNative.Wave wave = new AsNative.Wave();
+			if (!LoadWavePath(wave, fullpathNew))
+				return false;
+			StoreLinkToWaveCtl(iTrack, wave);
+			return true;
+			}
+
+		// The first g_cWaveMixin audio tracks have a mixin wave slot each.
+		public static int IWaveOfTrack(int iTrack)
+			{
+			int n = 0;
+			for (int i = 1; i < iTrack; i++)
+				if (TrkUtil.TrackKind(i) == TrackKind.Audio)
+					n++;
+			return (n < g_cWaveMixin) ? m_iwaveMixin0 + n : -1;
+			}
+
+		public static int TrackOfIWave(int iWave)
+			{
+			int n = iWave - m_iwaveMixin0;
+			for (int i = 1; i <= g.Tracks.Count() && n >= 0; i++)
+				if (TrkUtil.TrackKind(i) == TrackKind.Audio && n-- == 0)
+					return i;
+			return -1;
+			}
+
+		public static AsNative.Wave GetWaveOfTrack(int iTrack)
+			{
+			string fullpath = WavePathOfTrack(iTrack);
+			if (string.IsNullOrEmpty(fullpath))
+				return null;
+			int iWave = IWaveOfTrack(iTrack);
+			AsNative.Wave wave = (iWave >= 0) ? g_rgWave[iWave] : new AsNative.Wave();
+			if (wave.Path != fullpath && !LoadWavePath(wave, fullpath))
+				return null;
+			return wave;
+			}
+
+		public static int SamplesDurationWaveTrack(int iTrack)
+			{
+			AsNative.Wave wave = GetWaveOfTrack(iTrack);
+			return (wave == null) ? 0 : SeqMgr.SamplesOfMsec(TrkUtil.TrackMsecShift(iTrack)) + CSamplesInWave(wave);
+			}
+
+		public static int MsecDurationWaveTrack(int iTrack)
+			{
+			return (int) SeqMgr.MsecOfSamples(SamplesDurationWaveTrack(iTrack));
+			}
+
+		public static int SamplesDurationWave()
+			{
+			int cSamplesMax = 0;
+			for (int i = 1; i <= g.Tracks.Count(); i++)
+				if (TrkUtil.TrackKind(i) == TrackKind.Audio && TrkUtil.TrackUiEnabled(i))
+					cSamplesMax = Math.Max(cSamplesMax, SamplesDurationWaveTrack(i));
+			return cSamplesMax;
+			}
+
+		public static int MsecDurationWave1(bool fIncludeDisabledTracks)
+			{
+			int msMax = 0;
+			for (int i = 1; i <= g.Tracks.Count(); i++)
+				if (TrkUtil.TrackKind(i) == TrackKind.Audio && (fIncludeDisabledTracks || TrkUtil.TrackUiEnabled(i)))
+					msMax = Math.Max(msMax, MsecDurationWaveTrack(i));
+			return msMax;
+			}
+
+	/*---- Sample data: PCM frames read/written as doubles in [-1, 1) ----*/
+
+		static double[] ReadSamples(string fullpath, ref int cChannels, ref int cBits, ref int cRate)
+			{
+			int ob = 0, cb = 0, iFormat = 0;
+			if (!WaveConv.ReadWavHeader(fullpath, ref ob, ref cb, ref cBits, ref cRate, ref cChannels, ref iFormat, true))
+				return null;
+			int cbSample = Math.Max(1, cBits >> 3);
+			byte[] rgb = new byte[cb];
+			using (FileStream fs = File.OpenRead(fullpath)) {
+				fs.Seek(ob, SeekOrigin.Begin);
+				cb = fs.Read(rgb, 0, cb);
+				}
+			double[] rgd = new double[cb / (cbSample * cChannels) * cChannels];
+			double scale = 1.0 / (1L << (cbSample * 8 - 1));
+			for (int i = 0, ib = 0; i < rgd.Length; i++, ib += cbSample) {
+				if (cbSample == 1) {
+					rgd[i] = (rgb[ib] - 128) * scale;
+					continue;
+					}
+				int v = 0;
+				for (int k = cbSample - 1; k >= 0; k--)
+					v = (v << 8) | rgb[ib + k];
+				v <<= 32 - cbSample * 8;		// sign extend
+				rgd[i] = (v >> (32 - cbSample * 8)) * scale;
+				}
+			return rgd;
+			}
+
+		static bool WriteSamples(string fullpath, double[] rgd, int cChannels, int cBits, int cRate)
+			{
+			int cbSample = Math.Max(1, cBits >> 3);
+			int cb = rgd.Length * cbSample;
+			long full = 1L << (cbSample * 8 - 1);
+			try {
+				using (BinaryWriter bw = new BinaryWriter(File.Open(fullpath, FileMode.Create, FileAccess.Write))) {
+					bw.Write(Wavm.FOURCC_RIFF);
+					bw.Write(cb + Wavm.WAV_DATA_HEADER_OFFSET - 8);
+					bw.Write(Wavm.FOURCC_WAVE);
+					bw.Write(Wavm.FOURCC_fmt_);
+					bw.Write(Wavm.WUFORMATSIZE_PCM);
+					bw.Write(Wavm.WFORMAT_TAG_PCM);
+					bw.Write((short) cChannels);
+					bw.Write(cRate);
+					bw.Write(cRate * cbSample * cChannels);
+					bw.Write((short) (cbSample * cChannels));
+					bw.Write((short) cBits);
+					bw.Write((short) 0);
+					bw.Write(Wavm.FOURCC_data);
+					bw.Write(cb);
+					byte[] rgb = new byte[cb];
+					for (int i = 0, ib = 0; i < rgd.Length; i++, ib += cbSample) {
+						long v = (long) Math.Round(rgd[i] * full);
+						v = Math.Max(-full, Math.Min(full - 1, v));
+						if (cbSample == 1)
+							v += 128;
+						for (int k = 0; k < cbSample; k++)
+							rgb[ib + k] = (byte) (v >> (8 * k));
+						}
+					bw.Write(rgb);
+					}
+				}
+			catch (Exception e) {
+				ErrMgr.MsgWarningEx(e, fullpath);
+				return false;
+				}
+			return true;
+			}
+
+		// Converts frames to another channel count and sample rate (linear interpolation).
+		static double[] ConvertSamples(double[] rgd, int cChanSrc, int cRateSrc, int cChanDst, int cRateDst)
+			{
+			int cFramesSrc = rgd.Length / cChanSrc;
+			int cFramesDst = (cRateSrc == cRateDst) ? cFramesSrc : (int) ((long) cFramesSrc * cRateDst / cRateSrc);
+			double[] rgdDst = new double[cFramesDst * cChanDst];
+			for (int f = 0; f < cFramesDst; f++) {
+				double pos = (cRateSrc == cRateDst) ? f : (double) f * cRateSrc / cRateDst;
+				int f0 = (int) pos;
+				int f1 = Math.Min(f0 + 1, cFramesSrc - 1);
+				double frac = pos - f0;
+				for (int c = 0; c < cChanDst; c++) {
+					double v = 0;
+					for (int cs = 0; cs < cChanSrc; cs++) {
+						if (cChanDst == cChanSrc && cs != c)
+							continue;
+						v += rgd[f0 * cChanSrc + cs] * (1 - frac) + rgd[f1 * cChanSrc + cs] * frac;
+						}
+					rgdDst[f * cChanDst + c] = (cChanDst == cChanSrc) ? v : (cChanSrc > cChanDst ? v / cChanSrc : v);
+					}
+				}
+			return rgdDst;
+			}
+
+		// Reads a .wav file in the given format (0 means keep the file's own).
+		static double[] ReadSamplesAs(string fullpath, int cChannels, int cRate)
+			{
+			int cChanSrc = 0, cBitsSrc = 0, cRateSrc = 0;
+			double[] rgd = ReadSamples(fullpath, ref cChanSrc, ref cBitsSrc, ref cRateSrc);
+			if (rgd == null)
+				return null;
+			return ConvertSamples(rgd, cChanSrc, cRateSrc, (cChannels != 0) ? cChannels : cChanSrc,
+				(cRate != 0) ? cRate : cRateSrc);
+			}
+
+		// Writes a wave's data to a .wav file in another format; used by export and conversion.
+		internal static bool ConvertWavFile(string fullpathSrc, string fullpathDst, int cChannels, int cBits, int cRate)
+			{
+			int cChanSrc = 0, cBitsSrc = 0, cRateSrc = 0;
+			double[] rgd = ReadSamples(fullpathSrc, ref cChanSrc, ref cBitsSrc, ref cRateSrc);
+			if (rgd == null)
+				return false;
+			if (cChannels == 0) cChannels = cChanSrc;
+			if (cBits == 0) cBits = cBitsSrc;
+			if (cRate == 0) cRate = cRateSrc;
+			return WriteSamples(fullpathDst, ConvertSamples(rgd, cChanSrc, cRateSrc, cChannels, cRate),
+				cChannels, cBits, cRate);
+			}
+
+		// Mixes the enabled audio tracks, each at its start shift, into one .wav file.
+		internal static bool MixAudioTracks(string fullpathDst, int cChannels, int cBits, int cRate)
+			{
+			double[] rgdMix = new double[0];
+			m_fRenderingMix = true;
+			try {
+				for (int i = 1; i <= g.Tracks.Count(); i++) {
+					if (TrkUtil.TrackKind(i) != TrackKind.Audio || !TrkUtil.TrackUiEnabled(i))
+						continue;
+					string fullpath = WavePathOfTrack(i);
+					if (string.IsNullOrEmpty(fullpath) || !File.Exists(fullpath))
+						continue;
+					double[] rgd = ReadSamplesAs(fullpath, cChannels, cRate);
+					if (rgd == null)
+						return false;
+					int ibShift = (int) (cRate * 0.001 * TrkUtil.TrackMsecShift(i)) * cChannels;
+					if (ibShift + rgd.Length > rgdMix.Length)
+						Array.Resize(ref rgdMix, ibShift + rgd.Length);
+					for (int k = 0; k < rgd.Length; k++)
+						rgdMix[ibShift + k] += rgd[k];
+					}
+				return WriteSamples(fullpathDst, rgdMix, cChannels, cBits, cRate);
+				}
+			finally {
+				m_fRenderingMix = false;
+				}
+			}
+
+		// Replaces the wave's file with new data in the wave's own format.
+		static bool RewriteWave(AsNative.Wave wave, double[] rgd)
+			{
+			if (!WriteSamples(wave.Path, rgd, wave.Channels, wave.BitsPerSample, wave.SamplesPerSecond))
+				return false;
+			LoadWavePath(wave, wave.Path);
+			InvalidateWaveMix();
+			return true;
+			}
+
+		static double[] ReadWave(AsNative.Wave wave)
+			{
+			int cChannels = 0, cBits = 0, cRate = 0;
+			return ReadSamples(wave.Path, ref cChannels, ref cBits, ref cRate);
+			}
+
+		internal static bool InsertSamples(AsNative.Wave wave, int iSample, double[] rgdIns)
+			{
+			double[] rgd = ReadWave(wave) ?? new double[0];
+			int i = Math.Min(iSample * wave.Channels, rgd.Length);
+			double[] rgdNew = new double[rgd.Length + rgdIns.Length];
+			Array.Copy(rgd, rgdNew, i);
+			Array.Copy(rgdIns, 0, rgdNew, i, rgdIns.Length);
+			Array.Copy(rgd, i, rgdNew, i + rgdIns.Length, rgd.Length - i);
+			return RewriteWave(wave, rgdNew);
+			}
+
+		public static void ClearSamples(AsNative.Wave wave, int iSample1st, int cSamples)
+			{
+			double[] rgd = ReadWave(wave);
+			if (rgd == null)
+				return;
+			int c = wave.Channels;
+			for (int i = iSample1st * c; i < (iSample1st + cSamples) * c && i < rgd.Length; i++)
+				rgd[i] = 0;
+			RewriteWave(wave, rgd);
+			InvalidateWaveView(wave);
+			}
+
+		public static bool WaveDeleteBytes(AsNative.Wave wave, int ob, int cb)
+			{
+			double[] rgd = ReadWave(wave);
+			int cbSample = BytesPerSample(wave) / wave.Channels;
+			if (rgd == null || ob < 0 || cb <= 0 || ob + cb > rgd.Length * cbSample)
+				return false;
+			double[] rgdNew = new double[rgd.Length - cb / cbSample];
+			Array.Copy(rgd, rgdNew, ob / cbSample);
+			Array.Copy(rgd, (ob + cb) / cbSample, rgdNew, ob / cbSample, rgdNew.Length - ob / cbSample);
+			return RewriteWave(wave, rgdNew);
+			}
+
+		public static bool WaveSetCb(AsNative.Wave wave, int cb)
+			{
+			int cbSample = BytesPerSample(wave) / Math.Max((int) wave.Channels, 1);
+			double[] rgd = (string.IsNullOrEmpty(wave.Path) || !File.Exists(wave.Path)) ? null : ReadWave(wave);
+			if (rgd == null) {
+				if (string.IsNullOrEmpty(wave.Path))
+					return false;
+				rgd = new double[0];
+				}
+			Array.Resize(ref rgd, cb / cbSample);
+			return RewriteWave(wave, rgd);
+			}
+
+	/*---- Search: distortion (clipped samples) or silence ----*/
+
+		const double LEVEL_CLIPPED = 0.999;
+		const double LEVEL_SILENT = 1.0 / 512;
+		const int MSEC_SILENCE_MIN = 100;
+
+		// iMenuItem 0: find the next distortion; 1: find the next silence; from the song position
+		// in the active audio track; moves the song position to what it found.
+		public static void MenuAudioSearch(int iMenuItem)
+			{
+			int iTrack = Core.TrackActive();
+			AsNative.Wave wave = (TrkUtil.TrackKind(iTrack) == TrackKind.Audio) ? GetWaveOfTrack(iTrack) : null;
+			if (wave == null) {
+				ErrMgr.MsgWarning(446); // Please select an Audio track first.
+				return;
+				}
+			double[] rgd = ReadWave(wave);
+			int cChannels = wave.Channels;
+			int cSamplesShift = SeqMgr.SamplesOfMsec(TrkUtil.TrackMsecShift(iTrack));
+			int cFrames = rgd.Length / cChannels;
+			int iFrame = Math.Max(0, PosMgr.GetPosSample() - cSamplesShift + 1);
+			int cFramesSilentMin = wave.SamplesPerSecond * MSEC_SILENCE_MIN / 1000;
+			int iFound = -1, cRun = 0;
+			for (; iFrame < cFrames && iFound < 0; iFrame++) {
+				double peak = 0;
+				for (int c = 0; c < cChannels; c++)
+					peak = Math.Max(peak, Math.Abs(rgd[iFrame * cChannels + c]));
+				if (iMenuItem == 0) {
+					if (peak >= LEVEL_CLIPPED)
+						iFound = iFrame;
+					}
+				else if (peak >= LEVEL_SILENT)
+					cRun = 0;
+				else if (++cRun >= cFramesSilentMin)
+					iFound = iFrame - cRun + 1;
+				}
+			if (iFound < 0)
+				ErrMgr.MsgWarning0((iMenuItem == 0) ? "No distortion found." : "No silence found.");
+			else
+				PosMgr.SetPosSample(cSamplesShift + iFound, false);
+			}
+
+	/*---- Wave out through the engine's audio player ----*/
+
+		public static bool IsOpenToWaveOut()	{ return m_fOpenToWaveOut; }
+		public static void NotifyCloseOut()		{ m_fOpenToWaveOut = false; }
+		public static void WaveDonePlaying()	{ m_fOpenToWaveOut = false; }
+		public static void MonitorDonePlaying()	{ }
+		public static void WaveOutUnload()		{ WaveCloseOut(); }
+
+		public static void WaveCloseOut()
+			{
+			if (m_fOpenToWaveOut && WOut.PlayWave() != null)
+				WOut.PlayWave().Close();
+			m_fOpenToWaveOut = false;
+			}
+
+		public static bool WaveSend(AsNative.ISrcWave pSrcWave, int lSample1st, int cSamples)
+			{
+			AsNative.IPlayWave pw = WOut.PlayWave();
+			if (pw == null || pSrcWave == null)
+				return false;
+			if (ErrMgr.MsgIfHresult(pw.SetSrcWave(pSrcWave)) || ErrMgr.MsgIfHresult(pw.Send(lSample1st, cSamples)))
+				return false;
+			m_fOpenToWaveOut = true;
+			return true;
+			}
+
+		public static bool WaveSendMixedWave(AsNative.ISrcWave pSrcWave, int cChannels, int iPan, int iVol)
+			{
+			if (pSrcWave == null)
+				return false;
+			pSrcWave.SetFormat((short) cChannels, SamplesPerSec(), WaveOutBitsPerSample(), 0);
+			return WaveSend(pSrcWave, 0, -1);
+			}
+
+		// Playing the song: the enabled audio tracks are mixed into the mix wave, which the
+		// engine's audio player plays from the song position.
+		public static void CaptureStartPlayingTime()
+			{
+			if (!m_fWaveMixValid) {
+				string fullpathMix = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "asmix.wav");
+				if (SamplesDurationWave() <= 0 || !MixAudioTracks(fullpathMix, m_cChannelsOut, WaveOutBitsPerSample(), m_cSamplesPerSec)
+						|| !LoadWavePath(m_waveMix, fullpathMix))
+					return;
+				m_fWaveMixValid = true;
+				}
+			int iSample = PosMgr.GetPosSample();
+			if (iSample < CSamplesInWave(m_waveMix))
+				WaveSend((AsNative.ISrcWave) (object) m_waveMix, iSample, CSamplesInWave(m_waveMix) - iSample);
+			}
+	}
+}
