@@ -213,7 +213,7 @@ namespace astudio
 
 		public static int IWaveOfPath(string fullpath)
 			{
-			for (int i = 0; i <= g_ubRgWave; i++)
+			for (int i = 0; g_rgWave != null && i <= g_ubRgWave; i++)
 				if (g_rgWave[i] != null && string.Equals(g_rgWave[i].Path, fullpath, StringComparison.OrdinalIgnoreCase))
 					return i;
 			return -1;
@@ -479,7 +479,7 @@ namespace astudio
 			}
 
 		// Reads a .wav file in the given format (0 means keep the file's own).
-		static double[] ReadSamplesAs(string fullpath, int cChannels, int cRate)
+		internal static double[] ReadSamplesAs(string fullpath, int cChannels, int cRate)
 			{
 			int cChanSrc = 0, cBitsSrc = 0, cRateSrc = 0;
 			double[] rgd = ReadSamples(fullpath, ref cChanSrc, ref cBitsSrc, ref cRateSrc);
@@ -541,10 +541,27 @@ namespace astudio
 			return true;
 			}
 
-		static double[] ReadWave(AsNative.Wave wave)
+		internal static double[] ReadWave(AsNative.Wave wave)
 			{
 			int cChannels = 0, cBits = 0, cRate = 0;
 			return ReadSamples(wave.Path, ref cChannels, ref cBits, ref cRate);
+			}
+
+		// Puts the data into a new generated .wav file in the song folder and loads it into wave.
+		internal static bool NewWaveFile(AsNative.Wave wave, double[] rgd, int cChannels, int cBits, int cRate)
+			{
+			string fullpath = MakeWaveFullPath();
+			if (!WriteSamples(fullpath, rgd, cChannels, cBits, cRate))
+				return false;
+			return LoadWavePath(wave, fullpath);
+			}
+
+		internal static double[] ChannelOfSamples(double[] rgd, int cChannels, int iChannel)
+			{
+			double[] rgdChan = new double[rgd.Length / cChannels];
+			for (int i = 0; i < rgdChan.Length; i++)
+				rgdChan[i] = rgd[i * cChannels + iChannel];
+			return rgdChan;
 			}
 
 		internal static bool InsertSamples(AsNative.Wave wave, int iSample, double[] rgdIns)
