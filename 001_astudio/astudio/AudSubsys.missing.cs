@@ -1,18 +1,20 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
 
 namespace astudio
 {
 	partial class AudSubsys
 	{
-		public static dynamic AudioState { get; set; }
-		public static int kiStateSeqIdle { get; set; }
-		public static int kiStateSeqStart { get; set; }
-		public static int kiStateSeqStop { get; set; }
-		public static dynamic ResidentStates { get; set; }
+		// Audio subsystem states (m_iState): 0 closed, 1 wave out, 2 modal wave, 3 DirectX, 4 ASIO, 5 Core Audio.
+		public const int kiStateSeqStop = 0;
+		public const int kiStateSeqIdle = 1;
+		public const int kiStateSeqStart = 4;
+		public static class AudioState
+		{
+			public const int Open = 1;
+		}
+		public static class ResidentStates
+		{
+			public const int WAVE_MODAL = 2;
+		}
 	}
 }

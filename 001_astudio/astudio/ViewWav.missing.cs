@@ -1,14 +1,17 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
 using AsNative;
-using IAddins;
 
 namespace astudio
 {
 	partial class ViewWav
 	{
-		public void ForceTrack(int p0) { throw new NotImplementedException(); }
+		// Loads the wave of the track (none for -1 or a track without wave data) into the view.
+		public void ForceTrack(int iTrack)
+		{
+			m_iTrack = (short)iTrack;
+			SetWave((iTrack >= 1) ? Wvm.GetWaveOfTrack(iTrack) : null);
+			ForceReadSummary();
+			InvalidateMyView();
+		}
 	}
 }

@@ -103,7 +103,7 @@ namespace astudio
 			{
 			int cChannelsFmt = 0, cBitsFmt = 0, cRateFmt = 0;
 			int iFormat = DecodeWfxFormatZeroIfDefault(rgbWfxFormat, ref cChannelsFmt, ref cBitsFmt, ref cRateFmt);
-			if (iFormat != Wavm.WFORMAT_TAG_PCM) {
+			if (iFormat != (int) WaveFormatValues.WFORMAT_TAG_PCM) {
 				ErrMgr.MsgWarning0("Only uncompressed PCM .WAV files can be written.");
 				return false;
 				}
@@ -128,10 +128,7 @@ namespace astudio
 			int cChannels = wave.Channels, cBits = wave.BitsPerSample, cRate = wave.SamplesPerSecond;
 			if (!ExportFormat(rgbWfxFormat, ref cChannels, ref cBits, ref cRate))
 				return false;
-			PageMgr.HourGlass(true);
-			bool fOk = Wvm.ConvertWavFile(wave.Path, fullpathExport, cChannels, cBits, cRate);
-			PageMgr.HourGlass(false);
-			return fOk;
+			return Wvm.ConvertWavFile(wave.Path, fullpathExport, cChannels, cBits, cRate);
 			}
 
 

@@ -1,0 +1,106 @@
+using System;
+using System.IO;
+using System.Reflection;
+using astudio;
+using AsNative;
+using Xunit;
+
+// Audio tracks through the program's own code: import a .wav, export it back, mix, search.
+public class AudioTests : IDisposable
+{
+	readonly string m_dir = Path.Combine(Path.GetTempPath(), "astudio_audio_" + Guid.NewGuid().ToString("N"));
+
+	public AudioTests()
+	{
+		Directory.CreateDirectory(m_dir);
+		g.HSnd = new HostSoundClass();
+		MidiSequence seq;
+		((IHostSound)g.HSnd).CreateSequence(out seq);
+		SeqMgr.SetSequenceCur(seq);
+		SeqMgr.SetSongDir(m_dir + Path.DirectorySeparatorChar);
+		Wvm.AudioInit();
+	}
+
+	public void Dispose()
+	{
+		try { Directory.Delete(m_dir, true); } catch (IOException) { }
+	}
+
+	string WriteWav(string name, short[] rgs)
+	{
+		string path = Path.Combine(m_dir, name);
+		using (var bw = new BinaryWriter(File.Create(path))) {
+			bw.Write(0x46464952); bw.Write(36 + rgs.Length * 2); bw.Write(0x45564157);
+			bw.Write(0x20746d66); bw.Write(16); bw.Write((short)1); bw.Write((short)1);
+			bw.Write(44100); bw.Write(88200); bw.Write((short)2); bw.Write((short)16);
+			bw.Write(0x61746164); bw.Write(rgs.Length * 2);
+			foreach (short s in rgs) bw.Write(s);
+		}
+		return path;
+	}
+
+	static short[] ReadWav(string path)
+	{
+		byte[] rgb = File.ReadAllBytes(path);
+		int i = 12;
+		while (BitConverter.ToInt32(rgb, i) != 0x61746164)
+			i += 8 + BitConverter.ToInt32(rgb, i + 4);
+		short[] rgs = new short[BitConverter.ToInt32(rgb, i + 4) / 2];
+		Buffer.BlockCopy(rgb, i + 8, rgs, 0, rgs.Length * 2);
+		return rgs;
+	}
+
+	static short[] Tone(int c, int period, short amp)
+	{
+		short[] rgs = new short[c];
+		for (int i = 0; i < c; i++)
+			rgs[i] = (short)((i % period < period / 2) ? amp : -amp);
+		return rgs;
+	}
+
+	int AudioTrackOf(short[] rgs, string name)
+	{
+		int iTrack = TrkUtil.TrackCreate(3, -1);
+		Assert.True(TrkUtil.SetTrackKind(iTrack, TrackKind.Audio));
+		bool fChanged = false;
+		Assert.True(WaveConv.WaveImportNewPathToTrack(iTrack, WriteWav(name, rgs), true, false, ref fChanged));
+		return iTrack;
+	}
+
+	[Fact]
+	public void ImportedWavExportsBackEqual()
+	{
+		short[] rgs = Tone(5000, 40, 12000);
+		rgs[7] = short.MinValue; rgs[8] = short.MaxValue;
+		int iTrack = AudioTrackOf(rgs, "in.wav");
+		string pathOut = Path.Combine(m_dir, "out.wav");
+		Assert.True(WaveConv.ExportWaveInFormat(Wvm.GetWaveOfTrack(iTrack), pathOut, null, false));
+		Assert.Equal(rgs, ReadWav(pathOut));
+	}
+
+	[Fact]
+	public void MixOfTwoAudioTracksIsTheirSum()
+	{
+		short[] rgsA = Tone(3000, 50, 5000), rgsB = Tone(2000, 30, 7000);
+		AudioTrackOf(rgsA, "a.wav");
+		AudioTrackOf(rgsB, "b.wav");
+		string pathMix = Path.Combine(m_dir, "mix.wav");
+		Assert.True(WaveConv.ExportAudioMix(pathMix, WaveConv.EncodePcmWfxFormat(1, 16, 44100), 0));
+		short[] rgsMix = ReadWav(pathMix);
+		Assert.Equal(rgsA.Length, rgsMix.Length);
+		for (int i = 0; i < rgsMix.Length; i++)
+			Assert.Equal(rgsA[i] + (i < rgsB.Length ? rgsB[i] : 0), rgsMix[i]);
+	}
+
+	[Fact]
+	public void SilenceSearchFindsTheSilentStretch()
+	{
+		short[] rgs = Tone(30000, 20, 9000);
+		Array.Clear(rgs, 12000, 8000);		// 181 ms of silence
+		int iTrack = AudioTrackOf(rgs, "quiet.wav");
+		typeof(Core).GetField("m_iTrackActive", BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Public)
+			.SetValue(null, iTrack);
+		Wvm.MenuAudioSearch(1);
+		Assert.Equal(12000, PosMgr.GetPosSample());
+	}
+}
