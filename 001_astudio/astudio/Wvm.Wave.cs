@@ -49,6 +49,7 @@ namespace astudio
 				g_rgWave[i] = new AsNative.Wave();
 			m_waveMix = new AsNative.Wave();
 			m_fWaveMixValid = false;
+			LoadRegWfxFormat();
 			}
 
 		public static void AudioTerm()
