@@ -1,14 +1,25 @@
 using System;
-using System.Drawing;
-using System.Windows.Forms;
+using System.IO;
 using AsBase;
 using AsNative;
-using IAddins;
 
 namespace astudio
 {
 	partial class SampleMgr
 	{
-		public static void SaveSampleSet(string p0) { throw new NotImplementedException(); }
+		// Writes the samples as a set that LoadSampleSet reads back.
+		public static unsafe void SaveSampleSet(string fullpath)
+		{
+			try {
+				using (StreamWriter writer = new StreamWriter(fullpath)) {
+					writer.WriteLine(STR_MAGIC_ASL_2);
+					int flags = 0;
+					for (int i = 0; i < m_cSamples; i++)
+						writer.WriteLine(Sample(i).SaveSampleLink(&flags, AsSample.LINK_FORMAT_FLAG_CommaSeparatedList));
+				}
+			} catch (Exception e) {
+				ErrMgr.MsgWarningEx(e, fullpath);
+			}
+		}
 	}
 }

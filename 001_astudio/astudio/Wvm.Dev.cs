@@ -147,7 +147,23 @@ namespace astudio
 
 		public static bool AreViewersLockedOut()	{ return m_fRenderingMix || WaveConv.IsRecSndCardMixActive(); }
 		public static bool LastOpenWasVuOnly()		{ return false; }
-		public static bool IsWaveInOpen()			{ return false; }
+		static AsNative.Wave m_waveIn = null;
+		static int m_hrWaveIn = 0;
+		const int E_NO_AUDIO_IN = unchecked((int) 0x80004005);	// E_FAIL
+
+		// Opens the engine's recorder (the wave's input device) for the wave.
+		public static bool WaveOpenIn(AsNative.Wave wave, int flags)
+			{
+			int iDev = wave.GetDevIdIn();
+			m_hrWaveIn = (iDev >= 0 && iDev < WaveInDeviceCount()) ? 0 : E_NO_AUDIO_IN;
+			m_waveIn = (m_hrWaveIn == 0) ? wave : null;
+			return m_hrWaveIn == 0;
+			}
+
+		public static int WaveOpenInErr()				{ return m_hrWaveIn; }
+		public static void WaveCloseIn(AsNative.Wave wave)	{ if (wave == m_waveIn) m_waveIn = null; }
+		public static bool IsWaveInOpen()				{ return m_waveIn != null; }
+		public static bool WarnIfAudioSrcIsNotMicOrLineIn()	{ return !WarnIfNoAudioIn(false); }
 		public static bool IsRecordingLoopback()	{ return false; }
 		public static void ReleaseRecordingLoopback()	{ }
 		public static object MonitoringAnyAudioTracks()	{ return false; }

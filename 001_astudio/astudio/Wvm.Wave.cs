@@ -153,7 +153,7 @@ namespace astudio
 			}
 
 		// Fills in the format fields of a wave from its file; both the Wave and iWave views are set.
-		static bool LoadWavePath(AsNative.Wave wave, string fullpath)
+		internal static bool LoadWavePath(AsNative.Wave wave, string fullpath)
 			{
 			int ob = 0, cb = 0, cBits = 0, cRate = 0, cChannels = 0, iFormat = 0;
 			if (!File.Exists(fullpath) || !WaveConv.ReadWavHeader(fullpath, ref ob, ref cb, ref cBits,

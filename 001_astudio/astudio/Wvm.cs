@@ -29,10 +29,6 @@ namespace astudio
 		public static void StopRecording(bool p0) { throw new NotImplementedException(); }
 		public static void StopRecordingWave(int p0, int p1, ref string p2, ref string p3, ref bool p4, int p5) { throw new NotImplementedException(); }
 		public static bool TrackAlreadyBeingPlayedByMultitimbralVsti(AsNative.IVstEffect p0, int p1) { throw new NotImplementedException(); }
-		public static bool WarnIfAudioSrcIsNotMicOrLineIn() { throw new NotImplementedException(); }
-		public static void WaveCloseIn(AsNative.Wave p0) { throw new NotImplementedException(); }
-		public static bool WaveOpenIn(AsNative.Wave p0, int p1) { throw new NotImplementedException(); }
-		public static int WaveOpenInErr() { throw new NotImplementedException(); }
 		public class WaveDescRec
 		{
 			public int bitsPerSample { get; set; }
