@@ -48,7 +48,7 @@ namespace astudio
 				return false;
 			Wave wave = new Wave();
 			wave.Channels = (short) cChannels;
-			wave.BitsPerSample = cBits;
+			wave.BitsPerSample = (short) cBits;
 			wave.SamplesPerSecond = Wvm.SamplesPerSec();
 			int cSamples = rgd.Length / cChannels;
 			int cSamplesMax = (int) (Wvm.CbMaxAudioTrack(wave) / Wvm.BytesPerSample(wave))
@@ -120,7 +120,7 @@ namespace astudio
 
 		public static bool ExportWaveInFormat(Wave wave, string fullpathExport, byte[] rgbWfxFormat, bool fReportErrors)
 			{
-			if (wave == null || string.IsNullOrEmpty(wave.Path)) {
+			if (wave == null || wave.CbData == 0) {
 				if (fReportErrors)
 					ErrMgr.MsgWarning(410);
 				return false;
@@ -128,7 +128,7 @@ namespace astudio
 			int cChannels = wave.Channels, cBits = wave.BitsPerSample, cRate = wave.SamplesPerSecond;
 			if (!ExportFormat(rgbWfxFormat, ref cChannels, ref cBits, ref cRate))
 				return false;
-			return Wvm.ConvertWavFile(wave.Path, fullpathExport, cChannels, cBits, cRate);
+			return Wvm.ConvertWave(wave, fullpathExport, cChannels, cBits, cRate);
 			}
 
 
@@ -160,13 +160,12 @@ namespace astudio
 				return;
 			SaveDefaultExportWfxFormat(rgbWfxFormat);
 			Wave wave = new Wave();
-			wave.Path = fullpathSrc;
-			int ob = 0, cb = 0, cBits = 0, cRate = 0, cChannels = 0, iFormat = 0;
-			if (!ReadWavHeader(fullpathSrc, ref ob, ref cb, ref cBits, ref cRate, ref cChannels, ref iFormat, true))
+			if (!Wvm.LoadWavePath(wave, fullpathSrc)) {
+				ErrMgr.MsgWarning(517);
 				return;
-			wave.Channels = (short) cChannels;
-			wave.BitsPerSample = (cBitsPerSampleOut != 0) ? cBitsPerSampleOut : cBits;
-			wave.SamplesPerSecond = cRate;
+				}
+			if (cBitsPerSampleOut != 0)
+				wave.SetBitsPerSample((short) cBitsPerSampleOut);
 			ExportWaveInFormat(wave, fullpathExport, rgbWfxFormat, true);
 			}
 

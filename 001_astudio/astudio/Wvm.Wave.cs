@@ -152,25 +152,14 @@ namespace astudio
 			return (long) SecsMaxAudioRecordTime(wave) * cSamplesPerSec * BytesPerSample(wave);
 			}
 
-		// Fills in the format fields of a wave from its file; both the Wave and iWave views are set.
+		// Reads the wave's file into it.
 		internal static bool LoadWavePath(AsNative.Wave wave, string fullpath)
 			{
-			int ob = 0, cb = 0, cBits = 0, cRate = 0, cChannels = 0, iFormat = 0;
-			if (!File.Exists(fullpath) || !WaveConv.ReadWavHeader(fullpath, ref ob, ref cb, ref cBits,
-					ref cRate, ref cChannels, ref iFormat, false))
-				return false;
-			SetWaveFields(wave, fullpath, cChannels, cBits, cRate, cb);
-			return true;
-			}
-
-		static void SetWaveFields(AsNative.Wave wave, string fullpath, int cChannels, int cBits, int cRate, int cb)
-			{
-			AsNative.iWave iw = wave;
-			wave.Path = fullpath; iw.Path = fullpath;
-			wave.Channels = (short) cChannels; iw.Channels = (short) cChannels;
-			wave.BitsPerSample = cBits; iw.BitsPerSample = (short) cBits;
-			wave.SamplesPerSecond = cRate; iw.SamplesPerSecond = cRate;
-			wave.CbData = cb; iw.CbData = cb;
+			wave.Path = fullpath;
+			if (!string.IsNullOrEmpty(fullpath) && File.Exists(fullpath) && wave.Load() == 0)
+				return true;
+			wave.CbData = 0;
+			return false;
 			}
 
 		public static int LoadWaveFromDesc(AsNative.Wave wave, WaveDescRec desc, bool fReportErrors)
@@ -187,16 +176,22 @@ namespace astudio
 			return 0;
 			}
 
+		// Frees the wave's data; its path stays, so it can be loaded again.
 		public static void WaveUnload(AsNative.Wave wave)
 			{
 			if (wave != null)
-				SetWaveFields(wave, null, wave.Channels, wave.BitsPerSample, wave.SamplesPerSecond, 0);
+				wave.CbData = 0;
 			}
 
 		public static void WaveUnloadAndReset(AsNative.Wave wave)
 			{
-			if (wave != null)
-				SetWaveFields(wave, null, m_cChannelsOut, m_cBitsPerSampleOut, m_cSamplesPerSec, 0);
+			if (wave == null)
+				return;
+			wave.CbData = 0;
+			wave.Path = null;
+			wave.Channels = (short) m_cChannelsOut;
+			wave.BitsPerSample = (short) m_cBitsPerSampleOut;
+			wave.SamplesPerSecond = m_cSamplesPerSec;
 			}
 
 		public static bool IsUntitledWav(AsNative.Wave wave)
@@ -292,6 +287,8 @@ namespace astudio
 			{
 			string name = wave.Path ?? "";
 			string dir = FolderForCreatedWavFiles();
+			if (IsMixinWave(wave) && name != "")
+				ErrMgr.MsgIfHresult(wave.Save());	// the audio editor's changes
 			if (!string.IsNullOrEmpty(dir) && string.Equals(System.IO.Path.GetDirectoryName(name),
 					System.IO.Path.GetFullPath(dir).TrimEnd('\\', '/'), StringComparison.OrdinalIgnoreCase))
 				name = System.IO.Path.GetFileName(name);
@@ -352,7 +349,7 @@ namespace astudio
 				return null;
 			int iWave = IWaveOfTrack(iTrack);
 			AsNative.Wave wave = (iWave >= 0) ? g_rgWave[iWave] : new AsNative.Wave();
-			if (wave.Path != fullpath && !LoadWavePath(wave, fullpath))
+			if ((wave.Path != fullpath || wave.CbData == 0) && !LoadWavePath(wave, fullpath))
 				return null;
 			return wave;
 			}
@@ -386,73 +383,55 @@ namespace astudio
 			return msMax;
 			}
 
-	/*---- Sample data: PCM frames read/written as doubles in [-1, 1) ----*/
+	/*---- Sample data: the wave's samples as doubles in [-1, 1), interleaved ----*/
+
+		internal static double[] ReadWave(AsNative.Wave wave)
+			{
+			int cbSample = Math.Max(1, wave.BitsPerSample >> 3);
+			double[] rgd = new double[wave.CbData / cbSample / wave.Channels * wave.Channels];
+			for (int i = 0; i < rgd.Length; i++)
+				rgd[i] = wave.Sample(i * cbSample);
+			return rgd;
+			}
 
 		static double[] ReadSamples(string fullpath, ref int cChannels, ref int cBits, ref int cRate)
 			{
-			int ob = 0, cb = 0, iFormat = 0;
-			if (!WaveConv.ReadWavHeader(fullpath, ref ob, ref cb, ref cBits, ref cRate, ref cChannels, ref iFormat, true))
+			AsNative.Wave wave = new AsNative.Wave();
+			if (!LoadWavePath(wave, fullpath)) {
+				ErrMgr.MsgWarning(517);
 				return null;
-			int cbSample = Math.Max(1, cBits >> 3);
-			byte[] rgb = new byte[cb];
-			using (FileStream fs = File.OpenRead(fullpath)) {
-				fs.Seek(ob, SeekOrigin.Begin);
-				cb = fs.Read(rgb, 0, cb);
 				}
-			double[] rgd = new double[cb / (cbSample * cChannels) * cChannels];
-			double scale = 1.0 / (1L << (cbSample * 8 - 1));
-			for (int i = 0, ib = 0; i < rgd.Length; i++, ib += cbSample) {
-				if (cbSample == 1) {
-					rgd[i] = (rgb[ib] - 128) * scale;
-					continue;
-					}
-				int v = 0;
-				for (int k = cbSample - 1; k >= 0; k--)
-					v = (v << 8) | rgb[ib + k];
-				v <<= 32 - cbSample * 8;		// sign extend
-				rgd[i] = (v >> (32 - cbSample * 8)) * scale;
+			cChannels = wave.Channels;
+			cBits = wave.BitsPerSample;
+			cRate = wave.SamplesPerSecond;
+			return ReadWave(wave);
+			}
+
+		// Puts the samples into the wave and saves it to its file if it has one.
+		static bool SetWaveSamples(AsNative.Wave wave, double[] rgd)
+			{
+			int cbSample = Math.Max(1, wave.BitsPerSample >> 3);
+			wave.CbData = 0;
+			wave.CbData = rgd.Length * cbSample;
+			for (int i = 0; i < rgd.Length; i++)
+				wave.SetSample(i * cbSample, rgd[i]);
+			int hr = string.IsNullOrEmpty(wave.Path) ? 0 : wave.Save();
+			if (hr != 0) {
+				ErrMgr.MsgIfHresult(hr);
+				return false;
 				}
-			return rgd;
+			InvalidateWaveMix();
+			return true;
 			}
 
 		static bool WriteSamples(string fullpath, double[] rgd, int cChannels, int cBits, int cRate)
 			{
-			int cbSample = Math.Max(1, cBits >> 3);
-			int cb = rgd.Length * cbSample;
-			long full = 1L << (cbSample * 8 - 1);
-			try {
-				using (BinaryWriter bw = new BinaryWriter(File.Open(fullpath, FileMode.Create, FileAccess.Write))) {
-					bw.Write(Wavm.FOURCC_RIFF);
-					bw.Write(cb + Wavm.WAV_DATA_HEADER_OFFSET - 8);
-					bw.Write(Wavm.FOURCC_WAVE);
-					bw.Write(Wavm.FOURCC_fmt_);
-					bw.Write(Wavm.WUFORMATSIZE_PCM);
-					bw.Write(Wavm.WFORMAT_TAG_PCM);
-					bw.Write((short) cChannels);
-					bw.Write(cRate);
-					bw.Write(cRate * cbSample * cChannels);
-					bw.Write((short) (cbSample * cChannels));
-					bw.Write((short) cBits);
-					bw.Write((short) 0);
-					bw.Write(Wavm.FOURCC_data);
-					bw.Write(cb);
-					byte[] rgb = new byte[cb];
-					for (int i = 0, ib = 0; i < rgd.Length; i++, ib += cbSample) {
-						long v = (long) Math.Round(rgd[i] * full);
-						v = Math.Max(-full, Math.Min(full - 1, v));
-						if (cbSample == 1)
-							v += 128;
-						for (int k = 0; k < cbSample; k++)
-							rgb[ib + k] = (byte) (v >> (8 * k));
-						}
-					bw.Write(rgb);
-					}
-				}
-			catch (Exception e) {
-				ErrMgr.MsgWarningEx(e, fullpath);
-				return false;
-				}
-			return true;
+			AsNative.Wave wave = new AsNative.Wave();
+			wave.Path = fullpath;
+			wave.Channels = (short) cChannels;
+			wave.BitsPerSample = (short) cBits;
+			wave.SamplesPerSecond = cRate;
+			return SetWaveSamples(wave, rgd);
 			}
 
 		// Converts frames to another channel count and sample rate (linear interpolation).
@@ -491,17 +470,10 @@ namespace astudio
 			}
 
 		// Writes a wave's data to a .wav file in another format; used by export and conversion.
-		internal static bool ConvertWavFile(string fullpathSrc, string fullpathDst, int cChannels, int cBits, int cRate)
+		internal static bool ConvertWave(AsNative.Wave wave, string fullpathDst, int cChannels, int cBits, int cRate)
 			{
-			int cChanSrc = 0, cBitsSrc = 0, cRateSrc = 0;
-			double[] rgd = ReadSamples(fullpathSrc, ref cChanSrc, ref cBitsSrc, ref cRateSrc);
-			if (rgd == null)
-				return false;
-			if (cChannels == 0) cChannels = cChanSrc;
-			if (cBits == 0) cBits = cBitsSrc;
-			if (cRate == 0) cRate = cRateSrc;
-			return WriteSamples(fullpathDst, ConvertSamples(rgd, cChanSrc, cRateSrc, cChannels, cRate),
-				cChannels, cBits, cRate);
+			return WriteSamples(fullpathDst, ConvertSamples(ReadWave(wave), wave.Channels, wave.SamplesPerSecond,
+				cChannels, cRate), cChannels, cBits, cRate);
 			}
 
 		// Mixes the enabled audio tracks, each at its start shift, into one .wav file.
@@ -513,12 +485,10 @@ namespace astudio
 				for (int i = 1; i <= g.Tracks.Count(); i++) {
 					if (TrkUtil.TrackKind(i) != TrackKind.Audio || !TrkUtil.TrackUiEnabled(i))
 						continue;
-					string fullpath = WavePathOfTrack(i);
-					if (string.IsNullOrEmpty(fullpath) || !File.Exists(fullpath))
+					AsNative.Wave wave = GetWaveOfTrack(i);
+					if (wave == null)
 						continue;
-					double[] rgd = ReadSamplesAs(fullpath, cChannels, cRate);
-					if (rgd == null)
-						return false;
+					double[] rgd = ConvertSamples(ReadWave(wave), wave.Channels, wave.SamplesPerSecond, cChannels, cRate);
 					int ibShift = (int) (cRate * 0.001 * TrkUtil.TrackMsecShift(i)) * cChannels;
 					if (ibShift + rgd.Length > rgdMix.Length)
 						Array.Resize(ref rgdMix, ibShift + rgd.Length);
@@ -532,29 +502,16 @@ namespace astudio
 				}
 			}
 
-		// Replaces the wave's file with new data in the wave's own format.
-		static bool RewriteWave(AsNative.Wave wave, double[] rgd)
-			{
-			if (!WriteSamples(wave.Path, rgd, wave.Channels, wave.BitsPerSample, wave.SamplesPerSecond))
-				return false;
-			LoadWavePath(wave, wave.Path);
-			InvalidateWaveMix();
-			return true;
-			}
-
-		internal static double[] ReadWave(AsNative.Wave wave)
-			{
-			int cChannels = 0, cBits = 0, cRate = 0;
-			return ReadSamples(wave.Path, ref cChannels, ref cBits, ref cRate);
-			}
+		static bool RewriteWave(AsNative.Wave wave, double[] rgd)	{ return SetWaveSamples(wave, rgd); }
 
 		// Puts the data into a new generated .wav file in the song folder and loads it into wave.
 		internal static bool NewWaveFile(AsNative.Wave wave, double[] rgd, int cChannels, int cBits, int cRate)
 			{
-			string fullpath = MakeWaveFullPath();
-			if (!WriteSamples(fullpath, rgd, cChannels, cBits, cRate))
-				return false;
-			return LoadWavePath(wave, fullpath);
+			wave.Path = MakeWaveFullPath();
+			wave.Channels = (short) cChannels;
+			wave.BitsPerSample = (short) cBits;
+			wave.SamplesPerSecond = cRate;
+			return SetWaveSamples(wave, rgd);
 			}
 
 		internal static double[] ChannelOfSamples(double[] rgd, int cChannels, int iChannel)
@@ -576,41 +533,32 @@ namespace astudio
 			return RewriteWave(wave, rgdNew);
 			}
 
+		// Editor changes stay in the wave until StoreLinkToWaveCtl saves it.
 		public static void ClearSamples(AsNative.Wave wave, int iSample1st, int cSamples)
 			{
-			double[] rgd = ReadWave(wave);
-			if (rgd == null)
-				return;
-			int c = wave.Channels;
-			for (int i = iSample1st * c; i < (iSample1st + cSamples) * c && i < rgd.Length; i++)
-				rgd[i] = 0;
-			RewriteWave(wave, rgd);
+			int cbSample = BytesPerSample(wave) / wave.Channels;
+			for (int ob = iSample1st * BytesPerSample(wave); ob < (iSample1st + cSamples) * BytesPerSample(wave) && ob < wave.CbData; ob += cbSample)
+				wave.SetSample(ob, 0);
 			InvalidateWaveView(wave);
 			}
 
 		public static bool WaveDeleteBytes(AsNative.Wave wave, int ob, int cb)
 			{
-			double[] rgd = ReadWave(wave);
-			int cbSample = BytesPerSample(wave) / wave.Channels;
-			if (rgd == null || ob < 0 || cb <= 0 || ob + cb > rgd.Length * cbSample)
+			if (ob < 0 || cb <= 0 || ob + cb > wave.CbData)
 				return false;
-			double[] rgdNew = new double[rgd.Length - cb / cbSample];
-			Array.Copy(rgd, rgdNew, ob / cbSample);
-			Array.Copy(rgd, (ob + cb) / cbSample, rgdNew, ob / cbSample, rgdNew.Length - ob / cbSample);
-			return RewriteWave(wave, rgdNew);
+			Array.Copy(wave.Data, ob + cb, wave.Data, ob, wave.CbData - ob - cb);
+			wave.CbData -= cb;
+			InvalidateWaveMix();
+			return true;
 			}
 
 		public static bool WaveSetCb(AsNative.Wave wave, int cb)
 			{
-			int cbSample = BytesPerSample(wave) / Math.Max((int) wave.Channels, 1);
-			double[] rgd = (string.IsNullOrEmpty(wave.Path) || !File.Exists(wave.Path)) ? null : ReadWave(wave);
-			if (rgd == null) {
-				if (string.IsNullOrEmpty(wave.Path))
-					return false;
-				rgd = new double[0];
-				}
-			Array.Resize(ref rgd, cb / cbSample);
-			return RewriteWave(wave, rgd);
+			if (cb < 0)
+				return false;
+			wave.CbData = cb;
+			InvalidateWaveMix();
+			return true;
 			}
 
 	/*---- Search: distortion (clipped samples) or silence ----*/
