@@ -631,10 +631,8 @@ namespace astudio
 
 		public static bool WaveSendMixedWave(AsNative.ISrcWave pSrcWave, int cChannels, int iPan, int iVol)
 			{
-			if (pSrcWave == null)
-				return false;
-			pSrcWave.SetFormat((short) cChannels, SamplesPerSec(), WaveOutBitsPerSample(), 0);
-			return WaveSend(pSrcWave, 0, -1);
+			AsNative.Wave wave = pSrcWave as AsNative.Wave;
+			return WaveSend(pSrcWave, 0, (wave != null) ? CSamplesInWave(wave) : 0);
 			}
 
 		// Playing the song: the enabled audio tracks are mixed into the mix wave, which the
