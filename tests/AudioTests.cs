@@ -1,24 +1,41 @@
 using System;
 using System.IO;
-using System.Reflection;
+using System.Resources;
+using AsBase;
 using astudio;
 using AsNative;
 using Xunit;
 
 // Audio tracks through the program's own code: import a .wav, export it back, mix, search.
+[Collection("Program")]
 public class AudioTests : IDisposable
 {
 	readonly string m_dir = Path.Combine(Path.GetTempPath(), "astudio_audio_" + Guid.NewGuid().ToString("N"));
 
+	// boot.ToString() without the message loop, then a new song in a folder of its own.
 	public AudioTests()
 	{
+		if (g.Core == null) {
+			g.MDI = new MDI();
+			g.MDI.AfterConstructed1();
+			RsrcUtl.Init(new ResourceManager("astudio.rsrc", typeof(MDI).Assembly));
+			ImgUtil.Init();
+			g.Core = new Core();
+			g.Core.MdiParent = g.MDI;
+			g.HSnd = new HostSoundClass();
+			g.HSnd.CreateMidi(out g.Midi);
+			AddinMgr.g_studio = new Studio();
+			RegUtilAs1.GetRegFontAttrs(FontId.RECORD, ref g.Fa);
+			g.HSnd.SetEventHandler(g.Core);
+			g.MDI.AfterConstructed2();
+		}
+		if (Wvm.g_rgWave == null)
+			Wvm.AudioInit();
 		Directory.CreateDirectory(m_dir);
-		g.HSnd = new HostSoundClass();
 		MidiSequence seq;
-		((IHostSound)g.HSnd).CreateSequence(out seq);
+		g.HSnd.CreateSequence(out seq);
 		SeqMgr.SetSequenceCur(seq);
 		SeqMgr.SetSongDir(m_dir + Path.DirectorySeparatorChar);
-		Wvm.AudioInit();
 	}
 
 	public void Dispose()
@@ -60,8 +77,8 @@ public class AudioTests : IDisposable
 
 	int AudioTrackOf(short[] rgs, string name)
 	{
-		int iTrack = TrkUtil.TrackCreate(3, -1);
-		Assert.True(TrkUtil.SetTrackKind(iTrack, TrackKind.Audio));
+		Assert.True(SeqMgr.InsertTrack(TrackKind.Audio));
+		int iTrack = Core.TrackActive();
 		bool fChanged = false;
 		Assert.True(WaveConv.WaveImportNewPathToTrack(iTrack, WriteWav(name, rgs), true, false, ref fChanged));
 		return iTrack;
@@ -98,8 +115,8 @@ public class AudioTests : IDisposable
 		short[] rgs = Tone(30000, 20, 9000);
 		Array.Clear(rgs, 12000, 8000);		// 181 ms of silence
 		int iTrack = AudioTrackOf(rgs, "quiet.wav");
-		typeof(Core).GetField("m_iTrackActive", BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Public)
-			.SetValue(null, iTrack);
+		g.Core.SetTrackActive(iTrack);
+		PosMgr.SetPosTicks(0);
 		Wvm.MenuAudioSearch(1);
 		Assert.Equal(12000, PosMgr.GetPosSample());
 	}

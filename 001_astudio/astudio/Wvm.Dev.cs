@@ -70,7 +70,7 @@ namespace astudio
 				m_devIdIn = iDev;
 			}
 
-		public static bool DeviceSupports(int iDev, short cSamplesPerSec)	{ return iDev >= 0 && iDev < WaveOutDeviceCount(); }
+		public static bool DeviceSupports(int iDev, int cSamplesPerSec)	{ return iDev >= 0 && iDev < WaveOutDeviceCount(); }
 
 		static void FillCombo(ComboBox cb, string[] rgsz)
 			{

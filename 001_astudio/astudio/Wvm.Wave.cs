@@ -76,7 +76,7 @@ namespace astudio
 
 	/*---- Output format ----*/
 
-		public static short SamplesPerSec()			{ return (short) m_cSamplesPerSec; }
+		public static int SamplesPerSec()			{ return m_cSamplesPerSec; }
 		public static short WaveOutChannels()		{ return (short) m_cChannelsOut; }
 		public static short WaveOutBitsPerSample()	{ return (short) (m_cBitsPerSampleMixOut != 0 ? m_cBitsPerSampleMixOut : m_cBitsPerSampleOut); }
 		public static int WaveOutBytesPerSample()	{ return (WaveOutBitsPerSample() >> 3) * m_cChannelsOut; }
