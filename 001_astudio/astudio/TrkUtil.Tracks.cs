@@ -109,6 +109,7 @@ namespace astudio
 				case ATTR_COPYRIGHT: return 0xFF02;
 				case ATTR_INSTRUMENT: return 0xFF04;
 				case ATTR_COMMENT: return 0xFF01;
+				case 5: return 0xFF07;		// TrackAttr.FILE_PATH: the wave file of an audio track, as a cue point
 				default: return 0xFF03;
 			}
 		}
