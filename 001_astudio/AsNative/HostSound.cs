@@ -256,7 +256,7 @@ namespace AsNative
 		public void SetRewire(AsNative.IAsRewire p0) { m_rewire = p0; }
 
 		/*---- audio players ----*/
-		public void CreateMix(out AsNative.Mix p0) { throw new NotImplementedException(); }
+		public void CreateMix(out AsNative.Mix p0) { p0 = new Mix(); }
 		// No ASIO driver and no DirectShow here
 		public int CreatePlayAsio(out AsNative.PlayAsio p0) { p0 = null; return Midi.E_NOTSUPPORTED; }
 
@@ -269,5 +269,59 @@ namespace AsNative
 		}
 
 		public int CreatePlayCoreAudio(out AsNative.IPlayWave p0) { return CreatePlayWaveOut(out p0); }
+
+		/*---- audio in ----*/
+		readonly Dictionary<iWave, Thread> m_dictRec = new Dictionary<iWave, Thread>();
+
+		// Records from the wave's input device (SetDevIdIn) in the wave's format: what the device hears from now on
+		// is appended to the wave's samples as it arrives (under lock of the wave), until WaveInStop
+		public int WaveInStart(AsNative.iWave p0)
+		{
+			if (p0.GetDevIdIn() < 0 || p0.GetDevIdIn() >= AudioInDev.Count)
+				return Midi.E_BADDEVICEID;
+			lock (m_dictRec)
+			{
+				if (m_dictRec.ContainsKey(p0))
+					return 0;
+				AudioInDev dev = new AudioInDev();
+				Thread th = new Thread(() => Record(p0, dev));
+				th.IsBackground = true;
+				m_dictRec[p0] = th;
+				th.Start();
+			}
+			return 0;
+		}
+
+		void Record(iWave wave, AudioInDev dev)
+		{
+			Stopwatch sw = Stopwatch.StartNew();
+			long cDone = 0;
+			for (;;)
+			{
+				Thread th;
+				lock (m_dictRec)
+					if (!m_dictRec.TryGetValue(wave, out th) || th != Thread.CurrentThread)
+						return;
+				long cDue = (long)(sw.Elapsed.TotalSeconds * wave.SamplesPerSecond);
+				if (cDue > cDone)
+					lock (wave)
+						dev.Read(wave, (int)(cDue - cDone));
+				cDone = cDue;
+				Thread.Sleep(10);
+			}
+		}
+
+		public int WaveInStop(AsNative.iWave p0)
+		{
+			Thread th;
+			lock (m_dictRec)
+			{
+				if (!m_dictRec.TryGetValue(p0, out th))
+					return 0;
+				m_dictRec.Remove(p0);
+			}
+			th.Join();
+			return 0;
+		}
 	}
 }

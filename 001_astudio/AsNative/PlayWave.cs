@@ -14,6 +14,7 @@ namespace AsNative
 		readonly HostSound m_hsnd;
 		AudioOutDev m_dev;
 		byte[] m_rgbData;
+		Mix m_mix;	// or the source is a mix, played in the device's bits
 		int m_cbFrame = 4, m_iSamplesPerSec = 44100, m_cChannels = 2, m_cBitsPerSample = 16, m_idevOut;
 		int m_iSample1st, m_cSamples, m_cPlayed;
 		short m_volL = 0x7FFF, m_volR = 0x7FFF;
@@ -52,6 +53,14 @@ namespace AsNative
 		{
 			Close();
 			m_rgbData = null;
+			m_mix = p0 as Mix;
+			if (m_mix != null)
+			{
+				m_cChannels = m_mix.Channels;
+				m_iSamplesPerSec = m_mix.SamplesPerSec;
+				m_cBitsPerSample = m_mix.BitsPerSample;
+				return 0;
+			}
 			iWave wave = p0 as iWave;
 			if (wave == null || string.IsNullOrEmpty(wave.Path))
 				return 0;
@@ -79,9 +88,11 @@ namespace AsNative
 		// Readies p1 samples from sample p0 (-1: to the end) on the opened device, paused
 		public int Send(int p0, int p1)
 		{
-			if (m_rgbData == null)
+			if (m_rgbData == null && m_mix == null)
 				return Midi.E_FILEFORMAT;
-			int cFrames = m_rgbData.Length / m_cbFrame;
+			if (m_mix != null)
+				m_cbFrame = m_cChannels * m_cBitsPerSample / 8;
+			int cFrames = m_mix != null ? int.MaxValue : m_rgbData.Length / m_cbFrame;
 			m_iSample1st = Math.Max(0, Math.Min(p0, cFrames));
 			m_cSamples = p1 < 0 ? cFrames - m_iSample1st : Math.Min(p1, cFrames - m_iSample1st);
 			m_cPlayed = 0;
@@ -125,7 +136,10 @@ namespace AsNative
 					continue;
 				}
 				int c = Math.Min(cChunk, m_cSamples - m_cPlayed);
-				m_dev.Write(m_rgbData, (m_iSample1st + m_cPlayed) * m_cbFrame, c * m_cbFrame);
+				if (m_mix != null)
+					m_dev.Write(m_mix.Read(m_iSample1st + m_cPlayed, c, (short)m_cBitsPerSample), 0, c * m_cbFrame);
+				else
+					m_dev.Write(m_rgbData, (m_iSample1st + m_cPlayed) * m_cbFrame, c * m_cbFrame);
 				m_cPlayed += c;
 			}
 			if (!m_fStop)
