@@ -1,17 +1,11 @@
-using System;
-using System.Drawing;
-using System.Windows.Forms;
-using AsBase;
-using AsNative;
-using IAddins;
-
 namespace AsNative
 {
+	// Columns of the mixer grid (Core.ITRKCOL_Name, ITRKCOL_Vol, ITRKCOL_Pan, ITRKCOL_Notes)
 	public enum MixCols
 	{
-		Label = 0,
-		Notes = 1,
-		Pan = 2,
-		Vol = 3,
+		Label = 1,
+		Vol = 7,
+		Pan = 8,
+		Notes = 11,
 	}
 }
