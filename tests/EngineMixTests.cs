@@ -1,0 +1,110 @@
+using System;
+using System.IO;
+using System.Threading;
+using AsNative;
+using Xunit;
+
+// The engine's wave mixer played through the audio player to the audio out stand-in (AUDIOOUT_WAV), and the
+// recorder taking the audio in stand-in's samples (AUDIOIN_WAV).
+[Collection("AsNativeEngine")]
+public class EngineMixTests : IAsNativeEventHandler, IDisposable
+{
+	readonly string m_dir = Path.Combine(Path.GetTempPath(), "enginemix" + Guid.NewGuid().ToString("N"));
+	readonly ManualResetEvent m_evDone = new ManualResetEvent(false);
+
+	public EngineMixTests() { Directory.CreateDirectory(m_dir); }
+	public void Dispose()
+	{
+		Environment.SetEnvironmentVariable("AUDIOOUT_WAV", null);
+		Environment.SetEnvironmentVariable("AUDIOIN_WAV", null);
+		Directory.Delete(m_dir, true);
+	}
+
+	// cFrames frames of 16-bit audio whose sample i of channel ch is f(i, ch)
+	static Wave MakeWave(short cChannels, int cFrames, Func<int, int, int> f)
+	{
+		Wave wave = new Wave();
+		wave.SetFormat(cChannels, 8000, 16, 0);
+		wave.CbData = cFrames * cChannels * 2;
+		for (int i = 0; i < cFrames; i++)
+			for (int ch = 0; ch < cChannels; ch++)
+				BitConverter.GetBytes((short)f(i, ch)).CopyTo(wave.Data, (i * cChannels + ch) * 2);
+		return wave;
+	}
+
+	static short At(byte[] rgb, int i) { return BitConverter.ToInt16(rgb, i * 2); }
+
+	[Fact]
+	public void MixOfTwoWavesPlaysTheirSum()
+	{
+		string strOut = Path.Combine(m_dir, "out.wav");
+		Environment.SetEnvironmentVariable("AUDIOOUT_WAV", strOut);
+		HostSound hsnd = new HostSoundClass();
+		hsnd.SetEventHandler(this);
+		Mix mix;
+		IPlayWave play;
+		int hEvent, iSrc;
+		hsnd.CreateMix(out mix);
+		Assert.Equal(0, hsnd.CreatePlayWaveOut(out play));
+		// as Rtas opens it: empty, format, sources at full volume, then the player plays it
+		mix.Close();
+		Assert.Equal(0, mix.SetFormat(2, 8000, 16, 0));
+		Assert.Equal(0, mix.AddWave2(MakeWave(2, 800, (i, ch) => ch == 0 ? i : -i), 127 * 63, 0, out hEvent, out iSrc, 0));
+		// a mono wave feeds both channels; its event starts it at sample 300
+		Assert.Equal(0, mix.AddWave2(MakeWave(1, 400, (i, ch) => 1000), 127 * 63, 0, out hEvent, out iSrc, 0));
+		Assert.Equal(0, mix.AddEvent(hEvent, 300));
+		Assert.Equal(0, play.SetSrcWave(mix));
+		Assert.Equal(0, play.Send(0, 1000));
+		Assert.Equal(0, play.SetPause(0));
+		Assert.True(m_evDone.WaitOne(20000));
+		play.Close();
+		hsnd.SetEventHandler(null);
+
+		Wave waveOut = new Wave { Path = strOut };
+		Assert.Equal(0, waveOut.Load());
+		Assert.Equal(2, waveOut.Channels);
+		Assert.Equal(4000, waveOut.CbData);
+		for (int i = 0; i < 1000; i++)
+		{
+			int v1 = i < 800 ? i : 0, v2 = i >= 300 && i < 700 ? 1000 : 0;
+			Assert.Equal(v1 + v2, At(waveOut.Data, i * 2));
+			Assert.Equal(-v1 + v2, At(waveOut.Data, i * 2 + 1));
+		}
+	}
+
+	[Fact]
+	public void RecordingTakesTheAudioInSamples()
+	{
+		string strIn = Path.Combine(m_dir, "in.wav");
+		Wave waveIn = MakeWave(1, 800, (i, ch) => i * 37 - 15000);
+		waveIn.Path = strIn;
+		Assert.Equal(0, waveIn.Save());
+		Environment.SetEnvironmentVariable("AUDIOIN_WAV", strIn);
+		HostSound hsnd = new HostSoundClass();
+		Wave waveRec = new Wave();
+		waveRec.SetFormat(1, 8000, 16, 0);
+		Assert.NotEqual(0, hsnd.WaveInStart(waveRec));	// no input device chosen
+		waveRec.SetDevIdIn(0);
+		Assert.Equal(0, hsnd.WaveInStart(waveRec));
+		for (int i = 0; i < 1000 && waveRec.CbData < 2000; i++)
+			Thread.Sleep(20);
+		Assert.Equal(0, hsnd.WaveInStop(waveRec));
+		Assert.True(waveRec.CbData >= 2000);
+		for (int i = 0; i < 800; i++)
+			Assert.Equal(At(waveIn.Data, i), At(waveRec.Data, i));
+		for (int i = 800; i < 1000; i++)
+			Assert.Equal(0, At(waveRec.Data, i));	// then silence
+	}
+
+	void IAsNativeEventHandler.Handle_DonePlayingWave() { m_evDone.Set(); }
+	void IAsNativeEventHandler.Handle_MidiEvent(int idevidIn, int msecSinceRecStarted, int dwEvent) { }
+	void IAsNativeEventHandler.Handle_DonePlayingMidi() { }
+	void IAsNativeEventHandler.Handle_MetronomeClick() { }
+	void IAsNativeEventHandler.Handle_Timer() { }
+	void IAsNativeEventHandler.Handle_MidiLongEvent() { }
+	void IAsNativeEventHandler.Handle_Progress(short percent) { }
+	void IAsNativeEventHandler.Handle_MidiSlaveSmptePos(int msecPos) { }
+	void IAsNativeEventHandler.Handle_PlayerPianoEvent() { }
+	void IAsNativeEventHandler.Handle_EventFlags() { }
+	void IAsNativeEventHandler.Handle_EffectAutomation(int tagEffect, int index, float value) { }
+}
