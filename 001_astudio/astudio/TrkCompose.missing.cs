@@ -14,7 +14,6 @@ namespace astudio
 		public void HandleNoteOffWithPitchBend(int p0, ref int p1) { throw new NotImplementedException(); }
 		public static void InsertDecoration(AsBase.MenuBarId p0, int p1) { throw new NotImplementedException(); }
 		public void InsertNoteOrChord(int p0, int p1, int p2) { throw new NotImplementedException(); }
-		public bool KeyEvent(int p0, int p1) { throw new NotImplementedException(); }
 		public void TextVol_LostFocus(object sender, System.EventArgs e) { throw new NotImplementedException(); }
 	}
 }

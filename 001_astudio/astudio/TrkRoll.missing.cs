@@ -9,9 +9,36 @@ namespace astudio
 {
 	partial class TrkRoll
 	{
-		public bool KeyEvent(int p0, int p1) { throw new NotImplementedException(); }
-		public int Quantize1(int p0) { throw new NotImplementedException(); }
-		public void SetEditFocus() { throw new NotImplementedException(); }
+		// PC keys play the rows of the active view, as they play drums on the keyboard
+		// (PageMgr.MapKeyToDrum); Ctrl and Alt keys are left to the menu shortcuts.
+		public bool KeyEvent(int keyCode, int iShiftAltCtrl)
+		{
+			if ((iShiftAltCtrl & (KMASK.Ctrl | KMASK.Alt)) != 0 || m_iViewActive < 0 || m_iViewActive >= m_cView)
+				return false;
+			int irgInst = PageMgr.MapKeyToDrum(keyCode);
+			if (irgInst < 0)
+				return false;
+			m_rgView[m_iViewActive].KeyEvent(irgInst, (iShiftAltCtrl & KMASK.KeyUp) != 0);
+			return true;
+		}
+
+		// Moves ticks back onto the grid when starts snap to it.
+		public int Quantize1(int ticks)
+		{
+			if (!m_fSnapToGridStart || m_durationGrid <= 0)
+				return ticks;
+			return ticks - ticks % m_durationGrid;
+		}
+
+		// The piano roll takes the Edit menu (MDI.DispatchEdit) and the keys.
+		public void SetEditFocus()
+		{
+			long mask = MDI.EDMASK_Cut | MDI.EDMASK_Copy | MDI.EDMASK_PasteOver | MDI.EDMASK_PasteMix |
+				MDI.EDMASK_PasteInsert | MDI.EDMASK_Delete | MDI.EDMASK_SelectAll | MDI.EDMASK_Undo;
+			g.MDI.SetFocusCutCopy(MDI.EDIT_FOCUS_Rhythm, mask, mask);
+			PageMgr.SetKeyHandler(PageMgr.KEY_FOCUS_Rhythm);
+		}
+
 		public void ShowAddSoundsDialog() { throw new NotImplementedException(); }
 	}
 }

@@ -390,96 +390,96 @@ namespace astudio
         /// switch case labels, and any caller can reassign them, so compare against the fields
         /// rather than copying their numbers.
         /// </summary>
-        public static int EDIT_FOCUS_Uninitialized;
+        public static int EDIT_FOCUS_Uninitialized = -1;
 
-        public static int EDIT_FOCUS_None;
+        public static int EDIT_FOCUS_None = 1;
 
-        public static int EDIT_FOCUS_Wave;
+        public static int EDIT_FOCUS_Wave = 2;
 
-        public static int EDIT_FOCUS_Staff;
+        public static int EDIT_FOCUS_Staff = 3;
 
-        public static int EDIT_FOCUS_Rhythm;
+        public static int EDIT_FOCUS_Rhythm = 4;
 
-        public static int EDIT_FOCUS_TrkNotes;
+        public static int EDIT_FOCUS_TrkNotes = 5;
 
-        public static int EDIT_FOCUS_EventList;
+        public static int EDIT_FOCUS_EventList = 6;
 
-        public static int EDIT_FOCUS_Autom;
+        public static int EDIT_FOCUS_Autom = 7;
 
         /// <summary>
         /// The EDMASK_ values are long, as are m_maskEditMenuEnable and m_maskEditMenuVisible. Keep
         /// any new mask long so values combined with these fields are not cut down to 32 bits. Like
         /// the focus values, they are static fields and not compile-time constants.
         /// </summary>
-        public static long EDMASK_Undo;
+        public static long EDMASK_Undo = 1L << 0;
 
-        public static long EDMASK_Redo;
+        public static long EDMASK_Redo = 1L << 1;
 
-        public static long EDMASK_Cut;
+        public static long EDMASK_Cut = 1L << 2;
 
-        public static long EDMASK_Copy;
+        public static long EDMASK_Copy = 1L << 3;
 
-        public static long EDMASK_PasteOver;
+        public static long EDMASK_PasteOver = 1L << 4;
 
-        public static long EDMASK_PasteMix;
+        public static long EDMASK_PasteMix = 1L << 5;
 
-        public static long EDMASK_PasteInsert;
+        public static long EDMASK_PasteInsert = 1L << 6;
 
-        public static long EDMASK_PasteSpecial;
+        public static long EDMASK_PasteSpecial = 1L << 7;
 
-        public static long EDMASK_Delete;
+        public static long EDMASK_Delete = 1L << 8;
 
-        public static long EDMASK_MoveToTrack;
+        public static long EDMASK_MoveToTrack = 1L << 9;
 
-        public static long EDMASK_Silent;
+        public static long EDMASK_Silent = 1L << 10;
 
-        public static long EDMASK_Reverse;
+        public static long EDMASK_Reverse = 1L << 11;
 
-        public static long EDMASK_Invert;
+        public static long EDMASK_Invert = 1L << 12;
 
-        public static long EDMASK_SelectAll;
+        public static long EDMASK_SelectAll = 1L << 13;
 
-        public static long EDMASK_AllTracksCopy;
+        public static long EDMASK_AllTracksCopy = 1L << 15;
 
-        public static long EDMASK_AllTracksPaste;
+        public static long EDMASK_AllTracksPaste = 1L << 16;
 
-        public static long EDMASK_AllTracksDelSel;
+        public static long EDMASK_AllTracksDelSel = 1L << 17;
 
-        public static long EDMASK_AllTracksInsRests;
+        public static long EDMASK_AllTracksInsRests = 1L << 18;
 
-        public static long EDMASK_InsertNotation;
+        public static long EDMASK_InsertNotation = 1L << 20;
 
-        public static long EDMASK_InsertMidiEvent;
+        public static long EDMASK_InsertMidiEvent = 1L << 21;
 
-        public static long EDMASK_TempoMap;
+        public static long EDMASK_TempoMap = 1L << 22;
 
-        public static long EDMASK_ChangeNotes;
+        public static long EDMASK_ChangeNotes = 1L << 23;
 
-        public static long EDMASK_StartEndTimes;
+        public static long EDMASK_StartEndTimes = 1L << 24;
 
-        public static long EDMASK_StretchCompressTime;
+        public static long EDMASK_StretchCompressTime = 1L << 25;
 
-        public static long EDMASK_SearchAudio;
+        public static long EDMASK_SearchAudio = 1L << 26;
 
-        public static long EDMASK_InsertRiff;
+        public static long EDMASK_InsertRiff = 1L << 29;
 
-        public static long EDMASK_CopyToRiff;
+        public static long EDMASK_CopyToRiff = 1L << 30;
 
-        public static long EDMASK_RiffProps;
+        public static long EDMASK_RiffProps = 1L << 31;
 
-        public static long EDMASK_EditPreferences;
+        public static long EDMASK_EditPreferences = 1L << 33;
 
-        public static long EDMASK_ReplaceWithLoop;
+        public static long EDMASK_ReplaceWithLoop = 1L << 28;
 
         /// <summary>
         /// Ten recent-file menu items are declared, FileMenu_Recent1 through FileMenu_Recent10. An
         /// array indexed from C_RECENT_FILE must fit within them.
         /// </summary>
-        public static int C_RECENT_FILE;
+        public static int C_RECENT_FILE = 10;
 
-        public static string SZ_recentFile;
+        public static string SZ_recentFile = "recentFile";
 
-        public static string SZ_recentProg;
+        public static string SZ_recentProg = "recentProg";
 
         /// <summary>
         /// The recent-file lists and the matching menu item array are static, so all windows in the

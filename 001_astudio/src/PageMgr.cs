@@ -1931,7 +1931,7 @@ namespace astudio
                     else if (m_iKeyHandler == KEY_FOCUS_Compose)
                     {
                         fHandled = !ReferenceEquals(null, TrkCompose.Active()) &&
-                                   TrkCompose.Active().KeyEvent(keyCode, iShiftAltCtrl);
+                                   TrkCompose.Active().VirtualPianoKey(keyCode, iShiftAltCtrl);
                     }
                     else if (m_iKeyHandler == KEY_FOCUS_Rhythm)
                     {
