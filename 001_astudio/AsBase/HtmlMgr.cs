@@ -9,6 +9,7 @@ namespace AsBase
 {
 	public static class HtmlMgr
 	{
-		public static string HTMLPAGE_Catalog { get; set; }
+		// Help page of the accessory catalog (as BookWeb opens it for "-ZZCat" links).
+		public const string HTMLPAGE_Catalog = "Catalog";
 	}
 }
