@@ -25,8 +25,8 @@ namespace astudio
 		public const int TIMEUNIT_MSEC_2 = 2;
 
 		// CheckAutoMixVol captions (string ids).
-		public const int CAP_AUTOMIXVOL = 490;
-		public const int CAP_VOLMIX = 491;
+		public const int CAP_AUTOMIXVOL = 526;
+		public const int CAP_VOLMIX = 527;
 		public const int DEFAULT_VOL_MIX_WAVE_PLUS = 50;	// middle of SliderVolAudioMix
 
 		// m_iStateEchoSyn bits, added to the first of the 8 echo toolbar images.
