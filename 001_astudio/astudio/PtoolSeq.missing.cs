@@ -9,6 +9,7 @@ namespace astudio
 {
 	partial class PtoolSeq
 	{
-		public static dynamic eKind { get; set; }
+		// Event classes, as LoopMgr.ClassOfIInst numbers them.
+		public enum eKind { eMidi = 0, eLoop = 1 }
 	}
 }

@@ -9,7 +9,8 @@ namespace astudio
 {
 	partial class SynthMgr
 	{
-		public static dynamic chunkKind { get; set; }
+		// Sequencer-specific chunks of track 1 that hold the synths' channel and zone maps.
+		public enum chunkKind { chSynths = 1, chChanMap = 33, chZoneMap = 34 }
 		public static int DevIdOfName(string p0, bool p1, bool p2, bool p3) { throw new NotImplementedException(); }
 		public static int DUPLEX_CM_MidiAllowStart { get; set; }
 		public static int E_FAIL { get; set; }

@@ -9,6 +9,11 @@ namespace astudio
 {
 	partial class UpgradeWeb
 	{
-		public static dynamic modWinInet { get; set; }
+		// modWinInet.InternetGetConnectedState for a ref argument.
+		static unsafe int InternetGetConnectedStateWrp(ref int lpdwFlags, int dwReserved)
+		{
+			fixed (int* p = &lpdwFlags)
+				return modWinInet.InternetGetConnectedState(p, dwReserved);
+		}
 	}
 }

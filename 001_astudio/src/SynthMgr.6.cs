@@ -488,7 +488,7 @@ public sealed partial class UpgradeWeb
 
 		// Only a configured LAN connection that is neither modem nor offline counts as permission
 		// without asking. Otherwise the user is prompted when fAskIfWeCanUseInternet is set.
-		if (modWinInet.InternetGetConnectedStateWrp(ref cFlags, 0) != 0)
+		if (InternetGetConnectedStateWrp(ref cFlags, 0) != 0)
 		{
 			if ((cFlags & (modWinInet.INTERNET_CONNECTION_CONFIGURED | modWinInet.INTERNET_CONNECTION_LAN)) ==
 				               (modWinInet.INTERNET_CONNECTION_CONFIGURED | modWinInet.INTERNET_CONNECTION_LAN)
