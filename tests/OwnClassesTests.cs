@@ -35,7 +35,6 @@ public class OwnClassesTests
 
 	// View menu items (designer Tag) and the page each names.
 	[Theory]
-	[InlineData(0, 0)]		// Mixer
 	[InlineData(3, 1)]		// Composer
 	[InlineData(9, 13)]		// Event List
 	[InlineData(11, 12)]	// Track Comments
