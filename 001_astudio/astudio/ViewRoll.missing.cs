@@ -23,8 +23,16 @@ namespace astudio
 		public void Reposition(int p0, int p1) { throw new NotImplementedException(); }
 		public void SelectionExtend(System.Windows.Forms.MouseButtons p0, int p1) { throw new NotImplementedException(); }
 		public void SetScroll() { throw new NotImplementedException(); }
-		public int TicksOfX(int p0) { throw new NotImplementedException(); }
+		// Grid x of ticks and back, at NoteRect's scale: m_durationGrid * 2 / m_iNoteDiv ticks per
+		// square of m_widthSquare pixels, m_ticksLeft at the grid's left edge.
+		public int TicksOfX(int x)
+		{
+			return m_ticksLeft + (int)((x - m_xLeftGrid) * (m_durationGrid * 2d) / ((double)m_iNoteDiv * m_widthSquare));
+		}
 		public void UpdatePos(int p0, bool p1) { throw new NotImplementedException(); }
-		public int XOfTicks(int p0) { throw new NotImplementedException(); }
+		public int XOfTicks(int ticks)
+		{
+			return m_xLeftGrid + (int)((double)m_iNoteDiv * m_widthSquare * (ticks - m_ticksLeft) / (m_durationGrid * 2d));
+		}
 	}
 }
