@@ -7,8 +7,11 @@ using IAddins;
 
 namespace astudio
 {
-	public interface IMG
+	/// <summary>
+	/// Indices of the bitmaps that ImgUtil.Init adds; MAX is the last one (76, "x"), and the glyphs follow it.
+	/// </summary>
+	public struct IMG
 	{
-		public static int MAX { get; set; }
+		public static int MAX = 76;
 	}
 }
