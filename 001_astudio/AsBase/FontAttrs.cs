@@ -23,7 +23,7 @@ namespace AsBase
 			get
 			{
 				if (m_font == null)
-					m_font = new Font(m_name, m_size > 0 ? m_size : 10F, m_style, GraphicsUnit.Point, m_charset);
+					m_font = new Font(m_name ?? FontFamily.GenericSansSerif.Name, m_size > 0 ? m_size : 10F, m_style, GraphicsUnit.Point, m_charset);
 				return m_font;
 			}
 			set
