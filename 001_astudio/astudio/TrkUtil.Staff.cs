@@ -482,7 +482,7 @@ namespace astudio
 				}
 				int num = 4, denom = 4, ticksSig = 0, iMeasure = 0, tpm = 0;
 				bool f = false;
-				TrackTimeSig1(trk, ev.ticks, ref num, ref denom, ref ticksSig, ref iMeasure, ref tpm, ref f);
+				TrackTimeSig1(trk, ev.ticks, ref num, ref denom, ref tpm, ref ticksSig, ref iMeasure, ref f);
 				int ticksBeat = Math.Max(1, tpm / Math.Max(1, num)), ticksIn = (ev.ticks - ticksSig) % Math.Max(1, tpm);
 				int vol = volNonAcc;
 				if (ticksIn % ticksBeat == 0 && ticksIn / ticksBeat == iBeat)

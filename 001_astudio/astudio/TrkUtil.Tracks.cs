@@ -405,14 +405,15 @@ namespace astudio
 		public static void TrackTimeSig(int iTrack, int ticks, ref int num, ref int denom, ref int ticksSig, ref int iMeasure, ref int ticksPerMeasure)
 		{
 			bool f = false;
-			TrackTimeSig1(g.Tracks[iTrack], ticks, ref num, ref denom, ref ticksSig, ref iMeasure, ref ticksPerMeasure, ref f);
+			TrackTimeSig1(g.Tracks[iTrack], ticks, ref num, ref denom, ref ticksPerMeasure, ref ticksSig, ref iMeasure, ref f);
 		}
 
-		// the time signature in force at ticks: where it starts, its measure number there
-		public static void TrackTimeSig1(ITrack trk, int ticks, ref int num, ref int denom, ref int ticksSig, ref int iMeasure, ref int ticksPerMeasure, ref bool fFound)
+		// the time signature in force at ticks: ticks per measure, where the measure holding ticks
+		// starts and its number (as ViewStaff, ViewTab and SeqMgr read them)
+		public static void TrackTimeSig1(ITrack trk, int ticks, ref int num, ref int denom, ref int ticksPerMeasure, ref int ticksMeasure, ref int iMeasure, ref bool fFound)
 		{
-			int hr;
-			num = 4; denom = 4; ticksSig = 0; iMeasure = 0; fFound = false;
+			int hr, ticksSig = 0;
+			num = 4; denom = 4; iMeasure = 0; fFound = false;
 			ticksPerMeasure = TicksPerMeasureNumDenom(num, denom);
 			for (MidiEvent ev = TrackFirstEventOf1(trk, 0xFF58, 0); ev != null && ev.GetTicks(out hr) <= ticks; ev = EvAdvanceToNext(ref ev, 0xFF58) ? ev : null)
 			{
@@ -425,6 +426,9 @@ namespace astudio
 				ticksPerMeasure = TicksPerMeasureNumDenom(num, denom);
 				fFound = true;
 			}
+			int cMeasures = Math.Max(0, ticks - ticksSig) / Math.Max(1, ticksPerMeasure);
+			iMeasure += cMeasures;
+			ticksMeasure = ticksSig + cMeasures * ticksPerMeasure;
 		}
 
 		public static void TrackTimeSigMin(int iTrack, int ticks, ref int num, ref int denom)
@@ -440,7 +444,7 @@ namespace astudio
 			int num = 4, denom = 4, m = 0, tpm = TicksPerMeasureNumDenom(4, 4);
 			bool f = false;
 			if (trk != null)
-				TrackTimeSig1(trk, ticks, ref num, ref denom, ref ticksSig, ref m, ref tpm, ref f);
+				TrackTimeSig1(trk, ticks, ref num, ref denom, ref tpm, ref ticksSig, ref m, ref f);
 			return tpm;
 		}
 
