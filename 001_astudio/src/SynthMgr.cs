@@ -157,7 +157,7 @@ namespace astudio
 		
 		// fixed data
 		static MidiOutPortType[] m_rgPortOut;		// ports
-		static SynthClass[] m_rgSynthClass;	// setup data for synths
+		static SynthClass[] m_rgSynthClass = new SynthClass[15];	// setup data for synths
 		static SynthInstance[] m_rgSynthInst;	// synth instances
 	
 		// file data resources
