@@ -42,7 +42,7 @@ namespace AsNative
 			}
 			catch (IOException ex)
 			{
-				return System.Runtime.InteropServices.Marshal.GetHRForException(ex);
+				return ex.HResult;
 			}
 			catch (UnauthorizedAccessException)
 			{
@@ -180,7 +180,7 @@ namespace AsNative
 			}
 			catch (IOException ex)
 			{
-				return System.Runtime.InteropServices.Marshal.GetHRForException(ex);
+				return ex.HResult;
 			}
 			catch (UnauthorizedAccessException)
 			{

@@ -215,7 +215,7 @@ namespace AsNative
 			}
 			catch (IOException ex)
 			{
-				return Marshal.GetHRForException(ex);
+				return ex.HResult;
 			}
 			Modified = 0;
 			return 0;
@@ -248,7 +248,7 @@ namespace AsNative
 			}
 			catch (IOException ex)
 			{
-				return Marshal.GetHRForException(ex);
+				return ex.HResult;
 			}
 			catch (UnauthorizedAccessException)
 			{

@@ -54,7 +54,7 @@ namespace AsNative
 			}
 			catch (IOException ex)
 			{
-				return System.Runtime.InteropServices.Marshal.GetHRForException(ex);
+				return ex.HResult;
 			}
 			if (rgb.Length < 12 || BitConverter.ToInt32(rgb, 0) != 0x46464952 || BitConverter.ToInt32(rgb, 8) != 0x45564157)
 				return hrBadWave;
@@ -105,7 +105,7 @@ namespace AsNative
 			}
 			catch (IOException ex)
 			{
-				return System.Runtime.InteropServices.Marshal.GetHRForException(ex);
+				return ex.HResult;
 			}
 			return 0;
 		}

@@ -85,7 +85,7 @@ namespace astudio
 		"TriggerChannelPressure",	// TRIGGER_CHANNEL_PRESSURE = 0x0E	
 		"TriggerPolyPressure",		// TRIGGER_POLY_PRESSURE = 0x0F	
 		"TriggerPitchBend",			// TRIGGER_PITCH_BEND = 0x10		
-		"?", "?", "?"				// 17-19, named by Init
+		"?", "?", "?", "?"			// 16-19, named by Init
 		};
 		
 		// enum valid for 64-88
