@@ -1458,7 +1458,7 @@ namespace astudio {
 
               m_strSetupPrefixFailed = strSetupPrefixSav;
               // 0x80131522 is TypeLoadException. It is logged only, with no dialog.
-              if (Marshal.GetHRForException(e) == -2146233318) {                      // x80131522
+              if (e.HResult == -2146233318) {                      // x80131522
                 LogUtil.LogStartAssemblyLoadErr(addinName, strDllPath);
               } else if (!String.IsNullOrEmpty(strDllPath) && BaseFileUtil.FileExists(strDllPath)) {
                 ErrMgr.ShowExceptionUlc(8210, e, strMsg);

@@ -606,7 +606,7 @@ namespace astudio
             {
                 strStackTrace = StrUtl.Left(strStackTrace, 800) + " ... " + StrUtl.Right(strStackTrace, 800);
             }
-            int hr = Marshal.GetHRForException(ex);
+            int hr = ex.HResult;
             strStackTrace += "\r\nhr=" + StrUtl.HexStr(hr);
             string str;
             // The state flags are printed in hex, since this exception carries no useful message.

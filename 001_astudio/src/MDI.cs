@@ -485,9 +485,9 @@ namespace astudio
         /// The recent-file lists and the matching menu item array are static, so all windows in the
         /// process share one recent list.
         /// </summary>
-        public static string[] m_rgRecentFiles;
+        public static string[] m_rgRecentFiles = new string[10];
 
-        public static string[] m_rgRecentPerfProg;
+        public static string[] m_rgRecentPerfProg = new string[10];
 
         public static ToolStripItem[] m_rgRecentFileMenuItems;
 

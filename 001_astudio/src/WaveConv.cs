@@ -378,7 +378,7 @@ namespace astudio {
 					}
 
 				catch (IOException e) {
-					int hr = Marshal.GetHRForException(e);
+					int hr = e.HResult;
 					// 0x80070020 is the HRESULT for ERROR_SHARING_VIOLATION, which means the file
 					// is open in another process; only this case offers a retry, and every other
 					// I/O error is reported once.

@@ -137,7 +137,7 @@ namespace astudio {
 					ioe = ex;
 					// Any other IOException leaves fNeedNewKey false, so the loop ends and the
 					// write is lost without a report.
-					if (Marshal.GetHRForException(ioe) == 1018) { // ERROR_KEY_DELETED
+					if (ioe.HResult == 1018) { // ERROR_KEY_DELETED
 						ReleaseCachedKeys();
 						fNeedNewKey = true;
 					}
