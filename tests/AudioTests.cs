@@ -19,15 +19,14 @@ public class AudioTests : IDisposable
 			g.MDI = new MDI();
 			g.MDI.AfterConstructed1();
 			RsrcUtl.Init(new ResourceManager("astudio.rsrc", typeof(MDI).Assembly));
-			ImgUtil.Init();
 			g.Core = new Core();
+			Quantize.Init();		// as Core.Init
 			g.Core.MdiParent = g.MDI;
 			g.HSnd = new HostSoundClass();
 			g.HSnd.CreateMidi(out g.Midi);
 			AddinMgr.g_studio = new Studio();
 			RegUtilAs1.GetRegFontAttrs(FontId.RECORD, ref g.Fa);
 			g.HSnd.SetEventHandler(g.Core);
-			g.MDI.AfterConstructed2();
 		}
 		if (Wvm.g_rgWave == null)
 			Wvm.AudioInit();
@@ -35,6 +34,10 @@ public class AudioTests : IDisposable
 		MidiSequence seq;
 		g.HSnd.CreateSequence(out seq);
 		SeqMgr.SetSequenceCur(seq);
+		seq.SetSongFlags(3);		// as SeqMgr.NewSong: constant tempo
+		SeqMgr.UpdateSongFlags(false);
+		if (SeqMgr.g_fHideTrack1 != 0)
+			SeqMgr.InsertTrack1(0, 1, -1);	// the hidden first track of a format 1 song
 		SeqMgr.SetSongDir(m_dir + Path.DirectorySeparatorChar);
 	}
 

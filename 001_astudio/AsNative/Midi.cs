@@ -46,6 +46,8 @@ namespace AsNative
 		volatile bool m_fStopPlay;
 		// metronome
 		MidiOutPort m_portMet;
+		Mix m_mixMet;
+		readonly int[] m_rghMetWave = { -1, -1, -1 };
 		int m_msecMetLatency, m_iMetState = (int)METSTATE_TYPE.STOP;
 		short m_iChanMet = 9, m_volMet = 100, m_cTicksLeadin, m_iNoteLeadin = 37, m_iNoteAccent = 76, m_iNoteBeat = 77;
 
@@ -331,7 +333,7 @@ namespace AsNative
 					break;
 				if (fClick)
 				{
-					Click(ticksClick % (4 * tpq) == 0 ? m_iNoteAccent : m_iNoteBeat, msec);
+					Click(ticksClick % (4 * tpq) == 0 ? 1 : 2, msec);
 					ticksClick += tpq;
 					continue;
 				}
@@ -348,23 +350,28 @@ namespace AsNative
 		}
 
 		/*---- metronome ----*/
-		// A click on the metronome's port (a short note), told to the handler
-		void Click(int iNote, double msec)
+		// Click iClick (0 lead-in, 1 accent, 2 beat): a short note on the metronome's port, or its wave started
+		// in the mix; told to the handler
+		void Click(int iClick, double msec)
 		{
 			MidiOutPort port = m_portMet;
+			int iNote = iClick == 0 ? m_iNoteLeadin : iClick == 1 ? m_iNoteAccent : m_iNoteBeat;
 			if (port != null && port.GetOutStart() != 0)
 			{
 				long msecDev = port.m_msecPlayBase + (long)Math.Round(msec);
 				port.Send(msecDev, 0x90 | m_iChanMet, iNote, m_volMet);
 				port.Send(msecDev, 0x80 | m_iChanMet, iNote, 0);
 			}
+			else if (port == null && m_mixMet != null)
+				m_mixMet.AddEvent(m_rghMetWave[iClick], 0);
 			m_hsnd.Post(h => h.Handle_MetronomeClick());
 		}
 
-		// p0 null: clicks are audio (mixed by p1), so only the handler hears them; p2 latency in msec
+		// p0 null: clicks are audio, the waves of SetMetWave started in mix p1; p2 latency in msec
 		public int SetMetDevice(AsNative.MidiOutPort p0, AsNative.Mix p1, int p2)
 		{
 			m_portMet = p0;
+			m_mixMet = p1;
 			m_msecMetLatency = p2;
 			return 0;
 		}
@@ -398,7 +405,7 @@ namespace AsNative
 						double msec = i * tempo / 1000.0;
 						while (sw.Elapsed.TotalMilliseconds < msec)
 							Thread.Sleep(1);
-						Click(m_iNoteLeadin, msec);
+						Click(0, msec);
 					}
 				});
 				th.IsBackground = true;
@@ -407,8 +414,14 @@ namespace AsNative
 			return 0;
 		}
 
-		// Audio clicks are mixed by the program (SetMetDevice's mix); nothing to keep here
-		public int SetMetWave(int p0, int p1) { return 0; }
+		// Click p0's wave is the mix's event handle p1
+		public int SetMetWave(int p0, int p1)
+		{
+			if (p0 < 0 || p0 >= m_rghMetWave.Length)
+				return iWave.E_FAIL;
+			m_rghMetWave[p0] = p1;
+			return 0;
+		}
 
 		/*---- time ----*/
 		internal static double MsecOfTicks(MidiSequence seq, int ticks)

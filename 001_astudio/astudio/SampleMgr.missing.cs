@@ -21,5 +21,24 @@ namespace astudio
 				ErrMgr.MsgWarningEx(e, fullpath);
 			}
 		}
+
+		// Wvm.EnableDynMixing: every loaded sample goes into the mix, held until DynMixSample starts it;
+		// pMix null ends sample mixing. At iVol 127 a sample plays at its own level.
+		internal static unsafe bool SetDynMixing(AsNative.Mix pMix, int iVol)
+		{
+			m_rghMixWavDyn = null;
+			if (pMix == null)
+				return true;
+			int[] rgh = new int[m_cSamples];
+			for (int i = 0; i < m_cSamples && i < Wvm.g_cWaveSample; i++) {
+				rgh[i] = -1;
+				if (m_rgSamples[i] == null || m_rgSamples[i].Wave() == null || m_rgSamples[i].Wave().CbData == 0)
+					continue;
+				if (AddSampleToMix(i, pMix, iVol * 20, 127 * 63 / 50, ref rgh[i], null) != 0 || pMix.AddEvent(rgh[i], int.MaxValue) != 0)
+					return false;
+			}
+			m_rghMixWavDyn = rgh;
+			return true;
+		}
 	}
 }

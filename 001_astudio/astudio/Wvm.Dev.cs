@@ -171,9 +171,15 @@ namespace astudio
 		public static int GetMultiFileRecState()	{ return m_iMultiFileRec; }
 		public static void SetMultiFileRecState(int i)	{ m_iMultiFileRec = i; }
 
-		// The song's audio is mixed ahead (CaptureStartPlayingTime); no realtime engine mix is kept.
-		public static AsNative.Mix PMix()			{ return m_pmix; }
-		public static int SetMixPanVol(AsNative.Mix pmix, int iWave, int iPan, int iVol)	{ return 0; }
+		// The engine's real-time mix (metronome clicks, samples, a wave played at a pan and volume).
+		public static AsNative.Mix PMix()
+			{
+			if (m_pmix == null)
+				g.HSnd.CreateMix(out m_pmix);
+			return m_pmix;
+			}
+
+		public static int SetMixPanVol(AsNative.Mix pmix, int iWave, int iPan, int iVol)	{ return pmix.SetPanVol(iWave, iPan, iVol); }
 		public static void RealtimeAudioPanVolFlush()	{ InvalidateWaveMix(); }
 		public static bool WarnIfTrackPanVolEdited(int iTrack, bool fPan)	{ InvalidateWaveMix(); return false; }
 		public static void TimerHook(int msNow)		{ }

@@ -629,10 +629,20 @@ namespace astudio
 			return true;
 			}
 
+		// Plays the wave through the engine mix at the pan (0..127) and volume (0..127).
 		public static bool WaveSendMixedWave(AsNative.ISrcWave pSrcWave, int cChannels, int iPan, int iVol)
 			{
 			AsNative.Wave wave = pSrcWave as AsNative.Wave;
-			return WaveSend(pSrcWave, 0, (wave != null) ? CSamplesInWave(wave) : 0);
+			AsNative.Mix pmix = PMix();
+			int hEvent, iWave;
+			WaveCloseOut();
+			pmix.Close();
+			if (ErrMgr.MsgIfHresult(pmix.SetFormat((short) cChannels, (wave != null) ? wave.SamplesPerSecond : m_cSamplesPerSec, WaveOutBitsPerSample(), 0))
+					|| ErrMgr.MsgIfHresult(pmix.AddWave2(pSrcWave, 127 * 63, 0, out hEvent, out iWave, 0))
+					|| ErrMgr.MsgIfHresult(SetMixPanVol(pmix, iWave, iPan, iVol))
+					|| ErrMgr.MsgIfHresult(pmix.AddEvent(hEvent, 0)))
+				return false;
+			return WaveSend((AsNative.ISrcWave) pmix, 0, (wave != null) ? CSamplesInWave(wave) : 0);
 			}
 
 		// Playing the song: the enabled audio tracks are mixed into the mix wave, which the
