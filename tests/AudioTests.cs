@@ -21,6 +21,7 @@ public class AudioTests : IDisposable
 			RsrcUtl.Init(new ResourceManager("astudio.rsrc", typeof(MDI).Assembly));
 			g.Core = new Core();
 			Quantize.Init();		// as Core.Init
+			AutomationUtil.Init();
 			g.Core.MdiParent = g.MDI;
 			g.HSnd = new HostSoundClass();
 			g.HSnd.CreateMidi(out g.Midi);
@@ -36,8 +37,10 @@ public class AudioTests : IDisposable
 		SeqMgr.SetSequenceCur(seq);
 		seq.SetSongFlags(3);		// as SeqMgr.NewSong: constant tempo
 		SeqMgr.UpdateSongFlags(false);
+		g.Core.SetTrackActive(-1);
 		if (SeqMgr.g_fHideTrack1 != 0)
 			SeqMgr.InsertTrack1(0, 1, -1);	// the hidden first track of a format 1 song
+		RegUtilAs.SetRegBit(0);		// the tip on a second track, once dismissed for good
 		SeqMgr.SetSongDir(m_dir + Path.DirectorySeparatorChar);
 	}
 
@@ -122,5 +125,29 @@ public class AudioTests : IDisposable
 		PosMgr.SetPosTicks(0);
 		Wvm.MenuAudioSearch(1);
 		Assert.Equal(12000, PosMgr.GetPosSample());
+	}
+
+	[Fact]
+	public void RecordingGoesIntoTheArmedTrack()
+	{
+		short[] rgs = Tone(4000, 60, 8000);
+		Assert.True(SeqMgr.InsertTrack(TrackKind.Audio));
+		int iTrack = Core.TrackActive();
+		Environment.SetEnvironmentVariable("AUDIOIN_WAV", WriteWav("in.wav", rgs));
+		try {
+			int cActive = 0, cBits = 0;
+			int iWaveRec = Wvm.AllocWaveIndexForRecording(0, 16, ref cActive, ref cBits);
+			Assert.True(Wvm.StartRecordingWave(iWaveRec, iTrack, -1, false));
+			System.Threading.Thread.Sleep(400);
+			Wvm.StopRecording(false);
+		}
+		finally {
+			Environment.SetEnvironmentVariable("AUDIOIN_WAV", null);
+		}
+		string pathOut = Path.Combine(m_dir, "rec.wav");
+		Assert.True(WaveConv.ExportWaveInFormat(Wvm.GetWaveOfTrack(iTrack), pathOut, null, false));
+		short[] rgsRec = ReadWav(pathOut);
+		Assert.True(rgsRec.Length > rgs.Length);
+		Assert.Equal(rgs, new ArraySegment<short>(rgsRec, 0, rgs.Length));
 	}
 }
