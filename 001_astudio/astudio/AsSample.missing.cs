@@ -49,7 +49,20 @@ namespace astudio
 			return true;
 		}
 
-		public void LoadSampleFromLink1(string strLink) { throw new NotImplementedException(); }
+		// The rest of a link SaveSampleLink wrote in binary, after the name: path, vol, pan, echo flag,
+		// echo repeat count / 18, echo time / 10, echo repeat count, echo time (low byte), flags.
+		public void LoadSampleFromLink1(string strLink)
+		{
+			int cch = StrUtl.IffIn(strLink, 0), ich = cch + 1;
+			if (strLink.Length < ich + 8)
+				return;
+			int iTime10 = StrUtl.IffIn(strLink, ich + 4) * 10, iTime = iTime10;
+			for (int i = iTime10; i < iTime10 + 10; i++)
+				if ((i & 0xff) == StrUtl.IffIn(strLink, ich + 6))
+					iTime = i;
+			LoadLink(StrUtl.Mid(strLink, 1, cch), (short) StrUtl.IffIn(strLink, ich), (short) StrUtl.IffIn(strLink, ich + 1),
+				(short) StrUtl.IffIn(strLink, ich + 5), (short) iTime, (short) StrUtl.IffIn(strLink, ich + 7));
+		}
 
 		// One line of a sample set: "name","path",vol,pan,echo repeat count,echo time,flags
 		public bool LoadSampleFromLinkCst(string szLine)
@@ -73,20 +86,25 @@ namespace astudio
 					|| !short.TryParse(rgsz[6], out flags))
 				return false;
 			m_name = rgsz[0];
+			LoadLink(rgsz[1], iVol, iPan, cRepeat, iTime, flags);
+			return true;
+		}
+
+		void LoadLink(string pathLink, short iVol, short iPan, short cRepeat, short iTime, short flags)
+		{
 			m_iVol = iVol;
 			m_iPan = iPan;
 			m_iEchoRepeatCount = cRepeat;
 			m_iEchoTime = iTime;
-			string path = rgsz[1];
+			string path = pathLink;
 			if ((flags & SAMPFLAG_RelativePath) != 0)
 				path = Path.Combine(Wvm.FolderForCreatedWavFiles(), path);
 			if (!string.IsNullOrEmpty(path) && !Wvm.LoadWavePath(m_wave, path))
 				ErrMgr.MsgWarningFileNotFound(path);
 			m_flags = flags;
-			m_pathRelative = ((flags & SAMPFLAG_RelativePath) != 0) ? rgsz[1] : "";
+			m_pathRelative = ((flags & SAMPFLAG_RelativePath) != 0) ? pathLink : "";
 			m_wave.Path = path;
 			m_durSamples = Wvm.CSamplesInWave(m_wave);
-			return true;
 		}
 
 		// The path written into a link: relative to the song folder when the file is in it.
