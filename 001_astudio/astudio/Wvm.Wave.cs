@@ -629,14 +629,14 @@ namespace astudio
 			return true;
 			}
 
-		// Plays the wave through the engine mix at the pan (0..127) and volume (0..127).
+		// Plays the wave at the pan (0..127) and volume (0..127) through a mix of its own.
 		public static bool WaveSendMixedWave(AsNative.ISrcWave pSrcWave, int cChannels, int iPan, int iVol)
 			{
 			AsNative.Wave wave = pSrcWave as AsNative.Wave;
-			AsNative.Mix pmix = PMix();
+			AsNative.Mix pmix;
 			int hEvent, iWave;
 			WaveCloseOut();
-			pmix.Close();
+			g.HSnd.CreateMix(out pmix);
 			if (ErrMgr.MsgIfHresult(pmix.SetFormat((short) cChannels, (wave != null) ? wave.SamplesPerSecond : m_cSamplesPerSec, WaveOutBitsPerSample(), 0))
 					|| ErrMgr.MsgIfHresult(pmix.AddWave2(pSrcWave, 127 * 63, 0, out hEvent, out iWave, 0))
 					|| ErrMgr.MsgIfHresult(SetMixPanVol(pmix, iWave, iPan, iVol))
