@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Resources;
+using System.Windows.Forms;
+using AsBase;
+using AsNative;
+using astudio;
+using Xunit;
+
+// Play and Record through the program's tape buttons (Core.TapeBtnClick, RecPlay) and the engine's stand-in ports.
+[Collection("Program")]
+public class PlaybackTests : IDisposable
+{
+	readonly string m_dir = Path.Combine(Path.GetTempPath(), "astudio_play_" + Guid.NewGuid().ToString("N"));
+
+	// boot.ToString() without the message loop; MIDIOUT_LOG/MIDIIN_FILE are read when the ports are opened.
+	public PlaybackTests()
+	{
+		Directory.CreateDirectory(m_dir);
+		Environment.SetEnvironmentVariable("MIDIOUT_LOG", Path.Combine(m_dir, "out.log"));
+		Environment.SetEnvironmentVariable("MIDIIN_FILE", Path.Combine(m_dir, "in.txt"));
+		if (g.Core == null) {
+			g.MDI = new MDI();
+			g.MDI.AfterConstructed1();
+			RsrcUtl.Init(new ResourceManager("astudio.rsrc", typeof(MDI).Assembly));
+			ImgUtil.Init();
+			g.Core = new Core();
+			g.Core.MdiParent = g.MDI;
+			g.HSnd = new HostSoundClass();
+			g.HSnd.CreateMidi(out g.Midi);
+			AddinMgr.g_studio = new Studio();
+			RegUtilAs1.GetRegFontAttrs(FontId.RECORD, ref g.Fa);
+			MidiSequence seq;
+			g.HSnd.CreateSequence(out seq);
+			SeqMgr.SetSequenceCur(seq);
+			g.HSnd.SetEventHandler(g.Core);
+			g.MDI.AfterConstructed2();
+		}
+	}
+
+	public void Dispose()
+	{
+		if (RecPlay.IsPlayingOrRecording())
+			RecPlay.StopButton();
+		Environment.SetEnvironmentVariable("MIDIOUT_LOG", null);
+		Environment.SetEnvironmentVariable("MIDIIN_FILE", null);
+		try { Directory.Delete(m_dir, true); } catch (IOException) { }
+	}
+
+	// Two tracks at 480 ticks a quarter, 120 bpm then 60 bpm from tick 960.
+	string WriteSong()
+	{
+		List<byte> rgb = new List<byte> { 0x4D, 0x54, 0x68, 0x64, 0, 0, 0, 6, 0, 1, 0, 3, 1, 0xE0 };
+		Action<byte[]> track = rgbTrk => {
+			rgb.AddRange(new byte[] { 0x4D, 0x54, 0x72, 0x6B, 0, 0, 0, (byte)(rgbTrk.Length + 4) });
+			rgb.AddRange(rgbTrk);
+			rgb.AddRange(new byte[] { 0, 0xFF, 0x2F, 0 });
+		};
+		track(new byte[] { 0, 0xFF, 0x51, 3, 0x07, 0xA1, 0x20, 0x87, 0x40, 0xFF, 0x51, 3, 0x0F, 0x42, 0x40 });
+		// note 60 at 0 for 480, note 62 at 960 for 480
+		track(new byte[] { 0, 0x90, 60, 100, 0x83, 0x60, 0x80, 60, 0, 0x83, 0x60, 0x90, 62, 100, 0x83, 0x60, 0x80, 62, 0 });
+		// channel 2: note 48 at 480 for 960
+		track(new byte[] { 0x83, 0x60, 0x91, 48, 80, 0x87, 0x40, 0x81, 48, 0 });
+		string strPath = Path.Combine(m_dir, "song.mid");
+		File.WriteAllBytes(strPath, rgb.ToArray());
+		return strPath;
+	}
+
+	static void WaitWhile(Func<bool> f)
+	{
+		for (int i = 0; i < 2000 && f(); i++) {
+			Application.DoEvents();
+			System.Threading.Thread.Sleep(10);
+		}
+	}
+
+	List<string[]> LogLines()
+	{
+		string strLog = Path.Combine(m_dir, "out.log");
+		return File.Exists(strLog) ? File.ReadAllLines(strLog).Select(s => s.Split(' ')).ToList() : new List<string[]>();
+	}
+
+	[Fact]
+	public void PlaySendsTheSongsNotesAtTheTimesOfItsTempoMap()
+	{
+		SeqMgr.FileOpenSong(WriteSong());
+		PosMgr.SetPosTicks(0);
+		g.Core.TapeBtnClick(Core.TAPEBTN_PLAY);
+		Assert.True(RecPlay.IsPlayingMidi());
+		WaitWhile(() => RecPlay.IsPlaying());
+		Assert.False(RecPlay.IsPlaying());
+		Assert.True(PosMgr.GetPosTicks() >= 1440);
+		var rg = LogLines().Where(rgs => rgs[2].StartsWith("9") || rgs[2].StartsWith("8")).Take(6).ToList();
+		Assert.Equal(new[] { "903C64", "803C00", "913050", "903E64", "803E00", "813000" }, rg.Select(rgs => rgs[2]));
+		long msec0 = long.Parse(rg[0][0]);
+		Assert.Equal(new long[] { 0, 500, 500, 1000, 2000, 2000 }, rg.Select(rgs => long.Parse(rgs[0]) - msec0));
+	}
+}
