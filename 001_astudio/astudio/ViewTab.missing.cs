@@ -9,6 +9,15 @@ namespace astudio
 {
 	partial class ViewTab
 	{
-		public void StaffDraw(System.Drawing.Graphics p0) { throw new NotImplementedException(); }
+		// the strings across the view; notes start a little in from the left
+		public void StaffDraw(System.Drawing.Graphics canvas)
+		{
+			SetStaffStyle();
+			if (!m_fToHidden)
+			{
+				StaffLines(canvas, 0, m_yv1Staff, m_xvWidth, m_yv2Staff);
+			}
+			m_Treb.xNoteNext = 30;
+		}
 	}
 }

@@ -85,7 +85,7 @@ namespace astudio
 		"TriggerChannelPressure",	// TRIGGER_CHANNEL_PRESSURE = 0x0E	
 		"TriggerPolyPressure",		// TRIGGER_POLY_PRESSURE = 0x0F	
 		"TriggerPitchBend",			// TRIGGER_PITCH_BEND = 0x10		
-		"?", "?", "?"				// 17-19, named by Init
+		"?", "?", "?", "?"			// 16-19, named by Init
 		};
 		
 		// enum valid for 64-88
@@ -157,7 +157,7 @@ namespace astudio
 		
 		// fixed data
 		static MidiOutPortType[] m_rgPortOut;		// ports
-		static SynthClass[] m_rgSynthClass;	// setup data for synths
+		static SynthClass[] m_rgSynthClass = new SynthClass[15];	// setup data for synths
 		static SynthInstance[] m_rgSynthInst;	// synth instances
 	
 		// file data resources
