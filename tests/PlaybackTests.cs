@@ -36,8 +36,16 @@ public class PlaybackTests : IDisposable
 			g.HSnd.CreateSequence(out seq);
 			SeqMgr.SetSequenceCur(seq);
 			g.HSnd.SetEventHandler(g.Core);
+			// as after a first run's answers: no reset prompt, no SoundFont prompt (25), no upgrade check (89)
+			RegUtilAs.ReadRegBitsFromRegistry();
+			RegUtilAs.ClearRegBit(58);
+			RegUtilAs.ClearRegBit(210);
+			RegUtilAs.SetRegBit(25);
+			RegUtilAs.SetRegBit(89);
 			g.MDI.AfterConstructed2();
 		}
+		// the engine's events reach Core through its window handle
+		IntPtr hwnd = g.Core.Handle;
 	}
 
 	public void Dispose()
@@ -91,10 +99,35 @@ public class PlaybackTests : IDisposable
 		Assert.True(RecPlay.IsPlayingMidi());
 		WaitWhile(() => RecPlay.IsPlaying());
 		Assert.False(RecPlay.IsPlaying());
-		Assert.True(PosMgr.GetPosTicks() >= 1440);
+		Assert.Equal(1440, PosMgr.GetPosTicks());
 		var rg = LogLines().Where(rgs => rgs[2].StartsWith("9") || rgs[2].StartsWith("8")).Take(6).ToList();
 		Assert.Equal(new[] { "903C64", "803C00", "913050", "903E64", "803E00", "813000" }, rg.Select(rgs => rgs[2]));
 		long msec0 = long.Parse(rg[0][0]);
 		Assert.Equal(new long[] { 0, 500, 500, 1000, 2000, 2000 }, rg.Select(rgs => long.Parse(rgs[0]) - msec0));
+	}
+
+	static int NotesOf(int iTrack)
+	{
+		int c = 0;
+		for (MidiEvent ev = TrkUtil.TrackFirstEvent1(g.Tracks[iTrack]); ev != null; ev = TrkUtil.EvAdvanceToNextEvent(ref ev) ? ev : null)
+			if (TrkUtil.IsNoteOn(ev))
+				c++;
+		return c;
+	}
+
+	[Fact]
+	public void RecordAddsTheNotesPlayedOnMidiInToTheActiveTrack()
+	{
+		File.WriteAllLines(Path.Combine(m_dir, "in.txt"), new[] { "100 903C64", "600 803C00", "700 904050", "900 804000" });
+		SeqMgr.FileOpenSong(WriteSong());
+		int iTrack = Core.TrackActive();
+		int cNotes = NotesOf(iTrack);
+		PosMgr.SetPosTicks(0);
+		g.Core.TapeBtnClick(Core.TAPEBTN_RECORD);
+		Assert.True(RecPlay.IsRecordingMidi());
+		WaitWhile(() => RecPlay.IsPlaying() || PosMgr.ClkPosTicks() < 1200);
+		g.Core.TapeBtnClick(Core.TAPEBTN_STOP);
+		Assert.False(RecPlay.IsRecording());
+		Assert.Equal(cNotes + 2, NotesOf(iTrack));
 	}
 }

@@ -30,7 +30,7 @@ namespace AsNative
 		public int GetDevIdOut() { return m_idevOut; }
 		public int GetOutStart() { return m_dev != null ? 1 : 0; }
 		// No SoundFont card here, so no SoundFont patch library
-		public AsNative.PatchLib GetPatchlibUtil(string p0, int p1, object p2) { return null; }
+		public AsNative.PatchLib GetPatchlibUtil(string p0, int p1, object p2) { return new AsNative.PatchLib(); }
 
 		public int GetPropInt(int p0)
 		{

@@ -56,6 +56,11 @@ partial class RecPlay {
          UpdateClockTransport(15, 2 | (m_flagsPlaying & 1) | 4);
          if(Kybd.IsEditFormVisible())
             SynthMgr.SetPlayerPianoTrack(Core.TrackActive());
+         // the engine plays to the started ports of the synths
+         if((m_flagsPlaying & 1) != 0)
+            for(int iPort = 0; iPort < SynthMgr.PortCount(); iPort++)
+               if(SynthMgr.ISynthFirstOfPort(iPort) != -1 && !SynthMgr.IsMidiOutStarted(iPort))
+                  SynthMgr.MidiOutStart(iPort);
          Met.StartPlaying();
          AutomationUtil.StartPlaying();
          if((m_flagsPlaying & 1) != 0 && !SynthMgr.WaitForMidiToGetPrerolled()) {

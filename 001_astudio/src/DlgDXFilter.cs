@@ -1215,7 +1215,8 @@ namespace astudio
 				{
 					return;
 				}
-				pvsti = DXUtil.PvstOfSelectedListBoxEntry(ListRegList);
+				int hr = 0;
+				pvsti = DXUtil.PvstOfSelectedListBoxEntry(ListRegList, ref hr);
 				pvst = pvsti;
 				if (pvsti == null)
 				{

@@ -849,7 +849,7 @@ namespace astudio {
 
     public virtual int IClassOfSynthMapper()
     {
-        return SynthMgr.IClassOfSynthMapper();
+        return SynthMgr.IClassOfGenMidi();
     }
 
     public virtual void MsgWarningEx(Exception ex, string strPrefix, string strSuffix)
