@@ -727,6 +727,8 @@ namespace astudio
 					ixOffsetChk = 0;
 				TextMsg.Size = new Size( ClientSize.Width-11, ixOffsetChk);
 			}
+			else
+				LayoutUserButtons();
 
 			// input method editor is off unless requested
 			TextMsg.ImeMode = ((flags & 8192) != 0) ? ImeMode.On : ImeMode.Off;
