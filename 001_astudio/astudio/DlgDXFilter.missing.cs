@@ -9,7 +9,8 @@ namespace astudio
 {
 	partial class DlgDXFilter
 	{
-		public static dynamic dfTAG_DialogInvoker { get; set; }
+		// Who opens the dialog: ShowDlg's track 1 is the master mix, the audio driver's effects.
+		public enum dfTAG_DialogInvoker { asAsBaseAudDriver = 1 }
 		public void FillRegList(string p0) { throw new NotImplementedException(); }
 		public void ListRegList_SelectedIndexChanged(object sender, System.EventArgs e) { throw new NotImplementedException(); }
 	}

@@ -9,11 +9,14 @@ namespace astudio
 {
 	partial class NoteProps
 	{
-		public void SetOptionStemVisible(int p0, bool p1) { throw new NotImplementedException(); }
+		public void SetOptionStemVisible(int iCheck, bool fVisible)
+		{
+			m_rgCheck[iCheck].Visible = fVisible;
+		}
 		public enum FRAMEPROPF
 		{
-			HIDE = 0,
-			SHOW = 1,
+			SHOW = 2,	// as ShowHideInContainer tests them
+			HIDE = 64,
 		}
 	}
 }

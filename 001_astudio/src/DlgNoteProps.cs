@@ -111,7 +111,7 @@ namespace astudio
                 m_pNoteProps.ShowHideInContainer(flags, this, true);
 				// close mark palette window
 				if(TrkCompose.Active() != null) 
-					TrkCompose.Active().UpdateTabs((int)e_ActiveTab.MARKVIEW, 0);
+					TrkCompose.Active().UpdateTabs(TrkCompose.FTAB_ViewNoteProps, 0);
             }
             return true;
         }

@@ -1448,7 +1448,7 @@ namespace astudio
                 {
                     strName = GetSynthName(iSynth);
                     if (PageMgr.PromptPathSynth(ref strFile,
-                                (int)wopenflags.WOF_PATHMUSTEXIST | (int)wopenflags.WOF_FILEMUSTEXIST | (int)wopenflags.WOF_LOAD | (int)wopenflags.PROMPT_INCLUDESF2,
+                                PageMgr.PROMPT_PATH_Open | PageMgr.PROMPT_SYNTH_SF2,
                                 strName))
                     {
                         if (0 != SynthMgr.SynthAddInstance(0, strName, iPort, strFile))
