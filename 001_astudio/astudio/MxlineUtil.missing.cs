@@ -9,8 +9,9 @@ namespace astudio
 {
 	partial class MxlineUtil
 	{
-		public static int ChAudio { get; set; }
-		public static int ChSynth { get; set; }
+		// FindSynthAndAudioSrc's bits: 1 a synthesizer source, 2 wave out.
+		public const int ChSynth = 1;
+		public const int ChAudio = 2;
 		public static int WaveInDevIdInOfMixer() { throw new NotImplementedException(); }
 	}
 }
