@@ -10,8 +10,8 @@ namespace AsBase
 		PMSG_RgbViewInfoNtvsStr = 62,
 		PMSG_SampleRef = 63,
 		PMSG_TrackEnd = 64,
-		PMSG_TrackLoop = 65,
+		PMSG_TrackLoop = 30,		// RecPlay.RecordInstEvent writes a loop as kind 30, a riff as 32
 		PMSG_TrackLoopBack = 66,
-		TMSG_RiffRef = 67,
+		TMSG_RiffRef = 32,
 	}
 }
