@@ -9,11 +9,12 @@ namespace astudio
 {
 	partial class ChordUtil
 	{
-		// cNotes note names from iNoteFirst, spelled in iKey, each with its note as item data.
+		// cNotes note names from iNoteFirst, highest first (a full list's index is 127 - note, as
+		// DlgAddSound and MidiRoute select), spelled in iKey, each with its note as item data.
 		public static unsafe void FillNoteNames(System.Windows.Forms.ComboBox cb, int iKey, int flags, int iNoteFirst, int cNotes)
 		{
 			cb.Items.Clear();
-			for (int iNote = iNoteFirst; iNote < iNoteFirst + cNotes && iNote <= 127; ++iNote)
+			for (int iNote = Math.Min(127, iNoteFirst + cNotes - 1); iNote >= iNoteFirst; --iNote)
 				UiCtrl.CtrlAddItem(cb, NameOfNote1(iNote, iKey, null, flags | NAMEFLAG_English | NAMEFLAG_Octave), iNote);
 		}
 		public static void FindChords(AsNative.ITrack p0, int[] p1, int[] p2, int p3, int p4, int p5, ref AsNative.MidiEvent p6) { throw new NotImplementedException(); }
