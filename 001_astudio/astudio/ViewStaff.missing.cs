@@ -9,17 +9,10 @@ namespace astudio
 {
 	partial class ViewStaff
 	{
-		public void DblClick() { throw new NotImplementedException(); }
 		public int DecorDraw(AsNative.MidiEvent p0, int p1) { throw new NotImplementedException(); }
-		public void DeleteNoteOrRestAtCursor(bool p0) { throw new NotImplementedException(); }
 		public void DispatchEdit(System.Windows.Forms.ToolStripItem p0) { throw new NotImplementedException(); }
 		public void DoNoteAttrMenu(int p0, int p1) { throw new NotImplementedException(); }
 		public void IterateOverRange(int p0, int p1, int p2, int p3, int p4, bool p5) { throw new NotImplementedException(); }
-		public void MouseDown(System.Windows.Forms.MouseEventArgs p0) { throw new NotImplementedException(); }
-		public void MouseMove(System.Windows.Forms.MouseEventArgs p0) { throw new NotImplementedException(); }
-		public void PitchDragHiliteOnNote(float p0, int p1) { throw new NotImplementedException(); }
-		public bool PitchDragMouseUp(float p0) { throw new NotImplementedException(); }
-		public void SelectionExtendKeys(object p0, int p1) { throw new NotImplementedException(); }
 		public void ShowNoteProperties(int p0) { throw new NotImplementedException(); }
 		// the staff lines (both staves with two clefs) across the view, then the clef and the signatures
 		public void StaffDraw()
