@@ -91,7 +91,7 @@ public class TrkUtilTests
 	{
 		NewSong(2);
 		TrkUtil.NoteInsert(1, 60, 480, 100, 100, 0);
-		TrkUtil.NoteInsert(2, 64, 0, 100, 100, 1);
+		TrkUtil.NoteInsert(2, 64, 0, 100, 100, 0);
 		TrkUtil.InsertMetaEvent(2, 0, 0xFF05, "la");
 		string path = Path.Combine(Path.GetTempPath(), "trkutil0.mid");
 		typeof(TrkUtil).GetMethod("ExportFormat0", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { path });

@@ -227,11 +227,17 @@ namespace astudio
 		}
 		public static int NoteDuration1(MidiEvent evOn) { return NoteDuration(evOn); }
 
-		public static void NoteInsert(int iTrack, int iNote, int ticks, int ticksDur, int iVol, int iChan)
+		// a note on the track's channel, as ChordUtil and the staff insert it
+		public static void NoteInsert(int iTrack, int iNote, int ticks, int ticksDur, int iVol, int flags)
 		{
-			NoteInsert1(g.Tracks[iTrack], iNote, ticks, ticksDur, iVol, iChan, 0);
+			NoteInsert1(g.Tracks[iTrack], iTrack, iNote, ticks, ticksDur, iVol, flags);
 		}
-		public static void NoteInsert1(ITrack trk, int iNote, int ticks, int ticksDur, int iVol, int iChan, int flags)
+		public static void NoteInsert1(ITrack trk, int iTrack, int iNote, int ticks, int ticksDur, int iVol, int flags)
+		{
+			NoteInsertChan(trk, iNote, ticks, ticksDur, iVol, -1, flags);
+		}
+		// iChan -1: the track's channel
+		public static void NoteInsertChan(ITrack trk, int iNote, int ticks, int ticksDur, int iVol, int iChan, int flags)
 		{
 			if (iChan < 0)
 				iChan = Math.Max(0, TrackChan1(trk));
@@ -248,7 +254,7 @@ namespace astudio
 			int ticks = evOn.GetTicks(out hr), dur = NoteDuration(evOn);
 			int iNote = NoteOfEvent(evOn), iVol = NoteVol(evOn), iChan = NoteChan(evOn);
 			DeleteNoteOnOffEvents(ref evOn, false);
-			NoteInsert1(trk, iNote, ticks + ticksDelta, Math.Max(0, dur - ticksDelta), iVol, iChan, 0);
+			NoteInsertChan(trk, iNote, ticks + ticksDelta, Math.Max(0, dur - ticksDelta), iVol, iChan, 0);
 		}
 
 		public static void DeleteNoteOnOffEvents(ref MidiEvent evOn, bool fKeepPtr)

@@ -836,7 +836,7 @@ namespace astudio
 				if (ev == null)
 					continue;
 				DeleteNoteOnOffEvents(ref ev, false);
-				NoteInsert1(trk, n[1], n[4], n[5], n[3], n[2], 0);
+				NoteInsertChan(trk, n[1], n[4], n[5], n[3], n[2], 0);
 			}
 		}
 

@@ -158,7 +158,7 @@ namespace astudio
 			int iItem = 0;
 			int iClass = LoopMgr.ClassOfIInst(inst, ref iItem);
 			if (iClass == 0) {
-				TrkUtil.NoteInsert1(m_trk, iItem, ticks, ticksDur, PageMgr.Vol127OfVolUser(m_pformRoll.SliderVolume.Value), -1, 0);
+				TrkUtil.NoteInsertChan(m_trk, iItem, ticks, ticksDur, PageMgr.Vol127OfVolUser(m_pformRoll.SliderVolume.Value), -1, 0);
 			} else if (iClass == 1) {
 				TrkUtil.InsertSeqSpecificEvent1(m_trk, ticks, TrkUtil.SeqSpecific((int)TRKMETASTATE.PMSG_SampleRef) + AsBase.StrUtl.Str3fff(iItem));
 			} else if (iClass == 2) {
@@ -284,7 +284,7 @@ namespace astudio
 					bool fMidi = ((IMidiEvent)ev).GetKind(out iT) == 0x9000;
 					MyDeleteNote(ref ev);
 					if (fMidi && inst < 128) {
-						TrkUtil.NoteInsert1(m_trk, inst, ticksNew, ticksDurNew, iVol, -1, 0);
+						TrkUtil.NoteInsertChan(m_trk, inst, ticksNew, ticksDurNew, iVol, -1, 0);
 					} else {
 						InsertInst(inst, ticksNew, ticksDurNew);
 					}
@@ -346,7 +346,7 @@ namespace astudio
 						int iVol = ((IMidiEvent)ev).GetP2(out iT);
 						int iNote = ((IMidiEvent)ev).GetP1(out iT);
 						MyDeleteNote(ref ev);
-						TrkUtil.NoteInsert1(m_trk, iNote, ticks, ticksDurNew, iVol, -1, 0);
+						TrkUtil.NoteInsertChan(m_trk, iNote, ticks, ticksDurNew, iVol, -1, 0);
 					}
 					break;
 				case 17:
@@ -358,8 +358,8 @@ namespace astudio
 						int iVol = ((IMidiEvent)ev).GetP2(out iT);
 						int iNote = ((IMidiEvent)ev).GetP1(out iT);
 						MyDeleteNote(ref ev);
-						TrkUtil.NoteInsert1(m_trk, iNote, ticks, ticksDur / 2, iVol, -1, 0);
-						TrkUtil.NoteInsert1(m_trk, iNote, ticks + ticksDur / 2, ticksDur - ticksDur / 2, iVol, -1, 0);
+						TrkUtil.NoteInsertChan(m_trk, iNote, ticks, ticksDur / 2, iVol, -1, 0);
+						TrkUtil.NoteInsertChan(m_trk, iNote, ticks + ticksDur / 2, ticksDur - ticksDur / 2, iVol, -1, 0);
 					}
 					break;
 				case 31:
