@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Resources;
 using AsBase;
 using astudio;
 using AsNative;
@@ -12,25 +11,9 @@ public class AudioTests : IDisposable
 {
 	readonly string m_dir = Path.Combine(Path.GetTempPath(), "astudio_audio_" + Guid.NewGuid().ToString("N"));
 
-	// boot.ToString() without the message loop, then a new song in a folder of its own.
+	// A new song in a folder of its own.
 	public AudioTests()
 	{
-		if (g.Core == null) {
-			g.MDI = new MDI();
-			g.MDI.AfterConstructed1();
-			RsrcUtl.Init(new ResourceManager("astudio.rsrc", typeof(MDI).Assembly));
-			g.Core = new Core();
-			Quantize.Init();		// as Core.Init
-			AutomationUtil.Init();
-			g.Core.MdiParent = g.MDI;
-			g.HSnd = new HostSoundClass();
-			g.HSnd.CreateMidi(out g.Midi);
-			AddinMgr.g_studio = new Studio();
-			RegUtilAs1.GetRegFontAttrs(FontId.RECORD, ref g.Fa);
-			g.HSnd.SetEventHandler(g.Core);
-		}
-		if (Wvm.g_rgWave == null)
-			Wvm.AudioInit();
 		Directory.CreateDirectory(m_dir);
 		MidiSequence seq;
 		g.HSnd.CreateSequence(out seq);
@@ -40,7 +23,6 @@ public class AudioTests : IDisposable
 		g.Core.SetTrackActive(-1);
 		if (SeqMgr.g_fHideTrack1 != 0)
 			SeqMgr.InsertTrack1(0, 1, -1);	// the hidden first track of a format 1 song
-		RegUtilAs.SetRegBit(0);		// the tip on a second track, once dismissed for good
 		SeqMgr.SetSongDir(m_dir + Path.DirectorySeparatorChar);
 	}
 

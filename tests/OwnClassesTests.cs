@@ -1,4 +1,3 @@
-using System.Resources;
 using Xunit;
 using AsBase;
 using AsNative;
@@ -8,31 +7,6 @@ using astudio;
 [Collection("Program")]
 public class OwnClassesTests
 {
-	static bool s_fStarted;
-
-	// boot.ToString() without the message loop.
-	static void Start()
-	{
-		if (s_fStarted)
-			return;
-		s_fStarted = true;
-		g.MDI = new MDI();
-		g.MDI.AfterConstructed1();
-		RsrcUtl.Init(new ResourceManager("astudio.rsrc", typeof(MDI).Assembly));
-		ImgUtil.Init();
-		g.Core = new Core();
-		g.Core.MdiParent = g.MDI;
-		g.HSnd = new HostSoundClass();
-		g.HSnd.CreateMidi(out g.Midi);
-		AddinMgr.g_studio = new Studio();
-		RegUtilAs1.GetRegFontAttrs(FontId.RECORD, ref g.Fa);
-		MidiSequence seq;
-		g.HSnd.CreateSequence(out seq);
-		SeqMgr.SetSequenceCur(seq);
-		g.HSnd.SetEventHandler(g.Core);
-		g.MDI.AfterConstructed2();
-	}
-
 	// View menu items (designer Tag) and the page each names.
 	[Theory]
 	[InlineData(3, 1)]		// Composer
@@ -45,7 +19,6 @@ public class OwnClassesTests
 	[InlineData(27, 6)]		// Options
 	public void ViewMenuItemShowsItsPage(int iTag, int iPage)
 	{
-		Start();
 		if (iPage == PageMgr.PAGE_Compose || iPage >= PageMgr.PAGE_Comments)
 			SeqMgr.InsertTrack(SeqMgr.InsertAtEndOfList);
 		MDI.DoMenu(g.MENU_VIEW, iTag);
@@ -55,7 +28,6 @@ public class OwnClassesTests
 	[Fact]
 	public void SynthesizersItemShowsSynthsPage()
 	{
-		Start();
 		MDI.DispatchViewSynthesizers();
 		Assert.Equal(PageMgr.PAGE_Synths, PageMgr.PageActive());
 	}
@@ -63,7 +35,6 @@ public class OwnClassesTests
 	[Fact]
 	public void UndoRemovesAndRedoRestoresInsertedNote()
 	{
-		Start();
 		SeqMgr.InsertTrack(SeqMgr.InsertAtEndOfList);
 		int iTrack = g.Tracks.Count();
 		ITrack trk = (ITrack)g.Tracks[iTrack];

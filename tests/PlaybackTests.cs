@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Resources;
 using System.Windows.Forms;
 using AsBase;
 using AsNative;
@@ -15,37 +14,12 @@ public class PlaybackTests : IDisposable
 {
 	readonly string m_dir = Path.Combine(Path.GetTempPath(), "astudio_play_" + Guid.NewGuid().ToString("N"));
 
-	// boot.ToString() without the message loop; MIDIOUT_LOG/MIDIIN_FILE are read when the ports are opened.
+	// MIDIOUT_LOG/MIDIIN_FILE are read when the ports are opened.
 	public PlaybackTests()
 	{
 		Directory.CreateDirectory(m_dir);
 		Environment.SetEnvironmentVariable("MIDIOUT_LOG", Path.Combine(m_dir, "out.log"));
 		Environment.SetEnvironmentVariable("MIDIIN_FILE", Path.Combine(m_dir, "in.txt"));
-		if (g.Core == null) {
-			g.MDI = new MDI();
-			g.MDI.AfterConstructed1();
-			RsrcUtl.Init(new ResourceManager("astudio.rsrc", typeof(MDI).Assembly));
-			ImgUtil.Init();
-			g.Core = new Core();
-			g.Core.MdiParent = g.MDI;
-			g.HSnd = new HostSoundClass();
-			g.HSnd.CreateMidi(out g.Midi);
-			AddinMgr.g_studio = new Studio();
-			RegUtilAs1.GetRegFontAttrs(FontId.RECORD, ref g.Fa);
-			MidiSequence seq;
-			g.HSnd.CreateSequence(out seq);
-			SeqMgr.SetSequenceCur(seq);
-			g.HSnd.SetEventHandler(g.Core);
-			// as after a first run's answers: no reset prompt, no SoundFont prompt (25), no upgrade check (89)
-			RegUtilAs.ReadRegBitsFromRegistry();
-			RegUtilAs.ClearRegBit(58);
-			RegUtilAs.ClearRegBit(210);
-			RegUtilAs.SetRegBit(25);
-			RegUtilAs.SetRegBit(89);
-			g.MDI.AfterConstructed2();
-		}
-		// the engine's events reach Core through its window handle
-		IntPtr hwnd = g.Core.Handle;
 	}
 
 	public void Dispose()

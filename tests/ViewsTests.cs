@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.Resources;
 using AsBase;
 using AsNative;
 using astudio;
@@ -10,22 +9,9 @@ using Xunit;
 [Collection("Program")]
 public class ViewsTests
 {
-	// boot.ToString() up to the engine, with a new song of one track holding two notes.
+	// A new song of one track holding two notes.
 	static int TwoNoteTrack()
 	{
-		if (g.Core == null) {
-			g.MDI = new MDI();
-			g.MDI.AfterConstructed1();
-			RsrcUtl.Init(new ResourceManager("astudio.rsrc", typeof(MDI).Assembly));
-			ImgUtil.Init();
-			g.Core = new Core();
-			g.Core.MdiParent = g.MDI;
-			g.HSnd = new HostSoundClass();
-			g.HSnd.CreateMidi(out g.Midi);
-			AddinMgr.g_studio = new Studio();
-			RegUtilAs1.GetRegFontAttrs(FontId.RECORD, ref g.Fa);
-			g.HSnd.SetEventHandler(g.Core);
-		}
 		MidiSequence seq;
 		g.HSnd.CreateSequence(out seq);
 		SeqMgr.SetSequenceCur(seq);
