@@ -28,9 +28,10 @@ public class ProgramFixture
 			File.WriteAllBytes(strArgs.Trim(), new byte[] { 0x4D, 0x54, 0x68, 0x64, 0, 0, 0, 6, 0, 1, 0, 1, 1, 0xE0,
 				0x4D, 0x54, 0x72, 0x6B, 0, 0, 0, 4, 0, 0xFF, 0x2F, 0 });
 
-		// no SoundFont prompt (25), no upgrade check (89), the tip on a second track dismissed for good (0)
+		// no SoundFont prompt (25), no upgrade check (89), no tips, the warning on a second track dismissed for good (0)
 		RegUtilAs.ReadRegBitsFromRegistry();
 		RegUtilAs.SetRegBit(0);
+		RegUtilAs.SetRegBit((int)DlgShowTip.regbit.DONTSHOWTIPS);
 		RegUtilAs.SetRegBit(25);
 		RegUtilAs.SetRegBit(89);
 

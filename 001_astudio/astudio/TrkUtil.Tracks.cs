@@ -402,10 +402,10 @@ namespace astudio
 
 		public static int TicksPerMeasureNumDenom(int num, int denom) { return SeqMgr.TicksPerQNote() * 4 * num / Math.Max(1, denom); }
 
-		public static void TrackTimeSig(int iTrack, int ticks, ref int num, ref int denom, ref int ticksSig, ref int iMeasure, ref int ticksPerMeasure)
+		public static void TrackTimeSig(int iTrack, int ticks, ref int num, ref int denom, ref int ticksPerMeasure, ref int ticksMeasure, ref int iMeasure)
 		{
 			bool f = false;
-			TrackTimeSig1(g.Tracks[iTrack], ticks, ref num, ref denom, ref ticksPerMeasure, ref ticksSig, ref iMeasure, ref f);
+			TrackTimeSig1(g.Tracks[iTrack], ticks, ref num, ref denom, ref ticksPerMeasure, ref ticksMeasure, ref iMeasure, ref f);
 		}
 
 		// the time signature in force at ticks: ticks per measure, where the measure holding ticks

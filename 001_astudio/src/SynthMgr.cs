@@ -361,6 +361,11 @@ namespace astudio
 			// The 128 GM patch names come from resources 820-947, one per program number 0-127.
 			for (iPatch = 0; iPatch < 128; iPatch++)
 				m_rgGmPatchName[iPatch] = RsrcUtl.StringRsrc0(820+iPatch);
+			// The GM drums are notes 35 to 81, named by resources 950-996.
+			C_DRUMS = 81 - 35 + 1;
+			m_mpDrumNote = new short[C_DRUMS];
+			for (i = 0; i < C_DRUMS; i++)
+				m_mpDrumNote[i] = (short)(35 + i);
 			
 			int j;
 			for (j = 0; j <= 8; j++)
