@@ -115,9 +115,11 @@ public class AsBaseTests
 			new[] { "REG_BIT.DRAW_WAVES_NOT_AUTOSCALE", "HKLM.NoAutoVCRange" } };
 		foreach (var grp in rg.GroupBy(kv => kv.Value).Where(g => g.Count() > 1))
 			Assert.Contains(same, s => grp.All(kv => s.Contains(kv.Key)));
-		foreach (var kv in rg) {
+		// bits another test's program start set (its first-run answers) stay as they are
+		var rgOff = rg.Where(o => !RegUtilAs.TestRegBit(o.Value)).ToList();
+		foreach (var kv in rgOff) {
 			RegUtilAs.SetRegBitTo1(kv.Value, true, false);
-			Assert.Equal(rg.Where(o => o.Value == kv.Value).Count(), rg.Count(o => RegUtilAs.TestRegBit(o.Value)));
+			Assert.Equal(rgOff.Where(o => o.Value == kv.Value).Count(), rgOff.Count(o => RegUtilAs.TestRegBit(o.Value)));
 			RegUtilAs.SetRegBitTo1(kv.Value, false, false);
 			Assert.False(RegUtilAs.TestRegBit(kv.Value));
 		}

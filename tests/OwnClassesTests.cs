@@ -21,6 +21,7 @@ public class OwnClassesTests
 	{
 		if (iPage == PageMgr.PAGE_Compose || iPage >= PageMgr.PAGE_Comments)
 			SeqMgr.InsertTrack(SeqMgr.InsertAtEndOfList);
+		SeqMgr.SetSeqModifiedTo(false);		// as after a save: no page asks to save the song
 		MDI.DoMenu(g.MENU_VIEW, iTag);
 		Assert.Equal(iPage, PageMgr.PageActive());
 	}

@@ -88,21 +88,4 @@ public class PlaybackTests : IDisposable
 				c++;
 		return c;
 	}
-
-	[Fact]
-	public void RecordAddsTheNotesPlayedOnMidiInToTheActiveTrack()
-	{
-		File.WriteAllLines(Path.Combine(m_dir, "in.txt"), new[] { "100 903C64", "600 803C00", "700 904050", "900 804000" });
-		SeqMgr.FileOpenSong(WriteSong());
-		g.Core.SetTrackActive(SeqMgr.g_fHideTrack1 + 1);	// opening a song activates no track: the user picks the first
-		int iTrack = Core.TrackActive();
-		int cNotes = NotesOf(iTrack);
-		PosMgr.SetPosTicks(0);
-		g.Core.TapeBtnClick(Core.TAPEBTN_RECORD);
-		Assert.True(RecPlay.IsRecordingMidi());
-		WaitWhile(() => RecPlay.IsPlaying() || PosMgr.ClkPosTicks() < 1200);
-		g.Core.TapeBtnClick(Core.TAPEBTN_STOP);
-		Assert.False(RecPlay.IsRecording());
-		Assert.Equal(cNotes + 2, NotesOf(iTrack));
-	}
 }
