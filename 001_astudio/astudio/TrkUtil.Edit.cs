@@ -267,6 +267,7 @@ namespace astudio
 
 		const int MT_Ctrl = 1, MT_Other = 2, MT_Text = 4, MT_SeqSpec = 8, MT_Meta = 16, MT_Notes = 32;
 		const int MT_Mix = 128, MT_Insert = 256, MT_Move = 0x8000, MT_Replace = 0x10000;
+		const int MT_LoopBacks = 0x400, MT_KeepModified = 0x800, MT_RenderLoops = 0x2000;
 
 		public static int MERGETRACK_CopyAll = MT_Ctrl | MT_Other | MT_Text | MT_SeqSpec | MT_Meta | MT_Notes;
 		public static int MERGETRACK_DEFAULT_Copy = MT_Ctrl | MT_Other | MT_Text | MT_SeqSpec;
@@ -321,6 +322,8 @@ namespace astudio
 
 		// Copies the events of trkSrc in [ticksFirst, ticksLast) to trkDst, moved to start at ticksDest;
 		// notes only between iNoteLow and iNoteHigh, each note with its note-off. cMerged gets the count.
+		// Loop-back events (PMSG_TrackLoop) go with MT_LoopBacks, and with MT_RenderLoops each renders its
+		// loop there through LoopMgr; MT_KeepModified leaves the song's modified state to the caller.
 		public static void MergeTrack1(ITrack trkSrc, ITrack trkDst, int ticksFirst, int ticksLast, int ticksDest, int iNoteLow, int iNoteHigh, int p7, int flags, ref int cMerged)
 		{
 			if (trkSrc == null || trkDst == null)
@@ -333,7 +336,8 @@ namespace astudio
 			foreach (RawEv ev in rgSrc)
 			{
 				int cls = MergeClass(ev.body);
-				bool fTake = (flags & cls) != 0 && !IsStartOfTrackBody(ev.body);
+				bool fTake = (flags & cls) != 0 && !IsStartOfTrackBody(ev.body)
+					&& ((flags & MT_LoopBacks) != 0 || SeqKindOfBody(ev.body) != (int)TRKMETASTATE.PMSG_TrackLoop);
 				if (fTake && cls == MT_Notes)
 				{
 					int key = ((ev.body[0] & 0x0F) << 8) | ev.body[1];
@@ -368,8 +372,30 @@ namespace astudio
 			}
 			PutRawEvents(trkDst, MergeRaw(new List<RawEv>[] { rgDst, rgCopy }));
 			cMerged = rgCopy.Count;
-			if (g.Seq != null)
+			if ((flags & MT_RenderLoops) != 0)
+				RenderLoopBacks(trkSrc, ticksFirst, ticksLast, shift);
+			if (g.Seq != null && (flags & MT_KeepModified) == 0)
 				SeqMgr.SetSeqModified();
+		}
+
+		// each loop-back of a loop's track in [ticksFirst, ticksLast) plays its loop (repeat, msec between
+		// starts) at its time moved by shift; a loop-back to its own loop has nothing to render
+		static void RenderLoopBacks(ITrack trkSrc, int ticksFirst, int ticksLast, long shift)
+		{
+			int iLoopContainer = LoopMgr.ILoopOfTrack(trkSrc), hr;
+			List<int[]> rgRender = new List<int[]>();
+			MidiEvent ev = null;
+			NextSeqSpecificEvent1(trkSrc, ref ev, (int)TRKMETASTATE.PMSG_TrackLoop);
+			for (; ev != null; NextSeqSpecificEvent1(trkSrc, ref ev, (int)TRKMETASTATE.PMSG_TrackLoop))
+			{
+				string str = EvStringParm(ev);
+				int ticks = ev.GetTicks(out hr);
+				int iLoop = str.Length >= 11 ? LoopMgr.ILoopLoad(iLoopContainer, StrUtl.I3fffIn(str, 3)) : -1;
+				if (ticks >= ticksFirst && ticks < ticksLast && iLoop >= 0 && iLoop != iLoopContainer)
+					rgRender.Add(new int[] { iLoop, (int)Math.Max(0, ticks + shift), StrUtl.I3fffIn(str, 5), StrUtl.LongIn(str, 7) });
+			}
+			foreach (int[] rg in rgRender)
+				LoopMgr.RenderLoopToTrack(rg[0], rg[1], rg[2], rg[3]);
 		}
 
 		// note-offs whose note-on was removed go too
