@@ -39,7 +39,7 @@ namespace astudio
 
 		// DlgSelControl item data (effect tags are >= 0) and track-combo kinds.
 		public const int EIEFFP_TRACK_SUMMARY = -1;
-		public const int EIEFFP_VSTI = -2;
+		public const int EIEFFP_VSTI = -3;
 		public const int EIHIDETRACK_Rearrange = 0;
 		public const int EIHIDETRACK_PMIX = 1;
 		public const int EIHIDETRACK_PMIX_ALLAUTO = 2;

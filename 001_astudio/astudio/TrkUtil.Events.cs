@@ -416,7 +416,7 @@ namespace astudio
 				ErrMgr.MsgIfHresult(ev.DeleteEvent());
 		}
 
-		// deletes the event; ev then stands on the event that followed it (fKeepPtr) or is null
+		// deletes the event; ev then stands on the event that followed it, or is null at the end
 		public static void EventDeleteKeepPtr(ref MidiEvent ev, bool fKeepPtr)
 		{
 			int hr;
@@ -426,7 +426,7 @@ namespace astudio
 			ITrack trk = ev.GetTrack(out hr);
 			EventDelete(ev);
 			MidiEvent evNext = null;
-			if (fKeepPtr && trk != null && trk.EventAtOffset(offset, out evNext) != 0)
+			if (trk != null && trk.EventAtOffset(offset, out evNext) != 0)
 				evNext = null;
 			ev = evNext;
 		}
