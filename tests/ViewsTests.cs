@@ -81,4 +81,133 @@ public class ViewsTests
 		Assert.True(ticksEnd >= tq);
 		form.Dispose();
 	}
+
+	// The staff of the track in a Composer window of its own.
+	static ViewStaff StaffOf(int iTrack)
+	{
+		TrkStaff form = TrkStaff.CreateEditForm();
+		form.Width = 900;
+		form.Height = 400;
+		form.SetTrackShow(iTrack, true);
+		form.SetViewExtent(false);
+		return form.ViewMain();
+	}
+
+	// The staff drawn as the Composer paints it; the count of its dark pixels.
+	static int Draw(ViewStaff view)
+	{
+		int ticksEnd = 0, ticksLast = 0, c = 0;
+		using (var bmp = new Bitmap(900, 300))
+		using (var gr = Graphics.FromImage(bmp))
+		{
+			gr.Clear(Color.White);
+			view.Draw1(gr, new Rectangle(0, 0, 900, 300), 0, int.MaxValue, 0, ref ticksEnd, ref ticksLast);
+			for (int x = 0; x < bmp.Width; x++)
+				for (int y = 0; y < bmp.Height; y++)
+					if (bmp.GetPixel(x, y).GetBrightness() < 0.5f)
+						c++;
+		}
+		return c;
+	}
+
+	static int[] NoteOns(ITrack trk)
+	{
+		int hr;
+		var rg = new System.Collections.Generic.List<int>();
+		for (MidiEvent ev = TrkUtil.TrackFirstEventOf1(trk, 0x9000); ev != null; ev = TrkUtil.EvAdvanceToNext(ref ev, 0x9000) ? ev : null)
+			if (TrkUtil.IsNoteOn(ev))
+				rg.Add(ev.GetTicks(out hr) * 1000 + TrkUtil.NoteOfEvent(ev));
+		return rg.ToArray();
+	}
+
+	// Edit > Select All, then Edit > Delete Selection on the staff: the track's notes are gone.
+	[Fact]
+	public void StaffEditDeleteRemovesSelectedNotes()
+	{
+		int iTrack = TwoNoteTrack();
+		ViewStaff view = StaffOf(iTrack);
+		view.DispatchEdit(g.MDI.EditMenuBar.DropDown.Items[13]);
+		view.DispatchEdit(g.MDI.EditMenuBar.DropDown.Items[8]);
+		Assert.Empty(NoteOns(g.Tracks[iTrack]));
+	}
+
+	// The note menu on the selection: Lengthen doubles the notes, Reverse plays them backwards.
+	[Fact]
+	public void NoteMenuLengthensAndReverses()
+	{
+		int iTrack = TwoNoteTrack();
+		int tq = SeqMgr.TicksPerQNote();
+		ViewStaff view = StaffOf(iTrack);
+		view.DispatchEdit(g.MDI.EditMenuBar.DropDown.Items[13]);
+		view.DoNoteAttrMenu(15, -1);
+		Assert.Equal(new[] { 64, tq * 1000 + 60 }, NoteOns(g.Tracks[iTrack]));
+		view.DispatchEdit(g.MDI.EditMenuBar.DropDown.Items[13]);
+		view.DoNoteAttrMenu(1, -1);
+		Assert.Equal(2 * tq, TrkUtil.NoteDuration(TrkUtil.TrackFirstEventOf1(g.Tracks[iTrack], 0x9000)));
+	}
+
+	// A note of the drawn staff: "Split into two notes" makes two of half its length.
+	[Fact]
+	public void NoteMenuSplitsTheNote()
+	{
+		int iTrack = TwoNoteTrack();
+		int tq = SeqMgr.TicksPerQNote();
+		ViewStaff view = StaffOf(iTrack);
+		Draw(view);
+		view.DoNoteAttrMenu(23, 0);
+		Assert.Equal(new[] { 60, tq / 2 * 1000 + 60, tq * 1000 + 64 }, NoteOns(g.Tracks[iTrack]));
+	}
+
+	// The Note Properties panel shows the note; a volume typed there and applied goes to the note.
+	[Fact]
+	public void NotePropertiesApplyVolume()
+	{
+		int iTrack = TwoNoteTrack();
+		ViewStaff view = StaffOf(iTrack);
+		Draw(view);
+		DlgNoteProps dlg = DlgNoteProps.CreateEditForm();
+		dlg.ShowHide((int)NoteProps.FRAMEPROPF.SHOW);
+		view.ShowNoteProperties(0);
+		NoteProps.Active().TextVol.Text = "50";
+		view.NotePropsChanged();
+		dlg.ShowHide((int)NoteProps.FRAMEPROPF.HIDE);
+		Assert.Equal(PageMgr.Vol127OfVolUser(50), TrkUtil.NoteVol(TrkUtil.TrackFirstEventOf1(g.Tracks[iTrack], 0x9000)));
+	}
+
+	// Notation: a crescendo drawn over the staff adds its lines.
+	[Fact]
+	public void StaffDrawsDecorations()
+	{
+		int iTrack = TwoNoteTrack();
+		ViewStaff view = StaffOf(iTrack);
+		int cPlain = Draw(view);
+		TrkUtil.InsertDecoration1(g.Tracks[iTrack], 3, 0, 2 * SeqMgr.TicksPerQNote(), 0, 40, 0);
+		Assert.True(Draw(view) > cPlain + 20);
+	}
+
+	// Chord labels: C, E and G of one duration at one time are a C major chord.
+	[Fact]
+	public void FindChordsLabelsCMajor()
+	{
+		int iTrack = TwoNoteTrack();
+		ITrack trk = g.Tracks[iTrack];
+		MidiEvent ev = null;
+		ChordUtil.FindChords(trk, new[] { 64, 60, 67 }, new[] { 480, 480, 480 }, 3, 960, 0, ref ev);
+		Assert.True(ChordUtil.FindChordLabel(trk, 960, ref ev));
+		Assert.Equal("C", TrkUtil.EvStringParm(ev).Substring(3));
+	}
+
+	// Harmonizing puts a chord of the key under the melody note, the note on top.
+	[Fact]
+	public void HarmonizeKeepsSopranoOnTop()
+	{
+		Chord chordPrev = new Chord();
+		chordPrev.NullChord();
+		Chord chord = ChordUtil.Harmonize(67, chordPrev, 0, 0);
+		Assert.False(chord.IsNull());
+		int i = 0;
+		while (i < 5 && chord.NoteOfChord(i + 1) >= 0)
+			Assert.True(ChordUtil.IsNoteInKey(chord.NoteOfChord(i++), 0));
+		Assert.Equal(67, chord.NoteOfChord(i));
+	}
 }

@@ -520,8 +520,6 @@ namespace astudio
 			else
 				ticksEnd = Math.Max(m_ticksStart + 1, m_ticksMeasureDrawn);
 			m_ticksEndPrev = ticksEnd;
-			m_cNoteAttrTotal = 0;
-			m_cNoteAttrSorted = 0;
 			m_inaNextDraw = 0;
 			return ticksEnd;
 		}
