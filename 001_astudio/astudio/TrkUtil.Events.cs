@@ -265,7 +265,7 @@ namespace astudio
 			EventDeleteKeepPtr(ref evOn, fKeepPtr);
 		}
 
-		public static void SetEvNoteVol(MidiEvent ev, int iVol, int p2)
+		public static void SetEvNoteVol(MidiEvent ev, int iNote, int iVol)
 		{
 			int hr;
 			ev.SetP2(out hr, (short)iVol);
@@ -660,7 +660,7 @@ namespace astudio
 			return 0;
 		}
 
-		public static int SetNoteFlagsEv(MidiEvent evOn, int flags, int mask)
+		public static int SetNoteFlagsEv(MidiEvent evOn, int mask, int flags)
 		{
 			int hr;
 			MidiEvent ev;
@@ -676,7 +676,7 @@ namespace astudio
 					}
 			if (flagsNew != 0)
 				SetNoteFlagsAt(evOn.GetTrack(out hr), ticks, flagsNew);
-			return flagsOld;
+			return flagsNew;
 		}
 	}
 }
