@@ -97,6 +97,32 @@ public class AudioTests : IDisposable
 			Assert.Equal(rgsA[i] + (i < rgsB.Length ? rgsB[i] : 0), rgsMix[i]);
 	}
 
+	// What StartPlaying3 does: the audio tracks' mix goes to the audio output from the song position.
+	[Fact]
+	public void PlayingSendsTheAudioTrackToTheAudioOut()
+	{
+		short[] rgs = Tone(4410, 50, 6000);
+		AudioTrackOf(rgs, "play.wav");
+		string pathOut = Path.Combine(m_dir, "heard.wav");
+		Environment.SetEnvironmentVariable("AUDIOOUT_WAV", pathOut);
+		try {
+			PosMgr.SetPosTicks(0);
+			Wvm.CaptureStartPlayingTime();
+			Assert.Equal(0, WOut.SetPause(false));
+			for (int i = 0; i < 300 && WOut.IsPlaying(); i++)
+				System.Threading.Thread.Sleep(10);
+		}
+		finally {
+			Wvm.WaveCloseOut();
+			Environment.SetEnvironmentVariable("AUDIOOUT_WAV", null);
+		}
+		short[] rgsHeard = ReadWav(pathOut);
+		int cChannels = Wvm.WaveOutChannels();		// the mix of the mono track, mono or stereo
+		Assert.Equal(cChannels * rgs.Length, rgsHeard.Length);
+		for (int i = 0; i < rgs.Length; i++)
+			Assert.Equal(rgs[i], rgsHeard[cChannels * i + cChannels - 1]);
+	}
+
 	[Fact]
 	public void SilenceSearchFindsTheSilentStretch()
 	{

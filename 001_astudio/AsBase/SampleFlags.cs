@@ -9,6 +9,6 @@ namespace AsBase
 {
 	public static class SampleFlags
 	{
-		public static int Wave { get; set; }
+		public static int Wave { get { return astudio.PageMgr.PROMPT_PATH_Open | astudio.PageMgr.PROMPT_SAMPLE_Wav; } }	// PageMgr.PromptPathSample: open a .wav
 	}
 }

@@ -28,7 +28,6 @@ namespace astudio
 		public static string SZ_MfrTot = "MfrTot";
 		public static string SZ_QltyDev = "QltyDev";
 
-		const string SZ_GeneratedPrefix = "Audio";
 		const int SEC_MAX_FREE = 60;			// free version: 60 second audio tracks
 
 		static int m_cSamplesPerSec = 44100;
@@ -50,6 +49,7 @@ namespace astudio
 			m_waveMix = new AsNative.Wave();
 			m_fWaveMixValid = false;
 			LoadRegWfxFormat();
+			AudSubsys.Init();		// the audio output device
 			}
 
 		public static void AudioTerm()
@@ -237,7 +237,8 @@ namespace astudio
 	/*---- Audio tracks and their files ----*/
 
 		public static string FolderForCreatedWavFiles()	{ return SeqMgr.SongDir(); }
-		public static string WaveFilenameBase()		{ return SZ_GeneratedPrefix; }
+		// The song's file name: an audio track's file is named after it with a number added.
+		public static string WaveFilenameBase()		{ return SeqMgr.SongFilename(); }
 
 		static string FullPathOfName(string name)
 			{
@@ -250,8 +251,8 @@ namespace astudio
 			{
 			name = System.IO.Path.GetFileNameWithoutExtension(name);
 			int n;
-			return name.StartsWith(SZ_GeneratedPrefix, StringComparison.OrdinalIgnoreCase)
-				&& int.TryParse(name.Substring(SZ_GeneratedPrefix.Length), out n);
+			return name.StartsWith(WaveFilenameBase(), StringComparison.OrdinalIgnoreCase)
+				&& int.TryParse(name.Substring(WaveFilenameBase().Length), out n);
 			}
 
 		public static string MakeUniqueFilename(string fullpath)
