@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Win32;
@@ -115,6 +116,58 @@ public class AddinsUiTests
 		{
 			PageMgr.UnloadForm(pform, true);
 			g.Seq = seqSav;
+		}
+	}
+}
+
+// Menu items that show pages, through MDI.DoMenu as a click reaches it.
+[Collection("Program")]
+public class MenuPagesTests
+{
+	// A song opened with no active track (as from the command line): the Composer activates its
+	// first track, stays shown and is ticked in the View menu.
+	[Fact]
+	public void ComposerItemShowsComposerWhenNoTrackIsActive()
+	{
+		SeqMgr.SetSeqModifiedTo(false);
+		SeqMgr.FileNew();
+		while (g.Tracks.Count() <= SeqMgr.g_fHideTrack1 + 1)
+			SeqMgr.InsertTrack(SeqMgr.InsertAtEndOfList);
+		SeqMgr.SetSeqModifiedTo(false);
+		MDI.DoMenu(g.MENU_VIEW, 0);			// Mixer
+		g.Core.SetTrackActive(-1);
+		MDI.DoMenu(g.MENU_VIEW, 3);			// Composer
+		Assert.Equal(PageMgr.PAGE_Compose, PageMgr.PageActive());
+		Assert.Equal(SeqMgr.g_fHideTrack1 + 1, Core.TrackActive());
+		Assert.True(g.MDI.ViewMenu_Composer.Checked);
+	}
+
+	// File > Open and Play lists the songs of the song's folder (My Music only when that is gone).
+	[Fact]
+	public void OpenAndPlayItemListsSongsOfSongFolder()
+	{
+		string strDir = Path.Combine(Path.GetTempPath(), "astudio_oap_" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(Path.Combine(strDir, "music"));
+		File.WriteAllBytes(Path.Combine(strDir, "tune.mid"), new byte[0]);
+		FieldInfo fiMusic = typeof(ShellUtil).GetField("m_pathMyMusic", BindingFlags.NonPublic | BindingFlags.Static);
+		object oMusicSav = fiMusic.GetValue(null);
+		string strSongDirSav = SeqMgr.SongDir();
+		fiMusic.SetValue(null, Path.Combine(strDir, "music"));
+		SeqMgr.SetSongDir(strDir);
+		try
+		{
+			MDI.DoMenu(g.MENU_FILE, 2);			// Open and Play
+			Assert.Equal(PageMgr.PAGE_OpenAndPlay, PageMgr.PageActive());
+			ListBox lb = (ListBox)((Control)PageMgr.FormOf(23)).Controls["LbFiles"];
+			Assert.Equal(1, lb.Items.Count);
+			Assert.Equal("tune", lb.Items[0].ToString());
+		}
+		finally
+		{
+			SeqMgr.SetSongDir(strSongDirSav);
+			fiMusic.SetValue(null, oMusicSav);
+			MDI.DoMenu(g.MENU_VIEW, 0);
+			Directory.Delete(strDir, true);
 		}
 	}
 }

@@ -26,10 +26,11 @@ namespace AsBase
 				return str.Substring(0, str.Length - 1);
 			return str;
 		}
-		public static bool FileExists(string path) { return !string.IsNullOrEmpty(path) && File.Exists(path); }
+		// A folder counts too: callers test song, samples and application folders with it.
+		public static bool FileExists(string path) { return !string.IsNullOrEmpty(path) && (File.Exists(path) || Directory.Exists(path)); }
 		public static void Delete(string path)
 		{
-			if (FileExists(path))
+			if (!string.IsNullOrEmpty(path) && File.Exists(path))
 				File.Delete(path);
 		}
 		// A path is absolute when it starts at a root ("\", "/") or a drive ("C:").

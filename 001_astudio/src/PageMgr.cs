@@ -965,7 +965,8 @@ namespace astudio
                 else if (iPage == PAGE_Compose)
                 {
                     ToolStripItem miComposerCheck = viewMenuCheck;
-                    ShowComposer(iTrack, iKindTrack, ref miComposerCheck, ref urlHelp, ref flagsResult);
+                    ShowComposer(ref iTrack, iKindTrack, ref miComposerCheck, ref urlHelp, ref flagsResult);
+                    viewMenuCheck = (ToolStripMenuItem)miComposerCheck;
                 }
                 else if (iPage >= PAGE_PageAddin1st)
                 {
@@ -3383,7 +3384,7 @@ namespace astudio
             }
         }
 
-        private static void ShowComposer(int iTrack, int iKindTrack, ref System.Windows.Forms.ToolStripItem miViewMenuCheck, ref string urlHelp, ref int flagsResult)
+        private static void ShowComposer(ref int iTrack, int iKindTrack, ref System.Windows.Forms.ToolStripItem miViewMenuCheck, ref string urlHelp, ref int flagsResult)
         {
             int iptStaffStyle = 0;
             int iptStaffType = 0;
