@@ -52,7 +52,10 @@ namespace AsNative
 				return;
 			}
 			if (!ctl.IsHandleCreated || ctl.IsDisposed)
+			{
+				m_fTimerQueued = 0;		// a dropped timer tick must not stop the next ones
 				return;
+			}
 			try
 			{
 				ctl.BeginInvoke(act, h);
