@@ -1,3 +1,8 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using Xunit;
 using AsBase;
 using AsNative;
@@ -50,5 +55,92 @@ public class OwnClassesTests
 		Assert.Equal(cEvBefore, ((ITrack)g.Tracks[iTrack]).EventCount);
 		Undo.RedoDispatch();
 		Assert.Equal(cEvAfter, ((ITrack)g.Tracks[iTrack]).EventCount);
+	}
+
+	static T Field<T>(object o, string strName)
+	{
+		return (T)o.GetType().GetField(strName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+	}
+
+	// Latency page, MIDI Out alone: each synth plays a note while what the sound card hears is
+	// recorded. The stand-in input hears a tone 30 ms after the first synth's note.
+	[Fact]
+	public void LatencyAnalysisMeasuresSynthThroughStandInPorts()
+	{
+		string strDir = Path.Combine(Path.GetTempPath(), "astudio_lat_" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(strDir);
+		string strWav = Path.Combine(strDir, "in.wav");
+		short[] rgs = new short[44100];
+		for (int i = 0; i < 8820; i++)
+			rgs[1323 + i] = (short)(10000 * Math.Sin(i * 2 * Math.PI * 440 / 44100));
+		using (var bw = new BinaryWriter(File.Create(strWav))) {
+			bw.Write(0x46464952); bw.Write(36 + rgs.Length * 2); bw.Write(0x45564157);
+			bw.Write(0x20746d66); bw.Write(16); bw.Write((short)1); bw.Write((short)1);
+			bw.Write(44100); bw.Write(88200); bw.Write((short)2); bw.Write((short)16);
+			bw.Write(0x61746164); bw.Write(rgs.Length * 2);
+			foreach (short w in rgs) bw.Write(w);
+		}
+		bool fSkipMidi = RegUtilAs.TestRegBit(140), fSkipAudio = RegUtilAs.TestRegBit(141);
+		Environment.SetEnvironmentVariable("AUDIOIN_WAV", strWav);
+		// the warning about wiring the sound card's output to its input was seen
+		typeof(Latency).GetField("m_fAlreadyWarnedSndCardInternalRouting", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
+		try {
+			RegUtilAs.ClearRegBit(140);
+			RegUtilAs.SetRegBit(141);
+			// a new song's folder, where the recording is kept
+			Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.MyMusic));
+			SeqMgr.SetSeqModifiedTo(false);
+			MDI.DoMenu(g.MENU_VIEW, 14);
+			Latency lat = (Latency)PageMgr.FormOf(Core.PAGE_LANDMARK);
+			typeof(Latency).GetMethod("CmdStart_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(lat, new object[] { null, EventArgs.Empty });
+			Assert.True(Latency.IsAnalyzeActive());
+			for (int i = 0; i < 2000 && Latency.IsAnalyzeActive(); i++) {
+				Application.DoEvents();
+				System.Threading.Thread.Sleep(10);
+			}
+			Assert.StartsWith("Synthesizer \"" + SynthMgr.GetSynthName(0) + "\" latency = 30 msec", Field<TextBox>(lat, "TextResults").Text);
+		}
+		finally {
+			RegUtilAs.SetRegBitTo(140, fSkipMidi);
+			RegUtilAs.SetRegBitTo(141, fSkipAudio);
+			Environment.SetEnvironmentVariable("AUDIOIN_WAV", null);
+			try { Directory.Delete(strDir, true); } catch (IOException) { }
+		}
+	}
+
+	// Rhythm grid, Add Sounds: the drum checked in the dialog becomes a row of the grid.
+	[Fact]
+	public void AddSoundsMakesCheckedDrumARowOfTheGrid()
+	{
+		MidiSequence seq;
+		g.HSnd.CreateSequence(out seq);
+		SeqMgr.SetSequenceCur(seq);
+		g.Core.SetTrackActive(-1);
+		if (SeqMgr.g_fHideTrack1 != 0)
+			SeqMgr.InsertTrack1(0, 1, -1);
+		Assert.True(SeqMgr.InsertTrack(1));
+		int iTrack = g.Tracks.Count();
+		TrkUtil.SetTrackSynth(iTrack, 0);
+		g.Core.SetTrackActive(iTrack);
+		SeqMgr.SetSeqModifiedTo(false);
+		PageMgr.ShowPageIfNotActive(Core.PAGE_TRACK);
+		TrkRoll roll = TrkRoll.Active();
+		Assert.False(roll.IsInstVisibleInActiveView(42));		// Closed Hi-Hat
+		EventHandler idle = null;
+		idle = (s, e) => {
+			DlgAddSound dlg = Application.OpenForms.OfType<DlgAddSound>().FirstOrDefault();
+			if (dlg == null)
+				return;
+			Application.Idle -= idle;
+			CheckedListBox lb = Field<CheckedListBox>(dlg, "ProgList");
+			for (int i = 0; i < lb.Items.Count; i++)
+				if (UiCtrl.ItemDataOfIndex(lb, i) == 42)
+					UiCtrl.SetItemSelected(lb, i, true);
+			dlg.CloseDialog();
+		};
+		Application.Idle += idle;
+		roll.ShowAddSoundsDialog();
+		Application.Idle -= idle;
+		Assert.True(roll.IsInstVisibleInActiveView(42));
 	}
 }

@@ -39,6 +39,28 @@ namespace astudio
 			PageMgr.SetKeyHandler(PageMgr.KEY_FOCUS_Rhythm);
 		}
 
-		public void ShowAddSoundsDialog() { throw new NotImplementedException(); }
+		// "Add Sounds...": the dialog adds rows (drums, loops, samples, riffs) to the active view
+		// or sets a note track's range, starting from the view's range. Each tab left before OK
+		// applies its rows too, so the roll is laid out again afterwards, as Edit Samples does.
+		public void ShowAddSoundsDialog()
+		{
+			int iView = m_iViewActive;
+			if (iView < 0 || iView >= m_cView || m_pdlgAddSound != null)
+				return;
+			ViewRoll vrActive = m_rgView[iView];
+			int iNote1, cMidiNotes, cInstShow;
+			vrActive.GetNoteRange(out iNote1, out cMidiNotes, out cInstShow);
+			int cNonMidiNotesPrev = vrActive.CNonMidiNotes();
+
+			m_pdlgAddSound = new DlgAddSound();
+			try {
+				m_pdlgAddSound.ShowDlg(MyITrackActive(), 4, iNote1, cMidiNotes, cInstShow);
+			}
+			finally {
+				m_pdlgAddSound = null;
+			}
+			PromptScrollToTopForNewSounds(cNonMidiNotesPrev, vrActive);
+			Layout();
+		}
 	}
 }
