@@ -12,9 +12,10 @@ namespace astudio
 		// GetDuration flags of the whole song, disabled tracks included.
 		public static int DURF_Forced = SEQDUR_IncludeDisabledTracks | SEQDUR_IncludeAudioTracks |
 			SEQDUR_IncludeMidiTracks | SEQDUR_ReturnTicks;
-		// InsertTrack kinds (TrkUtil.TrackKind): a MIDI track at the end, or a ReWire track.
+		// InsertTrack kinds (TrkUtil.TrackKind): a MIDI track at the end, or the rhythm track of
+		// Track > Create > Rhythm Track (Grid/Loop editor), the kind the piano roll's grid reads (1).
 		public static int InsertAtEndOfList = 0;
-		public static int InsertRewireTrack = 3;
+		public static int InsertRewireTrack = 1;
 		public static int MIDI_FEEDBACK_PROBLEM = 0x40;	// SeqSummary bit
 		// DlgTime unit indexes, the TIMEUNITS_ values they show.
 		public const int Time_MIDI = 0;

@@ -714,7 +714,7 @@ namespace astudio
                     TrkUtil.InsertEndOfRest(iNewTrack, ticks, false);
                     PosMgr.SetPosTicksFlags(ticks, PosMgr.SetPosNew);
                     break;
-                case 2:                             // rewire track
+                case 2:                             // rhythm track (grid/loop editor)
                     SeqMgr.InsertTrack(SeqMgr.InsertRewireTrack);
                     TrkUtil.InsertEndOfRest(((ITracks)g.Tracks).Count(), ticks, false);
                     PosMgr.SetPosTicksFlags(ticks, PosMgr.SetPosNew);
