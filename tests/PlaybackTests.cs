@@ -80,12 +80,37 @@ public class PlaybackTests : IDisposable
 		Assert.Equal(new long[] { 0, 500, 500, 1000, 2000, 2000 }, rg.Select(rgs => long.Parse(rgs[0]) - msec0));
 	}
 
-	static int NotesOf(int iTrack)
+	// The track's note-ons as { ticks, note }
+	static List<int[]> NotesOf(int iTrack)
 	{
-		int c = 0;
+		List<int[]> rg = new List<int[]>();
+		int hr;
 		for (MidiEvent ev = TrkUtil.TrackFirstEvent1(g.Tracks[iTrack]); ev != null; ev = TrkUtil.EvAdvanceToNextEvent(ref ev) ? ev : null)
 			if (TrkUtil.IsNoteOn(ev))
-				c++;
-		return c;
+				rg.Add(new[] { ev.GetTicks(out hr), ev.GetP1(out hr) });
+		return rg;
+	}
+
+	[Fact]
+	public void RecordAddsTheNotesPlayedOnMidiInToTheActiveTrack()
+	{
+		File.WriteAllLines(Path.Combine(m_dir, "in.txt"), new[] { "100 903C64", "600 803C00", "700 904050", "900 804000" });
+		SeqMgr.FileOpenSong(WriteSong());
+		g.Core.SetTrackActive(SeqMgr.g_fHideTrack1 + 1);	// opening a song activates no track: the user picks the first
+		int iTrack = Core.TrackActive();
+		List<int[]> rgBefore = NotesOf(iTrack);
+		PosMgr.SetPosTicks(0);
+		g.Core.TapeBtnClick(Core.TAPEBTN_RECORD);
+		Assert.True(RecPlay.IsRecordingMidi());
+		WaitWhile(() => RecPlay.IsPlaying() || PosMgr.ClkPosTicks() < 1200);
+		g.Core.TapeBtnClick(Core.TAPEBTN_STOP);
+		Assert.False(RecPlay.IsRecording());
+		List<int[]> rgNew = NotesOf(iTrack).Where(rgi => !rgBefore.Any(rgj => rgj[0] == rgi[0] && rgj[1] == rgi[1])).ToList();
+		// 480 ticks a quarter at 120 bpm: 100 ms after the start is tick 96, 700 ms tick 672
+		Assert.Equal(new[] { 60, 64 }, rgNew.Select(rgi => rgi[1]));
+		Assert.InRange(rgNew[0][0], 96, 101);
+		Assert.InRange(rgNew[1][0], 672, 677);
+		g.Core.TapeBtnClick(Core.TAPEBTN_PLAY);
+		Assert.True(RecPlay.IsPlayingMidi());	// once stopped, the song plays again
 	}
 }

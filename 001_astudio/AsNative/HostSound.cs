@@ -164,6 +164,8 @@ namespace AsNative
 			m_dictClk[p0] = p1;
 			if (p0 == CLK_TRANSPORT)
 				UpdateClockRun();
+			else if (p0 == WE_CLK_REC_START && p1 != 0 && m_midi != null)
+				m_midi.RestartMidiIn();
 		}
 
 		/*---- properties ----*/

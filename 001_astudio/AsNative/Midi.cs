@@ -207,6 +207,17 @@ namespace AsNative
 			m_hsnd.Post(h => h.Handle_MidiEvent(idevIn, msecSinceRecStarted, dw));
 		}
 
+		// Recording starts: the started in ports start again, so their devices' times count from here
+		internal void RestartMidiIn()
+		{
+			foreach (MidiInPort port in m_rgPortIn)
+				if (port.GetInStart() != 0)
+				{
+					port.SetInStart(0);
+					port.SetInStart(1);
+				}
+		}
+
 		/*---- status and playback ----*/
 		public int GetStatus() { return m_iStatus; }
 

@@ -1,8 +1,11 @@
 namespace AsNative
 {
+	// The numbers SynthMgr.HandleMidiEvent1 dispatches on; -1 asks for the default of the moment, 0..4 are the defaults.
+	// AutomationWavesEdit, RtInput_MidiOut and SyncInput_MidiThru are only compared, set by no caller.
 	public enum MidiHandler
 	{
-		AppDefined, AppDefinedMidiInPortsRoutOut, AutomationWavesEdit, MacroKeyPad, MidiClock, MidiClock_MidiOut, MidiMgr,
-		MidiOutput, Performer, PianoRollWindow, RtInput_ActiveTracksSynth, RtInput_MidiOut, SyncInput_MidiOut, SyncInput_MidiThru,
+		AppDefined = -1, MidiClock, MidiClock_MidiOut, RtInput_ActiveTracksSynth, SyncInput_MidiOut, MacroKeyPad,
+		AppDefinedMidiInPortsRoutOut, MidiOutput = 7, PianoRollWindow, Performer = 10, MidiMgr,
+		AutomationWavesEdit = 16, RtInput_MidiOut, SyncInput_MidiThru,
 	}
 }

@@ -427,6 +427,9 @@ public sealed partial class RecPlay {
          // exception.
          m_flagsOnStack &= ~FL_ONSTACK_StopPlaying;
       }
+      // The stop is over unless another StopPlaying still has control
+      if(!fMightRestart && (m_flagsOnStack & FL_ONSTACK_StopPlaying) == 0)
+         m_fStopping = false;
    }
 
 

@@ -1,4 +1,4 @@
-// Stand-in for the sound card's MIDI out device (the winmm midiOut driver): one device. With MIDIOUT_LOG set it
+// Stand-in for the sound card's MIDI out device (the winmm midiOut driver): one device. While MIDIOUT_LOG is set it
 // appends one line per message it is sent: milliseconds since it was opened, port name, message bytes in hex.
 using System;
 using System.Diagnostics;
@@ -13,7 +13,7 @@ namespace AsNative
 		public const string Name = "StandInMidiOut";
 		static readonly object s_lock = new object();
 		readonly Stopwatch m_sw = Stopwatch.StartNew();
-		readonly string m_strLog = Environment.GetEnvironmentVariable("MIDIOUT_LOG");
+		string m_strLog { get { return Environment.GetEnvironmentVariable("MIDIOUT_LOG"); } }
 
 		// Milliseconds since the device was opened
 		public long Msec { get { return m_sw.ElapsedMilliseconds; } }
