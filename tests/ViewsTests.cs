@@ -9,7 +9,7 @@ using Xunit;
 [Collection("Program")]
 public class ViewsTests
 {
-	// A new song of one track holding two notes.
+	// A new song of the conductor track and one track holding two notes.
 	static int TwoNoteTrack()
 	{
 		MidiSequence seq;
@@ -17,6 +17,7 @@ public class ViewsTests
 		SeqMgr.SetSequenceCur(seq);
 		Quantize.Init();
 		int iTrack;
+		g.Tracks.AddAt(-1, out iTrack);
 		g.Tracks.AddAt(-1, out iTrack);
 		iTrack = g.Tracks.Count();
 		int tq = SeqMgr.TicksPerQNote();
@@ -209,5 +210,34 @@ public class ViewsTests
 		while (i < 5 && chord.NoteOfChord(i + 1) >= 0)
 			Assert.True(ChordUtil.IsNoteInKey(chord.NoteOfChord(i++), 0));
 		Assert.Equal(67, chord.NoteOfChord(i));
+	}
+
+	// A MIDI note played while the Composer shows the staff goes into the track, with its undo.
+	[Fact]
+	public void MidiNoteOnComposerInsertsNote()
+	{
+		int iTrack = TwoNoteTrack();
+		g.Core.SetTrackActive(iTrack);
+		PageMgr.ShowPageForce(Core.PAGE_TRACK);
+		Assert.True(TrkStaff.IsEditFormVisible());
+		TrkCompose.Active().HandleMidiEvent(0, 0, 0x9000, 67, 100);
+		PageMgr.ShowPageForce(0);
+		Assert.Contains(67, Array.ConvertAll(NoteOns(g.Tracks[iTrack]), n => n % 1000));
+	}
+
+	// A right click in the selection, between the notes, opens the selection's menu (Transpose...).
+	[Fact]
+	public void RightClickInSelectionShowsSelectionMenu()
+	{
+		int iTrack = TwoNoteTrack();
+		ViewStaff view = StaffOf(iTrack);
+		Draw(view);
+		view.DispatchEdit(g.MDI.EditMenuBar.DropDown.Items[13]);
+		g.MDI.mnuNoteAttr_Transpose.Visible = false;
+		TrkStaff form = TrkStaff.Active();
+		int x = (form.XvOfTicks(0) + form.XvOfTicks(SeqMgr.TicksPerQNote())) / 2;
+		view.MouseDown(new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.Right, 1, x, 10, 0));
+		g.MDI.mnuNoteAttrBar.Close();
+		Assert.True(g.MDI.mnuNoteAttr_Transpose.Available);
 	}
 }

@@ -9,6 +9,11 @@ namespace astudio
 {
 	partial class UndoTrack
 	{
-		public UndoTrack(string strUndoTip) { m_strUndoTip = strUndoTip; }
+		public UndoTrack(string strUndoTip)
+		{
+			m_strUndoTip = strUndoTip;
+			// room for each of the staff form's 8 views
+			m_rglSelState = new int[8 * TrkStaff.C_UNDO_SEL_ENTRIES];
+		}
 	}
 }

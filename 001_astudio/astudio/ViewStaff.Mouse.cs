@@ -11,7 +11,7 @@ namespace astudio
 
 		// left: the caret (or, with Shift, the selection end) goes to the mouse, and a note under it
 		// may be dragged to another pitch; on the selected decoration it starts moving or sizing
-		// it; right: the note menu of the note under the mouse
+		// it; right: the note menu of the note under the mouse, or else of the selection it is in
 		public unsafe void MouseDown(MouseEventArgs e)
 		{
 			if (m_pform == null || m_pformTrkStaff == null || RecPlay.IsPlayingOrRecording()) {
@@ -36,6 +36,8 @@ namespace astudio
 			if (e.Button == MouseButtons.Right) {
 				if (ina >= 0) {
 					NoteAttrMenuBuildAndDispatch(ina, fLyricOnly, e.Location);
+				} else if (InSelectedRange(x, y)) {
+					NoteAttrMenuBuildAndDispatch(-1, false, e.Location);
 				}
 				return;
 			}
