@@ -171,3 +171,30 @@ public class MenuPagesTests
 		}
 	}
 }
+
+[Collection("Program")]
+public class PracticeNotesTests
+{
+	// Practice > Notes: the page holds the status line that names the note to play and the keyboard
+	// to play it on; a note played counts as a try.
+	[Fact]
+	public void NotesDrillShowsItsPromptAndCountsANotePlayed()
+	{
+		MDI.DoMenu(g.MENU_TOOLS, 0);
+		try
+		{
+			Assert.Equal(PageMgr.PAGE_PracticeNotes, PageMgr.PageActive());
+			Assert.True(MDI.FormIsAdded(g.Core));
+			Assert.True(MDI.FormIsAdded(PageMgr.FormOf(4)));
+			Control status = g.Core.Controls["Status"];
+			Assert.EndsWith(" 0 of 0 right", status.Text);
+			SynthMgr.HandleMidiEvent(0x9000, 0, 20, 100);		// below the drill's notes: wrong
+			SynthMgr.HandleMidiEvent(0x8000, 0, 20, 0);
+			Assert.EndsWith(" 0 of 1 right", status.Text);
+		}
+		finally
+		{
+			MDI.DoMenu(g.MENU_VIEW, 0);
+		}
+	}
+}

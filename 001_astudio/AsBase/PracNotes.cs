@@ -29,6 +29,10 @@ namespace AsBase
 		public static void DrillNotes()
 		{
 			LessonsInit();
+			g.Core.ShowFields(1);		// the tape row, whose status line shows the drill
+			g.Core.SetMixrHeight(-1);
+			MDI.AddForm(g.Core);
+			MDI.AddWin(4);				// the keyboard to play on
 			PageMgr.SetKeyHandler(PageMgr.KEY_FOCUS_Lesson);
 			SynthMgr.SetMidiHandler(9);
 			NextNote();
