@@ -171,3 +171,32 @@ public class MenuPagesTests
 		}
 	}
 }
+
+// The transport on the keyboard, with the shortcuts a first run starts with (SkMgr.Init).
+[Collection("Program")]
+public class ShortcutKeysTests
+{
+	[Fact]
+	public void SpaceReleasePlaysAtTheFirstRun()
+	{
+		RegUtilAs.ClearRegBit(90);		// settings that never held the shortcuts
+		SkMgr.Init();
+		g.Core.Show();
+		SeqMgr.SetSeqModifiedTo(false);
+		SeqMgr.FileNew();
+		while (g.Tracks.Count() <= SeqMgr.g_fHideTrack1 + 1)
+			SeqMgr.InsertTrack(SeqMgr.InsertAtEndOfList);
+		TrkUtil.NoteInsert(SeqMgr.g_fHideTrack1 + 1, 60, 0, 1920, 100, 0);
+		PosMgr.SetPosTicks(0);
+		try
+		{
+			Assert.True(PageMgr.HandleKeyEvent((int)Keys.Space, AsBase.KMASK.KeyUp));
+			Assert.True(RecPlay.IsPlayingMidi());
+		}
+		finally
+		{
+			RecPlay.StopButton();
+			SeqMgr.SetSeqModifiedTo(false);
+		}
+	}
+}

@@ -156,6 +156,16 @@ public class AsNativeEngineTests : IAsNativeEventHandler, IDisposable
 		Assert.Equal(250, m_rgIn[1][1] - m_rgIn[0][1]);
 	}
 
+	// The export dialog's format label: PCM is named by its rate, bits and channels, 44.1 kHz 16 bit stereo "Audio CD"
+	[Fact]
+	public void WfxFormatLabelNamesPcmByRateAndCdQualityAsAudioCd()
+	{
+		if (astudio.Wvm.g_rgWave == null)
+			astudio.Wvm.g_rgWave = new Wave[] { new Wave() };
+		Assert.Equal("Audio CD", astudio.WaveConv.DecodeWfxFormatFriendlyName(astudio.WaveConv.EncodePcmWfxFormat(2, 16, 44100)));
+		Assert.Equal("22.050 kHz, 8 Bit, Mono", astudio.WaveConv.DecodeWfxFormatFriendlyName(astudio.WaveConv.EncodePcmWfxFormat(1, 8, 22050)));
+	}
+
 	void IAsNativeEventHandler.Handle_MidiEvent(int idevidIn, int msecSinceRecStarted, int dwEvent)
 	{
 		m_rgIn.Add(new[] { idevidIn, msecSinceRecStarted, dwEvent });

@@ -147,7 +147,7 @@ namespace AsBase
 			CItemData item = items[ix] as CItemData;
 			return item != null ? item.Data : ix;
 		}
-		public static short ItemDataOfSelectedIndex(ListControl ctrl) { return (short)ItemDataOfIndex(ctrl, ctrl.SelectedIndex); }
+		public static int ItemDataOfSelectedIndex(ListControl ctrl) { return ItemDataOfIndex(ctrl, ctrl.SelectedIndex); }
 		public static int IndexOfItemData(ListControl ctrl, int iData)
 		{
 			int c = ItemsOf(ctrl).Count;

@@ -7,10 +7,12 @@ using IAddins;
 
 namespace AsNative
 {
+	// What Wave.DecodeWfxFormat is asked for (the format's name, or its rate, bits and channels),
+	// and the answer that it could decode the format
 	public static class DecodeWfx
 	{
-		public static object GetReceiveString { get; set; }
-		public static object GetSamplingRateBits { get; set; }
-		public static int Yes { get; set; }
+		public const int GetReceiveString = 0;
+		public const int GetSamplingRateBits = 1;
+		public const int Yes = 0;
 	}
 }

@@ -82,7 +82,7 @@ namespace astudio
 		public static int WaveOutBytesPerSample()	{ return (WaveOutBitsPerSample() >> 3) * m_cChannelsOut; }
 		public static bool IsStereoMix()			{ return m_cChannelsOut == 2; }
 		public static object BitsPerSampleNewTracks()	{ return m_cBitsPerSampleNewTracks; }
-		public static void SetBitsPerSampleNewTracks(short cBits) { m_cBitsPerSampleNewTracks = cBits; }
+		public static void SetBitsPerSampleNewTracks(int cBits) { m_cBitsPerSampleNewTracks = cBits; }
 		public static void SetMixOutBitsPerSampleDesired(int cBits) { m_cBitsPerSampleMixOut = cBits; InvalidateWaveMix(); }
 
 		public static void SetWaveOutChannels(int cChannels)

@@ -166,6 +166,10 @@ namespace astudio
                         SZ_Shortcut+Convert.ToString(iShortcut_), 18);
                 }
 
+                // Play on the release of the space bar, as a settings reset leaves it
+                // (RegUtilAs1.DeleteRegSettings)
+                Set(5, 38);
+
                 RegUtilAs.SetRegBit(90);
             }
 
