@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using AsBase;
 using AsNative;
 using astudio;
 using Xunit;
@@ -84,6 +86,24 @@ public class TrkUtilTests
 		Assert.Equal(new[] { 0, 1440 }, Times(trk, 0x9000));
 		mi.Invoke(null, new object[] { 4, 480, 480 });
 		Assert.Equal(new[] { 0, 960 }, Times(trk, 0x9000));
+	}
+
+	[Fact]
+	public void DeleteTimeKeepsTheTrackStartAndWholeNotes()
+	{
+		ITrack trk = NewSong(1);
+		TrkUtil.SetTrackAttr(1, TrkUtil.ATTR_TRACKNAME, "Piano");
+		TrkUtil.NoteInsert(1, 60, 0, 960, 100, 0);
+		TrkUtil.NoteInsert(1, 62, 600, 600, 100, 0);
+		TrkUtil.NoteInsert(1, 64, 1440, 100, 100, 0);
+		MethodInfo mi = typeof(TrkUtil).GetMethod("InsDelTime", BindingFlags.NonPublic | BindingFlags.Static);
+		mi.Invoke(null, new object[] { 4, 480, 480 });
+		Assert.Equal(new[] { 0, 960 }, Times(trk, 0x9000));
+		Assert.Equal(480, TrkUtil.NoteDuration(TrkUtil.TrackFirstEventOf1(trk, 0x9000)));
+		Assert.Equal(new[] { 480, 1060 }, Times(trk, 0x8000));
+		mi.Invoke(null, new object[] { 4, 0, 480 });
+		Assert.Equal("Piano", TrkUtil.TrackName(1));
+		Assert.Equal(new[] { 480 }, Times(trk, 0x9000));
 	}
 
 	[Fact]
@@ -185,5 +205,61 @@ public class TrkUtilTests
 		Assert.Equal(new[] { 2 * q / 3, q / 3 }, new[] { ticks, dur });
 		TrkUtil.ConvertTimeFromSwing(ref ticks, ref dur);
 		Assert.Equal(new[] { q / 2, q / 2 }, new[] { ticks, dur });
+	}
+}
+
+// Save, reopen and merge songs through SeqMgr as the File menu does.
+[Collection("Program")]
+public class SongFileTests : IDisposable
+{
+	readonly string m_dir = Path.Combine(Path.GetTempPath(), "astudio_file_" + Guid.NewGuid().ToString("N"));
+
+	public SongFileTests() { Directory.CreateDirectory(m_dir); }
+
+	// a save stops playing, and RecPlay's stop flag stays set until RecPlay.Init: later tests play
+	public void Dispose()
+	{
+		RecPlay.Init();
+		SeqMgr.SetSeqModifiedTo(false);
+		try { Directory.Delete(m_dir, true); } catch (IOException) { }
+	}
+
+	// format 1: a tempo track, "Piano" C-E on channel 1, "Bass" C on channel 2; 480 ticks a quarter
+	string WriteSong(string name)
+	{
+		var rgb = new System.Collections.Generic.List<byte> { 0x4D, 0x54, 0x68, 0x64, 0, 0, 0, 6, 0, 1, 0, 3, 1, 0xE0 };
+		Action<byte[]> track = rgbTrk => {
+			rgb.AddRange(new byte[] { 0x4D, 0x54, 0x72, 0x6B, 0, 0, 0, (byte)(rgbTrk.Length + 4) });
+			rgb.AddRange(rgbTrk);
+			rgb.AddRange(new byte[] { 0, 0xFF, 0x2F, 0 });
+		};
+		track(new byte[] { 0, 0xFF, 0x51, 3, 0x07, 0xA1, 0x20 });
+		track(new byte[] { 0, 0xFF, 3, 5, 0x50, 0x69, 0x61, 0x6E, 0x6F, 0, 0x90, 60, 100, 0x83, 0x60, 0x80, 60, 0, 0, 0x90, 64, 100, 0x83, 0x60, 0x80, 64, 0 });
+		track(new byte[] { 0, 0xFF, 3, 4, 0x42, 0x61, 0x73, 0x73, 0, 0x91, 48, 90, 0x87, 0x40, 0x81, 48, 0 });
+		string strPath = Path.Combine(m_dir, name);
+		File.WriteAllBytes(strPath, rgb.ToArray());
+		return strPath;
+	}
+
+	[Fact]
+	public unsafe void SavedSongReopensEqualAndMergeAddsTheOtherSongsTracks()
+	{
+		int flags = 0;
+		RegUtilAs.SetRegBit(6);		// the one-time note after a first save was seen
+		string a = WriteSong("a.mid"), b = Path.Combine(m_dir, "b.mid"), c = Path.Combine(m_dir, "c.mid");
+		// the first save writes the song flags found in the file as loaded, which had fewer time signatures
+		SeqMgr.FileOpenSong(a);
+		Assert.True(SeqMgr.FileSaveSong(b, &flags));
+		SeqMgr.FileOpenSong(b);
+		Assert.True(SeqMgr.FileSaveSong(c, &flags));
+		SeqMgr.FileOpenSong(c);
+		Assert.True(SeqMgr.FileSaveSong(b, &flags));
+		Assert.Equal(File.ReadAllBytes(c), File.ReadAllBytes(b));
+
+		SeqMgr.FileMergeSong(a);
+		Assert.Equal(5, g.Tracks.Count());
+		Assert.Equal(new[] { "Piano", "Bass", "Piano", "Bass" }, new[] { 2, 3, 4, 5 }.Select(i => TrkUtil.TrackName(i)));
+		Assert.Equal(new[] { 0, 1 }, new[] { 4, 5 }.Select(i => (int)TrkUtil.TrackChan(i)));
+		Assert.Equal(64, TrkUtil.NoteOfEvent(TrkUtil.TrackFirstEventOf1(g.Tracks[4], 0x9000, 1)));
 	}
 }

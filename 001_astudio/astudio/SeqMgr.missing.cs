@@ -103,7 +103,6 @@ namespace astudio
 			return true;
 			} // FileSaveAsMenu
 
-		// Adds every track of another song file after the tracks of the current song.
 		public static void FileMergeMenu()
 			{
 			string fullpath = null;
@@ -111,7 +110,12 @@ namespace astudio
 				fullpath = Script.GetNextStrArg();
 			else if ( !PageMgr.PromptPathSong( ref fullpath, PageMgr.PROMPT_PATH_Open | PageMgr.PROMPT_SONG_Merge ) )
 				return;
+			FileMergeSong( fullpath );
+			} // FileMergeMenu
 
+		// Adds every track of another song file after the tracks of the current song.
+		public static void FileMergeSong( string fullpath )
+			{
 			MidiSequence seqMerge;
 			if ( ErrMgr.MsgIfHresult( g.HSnd.CreateSequence( out seqMerge ) ) )
 				return;
@@ -125,11 +129,18 @@ namespace astudio
 			int iTrackFirst = ( seqMerge.Format == 1 && seqMerge.Tracks.Count() > 1 ) ? 2 : 1;
 			for ( int iTrack = iTrackFirst; iTrack <= seqMerge.Tracks.Count(); ++iTrack )
 				{
-				int iTrackNew = TrkUtil.TrackCreate( 0, -1 );
+				// a blank track that keeps the merged track's name, channels and programs
+				int iTrackNew = TrkUtil.TrackCreate( 5, -1 );
 				if ( iTrackNew == -1 )
 					break;
 				TrkUtil.MergeTrack( seqMerge, iTrack, g.Seq, iTrackNew, 0, Int32.MaxValue, 0,
 					0, 127, TrkUtil.MERGETRACK_CopyAll );
+				TrkUtil.SetTrackAttr( iTrackNew, TrkUtil.ATTR_TRACKNAME,
+					TrkUtil.GetTrackAttr1( seqMerge.Tracks[iTrack], TrkUtil.ATTR_TRACKNAME ) );
+				TrkUtil.EnsureTrackHasName( iTrackNew );
+				TrkUtil.EnsureTrackHasSynth( iTrackNew );
+				TrkUtil.EnsureTrackHasChan( iTrackNew, -1 );
+				TrkUtil.EnsureTrackHasBankProg( iTrackNew );
 				g.Core.FileTrackListChanged( iTrackNew );
 				}
 			seqMerge.Unload();
@@ -138,7 +149,7 @@ namespace astudio
 			SynthMgr.SyncPortChanProgs();
 			PageMgr.HourGlass( false );
 			g.Core.FileContentChanged();
-			} // FileMergeMenu
+			} // FileMergeSong
 
 		// Puts the song aside and makes an empty current sequence (RestoreOriginalSequence
 		// brings the song back).

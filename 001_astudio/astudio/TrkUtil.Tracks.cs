@@ -302,7 +302,8 @@ namespace astudio
 		public static void SetTrackBankProg(int iTrack, int bankProg) { SetTrackBankProgAt(iTrack, 0, bankProg); }
 		public static void SetTrackBankProgAt(int iTrack, int ticks, int bankProg) { SetTrackBankProgAt(iTrack, ticks, bankProg, TrackChan(iTrack)); }
 
-		// replaces the bank selects and program change at ticks
+		// replaces the bank selects and program change at ticks; they go before the notes there,
+		// after the start-of-track events
 		public static void SetTrackBankProgAt(int iTrack, int ticks, int bankProg, int iChan)
 		{
 			int hr, iBank = 0, iProg = 0;
@@ -322,9 +323,15 @@ namespace astudio
 				return;
 			DecodeBankProg(bankProg, ref iBank, ref iProg);
 			iChan = Math.Max(0, iChan);
-			InsertMidiEvent1(trk, ticks, 0xB000, iChan, (iBank >> 7) & 0x7F, 0);
-			InsertMidiEvent1(trk, ticks, 0xB020, iChan, iBank & 0x7F, 0);
-			InsertMidiEvent1(trk, ticks, 0xC000, iChan, iProg, 0);
+			List<RawEv> rg = RawEvents(trk);
+			int i = rg.FindIndex(r => r.ticks > ticks || (r.ticks == ticks && !IsStartOfTrackBody(r.body)));
+			rg.InsertRange(i < 0 ? rg.Count : i, new RawEv[] {
+				new RawEv { ticks = ticks, body = MidiBody(0xB000, iChan, 0, (iBank >> 7) & 0x7F) },
+				new RawEv { ticks = ticks, body = MidiBody(0xB020, iChan, iBank & 0x7F, 0) },
+				new RawEv { ticks = ticks, body = MidiBody(0xC000, iChan, iProg, 0) } });
+			PutRawEvents(trk, rg);
+			if (g.Seq != null)
+				SeqMgr.SetSeqModified();
 		}
 
 		public static void EnsureTrackHasBankProg(int iTrack)
@@ -543,33 +550,57 @@ namespace astudio
 
 		/*---- insert and delete time ----*/
 
-		// moves every event at or after ticks later by ticksIns
-		public static void InsertTicksAtPos1(ITrack trk, int ticks, int ticksIns)
+		// the start-of-track events and the tempo, time and key signatures: what holds from a time on
+		static bool StaysAtStart(byte[] body)
 		{
-			MidiEvent ev = TrackFirstEventAtOrAfter1(trk, ticks);
-			if (ev == null || ticksIns <= 0)
-				return;
-			int hr;
-			if (ev.GetTicks(out hr) == ticks && IsStartOfTrackKind(ev) && ticks == 0)
-				while (ev != null && IsStartOfTrackKind(ev))
-					if (!EvAdvanceToNextEvent(ref ev))
-						return;
-			ev.SetTicksBefore(ev.GetTicksBefore(out hr) + ticksIns);
+			return IsStartOfTrackBody(body) || (body[0] == 0xFF && body.Length > 1 && (body[1] == 0x51 || body[1] == 0x58 || body[1] == 0x59));
 		}
 
-		// deletes the events in [ticks, ticks+ticksDel) and moves later ones earlier
+		// moves every event at or after ticks later by ticksIns; at the song start what StaysAtStart stays
+		public static void InsertTicksAtPos1(ITrack trk, int ticks, int ticksIns)
+		{
+			if (ticksIns <= 0)
+				return;
+			List<RawEv> rg = RawEvents(trk);
+			for (int i = 0; i < rg.Count; i++)
+				if (rg[i].ticks >= ticks && !(rg[i].ticks == 0 && StaysAtStart(rg[i].body)))
+					rg[i] = new RawEv { ticks = (int)Math.Min(int.MaxValue, (long)rg[i].ticks + ticksIns), body = rg[i].body };
+			PutRawEvents(trk, MergeRaw(new List<RawEv>[] { rg }));
+		}
+
+		// deletes the events in [ticks, ticks+ticksDel) and moves later ones earlier; what StaysAtStart,
+		// controllers, programs and the ends of notes begun before stay at ticks (what holds after the
+		// span holds there), and a note begun in the span goes with its end
 		static void DeleteTicksAtPos(ITrack trk, int ticks, int ticksDel)
 		{
-			int hr;
-			MidiEvent ev = TrackFirstEventAtOrAfter1(trk, ticks);
-			while (ev != null && ev.GetTicks(out hr) < ticks + ticksDel)
+			long ticksEnd = (long)ticks + ticksDel;
+			List<RawEv> rg = new List<RawEv>();
+			Dictionary<int, int> mpBefore = new Dictionary<int, int>(), mpIn = new Dictionary<int, int>();
+			foreach (RawEv ev in RawEvents(trk))
 			{
-				EventDeleteKeepPtr(ref ev, true);
-				if (IsEnd(ev))
-					ev = null;
+				bool fNote = MergeClass(ev.body) == MT_Notes, fOn = fNote && (ev.body[0] & 0xF0) == 0x90 && ev.body[2] != 0;
+				int key = ((ev.body[0] & 0x0F) << 8) | (ev.body.Length > 1 ? ev.body[1] : 0);
+				Dictionary<int, int> mpEnded = null;
+				if (fNote && !fOn)
+					mpEnded = mpBefore.ContainsKey(key) && mpBefore[key] > 0 ? mpBefore : mpIn.ContainsKey(key) && mpIn[key] > 0 ? mpIn : null;
+				if (mpEnded != null)
+					mpEnded[key]--;
+				bool fIn = ev.ticks >= ticks && ev.ticks < ticksEnd;
+				if (fOn)
+				{
+					Dictionary<int, int> mp = fIn ? mpIn : mpBefore;
+					mp[key] = mp.ContainsKey(key) ? mp[key] + 1 : 1;
+				}
+				if (ev.ticks < ticks)
+					rg.Add(ev);
+				else if (mpEnded == mpIn)
+					continue;
+				else if (!fIn)
+					rg.Add(new RawEv { ticks = (int)(ev.ticks - ticksDel), body = ev.body });
+				else if (StaysAtStart(ev.body) || mpEnded == mpBefore || MergeClass(ev.body) == MT_Ctrl || (ev.body[0] & 0xF0) == 0xC0)
+					rg.Add(new RawEv { ticks = ticks, body = ev.body });
 			}
-			if (ev != null)
-				ev.SetTicksBefore(ev.GetTicks(out hr) - ticksDel - (ev.GetTicks(out hr) - ev.GetTicksBefore(out hr)));
+			PutRawEvents(trk, rg);
 		}
 
 		public static bool EditTrackInsDelTimeMenu(int flags, Sel sel)
@@ -803,10 +834,16 @@ namespace astudio
 			DlgQuant dlg = new DlgQuant();
 			if (!dlg.ShowDlg(ref nlenStart, ref nlenDur, ref flags, ref strength, ref sens, ref rnd, ref flagsTempo, 0, ref scale))
 				return;
+			// one undo step for all the tracks, as the dialog tells
+			Undo.BeginMultitrackUndoRecord();
 			for (int i = 1; i <= g.Tracks.Count(); i++)
 				if (IsTrackMidi(i) && (i == Core.TrackActive() || (flags & 0x80) != 0))
+				{
+					Undo.CaptureUndoTrack(i, "Quantize");
 					QuantizeTrack(g.Tracks[i], nlenStart > 0 ? Quantize.TicksOfNlen(nlenStart) : 0,
 						nlenDur > 0 ? Quantize.TicksOfNlen(nlenDur) : 0, strength);
+				}
+			Undo.EndMultitrackUndoRecord();
 			SeqMgr.SetSeqModified();
 			PosMgr.FileContentChanged();
 		}
