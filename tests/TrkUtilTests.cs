@@ -216,10 +216,8 @@ public class SongFileTests : IDisposable
 
 	public SongFileTests() { Directory.CreateDirectory(m_dir); }
 
-	// a save stops playing, and RecPlay's stop flag stays set until RecPlay.Init: later tests play
 	public void Dispose()
 	{
-		RecPlay.Init();
 		SeqMgr.SetSeqModifiedTo(false);
 		try { Directory.Delete(m_dir, true); } catch (IOException) { }
 	}

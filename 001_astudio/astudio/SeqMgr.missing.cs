@@ -10,8 +10,8 @@ namespace astudio
 	partial class SeqMgr
 	{
 		// GetDuration flags of the whole song, disabled tracks included.
-		public static int DURF_Forced = SEQDUR_IncludeDisabledTracks | SEQDUR_IncludeAudioTracks |
-			SEQDUR_IncludeMidiTracks | SEQDUR_ReturnTicks;
+		public static int DURF_Forced { get { return SEQDUR_IncludeDisabledTracks | SEQDUR_IncludeAudioTracks |
+			SEQDUR_IncludeMidiTracks | SEQDUR_ReturnTicks; } }
 		// InsertTrack kinds (TrkUtil.TrackKind): a MIDI track at the end, or the rhythm track of
 		// Track > Create > Rhythm Track (Grid/Loop editor), the kind the piano roll's grid reads (1).
 		public static int InsertAtEndOfList = 0;
