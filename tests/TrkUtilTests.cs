@@ -206,6 +206,52 @@ public class TrkUtilTests
 		TrkUtil.ConvertTimeFromSwing(ref ticks, ref dur);
 		Assert.Equal(new[] { q / 2, q / 2 }, new[] { ticks, dur });
 	}
+
+	[Fact]
+	public void TrackComboRowsCarryTheirTrackAfterANoTrackRow()
+	{
+		NewSong(3);
+		SeqMgr.g_fHideTrack1 = 0;
+		var cb = new System.Windows.Forms.ComboBox();
+		TrkUtil.FillTrackCombo1(cb, 519, 3);
+		Assert.Equal(4, cb.Items.Count);
+		Assert.Equal(3, cb.SelectedIndex);
+		Assert.Equal(3, UiCtrl.ItemDataOfSelectedIndex(cb));
+		Assert.False(TrkUtil.TrackFlag(-1, TrkUtil.TF_TRACK_UI_ENABLED));
+	}
+
+	[Fact]
+	public void InsertTimeAtANoteLeavesTheEndOfTheNoteBefore()
+	{
+		ITrack trk = NewSong(1);
+		TrkUtil.NoteInsert(1, 60, 0, 480, 100, 0);
+		TrkUtil.NoteInsert(1, 62, 480, 480, 100, 0);
+		TrkUtil.InsertTicksAtPos1(trk, 480, 240);
+		Assert.Equal(new[] { 0, 720 }, Times(trk, 0x9000));
+		Assert.Equal(480, TrkUtil.NoteDuration(TrkUtil.TrackFirstEventOf1(trk, 0x9000)));
+	}
+
+	[Fact]
+	public void InvertMirrorsNotesAroundTheMidpoint()
+	{
+		ITrack trk = NewSong(1);
+		TrkUtil.NoteInsert(1, 60, 0, 480, 100, 0);
+		TrkUtil.NoteInsert(1, 67, 480, 480, 100, 0);
+		TrkUtil.TransposeTrackTieBreakEvents(trk, 62, 0, 960, 0, 127, 2, false);
+		Assert.Equal(64, TrkUtil.NoteOfEvent(TrkUtil.TrackFirstEventOf1(trk, 0x9000, 0)));
+		Assert.Equal(57, TrkUtil.NoteOfEvent(TrkUtil.TrackFirstEventOf1(trk, 0x9000, 480)));
+	}
+
+	[Fact]
+	public void TimeSignatureGoesBeforeTheNotesAtItsTime()
+	{
+		int hr;
+		ITrack trk = NewSong(1);
+		TrkUtil.NoteInsert(1, 60, 0, 480, 100, 0);
+		TrkUtil.InsertMetaEvent1(trk, 0, 0xFF58, "\x03\x02\x18\x08");
+		MidiEvent ev = TrkUtil.TrackFirstEvent1(trk);
+		Assert.Equal(0xFF58, ev.GetKind(out hr));
+	}
 }
 
 // Save, reopen and merge songs through SeqMgr as the File menu does.

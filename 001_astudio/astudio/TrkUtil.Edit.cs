@@ -266,7 +266,7 @@ namespace astudio
 		/*---- merging: the kinds of events taken ----*/
 
 		const int MT_Ctrl = 1, MT_Other = 2, MT_Text = 4, MT_SeqSpec = 8, MT_Meta = 16, MT_Notes = 32;
-		const int MT_Mix = 128, MT_Insert = 256, MT_Move = 0x8000, MT_Replace = 0x10000;
+		const int MT_Insert = 128, MT_Special = 256, MT_Move = 0x8000, MT_Replace = 0x10000;
 		const int MT_LoopBacks = 0x400, MT_KeepModified = 0x800, MT_RenderLoops = 0x2000;
 
 		public static int MERGETRACK_CopyAll = MT_Ctrl | MT_Other | MT_Text | MT_SeqSpec | MT_Meta | MT_Notes;
@@ -439,19 +439,24 @@ namespace astudio
 				MidiEditPaste1(g.Tracks[iTrack], core, ticksStart, ticksEnd, flags);
 		}
 
-		// Paste over (notes in the pasted span are replaced), mix (128: kept) or insert (256: later
-		// events move on by the clipboard's length).
+		// Paste mix (pasted events join those there), insert (128: later events move on by the clipboard's
+		// length) or special (256: DlgPaste asks; its bit 7 inserts, bits 0-3 pick lyrics, notes, controllers, program).
 		public static void MidiEditPaste1(ITrack trk, object form, int ticksStart, int ticksEnd, int flags)
 		{
 			if (ClipUtl.Seq() == null || trk == null)
 				return;
 			ITrack trkClip = ClipUtl.ClipboardTrackActive();
 			int ticksLen = TrackDur1(trkClip) + 1;
-			int flagsMerge = (flags & (MERGETRACK_CopyAll | MT_Mix | MT_Insert)) == MT_Insert ? MERGETRACK_DEFAULT_Paste : flags & MERGETRACK_CopyAll;
+			if ((flags & MT_Special) != 0)
+			{
+				int ff = 0x0F;
+				if (!new DlgPaste().ShowDlg(ref ff))
+					return;
+				flags = ((ff & 1) != 0 ? MT_Text : 0) | ((ff & 2) != 0 ? MT_Notes : 0) | ((ff & 4) != 0 ? MT_Ctrl : 0) | ((ff & 8) != 0 ? MT_Other : 0) | (ff & MT_Insert);
+			}
+			int flagsMerge = flags & MERGETRACK_CopyAll;
 			if ((flags & MT_Insert) != 0)
 				InsertTicksAtPos1(trk, ticksStart, ticksLen);
-			else if ((flags & MT_Mix) == 0)
-				flagsMerge |= MT_Replace;
 			int c = 0;
 			MergeTrack1(trkClip, trk, 0, int.MaxValue, ticksStart, 0, 127, 0, flagsMerge, ref c);
 			int iChan = TrackProp(trk, PROP_Chan);

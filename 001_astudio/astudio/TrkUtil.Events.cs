@@ -511,7 +511,7 @@ namespace astudio
 		}
 
 		// Inserts one event body at ticks: after the events already at that time, or before them when
-		// fBefore. The event that follows keeps its own time (its delta shrinks). Returns 0 or an error.
+		// fBefore; a meta event other than sequencer-specific goes before the notes at that time. The event that follows keeps its own time (its delta shrinks). Returns 0 or an error.
 		static int InsertBody(ITrack trk, int ticks, byte[] body, bool fBefore)
 		{
 			int hr;
@@ -530,7 +530,7 @@ namespace astudio
 					break;
 				}
 				int t = ev.GetTicks(out hr);
-				if (kind == KIND_EOT || t > ticks || (fBefore && t == ticks))
+				if (kind == KIND_EOT || t > ticks || (t == ticks && (fBefore || body[0] == 0xFF && body[1] != 0x7F && (kind & 0xE000) == 0x8000)))
 					break;
 				ticksPrev = t;
 				if (ev.AdvanceToNextEvent() != 0)

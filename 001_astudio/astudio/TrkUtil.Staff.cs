@@ -139,9 +139,11 @@ namespace astudio
 			return HrEventOfIndex(trk, iTrkEv, ref ev) == 0 && GetStaccatoEv(ev);
 		}
 
-		// notes in the range and pitch span move by cSteps, tie breaks with them
+		// notes in the range and pitch span move by cSteps (with DLGTRANSPOSE_Invert, 2, they mirror around
+		// note cSteps), tie breaks with them
 		public static void TransposeTrackTieBreakEvents(ITrack trk, int cSteps, int ticksStart, int ticksEnd, int iNoteLow, int iNoteHigh, int flags, bool p7)
 		{
+			Func<int, byte> fnMove = n => (byte)Math.Max(0, Math.Min(127, (flags & 2) != 0 ? 2 * cSteps - n : n + cSteps));
 			List<RawEv> rg = RawEvents(trk);
 			Dictionary<int, int> mpOpen = new Dictionary<int, int>();
 			bool fChanged = false;
@@ -153,7 +155,7 @@ namespace astudio
 					int o = b.Length - 3;
 					if (rg[i].ticks >= ticksStart && rg[i].ticks <= ticksEnd && b[o] >= iNoteLow && b[o] <= iNoteHigh)
 					{
-						b[o] = (byte)Math.Max(0, Math.Min(127, b[o] + cSteps));
+						b[o] = fnMove(b[o]);
 						fChanged = true;
 					}
 					continue;
@@ -169,7 +171,7 @@ namespace astudio
 					mpOpen[key] = c - 1;
 				else
 					continue;
-				b[1] = (byte)Math.Max(0, Math.Min(127, b[1] + cSteps));
+				b[1] = fnMove(b[1]);
 				fChanged = true;
 			}
 			if (fChanged)

@@ -342,7 +342,8 @@ namespace astudio
 
 		/*---- flags, volume, pan ----*/
 
-		public static bool TrackFlag(int iTrack, object flag) { return (TrackProp(iTrack, PROP_Flags) & Convert.ToInt32(flag)) != 0; }
+		// no track (-1) has no flags set
+		public static bool TrackFlag(int iTrack, object flag) { return ValidTrack(iTrack) && (TrackProp(iTrack, PROP_Flags) & Convert.ToInt32(flag)) != 0; }
 		public static int TrackFlags1(track trk) { return TrackProp(trk, PROP_Flags); }
 		public static void SetTrackFlags1(track trk, int flags) { SetTrackProp(trk, PROP_Flags, flags); }
 		public static void SetTrackFlag(int iTrack, int flag, bool f)
@@ -563,10 +564,13 @@ namespace astudio
 				return;
 			List<RawEv> rg = RawEvents(trk);
 			for (int i = 0; i < rg.Count; i++)
-				if (rg[i].ticks >= ticks && !(rg[i].ticks == 0 && StaysAtStart(rg[i].body)))
+				if (rg[i].ticks > ticks || rg[i].ticks == ticks && !(ticks == 0 && StaysAtStart(rg[i].body)) && !IsRawNoteOff(rg[i].body))
 					rg[i] = new RawEv { ticks = (int)Math.Min(int.MaxValue, (long)rg[i].ticks + ticksIns), body = rg[i].body };
 			PutRawEvents(trk, MergeRaw(new List<RawEv>[] { rg }));
 		}
+
+		// the end of a note at the insert tick belongs to the note before it
+		static bool IsRawNoteOff(byte[] body) { return (body[0] & 0xF0) == 0x80 || (body[0] & 0xF0) == 0x90 && body.Length > 2 && body[2] == 0; }
 
 		// deletes the events in [ticks, ticks+ticksDel) and moves later ones earlier; what StaysAtStart,
 		// controllers, programs and the ends of notes begun before stay at ticks (what holds after the
@@ -879,17 +883,19 @@ namespace astudio
 
 		/*---- combos ----*/
 
-		public static void FillTrackCombo(ComboBox cb, int iTrackSel) { FillTrackCombo1(cb, iTrackSel, -1); }
-		public static void FillTrackCombo1(ComboBox cb, int iTrackSel, int iTrackSkip)
+		// grf: bit k lists tracks of kind k; 512 adds a first row for no track (Core's row is iTrack - g_fHideTrack1);
+		// 1024 leaves out the active track. Each row's item data is its track.
+		public static void FillTrackCombo(ComboBox cb, int grf) { FillTrackCombo1(cb, grf, Core.TrackActive()); }
+		public static void FillTrackCombo1(ComboBox cb, int grf, int iTrackSel)
 		{
 			cb.Items.Clear();
-			for (int i = 1; i <= g.Tracks.Count(); i++)
-				if (i != iTrackSkip)
-				{
-					cb.Items.Add(i + ": " + TrackName(i));
-					if (i == iTrackSel)
-						cb.SelectedIndex = cb.Items.Count - 1;
-				}
+			if ((grf & 512) != 0)
+				UiCtrl.CtrlAddItem(cb, "(none)", -1);
+			for (int i = SeqMgr.g_fHideTrack1 + 1; i <= g.Tracks.Count(); i++)
+				if ((grf >> TrackKind(i) & 1) != 0 && !((grf & 1024) != 0 && i == Core.TrackActive()))
+					UiCtrl.CtrlAddItem(cb, i + ": " + TrackName(i), i);
+			if (cb.Items.Count > 0)
+				cb.SelectedIndex = Math.Max(0, UiCtrl.IndexOfItemData(cb, iTrackSel));
 		}
 
 		/*---- per song ----*/
