@@ -883,8 +883,8 @@ namespace astudio
 
 		/*---- combos ----*/
 
-		// grf: bit k lists tracks of kind k; 512 adds a first row for no track (Core's row is iTrack - g_fHideTrack1);
-		// 1024 leaves out the active track. Each row's item data is its track.
+		// grf: bit k lists tracks of kind k; 512 adds a first row for no track (Core's row is iTrack - g_fHideTrack1).
+		// Each row's item data is its track.
 		public static void FillTrackCombo(ComboBox cb, int grf) { FillTrackCombo1(cb, grf, Core.TrackActive()); }
 		public static void FillTrackCombo1(ComboBox cb, int grf, int iTrackSel)
 		{
@@ -892,7 +892,7 @@ namespace astudio
 			if ((grf & 512) != 0)
 				UiCtrl.CtrlAddItem(cb, "(none)", -1);
 			for (int i = SeqMgr.g_fHideTrack1 + 1; i <= g.Tracks.Count(); i++)
-				if ((grf >> TrackKind(i) & 1) != 0 && !((grf & 1024) != 0 && i == Core.TrackActive()))
+				if ((grf >> TrackKind(i) & 1) != 0)
 					UiCtrl.CtrlAddItem(cb, i + ": " + TrackName(i), i);
 			if (cb.Items.Count > 0)
 				cb.SelectedIndex = Math.Max(0, UiCtrl.IndexOfItemData(cb, iTrackSel));
