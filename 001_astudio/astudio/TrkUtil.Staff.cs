@@ -141,8 +141,11 @@ namespace astudio
 
 		// notes in the range and pitch span move by cSteps (with DLGTRANSPOSE_Invert, 2, they mirror around
 		// note cSteps), tie breaks with them
-		public static void TransposeTrackTieBreakEvents(ITrack trk, int cSteps, int ticksStart, int ticksEnd, int iNoteLow, int iNoteHigh, int flags, bool p7)
+		// fAfterTrackTranspose: the notes were moved already by ITrack.Transpose (unless flag 1 skipped it),
+		// so only the tie breaks move here
+		public static void TransposeTrackTieBreakEvents(ITrack trk, int cSteps, int ticksStart, int ticksEnd, int iNoteLow, int iNoteHigh, int flags, bool fAfterTrackTranspose)
 		{
+			bool fNotesMoved = fAfterTrackTranspose && (flags & 1) == 0;
 			Func<int, byte> fnMove = n => (byte)Math.Max(0, Math.Min(127, (flags & 2) != 0 ? 2 * cSteps - n : n + cSteps));
 			List<RawEv> rg = RawEvents(trk);
 			Dictionary<int, int> mpOpen = new Dictionary<int, int>();
@@ -160,7 +163,7 @@ namespace astudio
 					}
 					continue;
 				}
-				if (MergeClass(b) != MT_Notes)
+				if (MergeClass(b) != MT_Notes || fNotesMoved)
 					continue;
 				int key = ((b[0] & 0x0F) << 8) | b[1];
 				bool fOn = (b[0] & 0xF0) == 0x90 && b[2] != 0;
