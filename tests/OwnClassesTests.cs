@@ -143,4 +143,43 @@ public class OwnClassesTests
 		Application.Idle -= idle;
 		Assert.True(roll.IsInstVisibleInActiveView(42));
 	}
+	// File > New: the hidden first track and one MIDI track that the mixer shows.
+	[Fact]
+	public void NewSongHoldsHiddenTrackAndOneMidiTrack()
+	{
+		SeqMgr.SetSeqModifiedTo(false);
+		Assert.True(SeqMgr.FileNew());
+		Assert.Equal(SeqMgr.g_fHideTrack1 + 1, g.Tracks.Count());
+		Assert.True(TrkUtil.IsTrackMidi(g.Tracks.Count()));
+	}
+
+	// A .wav named on the command line (Core.LoadSettings: SeqMgr.LoadSong) opens as an audio track.
+	[Fact]
+	public void LoadSongOpensWaveAsAudioTrack()
+	{
+		string strDir = Path.Combine(Path.GetTempPath(), "astudio_wav_" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(strDir);
+		string strCwd = Environment.CurrentDirectory;
+		using (BinaryWriter w = new BinaryWriter(File.Create(Path.Combine(strDir, "tone.wav"))))
+		{
+			int cb = 44100 * 2;		// a second of mono 16-bit silence
+			w.Write(0x46464952); w.Write(36 + cb); w.Write(0x45564157); w.Write(0x20746D66); w.Write(16);
+			w.Write((short)1); w.Write((short)1); w.Write(44100); w.Write(88200); w.Write((short)2); w.Write((short)16);
+			w.Write(0x61746164); w.Write(cb); w.Write(new byte[cb]);
+		}
+		Environment.CurrentDirectory = strDir;
+		try
+		{
+			SeqMgr.SetSeqModifiedTo(false);
+			g.Seq.Path = "tone.wav";
+			Assert.Equal(0, SeqMgr.LoadSong());
+			Assert.Equal(2, TrkUtil.TrackKind(SeqMgr.g_fHideTrack1 + 1));
+		}
+		finally
+		{
+			SeqMgr.SetSeqModifiedTo(false);
+			SeqMgr.FileNew();
+			Environment.CurrentDirectory = strCwd;
+		}
+	}
 }

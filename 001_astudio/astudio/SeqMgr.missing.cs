@@ -50,6 +50,11 @@ namespace astudio
 		// engine's result, 0 on success.
 		public static int LoadSong()
 			{
+			// a .wav file (a command line or playlist song) opens as LoadSong1 opens it
+			string strDir = "", strFilename = "", strExt = "";
+			BaseFileUtil.SplitPath( g.Seq.Path, ref strDir, ref strFilename, ref strExt );
+			if ( String.Compare( strExt, PageMgr.SZ_wav, true ) == 0 )
+				return LoadSong1( g.Seq.Path ) ? 0 : -1;
 			m_fLoadSongOnStack = true;
 			m_fLoadSongCancel = false;
 			m_strVerSongLoaded = "";

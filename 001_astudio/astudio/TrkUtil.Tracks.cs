@@ -896,7 +896,14 @@ namespace astudio
 
 		// the track properties live in their events, so there is nothing to load or reset
 		public static void Init() { }
-		public static void NewSong() { }
+
+		// a new song holds the hidden first track (tempo, time and key) and one MIDI track
+		public static void NewSong()
+		{
+			while (g.Tracks.Count() <= SeqMgr.g_fHideTrack1 && SeqMgr.InsertTrack(0))
+			{
+			}
+		}
 		public static void SaveTrackProps() { }
 
 		const int SEQSPEC_SongFlags = 2;
