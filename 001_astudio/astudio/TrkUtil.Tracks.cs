@@ -906,6 +906,8 @@ namespace astudio
 		// a new song holds the hidden first track (tempo, time and key) and one MIDI track
 		public static void NewSong()
 		{
+			if (Core.TrackActive() > g.Tracks.Count())		// the active track was the old song's, as Core's track-list rule says
+				g.Core.SetTrackActive(-1);
 			while (g.Tracks.Count() <= SeqMgr.g_fHideTrack1 && SeqMgr.InsertTrack(0))
 			{
 			}
