@@ -94,9 +94,12 @@ namespace astudio
 		public const int VOL_ACTION_DRAG = 8;
 		public const int VOL_ACTION_MOUSEUP = 9;
 
-		// Ends a column resize or fader drag begun in MixrPict_MouseDown.
+		// Ends a column resize or fader drag begun in MixrPict_MouseDown; a left click on a
+		// track row (pressed and released in one column) makes that track the active one.
 		private void MixrPict_MouseUp(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
+			int iRow, iCol, flags;
+			bool fClick = m_fMixrMouseDown && m_iColMixrResize == -1 && e.Button == MouseButtons.Left;
 			m_fMixrMouseDown = false;
 			if (m_iColMixrResize != -1)
 			{
@@ -104,6 +107,9 @@ namespace astudio
 				MixrPict.Cursor = Cursors.Default;
 			}
 			StopTrackingFader();
+			MixrTestMouse(e.X, e.Y, out iRow, out iCol, out flags);
+			if (fClick && iRow > 0 && iCol == m_iColMixrMouseDown)
+				SetTrackActive(iRow + m_iTrackTopMixr - 1);
 		}
 
 		// The audio track's extent in the Notes column of the mixer.

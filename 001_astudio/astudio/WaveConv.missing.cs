@@ -85,6 +85,7 @@ namespace astudio
 		public static void WaveImportToTrack(int iTrack, string fullpath, bool fWholeFile)
 			{
 			bool fHasChanged = false;
+			Wave waveOld = Wvm.GetWaveOfTrack(iTrack);
 			PageMgr.HourGlass(true);
 			if (WaveImportNewPathToTrack(iTrack, fullpath, fWholeFile, true, ref fHasChanged)) {
 				SeqMgr.SetSeqModifiedTo(true);
@@ -92,6 +93,9 @@ namespace astudio
 				TrkWave trkwave = TrkWave.Active();
 				if (trkwave != null)
 					trkwave.TrackListChanged();
+				// The editor may show the track from before it had wave data: it loads it now.
+				if (trkwave != null && (waveOld == null || waveOld == Wvm.GetWaveOfTrack(iTrack)))
+					trkwave.InvalidateWaveTrack();
 				}
 			PageMgr.HourGlass(false);
 			}
