@@ -142,6 +142,27 @@ public class MenuPagesTests
 		Assert.True(g.MDI.ViewMenu_Composer.Checked);
 	}
 
+	// A click on a track's row in the mixer makes that track the active one.
+	[Fact]
+	public void MixerRowClickMakesItsTrackActive()
+	{
+		SeqMgr.SetSeqModifiedTo(false);
+		SeqMgr.FileNew();
+		while (g.Tracks.Count() <= SeqMgr.g_fHideTrack1 + 2)
+			SeqMgr.InsertTrack(SeqMgr.InsertAtEndOfList);
+		SeqMgr.SetSeqModifiedTo(false);
+		MDI.DoMenu(g.MENU_VIEW, 0);			// Mixer
+		g.Core.SetTrackActive(SeqMgr.g_fHideTrack1 + 1);
+		object[] rgArgs = { 20, 0, 0, 0, 0 };
+		MethodInfo miTest = typeof(Core).GetMethod("MixrTestMouse", BindingFlags.NonPublic | BindingFlags.Instance);
+		while ((int)rgArgs[1] < 400 && !(miTest.Invoke(g.Core, rgArgs) == null && (int)rgArgs[2] == 2))
+			rgArgs[1] = (int)rgArgs[1] + 1;
+		var e = new MouseEventArgs(MouseButtons.Left, 1, 20, (int)rgArgs[1], 0);
+		foreach (string strHandler in new[] { "MixrPict_MouseDown", "MixrPict_MouseUp" })
+			typeof(Core).GetMethod(strHandler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(g.Core, new object[] { null, e });
+		Assert.Equal(Core.m_iTrackTopMixr + 1, Core.TrackActive());
+	}
+
 	// File > Open and Play lists the songs of the song's folder (My Music only when that is gone).
 	[Fact]
 	public void OpenAndPlayItemListsSongsOfSongFolder()
