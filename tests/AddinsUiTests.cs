@@ -163,6 +163,27 @@ public class MenuPagesTests
 		Assert.Equal(Core.m_iTrackTopMixr + 1, Core.TrackActive());
 	}
 
+	// A click on a track's kind cell in the mixer drops the shared list down with the track kinds.
+	[Fact]
+	public void MixerKindCellClickShowsKindList()
+	{
+		SeqMgr.SetSeqModifiedTo(false);
+		SeqMgr.FileNew();
+		SeqMgr.SetSeqModifiedTo(false);
+		MDI.DoMenu(g.MENU_VIEW, 0);			// Mixer
+		object[] rgArgs = { 0, Core.m_cyPerRowMixr + 2, 0, 0, 0 };
+		MethodInfo miTest = typeof(Core).GetMethod("MixrTestMouse", BindingFlags.NonPublic | BindingFlags.Instance);
+		while ((int)rgArgs[0] < 800 && !(miTest.Invoke(g.Core, rgArgs) == null && (int)rgArgs[3] == 2 && (int)rgArgs[4] == 0))
+			rgArgs[0] = (int)rgArgs[0] + 1;
+		var e = new MouseEventArgs(MouseButtons.Left, 1, (int)rgArgs[0] + 3, (int)rgArgs[1], 0);
+		foreach (string strHandler in new[] { "MixrPict_MouseDown", "MixrPict_MouseUp" })
+			typeof(Core).GetMethod(strHandler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(g.Core, new object[] { null, e });
+		var cb = (ComboBox)typeof(Core).GetField("ComboListBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(g.Core);
+		typeof(Core).GetMethod("ComboListBoxHide", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(g.Core, new object[] { false });
+		Assert.Equal(5, cb.Items.Count);
+		Assert.Equal("Rhythm", cb.Items[1].ToString());
+	}
+
 	// File > Open and Play lists the songs of the song's folder (My Music only when that is gone).
 	[Fact]
 	public void OpenAndPlayItemListsSongsOfSongFolder()

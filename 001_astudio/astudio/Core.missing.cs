@@ -95,10 +95,12 @@ namespace astudio
 		public const int VOL_ACTION_MOUSEUP = 9;
 
 		// Ends a column resize or fader drag begun in MixrPict_MouseDown; a left click on a
-		// track row (pressed and released in one column) makes that track the active one.
+		// track row (pressed and released in one column) makes that track the active one and
+		// acts on the column: rename (active track's name), kind and channel lists, on/mute/solo,
+		// synth or audio input (through the timer hook), bank/program (MIDI tracks only).
 		private void MixrPict_MouseUp(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
-			int iRow, iCol, flags;
+			int iRow, iCol, flags, iTrack, iKind;
 			bool fClick = m_fMixrMouseDown && m_iColMixrResize == -1 && e.Button == MouseButtons.Left;
 			m_fMixrMouseDown = false;
 			if (m_iColMixrResize != -1)
@@ -108,8 +110,36 @@ namespace astudio
 			}
 			StopTrackingFader();
 			MixrTestMouse(e.X, e.Y, out iRow, out iCol, out flags);
-			if (fClick && iRow > 0 && iCol == m_iColMixrMouseDown)
-				SetTrackActive(iRow + m_iTrackTopMixr - 1);
+			iTrack = iRow + m_iTrackTopMixr - 1;
+			if (!fClick || iRow <= 0 || iCol != m_iColMixrMouseDown || iTrack > g.Tracks.Count())
+				return;
+			iKind = TrkUtil.TrackKind(iTrack);
+			if (iCol == (int)MixCols.Label && iTrack == m_iTrackActive)
+				PromptRenameTrack(iTrack);
+			else if (iCol == 3)
+				TrkUtil.TrackSetOnMuteSoloState(iTrack, TrkUtil.TrackUiSolo(iTrack) ? 0 : TrkUtil.TrackFlag(iTrack, 1) ? 2 : 1);
+			else if (iCol == 6 && iKind == TYPE_WAVE)
+				MsgOnlyAudio();		// bank/program is for MIDI tracks only
+			else
+			{
+				SetTrackActive(iTrack);
+				if (iCol == 4)
+					SetTimerHook(TIMER_SYNTH_PROMPT);
+				else if (iCol == 6 && iKind < TYPE_WAVE)
+					PromptTrackSynthBankProgOverMixr(iTrack);
+				else if (iCol == 2 || (iCol == 5 && iKind < TYPE_WAVE))
+				{
+					ComboListBox.Items.Clear();
+					if (iCol == 2)
+						ComboListBox.Items.AddRange(new object[] { "Instrument", "Rhythm", "Audio 16 bit", "Audio 24 bit", "ReWire" });
+					else
+						SynthMgr.FillChanList(ComboListBox, 2);
+					ComboListBox.Left = MixrPict.Left + m_rgColMixr[iCol].left;
+					UiCtrl.SetCtrlWidth(ComboListBox, MDI.ScaleX(110));
+					ComboListBoxShow(iCol == 2 ? PLS_InSetTrackKind : 4, iTrack, iCol == 5 ? TrkUtil.TrackChan(iTrack) + 1 :
+						iKind + (iKind == 3 || (iKind == TYPE_WAVE && TrkUtil.TrackAudioBitsPerSample(iTrack) == 24) ? 1 : 0), MixrPict.Top + YofTrack(iTrack));
+				}
+			}
 		}
 
 		// The audio track's extent in the Notes column of the mixer.
