@@ -108,6 +108,34 @@ public class OwnClassesTests
 		}
 	}
 
+	// Latency page: Cancel while the test plays and records ends the sound card's recording, and
+	// the page says so.
+	[Fact]
+	public void LatencyCancelWhilePlayingEndsTheTest()
+	{
+		bool fSkipMidi = RegUtilAs.TestRegBit(140), fSkipAudio = RegUtilAs.TestRegBit(141);
+		typeof(Latency).GetField("m_fAlreadyWarnedSndCardInternalRouting", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
+		try {
+			RegUtilAs.ClearRegBit(140);
+			RegUtilAs.SetRegBit(141);
+			Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.MyMusic));
+			SeqMgr.SetSeqModifiedTo(false);
+			MDI.DoMenu(g.MENU_VIEW, 14);
+			Latency lat = (Latency)PageMgr.FormOf(Core.PAGE_LANDMARK);
+			typeof(Latency).GetMethod("CmdStart_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(lat, new object[] { null, EventArgs.Empty });
+			Assert.True(WaveConv.IsRecSndCardMixActive());
+			typeof(Latency).GetMethod("CmdStopTest_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(lat, new object[] { null, EventArgs.Empty });
+			for (int i = 0; i < 200 && Latency.IsAnalyzeActive(); i++)
+				Application.DoEvents();
+			Assert.False(WaveConv.IsRecSndCardMixActive());
+			Assert.Equal("The test was cancelled.", Field<Control>(lat, "LabelStatus").Text);
+		}
+		finally {
+			RegUtilAs.SetRegBitTo(140, fSkipMidi);
+			RegUtilAs.SetRegBitTo(141, fSkipAudio);
+		}
+	}
+
 	// Rhythm grid, Add Sounds: the drum checked in the dialog becomes a row of the grid.
 	[Fact]
 	public void AddSoundsMakesCheckedDrumARowOfTheGrid()

@@ -384,10 +384,10 @@ public sealed partial class RecPlay {
                Wvm.StopRecording(bRewireRecord);
                m_flagsRecording &= ~48;
             }
-            if(WaveConv.IsRecSndCardMixActive() && m_flagsPlaying == 0)
-               WaveConv.FinishRecSoundcardMix();
             // Neither recording nor playing the wave
             m_flagsPlaying = 0;
+            if(WaveConv.IsRecSndCardMixActive() && m_flagsPlaying == 0)
+               WaveConv.FinishRecSoundcardMix();
 
             if(!fMightRestart) {
                SongHasStoppedPlaying();
