@@ -184,6 +184,26 @@ public class MenuPagesTests
 		Assert.Equal("Rhythm", cb.Items[1].ToString());
 	}
 
+	// A right click on a track's on cell in the mixer cycles it like a left click: On to Mute.
+	[Fact]
+	public void MixerOnCellRightClickMutesTrack()
+	{
+		SeqMgr.SetSeqModifiedTo(false);
+		SeqMgr.FileNew();
+		SeqMgr.SetSeqModifiedTo(false);
+		MDI.DoMenu(g.MENU_VIEW, 0);			// Mixer
+		object[] rgArgs = { 0, Core.m_cyPerRowMixr + 2, 0, 0, 0 };
+		MethodInfo miTest = typeof(Core).GetMethod("MixrTestMouse", BindingFlags.NonPublic | BindingFlags.Instance);
+		while ((int)rgArgs[0] < 800 && !(miTest.Invoke(g.Core, rgArgs) == null && (int)rgArgs[3] == 3 && (int)rgArgs[4] == 0))
+			rgArgs[0] = (int)rgArgs[0] + 1;
+		int iTrack = (int)rgArgs[2] + Core.m_iTrackTopMixr - 1;
+		Assert.False(TrkUtil.TrackFlag(iTrack, 1));
+		var e = new MouseEventArgs(MouseButtons.Right, 1, (int)rgArgs[0] + 3, (int)rgArgs[1], 0);
+		foreach (string strHandler in new[] { "MixrPict_MouseDown", "MixrPict_MouseUp" })
+			typeof(Core).GetMethod(strHandler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(g.Core, new object[] { null, e });
+		Assert.True(TrkUtil.TrackFlag(iTrack, 1));
+	}
+
 	// File > Open and Play lists the songs of the song's folder (My Music only when that is gone).
 	[Fact]
 	public void OpenAndPlayItemListsSongsOfSongFolder()

@@ -97,11 +97,13 @@ namespace astudio
 		// Ends a column resize or fader drag begun in MixrPict_MouseDown; a left click on a
 		// track row (pressed and released in one column) makes that track the active one and
 		// acts on the column: rename (active track's name), kind and channel lists, on/mute/solo,
-		// synth or audio input (through the timer hook), bank/program (MIDI tracks only).
+		// synth or audio input (through the timer hook), bank/program (MIDI tracks only), effects.
+		// A right click on the on column cycles it too; on the fx column it edits effect settings.
 		private void MixrPict_MouseUp(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
 			int iRow, iCol, flags, iTrack, iKind;
-			bool fClick = m_fMixrMouseDown && m_iColMixrResize == -1 && e.Button == MouseButtons.Left;
+			bool fClick = m_fMixrMouseDown && m_iColMixrResize == -1 && (e.Button == MouseButtons.Left ||
+				(e.Button == MouseButtons.Right && (m_iColMixrMouseDown == 3 || m_iColMixrMouseDown == 9)));
 			m_fMixrMouseDown = false;
 			if (m_iColMixrResize != -1)
 			{
@@ -127,6 +129,10 @@ namespace astudio
 					SetTimerHook(TIMER_SYNTH_PROMPT);
 				else if (iCol == 6 && iKind < TYPE_WAVE)
 					PromptTrackSynthBankProgOverMixr(iTrack);
+				else if (iCol == 9 && e.Button == MouseButtons.Right)
+					DXUtil.EditEffectsPopup(iTrack, MixrPict.PointToScreen(new Point(e.X, e.Y)));
+				else if (iCol == 9)
+					DXUtil.ShowDlgDXFilter(iTrack);
 				else if (iCol == 2 || (iCol == 5 && iKind < TYPE_WAVE))
 				{
 					ComboListBox.Items.Clear();
