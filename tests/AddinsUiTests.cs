@@ -142,6 +142,26 @@ public class MenuPagesTests
 		Assert.True(g.MDI.ViewMenu_Composer.Checked);
 	}
 
+	// The mouse in the mixer's cell of row iRow (0 is the header) and column iCol, found through
+	// Core's own hit test; MixerPress presses and releases it there through the grid's handlers.
+	static MouseEventArgs MixerCell(int iRow, int iCol, MouseButtons button)
+	{
+		object[] rgArgs = { 20, 0, 0, 0, 0 };
+		MethodInfo miTest = typeof(Core).GetMethod("MixrTestMouse", BindingFlags.NonPublic | BindingFlags.Instance);
+		while ((int)rgArgs[1] < 400 && !(miTest.Invoke(g.Core, rgArgs) == null && (int)rgArgs[2] == iRow))
+			rgArgs[1] = (int)rgArgs[1] + 1;
+		rgArgs[1] = (int)rgArgs[1] + 2;
+		while ((int)rgArgs[0] < 800 && !(miTest.Invoke(g.Core, rgArgs) == null && (int)rgArgs[3] == iCol && (int)rgArgs[4] == 0))
+			rgArgs[0] = (int)rgArgs[0] + 1;
+		return new MouseEventArgs(button, 1, (int)rgArgs[0] + 3, (int)rgArgs[1], 0);
+	}
+
+	static void MixerPress(MouseEventArgs e)
+	{
+		foreach (string strHandler in new[] { "MixrPict_MouseDown", "MixrPict_MouseUp" })
+			typeof(Core).GetMethod(strHandler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(g.Core, new object[] { null, e });
+	}
+
 	// A click on a track's row in the mixer makes that track the active one.
 	[Fact]
 	public void MixerRowClickMakesItsTrackActive()
@@ -153,13 +173,7 @@ public class MenuPagesTests
 		SeqMgr.SetSeqModifiedTo(false);
 		MDI.DoMenu(g.MENU_VIEW, 0);			// Mixer
 		g.Core.SetTrackActive(SeqMgr.g_fHideTrack1 + 1);
-		object[] rgArgs = { 20, 0, 0, 0, 0 };
-		MethodInfo miTest = typeof(Core).GetMethod("MixrTestMouse", BindingFlags.NonPublic | BindingFlags.Instance);
-		while ((int)rgArgs[1] < 400 && !(miTest.Invoke(g.Core, rgArgs) == null && (int)rgArgs[2] == 2))
-			rgArgs[1] = (int)rgArgs[1] + 1;
-		var e = new MouseEventArgs(MouseButtons.Left, 1, 20, (int)rgArgs[1], 0);
-		foreach (string strHandler in new[] { "MixrPict_MouseDown", "MixrPict_MouseUp" })
-			typeof(Core).GetMethod(strHandler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(g.Core, new object[] { null, e });
+		MixerPress(MixerCell(2, 1, MouseButtons.Left));
 		Assert.Equal(Core.m_iTrackTopMixr + 1, Core.TrackActive());
 	}
 
@@ -171,13 +185,7 @@ public class MenuPagesTests
 		SeqMgr.FileNew();
 		SeqMgr.SetSeqModifiedTo(false);
 		MDI.DoMenu(g.MENU_VIEW, 0);			// Mixer
-		object[] rgArgs = { 0, Core.m_cyPerRowMixr + 2, 0, 0, 0 };
-		MethodInfo miTest = typeof(Core).GetMethod("MixrTestMouse", BindingFlags.NonPublic | BindingFlags.Instance);
-		while ((int)rgArgs[0] < 800 && !(miTest.Invoke(g.Core, rgArgs) == null && (int)rgArgs[3] == 2 && (int)rgArgs[4] == 0))
-			rgArgs[0] = (int)rgArgs[0] + 1;
-		var e = new MouseEventArgs(MouseButtons.Left, 1, (int)rgArgs[0] + 3, (int)rgArgs[1], 0);
-		foreach (string strHandler in new[] { "MixrPict_MouseDown", "MixrPict_MouseUp" })
-			typeof(Core).GetMethod(strHandler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(g.Core, new object[] { null, e });
+		MixerPress(MixerCell(1, 2, MouseButtons.Left));
 		var cb = (ComboBox)typeof(Core).GetField("ComboListBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(g.Core);
 		typeof(Core).GetMethod("ComboListBoxHide", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(g.Core, new object[] { false });
 		Assert.Equal(5, cb.Items.Count);
@@ -192,15 +200,9 @@ public class MenuPagesTests
 		SeqMgr.FileNew();
 		SeqMgr.SetSeqModifiedTo(false);
 		MDI.DoMenu(g.MENU_VIEW, 0);			// Mixer
-		object[] rgArgs = { 0, Core.m_cyPerRowMixr + 2, 0, 0, 0 };
-		MethodInfo miTest = typeof(Core).GetMethod("MixrTestMouse", BindingFlags.NonPublic | BindingFlags.Instance);
-		while ((int)rgArgs[0] < 800 && !(miTest.Invoke(g.Core, rgArgs) == null && (int)rgArgs[3] == 3 && (int)rgArgs[4] == 0))
-			rgArgs[0] = (int)rgArgs[0] + 1;
-		int iTrack = (int)rgArgs[2] + Core.m_iTrackTopMixr - 1;
+		int iTrack = Core.m_iTrackTopMixr;		// row 1
 		Assert.False(TrkUtil.TrackFlag(iTrack, 1));
-		var e = new MouseEventArgs(MouseButtons.Right, 1, (int)rgArgs[0] + 3, (int)rgArgs[1], 0);
-		foreach (string strHandler in new[] { "MixrPict_MouseDown", "MixrPict_MouseUp" })
-			typeof(Core).GetMethod(strHandler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(g.Core, new object[] { null, e });
+		MixerPress(MixerCell(1, 3, MouseButtons.Right));
 		Assert.True(TrkUtil.TrackFlag(iTrack, 1));
 	}
 

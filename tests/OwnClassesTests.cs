@@ -62,6 +62,22 @@ public class OwnClassesTests
 		return (T)o.GetType().GetField(strName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 	}
 
+	// Opens the Latency page and starts its analysis with MIDI Out alone (bits 140 and 141 are the
+	// page's skip-MIDI and skip-audio choices); the warning about wiring the sound card's output to
+	// its input counts as seen, and a new song's folder, where the recording is kept, exists.
+	static Latency LatencyStartMidiOnly()
+	{
+		typeof(Latency).GetField("m_fAlreadyWarnedSndCardInternalRouting", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
+		RegUtilAs.ClearRegBit(140);
+		RegUtilAs.SetRegBit(141);
+		Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.MyMusic));
+		SeqMgr.SetSeqModifiedTo(false);
+		MDI.DoMenu(g.MENU_VIEW, 14);
+		Latency lat = (Latency)PageMgr.FormOf(Core.PAGE_LANDMARK);
+		typeof(Latency).GetMethod("CmdStart_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(lat, new object[] { null, EventArgs.Empty });
+		return lat;
+	}
+
 	// Latency page, MIDI Out alone: each synth plays a note while what the sound card hears is
 	// recorded. The stand-in input hears a tone 30 ms after the first synth's note.
 	[Fact]
@@ -82,17 +98,8 @@ public class OwnClassesTests
 		}
 		bool fSkipMidi = RegUtilAs.TestRegBit(140), fSkipAudio = RegUtilAs.TestRegBit(141);
 		Environment.SetEnvironmentVariable("AUDIOIN_WAV", strWav);
-		// the warning about wiring the sound card's output to its input was seen
-		typeof(Latency).GetField("m_fAlreadyWarnedSndCardInternalRouting", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
 		try {
-			RegUtilAs.ClearRegBit(140);
-			RegUtilAs.SetRegBit(141);
-			// a new song's folder, where the recording is kept
-			Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.MyMusic));
-			SeqMgr.SetSeqModifiedTo(false);
-			MDI.DoMenu(g.MENU_VIEW, 14);
-			Latency lat = (Latency)PageMgr.FormOf(Core.PAGE_LANDMARK);
-			typeof(Latency).GetMethod("CmdStart_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(lat, new object[] { null, EventArgs.Empty });
+			Latency lat = LatencyStartMidiOnly();
 			Assert.True(Latency.IsAnalyzeActive());
 			for (int i = 0; i < 2000 && Latency.IsAnalyzeActive(); i++) {
 				Application.DoEvents();
@@ -114,15 +121,8 @@ public class OwnClassesTests
 	public void LatencyCancelWhilePlayingEndsTheTest()
 	{
 		bool fSkipMidi = RegUtilAs.TestRegBit(140), fSkipAudio = RegUtilAs.TestRegBit(141);
-		typeof(Latency).GetField("m_fAlreadyWarnedSndCardInternalRouting", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
 		try {
-			RegUtilAs.ClearRegBit(140);
-			RegUtilAs.SetRegBit(141);
-			Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.MyMusic));
-			SeqMgr.SetSeqModifiedTo(false);
-			MDI.DoMenu(g.MENU_VIEW, 14);
-			Latency lat = (Latency)PageMgr.FormOf(Core.PAGE_LANDMARK);
-			typeof(Latency).GetMethod("CmdStart_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(lat, new object[] { null, EventArgs.Empty });
+			Latency lat = LatencyStartMidiOnly();
 			Assert.True(WaveConv.IsRecSndCardMixActive());
 			typeof(Latency).GetMethod("CmdStopTest_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(lat, new object[] { null, EventArgs.Empty });
 			for (int i = 0; i < 200 && Latency.IsAnalyzeActive(); i++)
