@@ -33,7 +33,12 @@ public class AudioTests : IDisposable
 
 	string WriteWav(string name, short[] rgs)
 	{
-		string path = Path.Combine(m_dir, name);
+		return WriteWavAt(Path.Combine(m_dir, name), rgs);
+	}
+
+	// a 44.1 kHz mono 16-bit .wav of the samples
+	internal static string WriteWavAt(string path, short[] rgs)
+	{
 		using (var bw = new BinaryWriter(File.Create(path))) {
 			bw.Write(0x46464952); bw.Write(36 + rgs.Length * 2); bw.Write(0x45564157);
 			bw.Write(0x20746d66); bw.Write(16); bw.Write((short)1); bw.Write((short)1);

@@ -89,13 +89,7 @@ public class OwnClassesTests
 		short[] rgs = new short[44100];
 		for (int i = 0; i < 8820; i++)
 			rgs[1323 + i] = (short)(10000 * Math.Sin(i * 2 * Math.PI * 440 / 44100));
-		using (var bw = new BinaryWriter(File.Create(strWav))) {
-			bw.Write(0x46464952); bw.Write(36 + rgs.Length * 2); bw.Write(0x45564157);
-			bw.Write(0x20746d66); bw.Write(16); bw.Write((short)1); bw.Write((short)1);
-			bw.Write(44100); bw.Write(88200); bw.Write((short)2); bw.Write((short)16);
-			bw.Write(0x61746164); bw.Write(rgs.Length * 2);
-			foreach (short w in rgs) bw.Write(w);
-		}
+		AudioTests.WriteWavAt(strWav, rgs);
 		bool fSkipMidi = RegUtilAs.TestRegBit(140), fSkipAudio = RegUtilAs.TestRegBit(141);
 		Environment.SetEnvironmentVariable("AUDIOIN_WAV", strWav);
 		try {
@@ -188,13 +182,7 @@ public class OwnClassesTests
 		string strDir = Path.Combine(Path.GetTempPath(), "astudio_wav_" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(strDir);
 		string strCwd = Environment.CurrentDirectory;
-		using (BinaryWriter w = new BinaryWriter(File.Create(Path.Combine(strDir, "tone.wav"))))
-		{
-			int cb = 44100 * 2;		// a second of mono 16-bit silence
-			w.Write(0x46464952); w.Write(36 + cb); w.Write(0x45564157); w.Write(0x20746D66); w.Write(16);
-			w.Write((short)1); w.Write((short)1); w.Write(44100); w.Write(88200); w.Write((short)2); w.Write((short)16);
-			w.Write(0x61746164); w.Write(cb); w.Write(new byte[cb]);
-		}
+		AudioTests.WriteWavAt(Path.Combine(strDir, "tone.wav"), new short[44100]);	// a second of silence
 		Environment.CurrentDirectory = strDir;
 		try
 		{
