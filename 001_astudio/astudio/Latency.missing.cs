@@ -47,9 +47,7 @@ namespace astudio
 				RegSetWaveOutLatency(0);
 
 			bool fOk = true;
-			if (SeqMgr.g_fHideTrack1 != 0 && g.Tracks.Count() == 0)
-				fOk = SeqMgr.InsertTrack1(0, 1, -1);	// the hidden first track of a format 1 song
-			if (fOk && (m_flagsAnalyze & LATFLAG_Audio) != 0)
+			if ((m_flagsAnalyze & LATFLAG_Audio) != 0)
 			{
 				Wave wave = null;
 				int iTrack = WaveConv.InsertAudioTrack(m_cChanAudio == 2 ? 1 : 0, 8 * cBytesPerSample, ref wave);

@@ -250,9 +250,10 @@ namespace astudio
 		public static bool IsGeneratedPath(string name)
 			{
 			name = System.IO.Path.GetFileNameWithoutExtension(name);
+			string strBase = WaveFilenameBase();
 			int n;
-			return name.StartsWith(WaveFilenameBase(), StringComparison.OrdinalIgnoreCase)
-				&& int.TryParse(name.Substring(WaveFilenameBase().Length), out n);
+			return name.StartsWith(strBase, StringComparison.OrdinalIgnoreCase)
+				&& int.TryParse(name.Substring(strBase.Length), out n);
 			}
 
 		public static string MakeUniqueFilename(string fullpath)
