@@ -1,5 +1,7 @@
 using System;
 using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
 using AsBase;
 using AsNative;
 using astudio;
@@ -10,7 +12,7 @@ using Xunit;
 public class ViewsTests
 {
 	// A new song of the conductor track and one track holding two notes.
-	static int TwoNoteTrack()
+	internal static int TwoNoteTrack()
 	{
 		MidiSequence seq;
 		g.HSnd.CreateSequence(out seq);
@@ -84,7 +86,7 @@ public class ViewsTests
 	}
 
 	// The staff of the track in a Composer window of its own.
-	static ViewStaff StaffOf(int iTrack)
+	internal static ViewStaff StaffOf(int iTrack)
 	{
 		TrkStaff form = TrkStaff.CreateEditForm();
 		form.Width = 900;
@@ -111,7 +113,7 @@ public class ViewsTests
 		return c;
 	}
 
-	static int[] NoteOns(ITrack trk)
+	internal static int[] NoteOns(ITrack trk)
 	{
 		int hr;
 		var rg = new System.Collections.Generic.List<int>();
@@ -239,5 +241,56 @@ public class ViewsTests
 		view.MouseDown(new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.Right, 1, x, 10, 0));
 		g.MDI.mnuNoteAttrBar.Close();
 		Assert.True(g.MDI.mnuNoteAttr_Transpose.Available);
+	}
+
+	// Edit > Select All on the staff offers Cut, Copy and Delete, as a mouse selection does.
+	[Fact]
+	public void StaffSelectAllEnablesCutCopyDelete()
+	{
+		ViewStaff view = StaffOf(TwoNoteTrack());
+		view.SelectionClear();
+		view.DispatchEdit(g.MDI.EditMenuBar.DropDown.Items[13]);
+		Assert.All(new[] { 2, 3, 8 }, i => Assert.True(g.MDI.EditMenuBar.DropDown.Items[i].Enabled));
+	}
+
+	// Paste Insert at the start: the notes that were there move on by the clip's length exactly.
+	[Fact]
+	public void StaffPasteInsertMovesNotesByClipLength()
+	{
+		int iTrack = TwoNoteTrack();
+		int tq = SeqMgr.TicksPerQNote();
+		ViewStaff view = StaffOf(iTrack);
+		foreach (int i in new[] { 13, 3, 6 })
+			view.DispatchEdit(g.MDI.EditMenuBar.DropDown.Items[i]);
+		Assert.Equal(new[] { 60, tq * 1000 + 64, 2 * tq * 1000 + 60, 3 * tq * 1000 + 64 }, NoteOns(g.Tracks[iTrack]));
+	}
+
+	// Edit > Stretch / Compress time in the Composer: the quantize dialog's stretch mode, 2/1 typed
+	// there, makes the selected notes twice as long and as far apart.
+	[Fact]
+	public void ComposerStretchDoublesSelection()
+	{
+		int iTrack = TwoNoteTrack();
+		int tq = SeqMgr.TicksPerQNote();
+		g.Core.SetTrackActive(iTrack);
+		PageMgr.ShowPageForce(Core.PAGE_TRACK);
+		ViewStaff view = TrkStaff.Active().ViewMain();
+		view.DispatchEdit(g.MDI.EditMenuBar.DropDown.Items[13]);
+		EventHandler idle = null;
+		idle = (s, e) => {
+			DlgQuant dlg = Application.OpenForms.OfType<DlgQuant>().FirstOrDefault();
+			if (dlg == null)
+				return;
+			Application.Idle -= idle;
+			dlg.Controls.Find("textScaleNum", true)[0].Text = "2";
+			dlg.Controls.Find("textScaleDenom", true)[0].Text = "1";
+			((Button)dlg.Controls.Find("CmdOk", true)[0]).PerformClick();
+		};
+		Application.Idle += idle;
+		view.DispatchEdit(g.MDI.EditMenuBar.DropDown.Items[25]);
+		Application.Idle -= idle;
+		PageMgr.ShowPageForce(0);
+		Assert.Equal(new[] { 60, 2 * tq * 1000 + 64 }, NoteOns(g.Tracks[iTrack]));
+		Assert.Equal(2 * tq, TrkUtil.NoteDuration(TrkUtil.TrackFirstEventOf1(g.Tracks[iTrack], 0x9000)));
 	}
 }

@@ -446,7 +446,7 @@ namespace astudio
 			if (ClipUtl.Seq() == null || trk == null)
 				return;
 			ITrack trkClip = ClipUtl.ClipboardTrackActive();
-			int ticksLen = TrackDur1(trkClip) + 1;
+			int ticksLen = TrackDur1(trkClip);
 			if ((flags & MT_Special) != 0)
 			{
 				int ff = 0x0F;

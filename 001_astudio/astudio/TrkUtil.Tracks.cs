@@ -831,13 +831,33 @@ namespace astudio
 
 		/*---- quantize ----*/
 
-		public static void QuantizeMenu(bool fAll, bool p1)
+		// fStretch: the dialog's stretch mode alone (Edit > Stretch / Compress time) on the Composer's
+		// selection of the active track; what starts in it is scaled from its start, what follows moves with its end
+		public static unsafe void QuantizeMenu(bool fAll, bool fStretch)
 		{
 			int nlenStart = 0, nlenDur = 0, flags = fAll ? 0x80 : 0, strength = 100, sens = 100, rnd = 0, flagsTempo = 0;
+			int ticksStart = 0, ticksEnd = 0, iTrack = Core.TrackActive();
 			double scale = 1.0;
-			DlgQuant dlg = new DlgQuant();
-			if (!dlg.ShowDlg(ref nlenStart, ref nlenDur, ref flags, ref strength, ref sens, ref rnd, ref flagsTempo, 0, ref scale))
+			if (fStretch && !(TrkStaff.IsEditFormVisible() && TrkStaff.Active().GetSelection(&ticksStart, &ticksEnd) && IsTrackMidi(iTrack)))
 				return;
+			DlgQuant dlg = new DlgQuant();
+			if (fStretch)
+				flags |= 0x200;
+			if (!dlg.ShowDlg(ref nlenStart, ref nlenDur, ref flags, ref strength, ref sens, ref rnd, ref flagsTempo, ticksEnd - ticksStart, ref scale))
+				return;
+			if (fStretch)
+			{
+				Undo.CaptureUndoTrack(iTrack, "Stretch / Compress time");
+				List<RawEv> rg = RawEvents(g.Tracks[iTrack]);
+				int dticks = (int)Math.Round((ticksEnd - ticksStart) * scale) - (ticksEnd - ticksStart);
+				for (int i = 0; i < rg.Count; i++)
+					if (rg[i].ticks > ticksStart)
+						rg[i] = new RawEv { ticks = rg[i].ticks < ticksEnd ? ticksStart + (int)Math.Round((rg[i].ticks - ticksStart) * scale) : rg[i].ticks + dticks, body = rg[i].body };
+				PutRawEvents(g.Tracks[iTrack], rg);
+				SeqMgr.SetSeqModified();
+				PosMgr.FileContentChanged();
+				return;
+			}
 			// one undo step for all the tracks, as the dialog tells
 			Undo.BeginMultitrackUndoRecord();
 			for (int i = 1; i <= g.Tracks.Count(); i++)

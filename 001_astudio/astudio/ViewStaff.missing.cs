@@ -222,6 +222,9 @@ namespace astudio
 			case 24:
 				g.Core.EditStartEndTimes(m_ticksSelStart, m_ticksSelEnd, false);
 				return;
+			case 25:
+				TrkUtil.QuantizeMenu(false, true);
+				break;
 			case 29:
 				RiffMgr.Insert(m_trk, m_ticksSelStart, m_ticksSelEnd, m_pformTrkStaff);
 				break;

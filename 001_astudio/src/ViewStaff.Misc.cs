@@ -446,6 +446,7 @@ namespace astudio
 				SelectionHilite(true);
 			}
 			SelectionHilite(true);
+			SetEditFocus();
 		}
 		/// <summary>
 		/// Turns on the edit commands that fit the current selection: a selected decoration allows
