@@ -30,11 +30,11 @@ namespace astudio
 			return ticks - ticks % m_durationGrid;
 		}
 
-		// The piano roll takes the Edit menu (MDI.DispatchEdit) and the keys.
+		// The piano roll takes the keys and the Edit items that its views' DispatchEdit handles (MDI.DispatchEdit).
 		public void SetEditFocus()
 		{
-			long mask = MDI.EDMASK_Cut | MDI.EDMASK_Copy | MDI.EDMASK_PasteOver | MDI.EDMASK_PasteMix |
-				MDI.EDMASK_PasteInsert | MDI.EDMASK_Delete | MDI.EDMASK_SelectAll | MDI.EDMASK_Undo;
+			long mask = MDI.EDMASK_Cut | MDI.EDMASK_Copy | MDI.EDMASK_PasteMix | MDI.EDMASK_PasteInsert |
+				MDI.EDMASK_Delete | MDI.EDMASK_SelectAll | MDI.EDMASK_Undo | MDI.EDMASK_InsertMidiEvent | MDI.EDMASK_ReplaceWithLoop;
 			g.MDI.SetFocusCutCopy(MDI.EDIT_FOCUS_Rhythm, mask, mask);
 			PageMgr.SetKeyHandler(PageMgr.KEY_FOCUS_Rhythm);
 		}

@@ -588,15 +588,23 @@ namespace astudio
 			PutRawEvents(trk, rg);
 		}
 
-		// notes iNoteOld in [ticksStart, ticksEnd) become iNoteNew
+		// notes iNoteOld in [ticksStart, ticksEnd) (ticksEnd -1, no selection: the whole track) become
+		// iNoteNew, or go with iNoteNew -1; a volume in flags (DlgChangeNotes: 1..127, or 300 + the
+		// percent of change) goes to them instead
 		public static bool ReplaceNotes(object trkIn, int ticksStart, int ticksEnd, int iNoteOld, int iNoteNew, int flags)
 		{
 			ITrack trk = (ITrack)trkIn;
-			List<RawEv> rg = RawEvents(trk);
+			if (ticksEnd == -1)
+			{
+				ticksStart = 0;
+				ticksEnd = int.MaxValue;
+			}
+			List<RawEv> rg = RawEvents(trk), rgKeep = new List<RawEv>();
 			Dictionary<int, int> mpOpen = new Dictionary<int, int>();
 			bool fChanged = false;
 			foreach (RawEv ev in rg)
 			{
+				rgKeep.Add(ev);
 				if (MergeClass(ev.body) != MT_Notes || ev.body[1] != iNoteOld)
 					continue;
 				int ch = ev.body[0] & 0x0F;
@@ -608,12 +616,20 @@ namespace astudio
 					mpOpen[ch] = c - 1;
 				else
 					continue;
-				ev.body[1] = (byte)(iNoteNew & 0x7F);
+				if (flags != 0)
+				{
+					if (fOn)
+						ev.body[2] = (byte)Math.Max(1, Math.Min(127, flags < 128 ? flags : ev.body[2] * (flags - 200) / 100));
+				}
+				else if (iNoteNew == -1)
+					rgKeep.RemoveAt(rgKeep.Count - 1);
+				else
+					ev.body[1] = (byte)(iNoteNew & 0x7F);
 				fChanged = true;
 			}
 			if (fChanged)
 			{
-				PutRawEvents(trk, rg);
+				PutRawEvents(trk, rgKeep);
 				SeqMgr.SetSeqModified();
 			}
 			return fChanged;

@@ -1,0 +1,41 @@
+using System;
+using AsBase;
+using AsNative;
+using astudio;
+using Xunit;
+
+// The Edit menu's items through the program's own code: what the piano roll offers, the names of
+// Insert MIDI Event's kinds, and Change Notes (the staff's Edit items are in ViewsTests).
+[Collection("Program")]
+public class EditMenuTests
+{
+	// The piano roll offers the items its DispatchEdit handles: Repeat in a Loop, not Paste Over.
+	[Fact]
+	public void PianoRollOffersLoopNotPasteOver()
+	{
+		using (TrkRoll roll = new TrkRoll())
+			roll.SetEditFocus();
+		Assert.False(g.MDI.EditMenuBar.DropDown.Items[4].Enabled);
+		Assert.True(g.MDI.EditMenuBar.DropDown.Items[28].Enabled);
+	}
+
+	// Insert MIDI Event names tempo, pitch bend and channel pressure (-2, -3, -4) as it writes them.
+	[Fact]
+	public void EventKindsAreNamedAsWritten()
+	{
+		Assert.Equal(new[] { "Tempo", "Pitch Bend", "Channel Pressure" },
+			Array.ConvertAll(new[] { -2, -3, -4 }, i => CtrlUtl.SynthControllerName(0, i)));
+	}
+
+	// Change Notes as its dialog answers, over the whole track when there is no selection (end -1):
+	// new note -1 deletes the notes, a volume changes only their volume.
+	[Fact]
+	public void ChangeNotesDeletesOrSetsVolume()
+	{
+		int iTrack = ViewsTests.TwoNoteTrack();
+		TrkUtil.ReplaceNotes(g.Tracks[iTrack], 0, -1, 64, -1, 0);
+		TrkUtil.ReplaceNotes(g.Tracks[iTrack], 0, -1, 60, 0, 50);
+		Assert.Equal(new[] { 60 }, ViewsTests.NoteOns(g.Tracks[iTrack]));
+		Assert.Equal(50, TrkUtil.NoteVol(TrkUtil.TrackFirstEventOf1(g.Tracks[iTrack], 0x9000)));
+	}
+}
