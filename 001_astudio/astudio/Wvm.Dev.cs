@@ -181,7 +181,7 @@ namespace astudio
 
 		public static int SetMixPanVol(AsNative.Mix pmix, int iWave, int iPan, int iVol)	{ return pmix.SetPanVol(iWave, iPan, iVol); }
 		public static void RealtimeAudioPanVolFlush()	{ InvalidateWaveMix(); }
-		public static bool WarnIfTrackPanVolEdited(int iTrack, bool fPan)	{ InvalidateWaveMix(); return false; }
+		public static bool WarnIfTrackPanVolEdited(int iTrack, bool fPan)	{ InvalidateWaveMix(); return true; }	// the edit goes ahead; the audio mix is made again with the new value
 		public static void TimerHook(int msNow)		{ }
 
 		public static void SetStereoIfNecessary()

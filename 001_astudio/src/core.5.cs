@@ -964,8 +964,11 @@ public partial class Core : IAsEditForm, IAsNativeEventHandler
 		{
 			if (m_iStateComboListBox != 0)
 			{
+				// The list closing under a prompt of this click (DropDownClosed) must not click again.
+				m_fIgnoreComboListBoxClick = true;
 				DoComboListBoxClick (m_iStateComboListBox,
 					ComboListBox.SelectedIndex, m_iTrackComboListBox);
+				m_fIgnoreComboListBoxClick = false;
 			}
 		}
 	}

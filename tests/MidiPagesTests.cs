@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using astudio;
+using Xunit;
+
+// The mixer's faders and kind list, the previews, Test MIDI Connections and MIDI macros, with the MIDI out stand-in's log.
+// Prompts (DlgMsg) are answered from a timer: closed, or Yes while m_fYes is set; m_rgPrompt holds each one seen.
+[Collection("Program")]
+public class MidiPagesTests : IDisposable
+{
+	readonly string m_strLog = Path.Combine(Path.GetTempPath(), "astudio_midipages_" + Guid.NewGuid().ToString("N") + ".log");
+	readonly List<Form> m_rgPrompt = new List<Form>();
+	readonly Timer m_timer = new Timer { Interval = 100 };
+	bool m_fYes;
+	Action m_actPrompt;		// run once, posted, when the first prompt is seen
+
+	public MidiPagesTests()
+	{
+		Environment.SetEnvironmentVariable("MIDIOUT_LOG", m_strLog);
+		m_timer.Tick += (s, e) => {
+			foreach (DlgMsg dlg in Application.OpenForms.OfType<DlgMsg>().Where(f => f.Visible).ToList())
+				if (!m_rgPrompt.Contains(dlg)) {
+					m_rgPrompt.Add(dlg);
+					if (m_actPrompt != null && m_rgPrompt.Count == 1)
+						g.Core.BeginInvoke(m_actPrompt);
+				} else if (m_fYes)
+					((Button)Field(dlg, "CmdYes")).PerformClick();
+				else
+					dlg.Close();
+		};
+		m_timer.Start();
+		SeqMgr.SetSeqModifiedTo(false);
+		SeqMgr.FileNew();
+		SeqMgr.SetSeqModifiedTo(false);
+		MDI.DoMenu(g.MENU_VIEW, 0);			// Mixer
+	}
+
+	public void Dispose()
+	{
+		m_timer.Dispose();
+		if (RecPlay.IsPlayingOrRecording())
+			RecPlay.StopButton();
+		Environment.SetEnvironmentVariable("MIDIOUT_LOG", null);
+		File.Delete(m_strLog);
+	}
+
+	static object Call(object obj, string strMethod, params object[] rgArgs) =>
+		obj.GetType().GetMethod(strMethod, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(obj, rgArgs);
+	static object Field(object obj, string strField) =>
+		obj.GetType().GetField(strField, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static).GetValue(obj);
+	string Log() => File.Exists(m_strLog) ? File.ReadAllText(m_strLog) : "";
+
+	// Presses and releases the mouse at x in the mixer's first track row, moving it by dx in between.
+	static void MixerPress(int x, int dx)
+	{
+		int y = (int)Call(g.Core, "YofTrack", Core.m_iTrackTopMixr) + 3;
+		Call(g.Core, "MixrPict_MouseDown", null, new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
+		if (dx != 0)
+			Call(g.Core, "MixrPict_MouseMove", null, new MouseEventArgs(MouseButtons.Left, 0, x + dx, y, 0));
+		Call(g.Core, "MixrPict_MouseUp", null, new MouseEventArgs(MouseButtons.Left, 1, x + dx, y, 0));
+	}
+
+	// A track's volume fader dragged in the mixer keeps the volume it was dragged to.
+	[Fact]
+	public void MixerFaderDragSetsTrackVolume()
+	{
+		using (Bitmap bmp = new Bitmap(1280, 300))
+		using (Graphics gr = Graphics.FromImage(bmp))
+			Call(g.Core, "MixrPictDraw", gr, new Rectangle(0, 0, 1280, 300));
+		int iVol = TrkUtil.TrackVol(Core.m_iTrackTopMixr);
+		MixerPress(Core.m_rgMixrRowAttr[1].xLeftVolDialPrevPaint + 2, -30);
+		Assert.InRange(TrkUtil.TrackVol(Core.m_iTrackTopMixr), 0, iVol - 10);
+	}
+
+	// "Audio 24 bit" picked in the kind list asks for the accessory once, though the list closes under the prompt.
+	[Fact]
+	public void MixerKindAudio24BitPromptsOnce()
+	{
+		var cb = (ComboBox)Field(g.Core, "ComboListBox");
+		MixerPress(Core.m_rgColMixr[2].left + 5, 0);			// the kind cell drops its list down
+		m_actPrompt = () => Call(g.Core, "ComboListBox_DropDownClosed", cb, EventArgs.Empty);
+		cb.SelectedIndex = 3;
+		Assert.Single(m_rgPrompt);
+		Assert.NotEqual(24, TrkUtil.TrackAudioBitsPerSample(Core.m_iTrackTopMixr));
+	}
+
+}
