@@ -89,4 +89,14 @@ public class MidiPagesTests : IDisposable
 		Assert.NotEqual(24, TrkUtil.TrackAudioBitsPerSample(Core.m_iTrackTopMixr));
 	}
 
+	// The instrument preview plays its note, not only the program change.
+	[Fact]
+	public void InstrumentPreviewPlaysNote()
+	{
+		int iTrack = Core.m_iTrackTopMixr;
+		SynthMgr.PlayNote(60, TrkUtil.TrackChan(iTrack), iTrack, 64, 250);
+		Assert.Contains("903C40", Log());
+		Assert.Contains("803C00", Log());
+	}
+
 }

@@ -32,9 +32,13 @@ namespace AsNative
 		// No SoundFont card here, so no SoundFont patch library
 		public AsNative.PatchLib GetPatchlibUtil(string p0, int p1, object p2) { return new AsNative.PatchLib(); }
 
+		// 0 the port's version: from 4 on it times events itself (OutEventLater), as a preview's note-off needs
+		// (SynthMgr.PlayNote1); the others are its device's (Midi.DevPropOutInt)
 		public int GetPropInt(int p0)
 		{
 			int iVal;
+			if (p0 == 0)
+				return 4;
 			m_midi.DevPropOutInt((short)m_idevOut, (short)p0, out iVal);
 			return iVal;
 		}
