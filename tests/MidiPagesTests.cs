@@ -99,4 +99,22 @@ public class MidiPagesTests : IDisposable
 		Assert.Contains("803C00", Log());
 	}
 
+	// Test MIDI Connections sends its notes and a typed system exclusive to the MIDI out port.
+	[Fact]
+	public void TestMidiConnectionsSendsNotesAndSysex()
+	{
+		PageMgr.ShowPageForce(PageMgr.PAGE_TestMidiConnections);
+		TestMidiConnections page = TestMidiConnections.Active();
+		((TextBox)Field(page, "OutSysEx")).Text = "F0 7E 7F 09 01 F7";
+		Call(page, "CmdSend_Click", null, EventArgs.Empty);
+		Call(page, "CmdStart_Click", null, EventArgs.Empty);		// notes every fifth tick
+		for (int i = 0; i < 5; i++)
+			Call(page, "Timer1_Tick", null, EventArgs.Empty);
+		Call(page, "CmdStart_Click", null, EventArgs.Empty);
+		MDI.DoMenu(g.MENU_VIEW, 0);
+		Assert.Empty(m_rgPrompt);
+		Assert.Contains("F07E7F0901F7", Log());
+		Assert.Contains("903C40", Log());
+	}
+
 }
