@@ -117,4 +117,18 @@ public class MidiPagesTests : IDisposable
 		Assert.Contains("903C40", Log());
 	}
 
+	// A note or controller learned for a MIDI macro fires its action: action 1 is Record.
+	[Fact]
+	public void MidiMacroLearnedEventsFireTheirAction()
+	{
+		m_fYes = true;
+		foreach (int[] ev in new[] { new[] { 0x9000, 48, 64 }, new[] { 0xB010, 16, 127 } })
+		{
+			Assert.True(SynthMgr.MidiMacroSetEvent(1, ev[0], ev[1]));
+			Assert.True(SynthMgr.MidiMacroFilter(ev[0], ev[1], ev[2]));
+			Assert.True(RecPlay.IsRecording());
+			RecPlay.StopButton();
+		}
+		SynthMgr.MidiMacroSetEvent(1, -1, -1);
+	}
 }

@@ -39,8 +39,8 @@ namespace astudio
 		public const int fSynthEchoNotify = 4;
 		public const int LOGSYN_MacroRemote = 29;
 		// MIDI macro actions, in the order of m_rgMidiMacroActionName
-		public const int MacroRec = 0;
-		public const int MacroErase = 1;
+		public const int MacroErase = 0;	// the Play tape button
+		public const int MacroRec = 1;
 		public const int MacroRew = 2;
 		public const int MacroEraseSong = 3;
 		public const int MacroDelNote = 4;
@@ -53,9 +53,8 @@ namespace astudio
 		// DlgSelInstr map styles
 		public const int MapStyleChanAuto = 0;
 		public const int MapStyleChanAllowNone = 1;
-		// event kinds: control change, pitch bend, and a remote control (iParm1 its id)
+		// event kinds: control change, and a remote control (iParm1 its id)
 		public const int MIDICONTROL = 0xB000;
-		public const int MIDIPITCHBEND = 0xE000;
 		public const int MIDIREMOTE = 0xB0FF;
 		// handler 14: a control is picked (DlgSelControl); 15: a routing is learned (MidiRoute)
 		public const int MidiHandlerExc = 14;

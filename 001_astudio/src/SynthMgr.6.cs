@@ -66,19 +66,19 @@ public partial class SynthMgr
 			int value = (evmask & 255);
 			if (evmask != 0)
 			{
-			    if (evkind == MIDIREMOTE)
+			    if (evkind == EV.NOTE_ON)
 				{
-				    // Remote events match only masks whose low byte is 0, with the remote id
-				    // stored above bit 8.
+				    // A note on matches only masks whose low byte is 0, with the note number
+				    // stored above bit 8 (MidiMacroSetEvent).
 				    if (value == 0 && (evmask >> 8) == iParm1)
 						break;
 				}
-				else if ((evkind & 0xf000) == MIDIPITCHBEND)
+				else if ((evkind & 0xf000) == MIDICONTROL)
 				{
-				    // A pitch bend matches when its channel equals the low byte of the mask, and
-				    // that byte must be nonzero. If bit 256 is set, a zero value (iParm2 == 0)
-				    // does not trigger the macro.
-				    if (((evkind >> 8) & 0x000f) == value && value != 0 && ((evmask & 256) == 0 || iParm2 != 0))
+				    // A controller (0xB000 | its number) matches when its number equals the low
+				    // byte of the mask, and that byte must be nonzero. If bit 256 is set, a zero
+				    // value (iParm2 == 0) does not trigger the macro.
+				    if ((evkind & 0x7f) == value && value != 0 && ((evmask & 256) == 0 || iParm2 != 0))
 				        break;
 				}
 			}
