@@ -68,6 +68,7 @@ public class PlaybackTests : IDisposable
 	public void PlaySendsTheSongsNotesAtTheTimesOfItsTempoMap()
 	{
 		SeqMgr.FileOpenSong(WriteSong());
+		SynthMgr.SetMidiHandlerDefault();	// as after File > Open: the synth's port is started for MIDI in
 		PosMgr.SetPosTicks(0);
 		g.Core.TapeBtnClick(Core.TAPEBTN_PLAY);
 		Assert.True(RecPlay.IsPlayingMidi());

@@ -56,11 +56,12 @@ partial class RecPlay {
          UpdateClockTransport(15, 2 | (m_flagsPlaying & 1) | 4);
          if(Kybd.IsEditFormVisible())
             SynthMgr.SetPlayerPianoTrack(Core.TrackActive());
-         // the engine plays to the started ports of the synths
+         // the engine plays to the started ports of the synths, started for playing now, so that
+         // SetMidiHandler no longer closes them as ports it started for MIDI in
          if((m_flagsPlaying & 1) != 0)
             for(int iPort = 0; iPort < SynthMgr.PortCount(); iPort++)
-               if(SynthMgr.ISynthFirstOfPort(iPort) != -1 && !SynthMgr.IsMidiOutStarted(iPort))
-                  SynthMgr.MidiOutStart(iPort);
+               if(SynthMgr.ISynthFirstOfPort(iPort) != -1 && (SynthMgr.IsMidiOutStarted(iPort) || SynthMgr.MidiOutStart(iPort)))
+                  SynthMgr.SetPortFlag(iPort, SynthMgr.fMidiOutInput, false);
          Met.StartPlaying();
          AutomationUtil.StartPlaying();
          if((m_flagsPlaying & 1) != 0 && !SynthMgr.WaitForMidiToGetPrerolled()) {
