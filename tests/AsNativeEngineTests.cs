@@ -38,8 +38,8 @@ public class AsNativeEngineTests : IAsNativeEventHandler, IDisposable
 		return strPath;
 	}
 
-	// Plays the song from the clock's position; returns the logged lines as (msec, hex)
-	List<Tuple<long, string>> Play(int msecFrom, bool fMetronome = false)
+	// Plays the song from the clock's position after the setup; returns the logged lines as (msec, hex)
+	List<Tuple<long, string>> Play(int msecFrom, Action<HostSound, Midi, MidiOutPort> setup = null)
 	{
 		string strLog = Path.Combine(m_dir, "out.log");
 		Environment.SetEnvironmentVariable("MIDIOUT_LOG", strLog);
@@ -56,12 +56,8 @@ public class AsNativeEngineTests : IAsNativeEventHandler, IDisposable
 		MidiOutPort port = midi.GetMidiOutPortForDev(0, out hr);
 		Assert.Equal(0, port.SetOutStart(1));
 		hsnd.ClockSetParam(HostSound.WE_CLK_SET_SAMPLE, msecFrom * 441 / 10);
-		if (fMetronome)
-		{
-			midi.SetMetDevice(port, null, 0);
-			midi.SetMetParms(9, 100, 0, 37, 76, 77);
-			midi.SetMetState((int)AsBase.METSTATE_TYPE.WAVE);
-		}
+		if (setup != null)
+			setup(hsnd, midi, port);
 		Assert.Equal(0, midi.SetStatus(3));
 		Assert.Equal(0, midi.SetStatus(5));
 		Assert.True(m_evDone.WaitOne(20000));
@@ -93,13 +89,32 @@ public class AsNativeEngineTests : IAsNativeEventHandler, IDisposable
 		Assert.Equal(new long[] { 0, 100, 100, 350, 350 }, rg.Take(5).Select(t => t.Item1 - msec0));
 	}
 
+	// Met.StartPlaying, then Met.Sync's lead-in of two clicks: the beats click once playing
 	[Fact]
-	public void MetronomeClicksOnEveryBeatAccentingTheMeasure()
+	public void MetronomeClicksOnEveryBeatAccentingTheMeasureAfterTheLeadIn()
 	{
-		var rg = Play(0, true).Where(t => t.Item2.StartsWith("99") || t.Item2.StartsWith("89")).Take(3).ToList();
-		Assert.Equal(new[] { "994C64", "894C00", "994D64" }, rg.Select(t => t.Item2));
-		Assert.Equal(500, rg[2].Item1 - rg[0].Item1);
-		Assert.True(m_cClicks >= 2);
+		var rg = Play(0, (hsnd, midi, port) => {
+			midi.SetMetDevice(port, null, 0);
+			midi.SetMetParms(9, 100, 1, 37, 76, 77);
+			midi.SetMetState((int)AsBase.METSTATE_TYPE.WAVE);
+			midi.SetMetState((int)AsBase.METSTATE_TYPE.LEADIN);
+			for (int i = 0; i < 2000 && m_cClicks < 2; i++)
+				Thread.Sleep(1);
+		}).Where(t => t.Item2.StartsWith("99") || t.Item2.StartsWith("89")).Take(7).ToList();
+		Assert.Equal(new[] { "992564", "892500", "992564", "892500", "994C64", "894C00", "994D64" }, rg.Select(t => t.Item2));
+		Assert.Equal(500, rg[6].Item1 - rg[4].Item1);
+	}
+
+	// As MTC master at 25 frames a second: the full frame where playing starts, then a quarter frame every 10 ms
+	[Fact]
+	public void SyncMasterSendsMidiTimeCode()
+	{
+		var rg = Play(400, (hsnd, midi, port) => {
+			hsnd.ClockSetParam(HD_CLOCK.HDCP_FPS, 25);
+			midi.SetSyncMode(0x102);
+		}).Where(t => t.Item2.StartsWith("F")).Take(10).ToList();
+		Assert.Equal(new[] { "F07F7F01012000000AF7", "F10A", "F110", "F120", "F130", "F140", "F150", "F160", "F172", "F10C" }, rg.Select(t => t.Item2));
+		Assert.InRange(rg[9].Item1 - rg[1].Item1, 79, 81);
 	}
 
 	[Fact]

@@ -81,6 +81,58 @@ public class PlaybackTests : IDisposable
 		Assert.Equal(new long[] { 0, 500, 500, 1000, 2000, 2000 }, rg.Select(rgs => long.Parse(rgs[0]) - msec0));
 	}
 
+	// Edit > Set Record+Play Start+End Times (or the note menu's loop): playing starts at the start and loops at the end
+	[Fact]
+	public void PlayWithStartEndTimesPlaysTheRangeInALoop()
+	{
+		SeqMgr.FileOpenSong(WriteSong());
+		RecPlay.StartEndSetLoopPlaybackTimes(500, 1000, true, true);
+		RecPlay.StartEndTimesChanged();
+		PosMgr.SetPosTicks(0);
+		RecPlay.PlayButton();
+		var sw = System.Diagnostics.Stopwatch.StartNew();
+		WaitWhile(() => sw.ElapsedMilliseconds < 1250);	// three loops; the log is read after, not while the port writes it
+		RecPlay.StopButton();
+		var rg = LogLines().Where(rgs => rgs[2].StartsWith("9")).ToList();
+		Assert.Equal(new[] { "913050", "913050", "913050" }, rg.Select(rgs => rgs[2]));
+		Assert.InRange(long.Parse(rg[2][0]) - long.Parse(rg[0][0]), 995, 1010);
+	}
+
+	// The mixer's track menu mutes track 2; track 3's volume and pan go before its notes
+	[Fact]
+	public void MutedTrackIsNotHeardAndTrackVolumeAndPanAreSent()
+	{
+		SeqMgr.FileOpenSong(WriteSong());
+		Core.m_iTrackMenu = 2;
+		g.Core.TrkListContextMenuHandler(0);
+		TrkUtil.SetTrackVol(3, 90);
+		PosMgr.SetPosTicks(0);
+		g.Core.TapeBtnClick(Core.TAPEBTN_PLAY);
+		WaitWhile(() => RecPlay.IsPlaying());
+		Assert.DoesNotContain(LogLines(), rgs => rgs[2].StartsWith("90"));
+		Assert.Equal(new[] { "B1075A", "B10A40", "913050", "813000" }, LogLines().Select(rgs => rgs[2]).Where(str => str.StartsWith("B107") || str.StartsWith("B10A") || str[0] == '9' || str[0] == '8'));
+	}
+
+	// As sync master (DlgSync) the external port gets the song position, Start, 24 clocks a quarter note, and Stop
+	[Fact]
+	public void SyncMasterSendsSongPositionStartBeatClockAndStop()
+	{
+		SeqMgr.FileOpenSong(WriteSong());
+		int mode = SyncMode.Get();
+		SyncMode.Set(0x22);
+		SyncMode.UpdateIfChanged();
+		PosMgr.SetPosTicks(0);
+		g.Core.TapeBtnClick(Core.TAPEBTN_PLAY);
+		WaitWhile(() => PosMgr.ClkPosTicks() < 480);
+		g.Core.TapeBtnClick(Core.TAPEBTN_STOP);
+		SyncMode.Set(mode);
+		SyncMode.UpdateIfChanged();
+		List<string> rg = LogLines().Select(rgs => rgs[2]).Where(str => str.StartsWith("F")).ToList();
+		Assert.Equal(new[] { "F20000", "FA", "F8" }, rg.Take(3));
+		Assert.Equal("FC", rg.Last());
+		Assert.InRange(rg.Count(str => str == "F8"), 20, 40);
+	}
+
 	// The track's note-ons as { ticks, note }
 	static List<int[]> NotesOf(int iTrack)
 	{

@@ -40,7 +40,7 @@ namespace AsBase
 				return chan;
 			}
 		}
-		public int Flags { get; set; }
+		public int Flags { get; set; } = 1;	// 1: plays (TrkUtil.UpdateMidiTrackEnabled)
 		public int Index { get; set; }
 		public AsNative.PatchLib PatchLib { get; set; }
 		public int Version { get; set; }

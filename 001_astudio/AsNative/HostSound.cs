@@ -13,8 +13,10 @@ namespace AsNative
 	// The sound engine: the clock, the MIDI engine, properties, and the events it sends the program.
 	public class HostSound : AsNative.IHostSound
 	{
-		// Clock parameters (1 frame rate, 2 transport mask, 3 active track, 10 clock source, 11 time signature, 12 tempo)
-		public const int WE_CLK_SET_SAMPLE = 4, WE_CLK_MSEC = 5, WE_CLK_TICKS = 6, WE_CLK_SAMPLE = 7, WE_CLK_REC_START = 15;
+		// Clock parameters (1 frame rate, 2 transport mask, 3 active track, 10 clock source, 11 time signature, 12 tempo);
+		// 7 and 8 the start and end of playing (in ticks of 15360 a quarter note, -1 or 0 for none), 9 looping from end to start
+		public const int WE_CLK_SET_SAMPLE = 4, WE_CLK_MSEC = 5, WE_CLK_TICKS = 6, WE_CLK_SAMPLE = 4, WE_CLK_REC_START = 15;
+		public const int WE_CLK_START = 7, WE_CLK_END = 8, WE_CLK_LOOP = 9;
 		const int CLK_FPS = 1, CLK_TRANSPORT = 2, CLK_TIMESIG = 11, CLK_TEMPO = 12;
 		const int msecTimer = 50;
 

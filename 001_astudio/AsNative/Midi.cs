@@ -22,7 +22,7 @@ namespace AsNative
 		struct PlayEv
 		{
 			public double msec;	// from the start of playing
-			public int ticks, dw, iTrack;
+			public int dw, iTrack;
 			public MidiOutPort port;
 		}
 
@@ -40,7 +40,7 @@ namespace AsNative
 		readonly Queue<int> m_qPlayerPiano = new Queue<int>();
 		int m_iStatus, m_flags, m_iTrackPlayerPiano = -1, m_iSyncMode;
 		List<PlayEv> m_rgPlay;
-		int m_ticksPlayFrom;
+		int m_ticksPlayFrom, m_ticksPlayEnd;
 		double m_msecPlayFrom;
 		Thread m_thPlay;
 		volatile bool m_fStopPlay;
@@ -255,13 +255,17 @@ namespace AsNative
 			return 0;
 		}
 
-		// Lists the sequence's channel events from the clock's position on, each with its time and its track's port
+		// Lists the sequence's channel events from the clock's position up to its end, each with its time and its
+		// track's port; a track plays while its play bit (Flags 1) is on, the program's tracks with their volume and pan
 		int Preroll()
 		{
 			if (Sequence == null)
 				return E_FILEFORMAT;
 			m_msecPlayFrom = m_hsnd.ClockGetParam(HostSound.WE_CLK_MSEC);
 			m_ticksPlayFrom = TicksOfMsec(Sequence, m_msecPlayFrom);
+			m_ticksPlayEnd = TicksOfClockParam(HostSound.WE_CLK_END);
+			if (m_ticksPlayEnd <= 0)
+				m_ticksPlayEnd = int.MaxValue;
 			List<PlayEv> rg = new List<PlayEv>();
 			Dictionary<int, MidiOutPort> dictPort = new Dictionary<int, MidiOutPort>();
 			ISequence seq = (ISequence)Sequence;
@@ -272,19 +276,28 @@ namespace AsNative
 			{
 				int cmd = dw & 0xF0;
 				// Meta events and system exclusive are not sent; before the start only the channel state is (no notes)
-				if (kind >= 0xF000 || cmd < 0x80 || (ticks < m_ticksPlayFrom && (cmd == 0x80 || cmd == 0x90 || cmd == 0xA0)))
+				if (kind >= 0xF000 || cmd < 0x80 || ticks >= m_ticksPlayEnd || (Sequence.Tracks[iTrack].Flags & 1) == 0
+					|| (ticks < m_ticksPlayFrom && (cmd == 0x80 || cmd == 0x90 || cmd == 0xA0)))
 					continue;
 				MidiOutPort port;
 				if (!dictPort.TryGetValue(iTrack, out port))
+				{
 					dictPort[iTrack] = port = PortOfTrack(iTrack);
+					if (port != null && m_hsnd.Handler is astudio.Core && Sequence == astudio.g.Seq)
+						foreach (int ctrl in new[] { 7, 10 })
+							rg.Add(new PlayEv { iTrack = iTrack, port = port, dw = 0xB0 | (dw & 15) | ctrl << 8
+								| (ctrl == 7 ? astudio.TrkUtil.TrackVol(iTrack) : astudio.TrkUtil.TrackPan(iTrack)) << 16 });
+				}
 				if (port == null)
 					continue;
-				rg.Add(new PlayEv { ticks = ticks, iTrack = iTrack, dw = dw, port = port,
+				rg.Add(new PlayEv { iTrack = iTrack, dw = dw, port = port,
 					msec = ticks < m_ticksPlayFrom ? 0 : MsecOfTicks(Sequence, ticks) - m_msecPlayFrom });
 			}
 			if (rg.Count > 0 && !rg.Exists(ev => ev.port.GetOutStart() != 0))
 				return E_PORT_NOT_STARTED;
 			m_rgPlay = rg;
+			if ((m_iSyncMode & 15) == 2)
+				SendSyncPosition();
 			return 0;
 		}
 
@@ -313,36 +326,81 @@ namespace AsNative
 			m_hsnd.ClockRun(0, false);
 		}
 
-		// Sends each event at its time; metronome clicks on every beat while it is on; end of song told once
+		// Sends each event at its time; metronome clicks on every beat while it is on; as sync master beat clock (24 a
+		// quarter note) or MTC quarter frames; at the end, playing goes on from the clock's start when it loops, else
+		// the end of the song is told once
 		void Play()
 		{
-			Stopwatch sw = Stopwatch.StartNew();
-			foreach (MidiOutPort port in m_rgPortOut)
-				port.m_msecPlayBase = port.DevMsec;
-			List<PlayEv> rg = m_rgPlay;
-			int iEv = 0, tpq = Math.Max(Sequence.TimeDivision, 1);
-			int ticksClick = (m_ticksPlayFrom + tpq - 1) / tpq * tpq;
-			bool fDone = false;
+			Stopwatch sw = new Stopwatch();
+			List<PlayEv> rg = null;
+			int iEv = 0, tpq = Math.Max(Sequence.TimeDivision, 1), ticksClick = 0, iSync = 0;
+			int fps = Math.Max(m_hsnd.ClockGetParam(HD_CLOCK.HDCP_FPS), 24);
+			bool fDone = false, fMaster = (m_iSyncMode & 15) == 2, fMtc = (m_iSyncMode & 0x100) != 0;
+			double msecEnd = 0, msecBase = 0;	// the time where the loop started
+			bool fEnd = false;
 			while (!m_fStopPlay)
 			{
-				if (iEv >= rg.Count && !fDone)
+				if (rg == null)
 				{
+					if (!sw.IsRunning)
+					{
+						sw.Start();
+						foreach (MidiOutPort port in m_rgPortOut)
+							port.m_msecPlayBase = port.DevMsec;
+					}
+					rg = m_rgPlay;
+					iEv = iSync = 0;
+					ticksClick = (m_ticksPlayFrom + tpq - 1) / tpq * tpq;
+					fEnd = m_ticksPlayEnd != int.MaxValue;
+					msecEnd = fEnd ? MsecOfTicks(Sequence, m_ticksPlayEnd) - m_msecPlayFrom : 0;
+					if (fMaster && !fMtc)
+						SendSync(m_ticksPlayFrom == 0 ? 0xFA : 0xFB);
+				}
+				if (iEv >= rg.Count && !fDone && sw.Elapsed.TotalMilliseconds - msecBase >= msecEnd)
+				{
+					if (fMaster && !fMtc)
+						SendSync(0xFC);
+					if (fEnd && m_hsnd.ClockGetParam(HostSound.WE_CLK_LOOP) != 0)
+					{
+						foreach (MidiOutPort port in m_rgPortOut)
+							if (port.GetOutStart() != 0)
+								port.AllNotesOff(port.DevMsec);
+						m_hsnd.ClockRun(MsecOfTicks(Sequence, Math.Max(TicksOfClockParam(HostSound.WE_CLK_START), 0)), true);
+						if (Preroll() == 0)
+						{
+							msecBase += msecEnd;
+							foreach (MidiOutPort port in m_rgPortOut)
+								port.m_msecPlayBase += (long)Math.Round(msecEnd);
+							rg = null;
+							continue;
+						}
+					}
 					m_hsnd.Post(h => h.Handle_DonePlayingMidi());
 					fDone = true;
 				}
-				bool fClick = m_iMetState != (int)METSTATE_TYPE.STOP && m_iMetState != (int)METSTATE_TYPE.LEADIN
-					&& (iEv >= rg.Count || ticksClick <= rg[iEv].ticks);
-				if (!fClick && iEv >= rg.Count)
+				double msecLim = fDone || !fEnd ? double.MaxValue : msecEnd;
+				double msecEv = iEv < rg.Count ? rg[iEv].msec : double.MaxValue;
+				double msecClick = m_iMetState == (int)METSTATE_TYPE.STOP || m_iMetState == (int)METSTATE_TYPE.LEADIN ? double.MaxValue
+					: MsecOfTicks(Sequence, ticksClick) - m_msecPlayFrom;
+				double msecSync = !fMaster || fDone ? double.MaxValue : fMtc ? iSync * 250.0 / fps
+					: MsecOfTicks(Sequence, m_ticksPlayFrom + (int)((long)iSync * tpq / 24)) - m_msecPlayFrom;
+				double msec = Math.Min(msecEv, Math.Min(msecClick, msecSync));
+				if (msec >= msecLim || msec == double.MaxValue)
 				{
 					Thread.Sleep(5);
 					continue;
 				}
-				double msec = fClick ? MsecOfTicks(Sequence, ticksClick) - m_msecPlayFrom : rg[iEv].msec;
-				while (!m_fStopPlay && sw.Elapsed.TotalMilliseconds < msec)
+				while (!m_fStopPlay && sw.Elapsed.TotalMilliseconds - msecBase < msec)
 					Thread.Sleep(1);
 				if (m_fStopPlay)
 					break;
-				if (fClick)
+				if (msec == msecSync)
+				{
+					SendSync(fMtc ? QuarterFrame(iSync, fps) : new[] { 0xF8 });
+					iSync++;
+					continue;
+				}
+				if (msec == msecClick)
 				{
 					Click(ticksClick % (4 * tpq) == 0 ? 1 : 2, msec);
 					ticksClick += tpq;
@@ -358,6 +416,60 @@ namespace AsNative
 					m_hsnd.Post(h => h.Handle_PlayerPianoEvent());
 				}
 			}
+		}
+
+		/*---- sync master ----*/
+		// The ports of external MIDI devices (technology MOD_MIDIPORT), each device once, get the system messages
+		void SendSync(params int[] rgb)
+		{
+			List<int> rgDev = new List<int>();
+			foreach (MidiOutPort port in m_rgPortOut)
+				if (port.GetOutStart() != 0 && port.GetPropInt(4) == 1 && !rgDev.Contains(port.GetDevIdOut()))
+				{
+					rgDev.Add(port.GetDevIdOut());
+					if (rgb[0] != 0xF0)
+						port.Send(port.DevMsec, rgb[0], rgb.Length > 1 ? rgb[1] : 0, rgb.Length > 2 ? rgb[2] : 0);
+					else
+					{
+						port.SysexOutInit();
+						foreach (int b in rgb)
+							port.SysexOutByte((short)b);
+						port.SysexOutPut();
+					}
+				}
+		}
+
+		// Where playing starts: the song position in sixteenth notes, or the MTC full frame
+		void SendSyncPosition()
+		{
+			int[] rgTime = Smpte(m_msecPlayFrom, Math.Max(m_hsnd.ClockGetParam(HD_CLOCK.HDCP_FPS), 24));
+			int pos = (int)((long)m_ticksPlayFrom * 4 / Math.Max(Sequence.TimeDivision, 1));
+			if ((m_iSyncMode & 0x100) == 0)
+				SendSync(0xF2, pos & 0x7F, pos >> 7 & 0x7F);
+			else
+				SendSync(0xF0, 0x7F, 0x7F, 1, 1, rgTime[0], rgTime[1], rgTime[2], rgTime[3], 0xF7);
+		}
+
+		// Hours (with the rate code in bits 5-6), minutes, seconds and frames of a song time
+		static int[] Smpte(double msec, int fps)
+		{
+			long frames = (long)(msec * fps / 1000);
+			int rate = fps == 24 ? 0 : fps == 25 ? 1 : 3;
+			return new int[] { (int)(frames / (fps * 3600)) % 24 | rate << 5, (int)(frames / (fps * 60) % 60), (int)(frames / fps % 60), (int)(frames % fps) };
+		}
+
+		// Quarter frame iSync of playing: piece iSync % 8 of the time where its group of eight started
+		int[] QuarterFrame(int iSync, int fps)
+		{
+			int iPiece = iSync % 8;
+			int[] rgTime = Smpte(m_msecPlayFrom + (iSync - iPiece) * 250.0 / fps, fps);
+			int val = rgTime[3 - iPiece / 2];
+			return new int[] { 0xF1, iPiece << 4 | (iPiece % 2 == 0 ? val & 15 : val >> 4) };
+		}
+
+		int TicksOfClockParam(int iParam)
+		{
+			return (int)((long)m_hsnd.ClockGetParam(iParam) * Math.Max(Sequence.TimeDivision, 1) / 15360);
 		}
 
 		/*---- metronome ----*/
@@ -398,9 +510,11 @@ namespace AsNative
 			return 0;
 		}
 
-		// Lead-in clicks one beat apart at the tempo of the position, before playing starts
+		// Lead-in clicks one beat apart at the tempo of the position, before playing starts; with the last one the
+		// state goes back to the one before, so the beats go on clicking while playing
 		public int SetMetState(int p0)
 		{
+			int iStateBeats = m_iMetState == (int)METSTATE_TYPE.LEADIN ? (int)METSTATE_TYPE.WAVE : m_iMetState;
 			m_iMetState = p0;
 			if (p0 == (int)METSTATE_TYPE.LEADIN && Sequence != null)
 			{
@@ -416,6 +530,8 @@ namespace AsNative
 						double msec = i * tempo / 1000.0;
 						while (sw.Elapsed.TotalMilliseconds < msec)
 							Thread.Sleep(1);
+						if (i == cClicks - 1)
+							Interlocked.CompareExchange(ref m_iMetState, iStateBeats, (int)METSTATE_TYPE.LEADIN);
 						Click(0, msec);
 					}
 				});

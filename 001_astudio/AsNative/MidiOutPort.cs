@@ -67,7 +67,7 @@ namespace AsNative
 
 		internal void Send(long msec, int status, int p1, int p2)
 		{
-			int cb = status >= 0xF0 ? 1 : ((status & 0xF0) == 0xC0 || (status & 0xF0) == 0xD0) ? 2 : 3;
+			int cb = status == 0xF2 ? 3 : status == 0xF1 || status == 0xF3 ? 2 : status >= 0xF0 ? 1 : ((status & 0xF0) == 0xC0 || (status & 0xF0) == 0xD0) ? 2 : 3;
 			if (m_dev != null)
 				m_dev.Send(msec, new byte[] { (byte)status, (byte)p1, (byte)p2 }, cb);
 		}

@@ -22,6 +22,9 @@ partial class RecPlay {
       if((m_flagsOnStack & FL_ONSTACK_StartPlay) != 0 || m_fStopping)
          return false;
       m_iSeqSummaryPlaying = SeqMgr.SeqSummary();
+      // a start time that limits playing is where playing starts
+      if(m_flagsRecording == 0 && StartEndLimitsPlayback() && m_msecStart >= 0)
+         PosMgr.SetPosMsec(m_msecStart, false);
       m_ticksPosPlay = PosMgr.GetPosTicks();
       int flags = 0;
       if((m_iSeqSummaryPlaying & 1) != 0) {
@@ -48,6 +51,9 @@ partial class RecPlay {
       m_flagsOnStack |= FL_ONSTACK_StartPlay;
       try {
          ((AsNative.IHostSound)g.HSnd).ClockSetParam(HostSound.WE_CLK_SET_SAMPLE, PosMgr.GetPosSample());
+         // the clock stops (or loops) at the end time only where that limits playing, not recording alone
+         ((AsNative.IHostSound)g.HSnd).ClockSetParam(HostSound.WE_CLK_END,
+               SeqMgr.Ppq15360OfMsec(StartEndLimitsPlayback() ? m_msecEnd : -1));
          m_msecLatencyWaveOut = 0;
          if((m_flagsPlaying & 106) != 0)
             m_msecLatencyWaveOut = Latency.RegGetWaveOutLatency();

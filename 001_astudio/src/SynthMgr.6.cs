@@ -449,7 +449,7 @@ public partial class SynthMgr
 					if (which == (fOn ? 1 : 0))
 						continue;
 				}
-				MidiOutEvent(iPort, MIDICONTROL, i, MM_CTRL_LocalControlOnOff, setVal, 0);
+				MidiOutEvent(iPort, MIDICONTROL | MM_CTRL_LocalControlOnOff, i, MM_CTRL_LocalControlOnOff, setVal, 0);	// the controller in the kind, as MidiOutEvent reads it
 				if (fOn)
 					maskLocalControlOn = maskLocalControlOn & ~mask;
 				else

@@ -740,6 +740,8 @@ namespace astudio
 				else
 					flags |= (int)MidiDeviceFlags.kfPortIsMicrosoftSynth;
 			}
+			else if (DevTechnology(iDevT) == 1)	// MOD_MIDIPORT: an external MIDI device's port (PortIsExtMidi)
+				flags |= 2;
 			if (flags != m_rgPortOut[iPortT].flags)
 				SetPortFlags(iPortT, flags);
 
