@@ -431,9 +431,9 @@ namespace astudio
 			ev = evNext;
 		}
 
+		// lets go of the event (it stays in its track)
 		public static void EventDeleteGC(ref MidiEvent ev)
 		{
-			EventDelete(ev);
 			ev = null;
 		}
 

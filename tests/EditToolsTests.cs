@@ -1,0 +1,116 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using AsBase;
+using AsNative;
+using astudio;
+using Xunit;
+
+// The Edit menu's tools (riffs, cues, moves and pastes with their undo, preferences, text notation),
+// the event list's Save Symbolic and File > Repair Song, through the program's own code.
+[Collection("Program")]
+public class EditToolsTests
+{
+	const BindingFlags BF = BindingFlags.NonPublic | BindingFlags.Instance;
+
+	// A new song: the conductor track, then one track per pitch, each of two quarter notes (the
+	// pitch, then 4 above); the first of them is returned.
+	static int NewSong(params int[] rgNote)
+	{
+		MidiSequence seq;
+		g.HSnd.CreateSequence(out seq);
+		SeqMgr.SetSequenceCur(seq);
+		Quantize.Init();
+		int hr, tq = SeqMgr.TicksPerQNote();
+		g.Tracks.AddAt(-1, out hr);
+		foreach (int iNote in rgNote)
+		{
+			g.Tracks.AddAt(-1, out hr);
+			int iTrack = g.Tracks.Count();
+			TrkUtil.InsertMidiEvent(iTrack, 0, 0x9000, 0, iNote, 100);
+			TrkUtil.InsertMidiEvent(iTrack, tq, 0x8000, 0, iNote, 0);
+			TrkUtil.InsertMidiEvent(iTrack, tq, 0x9000, 0, iNote + 4, 100);
+			TrkUtil.InsertMidiEvent(iTrack, 2 * tq, 0x8000, 0, iNote + 4, 0);
+		}
+		SeqMgr.SetSeqModifiedTo(false);
+		return 2;
+	}
+
+	static ViewStaff StaffOf(int iTrack)
+	{
+		TrkStaff form = TrkStaff.CreateEditForm();
+		form.Width = 900;
+		form.Height = 400;
+		form.SetTrackShow(iTrack, true);
+		form.SetViewExtent(false);
+		return form.ViewMain();
+	}
+
+	// the caret at ticks, nothing selected
+	static void Caret(ViewStaff view, int ticks) { view.RestoreSelectionState(new[] { ticks, -1, ticks, ticks, -1, -1 }, 0); }
+
+	static ToolStripItem Edit(int iItem) { return g.MDI.EditMenuBar.DropDown.Items[iItem]; }
+
+	// ticks * 1000 + pitch of each note of the track
+	static int[] NoteOns(int iTrack)
+	{
+		int hr;
+		var rg = new System.Collections.Generic.List<int>();
+		for (MidiEvent ev = TrkUtil.TrackFirstEventOf(iTrack, 0x9000); ev != null; ev = TrkUtil.EvAdvanceToNext(ref ev, 0x9000) ? ev : null)
+			if (TrkUtil.IsNoteOn(ev))
+				rg.Add(ev.GetTicks(out hr) * 1000 + TrkUtil.NoteOfEvent(ev));
+		return rg.ToArray();
+	}
+
+	// open() shows a modal dialog of the type named; fill gets it once it is up, and closes it.
+	static void WithDialog(string strType, Action<Form> fill, Action open)
+	{
+		EventHandler idle = null;
+		idle = (s, e) => {
+			Form f = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Visible && x.GetType().Name == strType);
+			if (f == null)
+				return;
+			Application.Idle -= idle;
+			fill(f);
+		};
+		Application.Idle += idle;
+		open();
+		Application.Idle -= idle;
+	}
+
+	static System.Collections.Generic.IEnumerable<Control> All(Control ctl)
+	{
+		foreach (Control c in ctl.Controls)
+			foreach (Control d in new[] { c }.Concat(All(c)))
+				yield return d;
+	}
+	static Control Ctl(Form f, string strName) { return f.Controls.Find(strName, true)[0]; }
+	static void Press(Form f, string strName) { ((Button)Ctl(f, strName)).PerformClick(); }
+
+	// Copy selected notes to Riff lists "New Riff" and keeps the notes under the name typed; Insert
+	// Riff puts them at the caret and leaves the riff in the library.
+	[Fact]
+	public void RiffIsCopiedInsertedAndKept()
+	{
+		int iTrack = NewSong(60);
+		int tq = SeqMgr.TicksPerQNote();
+		ViewStaff view = StaffOf(iTrack);
+		view.DispatchEdit(Edit(13));
+		string strRiff = "riff " + Guid.NewGuid().ToString("N");
+		WithDialog("DlgRiffCopy", f => {
+			Assert.Equal("New Riff", ((ComboBox)Ctl(f, "RiffNameCombo")).Items[0].ToString());
+			Ctl(f, "RiffNameCombo").Text = strRiff;
+			Press(f, "OK");
+		}, () => view.DispatchEdit(Edit(30)));
+		Caret(view, 2 * tq);
+		WithDialog("DlgRiffInsert", f => {
+			UiCtrl.SetListIndexOfItemData((ComboBox)Ctl(f, "RiffNameCombo"), RiffMgr.HriffOfName(strRiff));
+			Press(f, "OK");
+		}, () => view.DispatchEdit(Edit(29)));
+		Assert.Equal(new[] { 60, tq * 1000 + 64, 2 * tq * 1000 + 60, 3 * tq * 1000 + 64 }, NoteOns(iTrack));
+		Assert.NotEqual(-1, RiffMgr.HriffOfName(strRiff));
+	}
+
+}
