@@ -113,4 +113,26 @@ public class EditToolsTests
 		Assert.NotEqual(-1, RiffMgr.HriffOfName(strRiff));
 	}
 
+	// New cue: a marker of the name at the song position, listed in the cue list; choosing it there
+	// goes back to it, delete takes it out.
+	[Fact]
+	public void NewCueIsMarkerAtPositionInCueList()
+	{
+		int iTrack = NewSong(60);
+		g.Core.SetTrackActive(iTrack);
+		PosMgr.SetPosTicks(960);
+		g.Core.InsertCue("verse");
+		MidiEvent ev = TrkUtil.TrackFirstEventOf(iTrack, 0xFF06);
+		int hr;
+		Assert.Equal(960, ev.GetTicks(out hr));
+		Assert.Equal("verse", TrkUtil.EvStringParm(ev));
+		ComboBox cb = (ComboBox)typeof(Core).GetField("ComboCueList", BF).GetValue(g.Core);
+		Assert.Equal(new[] { "verse" }, cb.Items.Cast<object>().Select(o => o.ToString()).ToArray());
+		PosMgr.SetPosTicks(0);
+		g.Core.SetPosOfCue("verse");
+		Assert.Equal(960, PosMgr.GetPosTicks());
+		typeof(Core).GetMethod("DeleteCue_Click", BF).Invoke(g.Core, new object[] { null, EventArgs.Empty });
+		Assert.Null(TrkUtil.TrackFirstEventOf(iTrack, 0xFF06));
+	}
+
 }

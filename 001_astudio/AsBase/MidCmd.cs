@@ -9,7 +9,7 @@ namespace AsBase
 {
 	public enum MidCmd
 	{
-		EOT = 0,
-		Text = 1,
+		EOT = 0xFFFF,		// the kind at the end of a track (AsBase.Trk.KIND_END)
+		Text = 0xFF06,		// a cue: the marker event Core.InsertCue writes
 	}
 }

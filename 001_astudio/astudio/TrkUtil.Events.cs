@@ -582,8 +582,8 @@ namespace astudio
 			ErrMgr.MsgIfHresult(InsertBody(trk, ticks, MetaBody(kind, RgbOfStr(strParm ?? "")), false));
 		}
 
-		public static void InsertMetaEventRgb(int iTrack, int ticks, int kind, int p3, byte[] rgb) { InsertMetaEventRgb1(g.Tracks[iTrack], ticks, kind, p3, rgb); }
-		public static void InsertMetaEventRgb1(ITrack trk, int ticks, int kind, int p3, byte[] rgb)
+		public static void InsertMetaEventRgb(int iTrack, int flags, int ticks, int kind, byte[] rgb) { InsertMetaEventRgb1(g.Tracks[iTrack], flags, ticks, kind, rgb); }
+		public static void InsertMetaEventRgb1(ITrack trk, int flags, int ticks, int kind, byte[] rgb)
 		{
 			ErrMgr.MsgIfHresult(InsertBody(trk, ticks, MetaBody(kind, rgb ?? new byte[0]), false));
 		}

@@ -289,7 +289,7 @@ namespace astudio
 			str += (strVerse ?? "") + (strNext ?? "");
 			if (str.Replace("\r\n", "").Trim().Length == 0)
 				return;
-			InsertMetaEventRgb1(trk, ticks, KIND_LYRIC, 0, SeqMgr.CodepageGetBytes(str));
+			InsertMetaEventRgb1(trk, 0, ticks, KIND_LYRIC, SeqMgr.CodepageGetBytes(str));
 			SeqMgr.SetSeqModified();
 		}
 
@@ -349,7 +349,7 @@ namespace astudio
 					lines.RemoveAt(lines.Count - 1);
 				string str = string.Join("\r\n", lines.ToArray());
 				if (str.Length > 0)
-					InsertMetaEventRgb1(trk, rgTicks[i], KIND_LYRIC, 0, SeqMgr.CodepageGetBytes(str));
+					InsertMetaEventRgb1(trk, 0, rgTicks[i], KIND_LYRIC, SeqMgr.CodepageGetBytes(str));
 			}
 			fIncomplete = rgSyl.Length > rgTicks.Count;
 			SeqMgr.SetSeqModified();
