@@ -135,4 +135,41 @@ public class EditToolsTests
 		Assert.Null(TrkUtil.TrackFirstEventOf(iTrack, 0xFF06));
 	}
 
+	// Move Selection to another track, then Undo: one step puts back both tracks.
+	[Fact]
+	public void MoveToAnotherTrackIsUndoneInBothTracks()
+	{
+		int iTrack = NewSong(60, 48);
+		int[] rgSrc = NoteOns(iTrack), rgDst = NoteOns(iTrack + 1);
+		ViewStaff view = StaffOf(iTrack);
+		view.DispatchEdit(Edit(13));
+		WithDialog("DlgMoveTrk", f => {
+			UiCtrl.SetListIndexOfItemData((ComboBox)Ctl(f, "ComboDstTrack"), iTrack + 1);
+			Press(f, "CmdOK");
+		}, () => view.DispatchEdit(Edit(9)));
+		Assert.Empty(NoteOns(iTrack));
+		Assert.Equal(4, NoteOns(iTrack + 1).Length);
+		Undo.UndoDispatch();
+		Assert.Equal(rgSrc, NoteOns(iTrack));
+		Assert.Equal(rgDst, NoteOns(iTrack + 1));
+	}
+
+	// Paste to All Tracks, then Undo: one step puts back every track it pasted into.
+	[Fact]
+	public void PasteToAllTracksIsOneUndoStep()
+	{
+		int iTrack = NewSong(60, 48);
+		int tq = SeqMgr.TicksPerQNote();
+		int[] rg1 = NoteOns(iTrack), rg2 = NoteOns(iTrack + 1);
+		ViewStaff view = StaffOf(iTrack);
+		view.DispatchEdit(Edit(13));
+		view.DispatchEdit(Edit(15));
+		Caret(view, 4 * tq);
+		view.DispatchEdit(Edit(16));
+		Assert.Equal(4, NoteOns(iTrack + 1).Length);
+		Undo.UndoDispatch();
+		Assert.Equal(rg1, NoteOns(iTrack));
+		Assert.Equal(rg2, NoteOns(iTrack + 1));
+	}
+
 }

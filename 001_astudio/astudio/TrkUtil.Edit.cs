@@ -487,14 +487,20 @@ namespace astudio
 			MidiSequence seqClip = ClipUtl.Seq();
 			if (seqClip == null)
 				return;
+			// one undo step for all the tracks
+			Undo.BeginMultitrackUndoRecord();
 			for (int i = 1; i <= seqClip.Tracks.Count(); i++)
 			{
 				while (g.Tracks.Count() < i)
 					if (TrackCreate(0, -1) < 0)
-						return;
+						break;
+				if (g.Tracks.Count() < i)
+					break;
+				Undo.CaptureUndoTrack(i, "Paste to All Tracks");
 				int n = 0;
 				MergeTrack1(seqClip.Tracks[i], g.Tracks[i], 0, int.MaxValue, ticksStart, 0, 127, 0, MERGETRACK_DEFAULT_Paste | MT_Meta | MT_Replace, ref n);
 			}
+			Undo.EndMultitrackUndoRecord();
 			g.Core.FileContentChanged();
 		}
 

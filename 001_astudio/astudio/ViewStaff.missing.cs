@@ -137,9 +137,9 @@ namespace astudio
 			EnsureSelEndAfterStart();
 			int iEdit = (int)mi.Tag;
 			long flbit = MDI.MpIndexToMask(iEdit);
-			// the dialogs, the all-tracks edits, reverse and invert capture their own undo steps
+			// the dialogs, the move to another track, the all-tracks edits, reverse and invert capture their own undo steps
 			if (((MDI.EDMASK_Cut | MDI.EDMASK_PasteMix | MDI.EDMASK_PasteInsert | MDI.EDMASK_PasteSpecial | MDI.EDMASK_Delete
-				| MDI.EDMASK_MoveToTrack | MDI.EDMASK_Silent | MDI.EDMASK_InsertMidiEvent) & flbit) != 0)
+				| MDI.EDMASK_Silent | MDI.EDMASK_InsertMidiEvent) & flbit) != 0)
 			{
 				MyCaptureUndo(mi.Text);
 			}

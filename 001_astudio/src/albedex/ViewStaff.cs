@@ -72,6 +72,11 @@ namespace astudio
                     iNoteHigh = iStaffHigh;
                 }
                 PageMgr.HourGlass(true);
+                // one undo step restores both tracks
+                Undo.BeginMultitrackUndoRecord();
+                MyCaptureUndo("Move to another track");
+                Undo.CaptureUndoTrack(iTrackDst, "Move to another track");
+                Undo.EndMultitrackUndoRecord();
                 TrkUtil.MergeTrack(g.Seq, this.m_iTrackSave, g.Seq, iTrackDst,
                     ticksSelStart, ticksSelEnd, ticksSelStart, iNoteLow, iNoteHigh, 32802);
                 PageMgr.HourGlass(false);
