@@ -172,4 +172,15 @@ public class EditToolsTests
 		Assert.Equal(rg2, NoteOns(iTrack + 1));
 	}
 
+	// Edit > Preferences... shows the Options page.
+	[Fact]
+	public void PreferencesShowsOptionsPage()
+	{
+		NewSong(60);
+		PageMgr.ShowPageForce(0);
+		MDI.DoMenu(g.MENU_EDIT, 33);
+		Assert.Equal(PageMgr.PAGE_Options, PageMgr.PageActive());
+		PageMgr.ShowPageForce(0);
+	}
+
 }

@@ -43,7 +43,7 @@ namespace AsBase
 		IEditSelectAll = 13,
 		IEditModifyTempo = 22,
 		IEditRiffProps = 31,
-		ITabEditor = 34,
+		ITabEditor = 33,		// Preferences...
 
 		// Track menu items (TrackMenu_* Tags)
 		ITrackErase = 1,

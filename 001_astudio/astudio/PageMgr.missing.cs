@@ -43,7 +43,7 @@ namespace astudio
 		// Pages (PAGE_*).
 		public static int iExport = 8;					// Open and Play
 		public static int iSongbook = 7;				// Practice Notes
-		public static int iTabEditor = 1;				// Compose
+		public static int iTabEditor = 6;				// Options (Edit > Preferences...)
 		public static int PAGEINDEX_Record = 0;			// Mixer
 		public static int PAGEINDEX_Options = 6;
 		// Key handlers (SetKeyHandler).
