@@ -183,4 +183,23 @@ public class EditToolsTests
 		PageMgr.ShowPageForce(0);
 	}
 
+	// Insert Notation > Text... asks for the text (and its font); the text goes into the track at
+	// the song position and shows on the staff.
+	[Fact]
+	public void TextNotationAsksForItsText()
+	{
+		int iTrack = NewSong(60);
+		g.Core.SetTrackActive(iTrack);
+		PageMgr.ShowPageForce(Core.PAGE_TRACK);
+		WithDialog("DlgMsg", f => {
+			Ctl(f, "TextMsg").Text = "dolce";
+			Press(f, "OK");
+		}, () => MDI.DoMenu(g.MENU_DECOR, 6));
+		PageMgr.ShowPageForce(0);
+		MidiEvent ev = TrkUtil.TrackFirstEventOf(iTrack, 0xFF7F);
+		while (ev != null && !TrkUtil.EvStringParm(ev).EndsWith("\0dolce"))
+			ev = TrkUtil.EvAdvanceToNext(ref ev, 0xFF7F) ? ev : null;
+		Assert.NotNull(ev);
+	}
+
 }

@@ -78,6 +78,18 @@ namespace astudio
 			string str = SeqSpecific(SEQSPEC_Decor);
 			for (int i = 3; i < rgb.Length; i++)
 				str += (char)rgb[i];
+			if (iDecor == 20)
+			{
+				// text: the text and its font, as the user enters them, after the position (font link, 0, text)
+				string strText = null;
+				byte[] rgbFont = null;
+				byte fontCharSet = 0;
+				bool fUnicode = false;
+				DlgMsg.PromptTextDecor(ref strText, ref rgbFont, ref fontCharSet, ref fUnicode);
+				if (string.IsNullOrEmpty(strText))
+					return;
+				str += StrUtl.StrOfRgb(rgbFont) + '\0' + StrUtl.StrOfRgb(SeqMgr.CodepageGetBytes(strText));
+			}
 			InsertSeqSpecificEvent1(trk, ticks, str);
 			SeqMgr.SetSeqModified();
 		}

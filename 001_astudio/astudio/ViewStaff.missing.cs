@@ -105,6 +105,16 @@ namespace astudio
 				LineDrawWide(xj, yv, xjEnd, yv, 1f, 1);
 				MyImageDraw(iDecor == 17 ? IMGF.n1One : IMGF.n1Two, xj + 3f, yv + 2f);
 				break;
+			case 20:	// text: its font link, a 0 and the text follow the position (TrkUtil.InsertDecoration1)
+				string strParm = TrkUtil.EvStringParm(ev);
+				int ich = strParm.IndexOf('\0', Math.Min(8, strParm.Length));
+				if (ich > 0)
+				{
+					float widthText, heightText;
+					IFontAttrs fa = FontAttrs.FromLink(System.Text.Encoding.UTF8.GetString(StrUtl.RgbOfStr(strParm.Substring(8, ich - 8))));
+					MyDrawText(SeqMgr.CodepageGetString(StrUtl.RgbOfStr(strParm.Substring(ich + 1))), xv, yv, fa, 1, &widthText, &heightText);
+				}
+				break;
 			case 22: case 23: case 24: case 25: case 26: case 27: case 28:
 				rgImg = new int[] { new int[] { IMGF.WRest, IMGF.HRest, IMGF.QRest, IMGF.n8Rest, IMGF.n16Rest, IMGF.n32Rest, IMGF.n32Rest }[iDecor - 22] };
 				break;
