@@ -202,4 +202,24 @@ public class EditToolsTests
 		Assert.NotNull(ev);
 	}
 
+	// Event List > Save Symbolic: a line per event of the track, the last one its last event.
+	[Fact]
+	public void SaveSymbolicEndsWithTheLastEvent()
+	{
+		int iTrack = NewSong(60);
+		g.Core.SetTrackActive(iTrack);
+		PageMgr.ShowPageForce(PageMgr.PAGE_EventList);
+		TrkEventList form = Application.OpenForms.OfType<TrkEventList>().First();
+		string strPath = Path.Combine(Path.GetTempPath(), "symbolic_" + Guid.NewGuid().ToString("N") + ".txt");
+		WithDialog("DialogForm", f => {
+			All(f).OfType<ComboBox>().First(c => c.Text == "").Text = strPath;
+			All(f).OfType<Button>().First(b => b.Text == "Save").PerformClick();
+		}, () => typeof(TrkEventList).GetMethod("Save_Click", BF).Invoke(form, new object[] { null, EventArgs.Empty }));
+		PageMgr.ShowPageForce(0);
+		string[] rgLine = File.ReadAllLines(strPath);
+		File.Delete(strPath);
+		Assert.Equal(g.Tracks[iTrack].EventCount, rgLine.Length);
+		Assert.Contains("Note Off", rgLine.Last());
+	}
+
 }

@@ -57,6 +57,7 @@ namespace AsNative
 			return hr;
 		}
 
+		// S_OK onto the next event, the end of the track (kind KIND_END) included; S_FALSE at the end
 		public int AdvanceToNextEvent()
 		{
 			Trk.Parsed p;
@@ -65,14 +66,16 @@ namespace AsNative
 			int hr = Parse(out p);
 			if (hr != 0)
 				return hr;
+			if (Trk.KindOf(p) == Trk.KIND_END)
+				return 1;
 			m_off += p.len;
 			m_index++;
 			if (m_off >= m_trk.ByteCount)
-				return 1;
+				return 0;
 			if ((hr = Parse(out p)) != 0)
 				return hr;
 			m_ticks += p.delta;
-			return Trk.KindOf(p) == Trk.KIND_END ? 1 : 0;
+			return 0;
 		}
 
 		public int Clone(out AsNative.MidiEvent p0)

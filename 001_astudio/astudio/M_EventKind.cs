@@ -9,6 +9,6 @@ namespace astudio
 {
 	public static class M_EventKind
 	{
-		public static int kindNil { get; set; }
+		public static int kindNil { get; set; } = Trk.KIND_END;	// the kind at the end of a track
 	}
 }
