@@ -222,4 +222,20 @@ public class EditToolsTests
 		Assert.Contains("Note Off", rgLine.Last());
 	}
 
+	// File > Repair Song: what it repairs leaves the song modified (it is to be saved to a new file).
+	[Fact]
+	public void RepairSongLeavesSongModified()
+	{
+		int iTrack = NewSong(60);
+		TrkUtil.InsertMidiEvent(iTrack, 0, 0xB000, 0, 7, 100);
+		TrkUtil.InsertMidiEvent(iTrack, 0, 0xB000, 0, 7, 100);
+		SeqMgr.SetSeqModifiedTo(false);
+		string strMsg = null;
+		WithDialog("DlgMsg", f => {
+			strMsg = Ctl(f, "TextMsg").Text;
+			Press(f, "OK");
+		}, () => RepairSong.DoRepairSong());
+		Assert.Contains("Removed 1 redundant MIDI Controller event", strMsg);
+		Assert.NotEqual(0, g.Seq.Modified);
+	}
 }

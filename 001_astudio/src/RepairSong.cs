@@ -355,6 +355,12 @@ namespace astudio
                 {
                     strErrMsg = strErrMsg + RsrcUtl.StringRsrc0(419);
                 }
+                // What was repaired leaves the song modified, so that the warning below and the
+                // save prompt follow.
+                if (!string.IsNullOrEmpty(strErrMsg))
+                {
+                    SeqMgr.SetSeqModified();
+                }
                 // When nothing was reported and no step failed, a resource text is shown in place
                 // of an empty message.
                 if (string.IsNullOrEmpty(strErrMsg) && bOk)
