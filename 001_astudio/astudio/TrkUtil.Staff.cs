@@ -78,6 +78,18 @@ namespace astudio
 			string str = SeqSpecific(SEQSPEC_Decor);
 			for (int i = 3; i < rgb.Length; i++)
 				str += (char)rgb[i];
+			if (iDecor == 20)
+			{
+				// text: the text and its font, as the user enters them, after the position (font link, 0, text)
+				string strText = null;
+				byte[] rgbFont = null;
+				byte fontCharSet = 0;
+				bool fUnicode = false;
+				DlgMsg.PromptTextDecor(ref strText, ref rgbFont, ref fontCharSet, ref fUnicode);
+				if (string.IsNullOrEmpty(strText))
+					return;
+				str += StrUtl.StrOfRgb(rgbFont) + '\0' + StrUtl.StrOfRgb(SeqMgr.CodepageGetBytes(strText));
+			}
 			InsertSeqSpecificEvent1(trk, ticks, str);
 			SeqMgr.SetSeqModified();
 		}
@@ -289,7 +301,7 @@ namespace astudio
 			str += (strVerse ?? "") + (strNext ?? "");
 			if (str.Replace("\r\n", "").Trim().Length == 0)
 				return;
-			InsertMetaEventRgb1(trk, ticks, KIND_LYRIC, 0, SeqMgr.CodepageGetBytes(str));
+			InsertMetaEventRgb1(trk, 0, ticks, KIND_LYRIC, SeqMgr.CodepageGetBytes(str));
 			SeqMgr.SetSeqModified();
 		}
 
@@ -349,7 +361,7 @@ namespace astudio
 					lines.RemoveAt(lines.Count - 1);
 				string str = string.Join("\r\n", lines.ToArray());
 				if (str.Length > 0)
-					InsertMetaEventRgb1(trk, rgTicks[i], KIND_LYRIC, 0, SeqMgr.CodepageGetBytes(str));
+					InsertMetaEventRgb1(trk, 0, rgTicks[i], KIND_LYRIC, SeqMgr.CodepageGetBytes(str));
 			}
 			fIncomplete = rgSyl.Length > rgTicks.Count;
 			SeqMgr.SetSeqModified();
