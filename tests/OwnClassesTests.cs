@@ -198,4 +198,27 @@ public class OwnClassesTests
 			Environment.CurrentDirectory = strCwd;
 		}
 	}
+
+	// Ring tone (SP-MIDI) properties, Apply: the MIP sysex (7F 7F 0B 01, then channel and note count pairs) on track 1
+	// is found, read back and replaced by the next Apply.
+	[Fact]
+	public void SpMidiMipIsReadBackAndReplaced()
+	{
+		SeqMgr.SetSeqModifiedTo(false);
+		SeqMgr.FileNew();
+		int[] rgPri = Enumerable.Repeat(-1, 16).ToArray(), rgNotes = Enumerable.Repeat(-1, 16).ToArray();
+		rgPri[0] = 0;
+		rgNotes[0] = 4;
+		SPMidi.SPMidiSetMip(rgPri, rgNotes);
+		rgNotes[0] = 6;
+		SPMidi.SPMidiSetMip(rgPri, rgNotes);
+		int[] rgPriRead = new int[16], rgNotesRead = new int[16];
+		Assert.True(SPMidi.SPMidiGetMip(rgPriRead, rgNotesRead));
+		Assert.Equal(new[] { 0, 6, -1, -1 }, new[] { rgPriRead[0], rgNotesRead[0], rgPriRead[1], rgNotesRead[1] });
+		MidiEvent ev = SPMidi.FindSpMidiMipEvent();
+		Assert.StartsWith("\x7F\x7F\x0B\x01", TrkUtil.EvStringParm(ev));
+		TrkUtil.EventDelete(ev);
+		Assert.Null(SPMidi.FindSpMidiMipEvent());
+		SeqMgr.SetSeqModifiedTo(false);
+	}
 }

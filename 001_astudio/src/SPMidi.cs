@@ -412,7 +412,7 @@ namespace astudio
           return null;
         
         st = TrkUtil.EvStringParm( ev );
-        if (st.Length > 4 && ( StrUtl.Mid( st, 0, 4 ) == "" ))
+        if (st.Length > 4 && ( StrUtl.Mid( st, 0, 4 ) == "\u007F\u007F\u000B\u0001" /* 0x7F 0x7F 0x0B 0x01 */ ))
           break;
         /* not the one goto next one */
         TrkUtil.EvAdvanceToNext( ref ev, TrMaskMip );
@@ -427,7 +427,7 @@ namespace astudio
   [return:MarshalAs(UnmanagedType.U1)]
   public static bool IsSpMidiMipEvent(MidiEvent ev)
   {
-          string SzMipCookie = "";
+          string SzMipCookie = "\u007F\u007F\u000B\u0001";/* 0x7F 0x7F 0x0B 0x01 */
         string st = TrkUtil.EvStringParm(ev);
         return (st.Length > 4 && ( StrUtl.Mid( st, 0, 4 ) == SzMipCookie ));
   }
@@ -456,7 +456,7 @@ namespace astudio
       while ( ev != null );/* clear existing MIP */
     }/* if while exists, clear all previous MIP data */
 
-    String mip = "";
+    String mip = "\u007F\u007F\u000B\u0001";/* 0x7F 0x7F 0x0B 0x01 */
     i = 0;
     do
     {
