@@ -125,3 +125,38 @@ public class AsBaseTests
 		}
 	}
 }
+
+/*---- The options page's check boxes write the registry bits their settings are read from ----*/
+[Collection("Program")]
+public class OptionsBitsTests
+{
+	// box, the bit the program reads for it (Core_Ui1, Profile.ReadCmdLine, ViewStaff), whether the box shows the bit's opposite
+	[Theory]
+	[InlineData("CheckReloadSongOnStartup", 180, true)]
+	[InlineData("CheckCreateLogFile", 166, false)]
+	[InlineData("CheckAutoTie", 219, false)]
+	[InlineData("CheckClickToInsertNote", 192, true)]
+	public void CheckBoxWritesTheBitItsSettingIsReadFrom(string strBox, int iBit, bool fInverse)
+	{
+		MDI.DoMenu(g.MENU_VIEW, 27);			// Options
+		Options page = System.Windows.Forms.Application.OpenForms.OfType<Options>().First();
+		var cb = (System.Windows.Forms.CheckBox)typeof(Options).GetField(strBox, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(page);
+		var timer = new System.Windows.Forms.Timer { Interval = 200 };		// the log box's warning
+		timer.Tick += (s, e) => { foreach (var f in System.Windows.Forms.Application.OpenForms.OfType<DlgMsg>().ToList()) f.Close(); };
+		timer.Start();
+		MethodInfo click = typeof(System.Windows.Forms.Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic);
+		try
+		{
+			for (int i = 0; i < 2; i++)
+			{
+				click.Invoke(cb, new object[] { EventArgs.Empty });
+				Assert.Equal(cb.Checked != fInverse, RegUtilAs.TestRegBit(iBit));
+			}
+		}
+		finally
+		{
+			timer.Dispose();
+			MDI.DoMenu(g.MENU_VIEW, 0);			// Mixer
+		}
+	}
+}
