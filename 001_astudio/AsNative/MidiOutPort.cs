@@ -29,8 +29,8 @@ namespace AsNative
 		public int Flags { get; set; }
 		public int GetDevIdOut() { return m_idevOut; }
 		public int GetOutStart() { return m_dev != null ? 1 : 0; }
-		// No SoundFont card here, so no SoundFont patch library
-		public AsNative.PatchLib GetPatchlibUtil(string p0, int p1, object p2) { return new AsNative.PatchLib(); }
+		// No SoundFont card here, so no SoundFont patch library; p0 is the accessory id its file is saved with
+		public AsNative.PatchLib GetPatchlibUtil(string p0, int p1, object p2) { return new AsNative.PatchLib(p0); }
 
 		public int GetPropInt(int p0)
 		{

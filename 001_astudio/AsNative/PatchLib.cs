@@ -7,12 +7,13 @@ namespace AsNative
 {
 	// A synth's patch library: banks (name, data, program -> patch map) and patches (name,
 	// description, family, data), with the synth's global state, kept in a file.
-	// Handles given to the Set...Data members hold the bank/patch data size the library was made
-	// with; the global state is read with the size it last had.
+	// The file starts with the header that the Synthesizers page reads (Ports.cs): the 12-byte tag
+	// "MIDILIB 1.04", 2 bytes, the synth's name in 15, 6 bytes, the 40-byte accessory id.
+	// Handles given to the Set...Data members are read with the size their block has.
 	public class PatchLib : AsBase.IPatchLib
 	{
 		const int E_FAIL = unchecked((int)0x80004005), E_INVALIDARG = unchecked((int)0x80070057);
-		const int MAGIC = 0x42494C50;	// "PLIB"
+		const string TAG = "MIDILIB 1.04";
 
 		class Bank { public string strName; public byte[] rgb; public short[] rgPatch = new short[128]; }
 		class Patch { public string strName, strDesc = ""; public int family; public byte[] rgb; }
@@ -21,8 +22,9 @@ namespace AsNative
 		List<Patch> m_rgPatch = new List<Patch>();
 		byte[] m_rgbGlobal = new byte[0];
 		int m_cbBank, m_cbPatch;
+		string m_strId;		// the accessory id: the synth class's ProgID that the library is for
 
-		public PatchLib() { }
+		public PatchLib(string strId) { m_strId = strId; }
 		public PatchLib(int cbBank, int cbPatch) { m_cbBank = cbBank; m_cbPatch = cbPatch; BankActive = -1; }
 
 		public int BankActive { get; set; }
@@ -130,7 +132,7 @@ namespace AsNative
 		public int SetBankData(short p0, int p1)
 		{
 			if (!FBank(p0)) return E_INVALIDARG;
-			m_rgBank[p0].rgb = Bytes(p1, m_cbBank);
+			m_rgBank[p0].rgb = Bytes(p1, -1);
 			Modified = 1;
 			return 0;
 		}
@@ -146,7 +148,7 @@ namespace AsNative
 		public int SetPatchData(short p0, int p1)
 		{
 			if (!FPatch(p0)) return E_INVALIDARG;
-			m_rgPatch[p0].rgb = Bytes(p1, m_cbPatch);
+			m_rgPatch[p0].rgb = Bytes(p1, -1);
 			Modified = 1;
 			return 0;
 		}
@@ -190,9 +192,9 @@ namespace AsNative
 			{
 				using (BinaryReader r = new BinaryReader(File.OpenRead(p0)))
 				{
-					if (r.ReadInt32() != MAGIC)
+					if (AsBase.StrUtl.StrOfRgb(r.ReadBytes(12)) != TAG)
 						return -2147217388;	// CS_E_INVALID_FORMAT
-					r.ReadString();
+					r.ReadBytes(2 + 15 + 6 + 40);
 					m_cbBank = r.ReadInt32(); m_cbPatch = r.ReadInt32();
 					MsecLatency = r.ReadInt32(); Transpose = r.ReadInt16(); BankActive = r.ReadInt32();
 					m_rgbGlobal = r.ReadBytes(r.ReadInt32());
@@ -227,7 +229,9 @@ namespace AsNative
 			{
 				using (BinaryWriter w = new BinaryWriter(File.Create(p0)))
 				{
-					w.Write(MAGIC); w.Write(p1 ?? "");
+					w.Write(AsBase.StrUtl.RgbOfStr(TAG)); w.Write((short)0);
+					w.Write(AsBase.StrUtl.RgbOfStr((p1 ?? "").PadRight(15).Substring(0, 15))); w.Write(new byte[6]);
+					w.Write(AsBase.StrUtl.RgbOfStr((m_strId ?? "").PadRight(40).Substring(0, 40)));
 					w.Write(m_cbBank); w.Write(m_cbPatch);
 					w.Write(MsecLatency); w.Write(Transpose); w.Write(BankActive);
 					w.Write(m_rgbGlobal.Length); w.Write(m_rgbGlobal);

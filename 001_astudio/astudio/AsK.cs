@@ -49,7 +49,7 @@ namespace astudio
 		public const string STR_VSTi_FRIENDLY_CLASSNAME = "VST Instrument";
 		public const string STR_PROGID_GENMIDI = "AStudio.GenMidi";
 		public const string STR_PROGID_GENMIDI2 = "AStudio.GenMidi2";
-		public const string STR_PROGID_PLIB = "AStudio.PatchLib";
+		public const string STR_PROGID_PLIB = "WillowPatchlib.Plib";	// the accessory id SynthPlib saves its libraries with
 		public const string STR_PROGID_SFONT = "AStudio.SoundFont";
 		public const string STR_PROGID_VSTi = "AStudio.VSTi";
 		public const string STR_PROGID_ReWireMidiSynth = "AStudio.ReWireMidiSynth";

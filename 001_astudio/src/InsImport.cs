@@ -192,6 +192,12 @@ namespace astudio
                                     {
                                         SynthName = strName;
                                     }
+                                    else if (iLineNum > iSelectedLine)
+                                    {
+                                        // The next synth's header ends the chosen synth's
+                                        // definition: the rest of the file is skipped.
+                                        reader.ReadToEnd();
+                                    }
                                     break;
 
                                 default:

@@ -1,0 +1,109 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+using astudio;
+
+// The Synthesizers page's patch libraries: the General MIDI 2 library that ships beside the exe, and the
+// libraries the page writes and loads (.INS import, .MLB load).
+[Collection("Program")]
+public class SynthLibTests
+{
+	const BindingFlags BF = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+
+	// The page, with the program's folder where the build puts the exe and its data files (the test host's is elsewhere).
+	static Ports Page()
+	{
+		typeof(ShellUtil).GetField("m_appPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Path.GetDirectoryName(typeof(MDI).Assembly.Location) + "/");
+		Directory.CreateDirectory(SynthMgr.GetMyPatchLibPath());	// the synth replaced saves its library there
+		MDI.DispatchViewSynthesizers();
+		return Ports.Active();
+	}
+
+	// Chooses the synth class named strClass in the page's list, as a click on it does.
+	static void Choose(Ports page, string strClass)
+	{
+		ListBox lb = (ListBox)typeof(Ports).GetField("SynthList", BF).GetValue(page);
+		lb.SelectedIndex = Enumerable.Range(0, lb.Items.Count).First(i => lb.Items[i].ToString() == strClass);
+	}
+
+	static System.Collections.Generic.IEnumerable<Control> All(Control c)
+	{
+		return c.Controls.Cast<Control>().SelectMany(d => new[] { d }.Concat(All(d)));
+	}
+
+	static string[] PatchNames()
+	{
+		IAddins.ISynth synth = SynthMgr.SynthOfIndex(0);
+		return Enumerable.Range(0, synth.PatchCount()).Select(i => synth.GetPatchName(i)).ToArray();
+	}
+
+	[Fact]
+	public void GeneralMidi2ReadsTheShippedLibrary()
+	{
+		Ports page = Page();
+		try
+		{
+			Choose(page, AsK.STR_GENMIDI2_FRIENDLY_CLASSNAME);
+			Assert.Equal(AsK.STR_GENMIDI2_FRIENDLY_CLASSNAME, SynthMgr.GetSynthName(0));
+			Assert.Equal(Enumerable.Range(0, 128).Select(i => SynthMgr.PatchNameGenMidi(i)), PatchNames());
+			Assert.Equal(9, SynthMgr.SynthOfIndex(0).DrumChan);
+		}
+		finally
+		{
+			Choose(page, AsK.STR_GENMIDI_FRIENDLY_CLASSNAME);
+		}
+	}
+
+	// Load on the page: the first of two .INS definitions is imported alone and saved as .MLB, which loads again.
+	[Fact]
+	public void ImportedDefinitionIsSavedAndLoadsAgain()
+	{
+		string strDir = Path.Combine(Path.GetTempPath(), "astudio_ins_" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(strDir);
+		string strIns = Path.Combine(strDir, "two.ins");
+		File.WriteAllText(strIns, string.Join("\r\n", ".Patch Names", "[Bank A]", "0=Piano A", "1=Organ A", "[Bank B]", "0=Piano B",
+			".Controller Names", "[Ctrls]", "7=Volume", ".Instrument Definitions", "[One]", "Control=Ctrls", "Patch[0]=Bank A",
+			"[Two]", "Control=Ctrls", "Patch[0]=Bank B", ""));
+		string strPath = strIns, strMsg = null;
+		var timer = new Timer { Interval = 200 };
+		timer.Tick += (s, e) => {
+			foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+			{
+				if (f is DlgSelSynth || f is DlgMsg)
+				{
+					strMsg = f is DlgMsg ? All(f).First(c => c.Name == "TextMsg").Text : strMsg;
+					All(f).OfType<Button>().First(b => b.Name == "OK").PerformClick();
+				}
+				else if (f.GetType().Name == "DialogForm")
+				{
+					All(f).OfType<ComboBox>().ElementAt(1).Text = strPath;
+					All(f).OfType<Button>().First(b => b.Text == "Open").PerformClick();
+				}
+			}
+		};
+		Ports page = Page();
+		MethodInfo load = typeof(Ports).GetMethod("CmdLoadPatchlibOrSoundfont_Click", BF);
+		timer.Start();
+		try
+		{
+			load.Invoke(page, new object[] { null, EventArgs.Empty });
+			Assert.Null(strMsg);
+			Assert.Equal(new[] { "Piano A", "Organ A" }, PatchNames());
+			strPath = Path.ChangeExtension(strIns, ".mlb");
+			load.Invoke(page, new object[] { null, EventArgs.Empty });
+			Assert.Null(strMsg);
+			Assert.Equal("two", SynthMgr.GetSynthName(0));
+			Assert.Equal(new[] { "Piano A", "Organ A" }, PatchNames());
+			Assert.Equal("Volume", SynthMgr.SynthOfIndex(0).ControllerName(7));
+		}
+		finally
+		{
+			timer.Dispose();
+			Choose(page, AsK.STR_GENMIDI_FRIENDLY_CLASSNAME);
+			Directory.Delete(strDir, true);
+		}
+	}
+}
