@@ -38,3 +38,44 @@ public class ResourceTests
 		Assert.Equal("Error 7. Please report it to a@b.", RsrcUtl.StringRsrc2(413, "7", "a@b"));
 	}
 }
+
+/*---- Boxes that read their own resources and data files ----*/
+[Collection("Program")]
+public class FormResourceTests
+{
+	const System.Reflection.BindingFlags BF = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic |
+		System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static;
+
+	// Whether open() shows a T, which is closed again, as is any "You have uncovered a problem" box.
+	static bool Opens<T>(Action open) where T : System.Windows.Forms.Form
+	{
+		T form = null;
+		var timer = new System.Windows.Forms.Timer { Interval = 200 };
+		timer.Tick += (s, e) => {
+			form = System.Windows.Forms.Application.OpenForms.OfType<T>().FirstOrDefault() ?? form;
+			if (form != null) form.Close();
+			foreach (var msg in System.Windows.Forms.Application.OpenForms.OfType<DlgMsg>().ToList()) msg.Close();
+		};
+		timer.Start();
+		try { open(); }
+		finally { timer.Dispose(); }
+		return form != null;
+	}
+
+	// A right click on the Master volume slider opens the control properties box, whose picture comes from its resources.
+	[Fact]
+	public void MasterSliderRightClickOpensControlProperties()
+	{
+		var slider = (System.Windows.Forms.Control)typeof(Core).GetField("SliderVolMaster", BF).GetValue(g.Core);
+		Assert.True(Opens<DlgCtlProperties>(() => typeof(System.Windows.Forms.Control).GetMethod("OnMouseDown", BF).Invoke(slider,
+			new object[] { new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.Right, 2, 5, 5, 0) })));
+	}
+
+	// Help > About loads vstLogo.jpg from the program's folder (the exe's; the test host's is elsewhere).
+	[Fact]
+	public void AboutBoxOpensWithTheLogoBesideTheExe()
+	{
+		typeof(ShellUtil).GetField("m_appPath", BF).SetValue(null, Path.GetDirectoryName(typeof(MDI).Assembly.Location) + Path.DirectorySeparatorChar);
+		Assert.True(Opens<DlgAbout>(() => MDI.DoMenu(g.MENU_HELP, 12)));
+	}
+}

@@ -30,16 +30,16 @@ public sealed partial class ShellUtil
 #region Public Static Functions
 
 	/// <summary>
-	/// Cached on first call and always ends with a backslash, so callers can append file names
-	/// directly.
+	/// Cached on first call and always ends with the folder separator (a backslash on Windows), so callers
+	/// can append file names directly.
 	/// </summary>
 	public static string AppPath()
 		{
 		if (string.IsNullOrEmpty(m_appPath))
 			{
 			m_appPath = System.Windows.Forms.Application.StartupPath;
-			if (StrUtl.StrRight(m_appPath, 1) != "\\")
-				m_appPath += "\\";
+			if (StrUtl.StrRight(m_appPath, 1) != System.IO.Path.DirectorySeparatorChar.ToString())
+				m_appPath += System.IO.Path.DirectorySeparatorChar;
 			}
 		return m_appPath;
 		}
