@@ -125,4 +125,17 @@ public class AsUpgrTests : IDisposable
 		Assert.Contains(strUrl + "readme.txt", status.Text);
 		Assert.Equal("Close", ((Button)typeof(asupgr.AsUpgr).GetField("Continue", BF).GetValue(m_form)).Text);
 	}
+
+	// Help > Upgrade: the program writes upgrade.txt where the upgrader reads it (Shell Folders "AppData" is the
+	// program's application data folder), though it asked its folder once before (for versions3.htm).
+	[Fact]
+	public void ProgramWritesUpgradeTxtWhereTheUpgraderReadsIt()
+	{
+		using (RegistryKey k = Registry.CurrentUser.CreateSubKey(STR_SHELL_FOLDERS))
+			k.SetValue("AppData", Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData));
+		string strTitle = (string)typeof(asupgr.AsUpgr).GetField("G_STR_APP_TITLE", BF).GetValue(null);
+		astudio.ShellUtil.GetAppDataPath(astudio.AsK.SZ_VERSIONS3_HTM);
+		Assert.Equal(typeof(asupgr.AsUpgr).GetMethod("GetAppDataPath1", BF).Invoke(m_form, new object[] { strTitle, "upgrade.txt", false, true }),
+			astudio.ShellUtil.GetAppDataPath(astudio.AsK.SZ_UPGRADE_TXT));
+	}
 }

@@ -107,7 +107,7 @@ public sealed partial class ShellUtil
 
 	/// <summary>
 	/// Builds "&lt;data folder&gt;\&lt;strAppTitle&gt;\&lt;filename&gt;" and creates the app-title
-	/// folder if it does not exist. Only the default app title reuses a cached base folder, one for
+	/// folder if it does not exist. Only the default app title reuses its cached folder, one for
 	/// shared and one for per-user data.
 	/// </summary>
 	public static string GetAppDataPath1(string strAppTitle, string filename, bool fSharedByAllUsers)
@@ -117,22 +117,20 @@ public sealed partial class ShellUtil
         if (fSharedByAllUsers)
             {
             if ((AsK.G_STR_APP_TITLE == strAppTitle) && (!string.IsNullOrEmpty(m_pathAppSharedData)))
-                cpath = m_pathAppSharedData;
+                return m_pathAppSharedData + "\\" + filename;	// the cached folder holds the app title
             else
                 cpath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData);
             }
         else
             {
             if ((AsK.G_STR_APP_TITLE == strAppTitle) && (!string.IsNullOrEmpty(m_pathAppData)))
-                cpath = m_pathAppData;
+                return m_pathAppData + "\\" + filename;
             else
                 cpath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
             }
 
         if (!string.IsNullOrEmpty(cpath))
 			{
-            // The cached value already includes the app title, so each call appends the title
-            // again to whatever base it started from.
             cpath += "\\" + strAppTitle;		// Add app title
             if (BaseFileUtil.FileExists(cpath) == false)
                 {
