@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Win32;
@@ -289,5 +290,35 @@ public class ShortcutKeysTests
 			RecPlay.StopButton();
 			SeqMgr.SetSeqModifiedTo(false);
 		}
+	}
+}
+
+// Accessory menu items with no add-in loaded (AccVerify refuses every licence): the item's purchase prompt.
+[Collection("Program")]
+public class AccessoryMenuTests
+{
+	[Fact]
+	public void PrintWithoutPrintSheetAccessoryShowsItsPurchasePrompt()
+	{
+		string strMsg = null;
+		var timer = new Timer { Interval = 200 };
+		timer.Tick += (s, e) => {
+			foreach (DlgMsg dlg in Application.OpenForms.OfType<DlgMsg>().ToList())
+			{
+				strMsg = dlg.Controls.Find("TextMsg", true)[0].Text;
+				dlg.Close();
+			}
+		};
+		timer.Start();
+		try
+		{
+			object item = typeof(MDI).GetField("FileMenu_Print", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(g.MDI);
+			g.MDI.AddinMenu_Click(item, EventArgs.Empty);
+		}
+		finally
+		{
+			timer.Dispose();
+		}
+		Assert.StartsWith("Printing sheet music requires Anvil Studio's optional Print-Sheet accessory.", strMsg);
 	}
 }

@@ -33,7 +33,8 @@ namespace astudio
 		}
 
 		// Items an add-in may claim (SetAddinMenuTag packs the add-in index in the high half of
-		// the tag). Unclaimed, they keep their designer tag and open the program's own page.
+		// the tag). Unclaimed, they keep their designer tag and open the program's own page, or
+		// for File > Print the Print-Sheet accessory's purchase prompt.
 		public void AddinMenu_Click(object sender, System.EventArgs e)
 		{
 			int iTag = (int)((ToolStripItem)sender).Tag;
@@ -41,6 +42,8 @@ namespace astudio
 				PageMgr.ShowPageIfNotActive(PageMgr.PAGE_Synths);
 			else if (sender == ViewMenu_MixerAutomation && iTag == 1)
 				PageMgr.ShowViewMixerAutomation();
+			else if (sender == FileMenu_Print && iTag == 16)
+				PageMgr.PromptShowHtmlWebSheet();
 			else
 				AddinMgr.DispatchMenu(iTag);
 		}
