@@ -30,6 +30,26 @@ public class ResourceTests
 		Assert.Empty(ids.Where(id => string.IsNullOrEmpty(rm.GetString(id.ToString()))));
 	}
 
+	// Each help page the code opens by name (from html/ beside the exe, as there is no Html.dll) ships, with the
+	// anchors it is opened at.
+	[Fact]
+	public void EveryHelpPageTheCodeOpensShipsWithItsAnchors()
+	{
+		string dir = AppDomain.CurrentDomain.BaseDirectory;
+		while (!Directory.Exists(Path.Combine(dir, "001_astudio", "src")))
+			dir = Path.GetDirectoryName(dir);
+		var rx = new Regex(@"(?:(?:ShowHtmlPage|ShowHtmlHelpInNewWindow|BookShowUrl|SearchHtmlFile|SearchEmbeddedHtmlFile|ShowDlg)\(\s*@?|url(?:Help)?\s*=\s*)""(\w+)(?:#(\w*))?""|""(\w+)#([A-Za-z]\w*)""");
+		var refs = Directory.GetFiles(Path.Combine(dir, "001_astudio", "src"), "*", SearchOption.AllDirectories)
+			.Where(f => f.EndsWith(".cs", StringComparison.OrdinalIgnoreCase))
+			.SelectMany(f => File.ReadAllLines(f).Where(l => !l.TrimStart().StartsWith("//")))
+			.SelectMany(l => rx.Matches(l).Cast<Match>())
+			.Select(m => new[] { m.Groups[1].Value + m.Groups[3].Value, m.Groups[2].Value + m.Groups[4].Value }).ToList();
+		var pages = Directory.GetFiles(Path.Combine(dir, "001_astudio", "html"), "*.htm")
+			.ToDictionary(f => Path.GetFileNameWithoutExtension(f), File.ReadAllText, StringComparer.OrdinalIgnoreCase);
+		Assert.True(refs.Count > 50);
+		Assert.Empty(refs.Where(r => !pages.ContainsKey(r[0]) || r[1] != "" && !pages[r[0]].Contains("name=\"" + r[1] + "\"")).Select(r => r[0] + "#" + r[1]));
+	}
+
 	[Fact]
 	public void ArgumentsAndLineBreaksAreSubstituted()
 	{
@@ -71,11 +91,29 @@ public class FormResourceTests
 			new object[] { new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.Right, 2, 5, 5, 0) })));
 	}
 
-	// Help > About loads vstLogo.jpg from the program's folder (the exe's; the test host's is elsewhere).
+	// The program's folder: the exe's (the test host's is elsewhere).
+	static string AppPathOfExe()
+	{
+		string strPath = Path.GetDirectoryName(typeof(MDI).Assembly.Location) + Path.DirectorySeparatorChar;
+		typeof(ShellUtil).GetField("m_appPath", BF).SetValue(null, strPath);
+		return strPath;
+	}
+
+	// Help > About loads vstLogo.jpg from the program's folder.
 	[Fact]
 	public void AboutBoxOpensWithTheLogoBesideTheExe()
 	{
-		typeof(ShellUtil).GetField("m_appPath", BF).SetValue(null, Path.GetDirectoryName(typeof(MDI).Assembly.Location) + Path.DirectorySeparatorChar);
+		AppPathOfExe();
 		Assert.True(Opens<DlgAbout>(() => MDI.DoMenu(g.MENU_HELP, 12)));
+	}
+
+	// Practice > Catalog of optional exercises opens html/Catalog.htm at exer1, a URL a browser reads; Search Help
+	// finds the local pages' topics by their titles.
+	[Fact]
+	public void HelpPageIsFoundAndSearchFindsTopicsByTitle()
+	{
+		Assert.Equal("file://" + AppPathOfExe() + "html" + Path.DirectorySeparatorChar + "Catalog.htm#exer1", PageMgr.FullyQualifiedUrlOrErr("Catalog#exer1"));
+		Assert.Equal(4, SearchHtmlMod.SearchHtml("Ear training"));
+		Assert.Equal("Practice/Ear training/Chord: ", SearchHtmlMod.SearchResultTopic(1));
 	}
 }

@@ -435,7 +435,7 @@ namespace astudio
                     {
                         // It's an .htm or .doc file
                         //
-                        strQuoted = ShellUtil.AppPathNoDebug() + "html\\" + strQuoted;
+                        strQuoted = ShellUtil.AppPathNoDebug() + "html" + System.IO.Path.DirectorySeparatorChar + strQuoted;
                         if (BaseFileUtil.FileExists(strQuoted))
                         {
                             strQuoted = "file://" + strQuoted + fragment;
