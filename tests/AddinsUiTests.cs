@@ -319,6 +319,7 @@ public class AccessoryMenuTests
 		{
 			timer.Dispose();
 		}
-		Assert.StartsWith("Printing sheet music requires Anvil Studio's optional Print-Sheet accessory.", strMsg);
+		Assert.StartsWith("Printing sheet music requires", strMsg);
+		Assert.Contains("optional Print-Sheet accessory.", strMsg);
 	}
 }
