@@ -1,14 +1,18 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using AsBase;
 using astudio;
 using AsNative;
 using Xunit;
 
-// Audio tracks through the program's own code: import a .wav, export it back, mix, search.
+// Audio tracks through the program's own code: import a .wav, export it back, mix, search, edit, play.
 [Collection("Program")]
 public class AudioTests : IDisposable
 {
+	const BindingFlags BF = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
 	readonly string m_dir = Path.Combine(Path.GetTempPath(), "astudio_audio_" + Guid.NewGuid().ToString("N"));
 
 	// A new song in a folder of its own.
@@ -128,16 +132,134 @@ public class AudioTests : IDisposable
 			Assert.Equal(rgs[i], rgsHeard[cChannels * i + cChannels - 1]);
 	}
 
+	// Edit > Search Audio For: 0 previous distortion, 1 next distortion, 2 previous silence, 3 next silence.
 	[Fact]
-	public void SilenceSearchFindsTheSilentStretch()
+	public void SearchFindsSilenceAndDistortionBothWays()
 	{
 		short[] rgs = Tone(30000, 20, 9000);
 		Array.Clear(rgs, 12000, 8000);		// 181 ms of silence
+		rgs[25000] = short.MaxValue;
 		int iTrack = AudioTrackOf(rgs, "quiet.wav");
 		g.Core.SetTrackActive(iTrack);
-		PosMgr.SetPosTicks(0);
-		Wvm.MenuAudioSearch(1);
-		Assert.Equal(12000, PosMgr.GetPosSample());
+		int[] rgiFound = new int[4];
+		Action<int> search = iItem => { Wvm.MenuAudioSearch(iItem); rgiFound[iItem] = PosMgr.GetPosSample(); };
+		Assert.Equal("", WithDialogs(() => {
+			PosMgr.SetPosTicks(0);
+			search(3);
+			search(1);
+			PosMgr.SetPosSample(29000, false);
+			search(0);
+			search(2);
+		}));
+		Assert.Equal(new[] { 25000, 25000, 12000, 12000 }, rgiFound);
+	}
+
+	// Runs a, closing each message it shows (their texts are returned) and handing any other dialog to fill.
+	static string WithDialogs(Action a, Action<Form> fill = null)
+	{
+		string str = "";
+		EventHandler idle = (s, e) => {
+			foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.Modal).ToList())
+				if (f is DlgMsg) {
+					str += f.Controls.Find("TextMsg", true)[0].Text;
+					f.Close();
+				}
+				else if (fill != null)
+					fill(f);
+				else
+					f.Close();
+		};
+		Application.Idle += idle;
+		try { a(); }
+		finally { Application.Idle -= idle; }
+		return str;
+	}
+
+	static T Field<T>(object o, string name) { return (T)o.GetType().GetField(name, BF).GetValue(o); }
+
+	// Track > Create > Audio track by mixing MIDI tracks: the notes are recorded from the sound card's synth
+	// input, which needs the sound card's mixer; there is none here, and it says so.
+	[Fact]
+	public void MidiMixRecordsTheSynthInput()
+	{
+		Assert.True(SeqMgr.InsertTrack(1));
+		TrkUtil.InsertMidiEvent(g.Tracks.Count(), 0, 0x9000, 0, 60, 100);
+		int cTracks = g.Tracks.Count();
+		Assert.Equal(RsrcUtl.StringRsrc0(329), WithDialogs(() => WaveConv.MenuCreateAudioTrackFromMix(true, false)));
+		Assert.Equal(cTracks, g.Tracks.Count());
+	}
+
+	// Paste Insert (flags 1) moves what follows the cursor on by the clip.
+	[Fact]
+	public void PasteInsertMakesRoomForTheClip()
+	{
+		short[] rgs = Tone(3000, 40, 8000);
+		int iTrack = AudioTrackOf(rgs, "ins.wav");
+		AsNative.Wave wave = Wvm.GetWaveOfTrack(iTrack);
+		Wvm.WaveUnloadAndReset(Wvm.g_rgWave[Wvm.g_iwaveTmp0]);	// the paste's scratch wave, empty as the Audio Lab leaves it
+		ClipUtl.WaveClipCopy(wave, 0, 200);
+		Assert.Equal("", WithDialogs(() => Assert.True(ClipUtl.WaveClipPaste(wave, 2000, Wvm.CbMaxAudioTrack(wave), 1))));
+		string pathOut = Path.Combine(m_dir, "out.wav");
+		Assert.True(WaveConv.ExportWaveInFormat(wave, pathOut, null, false));
+		Assert.Equal(rgs.Take(1000).Concat(rgs.Take(100)).Concat(rgs.Skip(1000)), ReadWav(pathOut));
+	}
+
+	// Audio editor, Filter: low-pass 500 Hz, 40 dB, as DlgFilter hands it over (its low cutoff unused).
+	[Fact]
+	public void LowPassFilterCutsAboveItsCutoff()
+	{
+		short[] rgs = new short[8820];
+		for (int i = 0; i < rgs.Length; i++)
+			rgs[i] = (short)(10000 * Math.Sin(2 * Math.PI * 5000 * i / 44100));
+		int iTrack = AudioTrackOf(rgs, "hi.wav");
+		g.Core.SetTrackActive(iTrack);
+		TrkWave trkwave = (TrkWave)PageMgr.FormOf(14);		// the Audio Editor, as its page shows it
+		Assert.True(trkwave.ShowHide(2));
+		try {
+			ViewWav view = (ViewWav)Field<Array>(trkwave, "m_rgView").GetValue(Field<int>(trkwave, "m_iViewFocus"));
+			view.FilterCallback(0, rgs.Length, DlgFilter.FILTERKIND_LowPass, 10, 500, 40, 100);
+		}
+		finally { trkwave.ShowHide(64); }
+		string pathOut = Path.Combine(m_dir, "out.wav");
+		Assert.True(WaveConv.ExportWaveInFormat(Wvm.GetWaveOfTrack(iTrack), pathOut, null, false));
+		Assert.InRange(ReadWav(pathOut).Skip(200).Take(8000).Max(v => Math.Abs((int)v)), 1, 10000 / 50);
+	}
+
+	// Audio Out: another rate and OK opens the device in use (selected in the list) at that rate.
+	[Fact]
+	public void AudioOutDialogChangesTheRate()
+	{
+		int iRate = Wvm.SamplesPerSec();
+		try {
+			Assert.Equal("", WithDialogs(() => typeof(Core).GetMethod("CmdAudioOut_Click", BF).Invoke(g.Core, new object[] { null, EventArgs.Empty }), f => {
+				UiCtrl.SetListIndexOfItemData(Field<ComboBox>(f, "ComboSampleRate"), 22050);
+				Field<Button>(f, "CmdOK").PerformClick();
+			}));
+			Assert.Equal(22050, Wvm.SamplesPerSec());
+			Assert.Equal(0, Wvm.WaveDevIdOut());
+		}
+		finally { Wvm.ChangeSampleRate(iRate); }
+	}
+
+	// The toolbar's fx tool opens the master mix's effects, where the built-in reverb and EQ are added.
+	[Fact]
+	public void BuiltInEffectsJoinTheMasterMix()
+	{
+		try {
+			Assert.Equal("", WithDialogs(() => DXUtil.ShowDlgDXFilter(Core.TOOLBAR_DX_FILTERS_ACTION_SHOW_DLG), f => {
+				f.Refresh();				// its list is filled when first painted
+				ListBox list = Field<ListBox>(f, "ListRegList");
+				for (int i = 0; i < Math.Min(2, list.Items.Count); i++) {
+					list.SelectedIndex = i;
+					Field<Button>(f, "CmdAdd").PerformClick();
+				}
+				f.Close();
+			}));
+			Assert.Equal(2, DXUtil.EffCount());
+			Assert.Equal(new[] { 0, 1 }, new[] { DXUtil.EffOfIefft(0).INative, DXUtil.EffOfIefft(1).INative });
+			Assert.Equal(new[] { 1, 1 }, new[] { DXUtil.EffOfIefft(0).iTrack, DXUtil.EffOfIefft(1).iTrack });
+		}
+		finally { DXUtil.EffUnload(); }
 	}
 
 	[Fact]

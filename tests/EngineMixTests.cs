@@ -72,6 +72,42 @@ public class EngineMixTests : IAsNativeEventHandler, IDisposable
 		}
 	}
 
+	// The Audio Lab's tone: written in memory 500 samples at a time from the position, played from memory (no file).
+	[Fact]
+	public void WaveWrittenInPiecesPlaysFromMemory()
+	{
+		string strOut = Path.Combine(m_dir, "out.wav");
+		Environment.SetEnvironmentVariable("AUDIOOUT_WAV", strOut);
+		Wave wave = MakeWave(1, 1000, (i, ch) => 0);
+		Assert.Equal(0, wave.SetPosition(0));
+		for (int iPiece = 0; iPiece < 2; iPiece++)
+		{
+			short[] rgs = new short[500];
+			for (int i = 0; i < 500; i++)
+				rgs[i] = (short)(iPiece * 500 + i + 1);
+			IntPtr h = AsBase.InteropUtil.HandleOfRgs(rgs, rgs.Length);
+			int cbWrote;
+			Assert.Equal(0, wave.Write((int)h, 0, out cbWrote));
+			AsBase.InteropUtil.FreeHandleOfRgb(h);
+		}
+		HostSound hsnd = new HostSoundClass();
+		hsnd.SetEventHandler(this);
+		IPlayWave play;
+		Assert.Equal(0, hsnd.CreatePlayWaveOut(out play));
+		Assert.Equal(0, play.SetSrcWave(wave));
+		Assert.Equal(0, play.Send(0, -1));
+		Assert.Equal(0, play.SetPause(0));
+		Assert.True(m_evDone.WaitOne(20000));
+		play.Close();
+		hsnd.SetEventHandler(null);
+
+		Wave waveOut = new Wave { Path = strOut };
+		Assert.Equal(0, waveOut.Load());
+		Assert.Equal(2000, waveOut.CbData);
+		for (int i = 0; i < 1000; i++)
+			Assert.Equal(i + 1, At(waveOut.Data, i));
+	}
+
 	[Fact]
 	public void RecordingTakesTheAudioInSamples()
 	{

@@ -6,7 +6,7 @@ namespace AsBase
 	public static class SSMASK
 	{
 		public const int HasMidiNotes = 16;
-		public const int HasAudio = 32;
+		public const int HasAudio = 16;		// notes: sound that only the sound card's synth makes, so a mix of it is recorded
 		public const int IsStereo = 4;
 	}
 }

@@ -48,7 +48,7 @@ namespace AsNative
 			return 0;
 		}
 
-		// The wave's samples and format, read from its file
+		// The wave's samples and format: those in memory, else read from its file
 		public int SetSrcWave(AsNative.ISrcWave p0)
 		{
 			Close();
@@ -62,6 +62,16 @@ namespace AsNative
 				return 0;
 			}
 			iWave wave = p0 as iWave;
+			if (wave != null && wave.CbData > 0)
+			{
+				m_cChannels = wave.Channels;
+				m_iSamplesPerSec = wave.SamplesPerSecond;
+				m_cBitsPerSample = wave.BitsPerSample;
+				m_cbFrame = wave.BytesPerFrame;
+				m_rgbData = new byte[wave.CbData];
+				Array.Copy(wave.Data, m_rgbData, wave.CbData);
+				return 0;
+			}
 			if (wave == null || string.IsNullOrEmpty(wave.Path))
 				return 0;
 			byte[] rgb = File.ReadAllBytes(wave.Path);
@@ -169,11 +179,11 @@ namespace AsNative
 			m_dev = null;
 		}
 
-		// No DirectX effects here
+		// The built-in effects, 0 reverb and 1 EQ (stand-ins: NativeEff); no DirectX effects here
 		public int CreateEff(int p0, out AsNative.IEff p1)
 		{
-			p1 = null;
-			return Midi.E_NOTSUPPORTED;
+			p1 = (p0 == 0 || p0 == 1) ? new NativeEff(p0) : null;
+			return p1 != null ? 0 : Midi.E_NOTSUPPORTED;
 		}
 
 		public int GetVolumeOut(out short p0, out short p1)

@@ -7,8 +7,6 @@ namespace AsNative
 	// mask of 3 (bit 0 left, bit 1 right) picks the channels that change.
 	public class Wave : AsNative.iWave, ISrcWave
 	{
-		int m_iSamplePos;
-
 		public bool IsOpen { get; set; }
 		public int ClipCb { get { return s_rgbClip == null ? 0 : s_rgbClip.Length; } }
 
@@ -102,20 +100,26 @@ namespace AsNative
 			return 0;
 		}
 
-		// the clipboard at the position; flags & 7 mixes it into the samples there, else it
-		// replaces them; nothing is written past the end of the data
+		// the clipboard at the position; flags & 1 inserts it there, flags & 6 mixes it into the
+		// samples there, else it replaces them; nothing is written past the end of the data
 		public int ClipPaste(int p0)
 		{
 			if (s_rgbClip == null)
 				return 1;
 			int ob = m_iSamplePos * BytesPerFrame;
+			if ((p0 & 1) != 0 && ob <= CbData)
+			{
+				int cbOld = CbData, cbIns = s_rgbClip.Length - s_rgbClip.Length % BytesPerFrame;
+				CbData = cbOld + cbIns;
+				Array.Copy(m_rgb, ob, m_rgb, ob + cbIns, cbOld - ob);
+			}
 			byte[] rgbData = m_rgb;
 			for (int i = 0; i + CbSample <= s_rgbClip.Length && ob + i + CbSample <= CbData; i += CbSample)
 			{
 				m_rgb = s_rgbClip;
 				double v = Sample(i);
 				m_rgb = rgbData;
-				SetSample(ob + i, (p0 & 7) != 0 ? Sample(ob + i) + v : v);
+				SetSample(ob + i, (p0 & 6) != 0 ? Sample(ob + i) + v : v);
 			}
 			return 0;
 		}
@@ -139,34 +143,47 @@ namespace AsNative
 
 		public int DevPropOutStr(int p0, int p1, out string p2) { p2 = ""; return 0; }
 
-		// adds p5 dB to the band from p3 to p4 Hz (0: open end) with a windowed-sinc filter of
-		// 2 * p6 + 1 taps
+		// filters p2 frames from p1 with a windowed-sinc filter of 2 * p6 + 1 taps: the band from p3 to p4
+		// (fractions of the rate; p4 0: open end) stays and the rest is cut by p5 dB; p3 above p4 cuts
+		// the band from p4 to p3 instead. p6 0 takes the average out, -1 normalizes to full scale.
 		public int Filter1(int p0, int p1, int p2, double p3, double p4, double p5, short p6)
 		{
 			Range(ref p1, ref p2);
 			int n = Math.Max(6, (int)p6);
-			double fLo = p3 / SamplesPerSecond, fHi = p4 > 0 ? p4 / SamplesPerSecond : 0.5;
+			bool fStop = p4 > 0 && p3 > p4;
+			double fLo = fStop ? p4 : p3, fHi = fStop ? p3 : p4 > 0 ? p4 : 0.5;
 			double[] h = new double[2 * n + 1];
 			for (int k = -n; k <= n; k++)
 			{
 				double sinc = k == 0 ? 2 * (fHi - fLo) : (Math.Sin(2 * Math.PI * fHi * k) - Math.Sin(2 * Math.PI * fLo * k)) / (Math.PI * k);
 				h[k + n] = sinc * (0.54 + 0.46 * Math.Cos(Math.PI * k / n));
 			}
-			double g = Math.Pow(10, p5 / 20) - 1;
+			double cut = 1 - Math.Pow(10, -p5 / 20), peak = 0;
+			double[][] rgx = new double[Channels][];
 			for (int ch = 0; ch < Channels; ch++)
 			{
 				if (!FChan(p0, ch))
 					continue;
-				double[] x = new double[p2];
+				rgx[ch] = new double[p2];
 				for (int i = 0; i < p2; i++)
-					x[i] = Sample((p1 + i) * BytesPerFrame + ch * CbSample);
+					peak = Math.Max(peak, Math.Abs(rgx[ch][i] = Sample((p1 + i) * BytesPerFrame + ch * CbSample)));
+			}
+			for (int ch = 0; ch < Channels; ch++)
+			{
+				double[] x = rgx[ch];
+				if (x == null)
+					continue;
+				double mean = 0;
+				foreach (double v in x)
+					mean += v / p2;
 				for (int i = 0; i < p2; i++)
 				{
 					double band = 0;
-					for (int k = -n; k <= n; k++)
+					for (int k = -n; k <= n && p6 > 0; k++)
 						if (i - k >= 0 && i - k < p2)
 							band += h[k + n] * x[i - k];
-					SetSample((p1 + i) * BytesPerFrame + ch * CbSample, x[i] + g * band);
+					double y = p6 == 0 ? x[i] - mean : p6 < 0 ? (peak > 0 ? x[i] / peak : 0) : fStop ? x[i] - cut * band : x[i] - cut * (x[i] - band);
+					SetSample((p1 + i) * BytesPerFrame + ch * CbSample, y);
 				}
 			}
 			return 0;
@@ -225,7 +242,7 @@ namespace AsNative
 			return 0;
 		}
 
-		// p0: the frame ClipPaste writes at
+		// p0: the frame ClipPaste and Write write at
 		public int SetPosition(int p0)
 		{
 			if (p0 < 0)

@@ -11,6 +11,7 @@ namespace AsNative
 		public const int hrBadWave = -2147217388;	// CS_E_INVALID_FORMAT: not a PCM .wav file
 
 		internal byte[] m_rgb = new byte[0];
+		internal int m_iSamplePos;	// Wave.SetPosition
 		int m_cb, m_devIdIn = -1;
 
 		public iWave()
@@ -188,17 +189,20 @@ namespace AsNative
 			return tag0 == (short)WaveFormatValues.WFORMAT_TAG_PCM && tag1 == (short)WaveFormatValues.WFORMAT_TAG_PCM ? 0 : E_FAIL;
 		}
 
-		// copies the block of handle p0 into the samples at byte p1, growing them as needed; p2: bytes written
+		// copies the block of handle p0 into the samples p1 bytes past the position, growing them as
+		// needed, and moves the position past it; p2: bytes written
 		public int Write(int p0, int p1, out int p2)
 		{
 			byte[] rgb = AsBase.InteropUtil.RgbOfHandle(new IntPtr(p0), -1);
 			p2 = 0;
+			p1 += m_iSamplePos * BytesPerFrame;
 			if (p1 < 0)
 				return E_FAIL;
 			if (p1 + rgb.Length > m_cb)
 				CbData = p1 + rgb.Length;
 			Buffer.BlockCopy(rgb, 0, m_rgb, p1, rgb.Length);
 			p2 = rgb.Length;
+			m_iSamplePos = (p1 + rgb.Length) / BytesPerFrame;
 			return 0;
 		}
 	}

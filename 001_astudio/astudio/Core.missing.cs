@@ -75,9 +75,9 @@ namespace astudio
 		public const int TIMER_LATENCY = 1024;
 		public const int TIMER_DEVADDED_REMOVED = 2048;
 
-		// DXUtil effects of the master output (track 0).
-		public const int TOOLBAR_DX_FILTERS_ACTION_SHOW_DLG = 0;
-		public const int TOOLBAR_DX_FILTERS_ACTION_SHOW_MENU = 0;
+		// DXUtil effects of the master mix (track 1, as DlgDXFilter takes it).
+		public const int TOOLBAR_DX_FILTERS_ACTION_SHOW_DLG = 1;
+		public const int TOOLBAR_DX_FILTERS_ACTION_SHOW_MENU = 1;
 		public const short TYPE_WAVE = 2;				// TrkUtil.TrackKind
 		public const int UPDATE1_SCROLL_POS = 4;		// m_maskUpdate1 (UpdatePosScroll)
 		public const int UPDATE1_DELAY_SHOWPAGE = 32;	// (DelayShowPage)

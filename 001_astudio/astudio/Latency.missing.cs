@@ -59,7 +59,7 @@ namespace astudio
 					IntPtr hMem = (IntPtr)InteropUtil.HandleOfRgs(rgiBuf, rgiBuf.Length);
 					int cbWrote, iSec;
 					for (iSec = 0; iSec < m_secDurAnalyze; iSec++)
-						wave.Write((int)hMem, iSec * rgiBuf.Length * cBytesPerSample, out cbWrote);
+						wave.Write((int)hMem, 0, out cbWrote);	// one second after the other
 					InteropUtil.FreeHandleOfRgb(hMem);
 					wave.CbData = (m_secDurAnalyze + 1) * rgiBuf.Length * cBytesPerSample;
 					fOk = !ErrMgr.MsgIfHresult(wave.Save());

@@ -72,15 +72,17 @@ namespace astudio
 
 		public static bool DeviceSupports(int iDev, int cSamplesPerSec)	{ return iDev >= 0 && iDev < WaveOutDeviceCount(); }
 
-		static void FillCombo(ComboBox cb, string[] rgsz)
+		// the devices, the one in use selected
+		static void FillCombo(ComboBox cb, string[] rgsz, int iDevCur)
 			{
 			cb.Items.Clear();
 			for (int i = 0; i < rgsz.Length; i++)
 				UiCtrl.CtrlAddItem(cb, rgsz[i], i);
+			UiCtrl.SetListIndexOfItemData(cb, iDevCur);
 			}
 
-		public static void FillWavePortOutCombo(ComboBox cb, int flags)	{ FillCombo(cb, m_rgszWaveOut); }
-		public static void FillWavePortInCombo(ComboBox cb, int flags)	{ FillCombo(cb, m_rgszWaveIn); }
+		public static void FillWavePortOutCombo(ComboBox cb, int flags)	{ FillCombo(cb, m_rgszWaveOut, m_devIdOut); }
+		public static void FillWavePortInCombo(ComboBox cb, int flags)	{ FillCombo(cb, m_rgszWaveIn, m_devIdIn); }
 
 		public static bool ErrIfCantOpenWaveOut(int iDev)
 			{

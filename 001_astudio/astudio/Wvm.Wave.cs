@@ -569,8 +569,9 @@ namespace astudio
 		const double LEVEL_SILENT = 1.0 / 512;
 		const int MSEC_SILENCE_MIN = 100;
 
-		// iMenuItem 0: find the next distortion; 1: find the next silence; from the song position
-		// in the active audio track; moves the song position to what it found.
+		// iMenuItem 0: the previous distortion; 1: the next distortion; 2: the previous silence; 3: the
+		// next silence; searched from the song position in the active audio track; moves the song
+		// position to the clipped sample or the start of the silence it found.
 		public static void MenuAudioSearch(int iMenuItem)
 			{
 			int iTrack = Core.TrackActive();
@@ -583,24 +584,31 @@ namespace astudio
 			int cChannels = wave.Channels;
 			int cSamplesShift = SeqMgr.SamplesOfMsec(TrkUtil.TrackMsecShift(iTrack));
 			int cFrames = rgd.Length / cChannels;
-			int iFrame = Math.Max(0, PosMgr.GetPosSample() - cSamplesShift + 1);
+			bool fBack = (iMenuItem & 1) == 0, fSilence = iMenuItem >= 2;
+			int iStep = fBack ? -1 : 1;
+			int iFrame = Math.Max(-1, Math.Min(cFrames, PosMgr.GetPosSample() - cSamplesShift + iStep));
 			int cFramesSilentMin = wave.SamplesPerSecond * MSEC_SILENCE_MIN / 1000;
 			int iFound = -1, cRun = 0;
-			for (; iFrame < cFrames && iFound < 0; iFrame++) {
+			for (; iFrame >= 0 && iFrame < cFrames && iFound < 0; iFrame += iStep) {
 				double peak = 0;
 				for (int c = 0; c < cChannels; c++)
 					peak = Math.Max(peak, Math.Abs(rgd[iFrame * cChannels + c]));
-				if (iMenuItem == 0) {
+				if (!fSilence) {
 					if (peak >= LEVEL_CLIPPED)
 						iFound = iFrame;
 					}
-				else if (peak >= LEVEL_SILENT)
+				else if (peak >= LEVEL_SILENT) {
+					if (cRun >= cFramesSilentMin)
+						iFound = iFrame + 1;	// going back: the silence starts after this frame
 					cRun = 0;
-				else if (++cRun >= cFramesSilentMin)
+					}
+				else if (++cRun >= cFramesSilentMin && !fBack)
 					iFound = iFrame - cRun + 1;
 				}
+			if (iFound < 0 && fBack && cRun >= cFramesSilentMin)
+				iFound = 0;
 			if (iFound < 0)
-				ErrMgr.MsgWarning0((iMenuItem == 0) ? "No distortion found." : "No silence found.");
+				ErrMgr.MsgWarning0(fSilence ? "No silence found." : "No distortion found.");
 			else
 				PosMgr.SetPosSample(cSamplesShift + iFound, false);
 			}

@@ -3161,7 +3161,8 @@ namespace astudio
 
         public static void ReleaseComObject(object oRuntimeCallableWrapper)
         {
-            if ((oRuntimeCallableWrapper != null))
+            // The engine's objects are plain classes here, not COM wrappers: only a COM object is released.
+            if ((oRuntimeCallableWrapper != null) && Marshal.IsComObject(oRuntimeCallableWrapper))
             {
                 Marshal.ReleaseComObject(oRuntimeCallableWrapper);
             }

@@ -372,6 +372,17 @@ namespace astudio
 
 				hzSampleRateRecip = 1.0 / hzSampleRate;
 
+				// The engine keeps the band from the low to the high cutoff (0: open end) and cuts
+				// the rest; a stop band is given with its cutoffs swapped.
+				if (iKind == DlgFilter.FILTERKIND_LowPass) hzCutoffLow = 0;
+				else if (iKind == DlgFilter.FILTERKIND_HighPass) hzCutoffHigh = 0;
+				else if (iKind == DlgFilter.FILTERKIND_BandStop)
+				{
+					double hz = hzCutoffLow;
+					hzCutoffLow = hzCutoffHigh;
+					hzCutoffHigh = hz;
+				}
+
 				hzCutoffLow = hzSampleRateRecip * hzCutoffLow;
 				hzCutoffHigh = hzSampleRateRecip * hzCutoffHigh;
 
