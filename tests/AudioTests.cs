@@ -180,7 +180,7 @@ public class AudioTests : IDisposable
 	// Track > Create > Audio track by mixing MIDI tracks: the notes are recorded from the sound card's synth
 	// input, which needs the sound card's mixer; there is none here, and it says so.
 	[Fact]
-	public void MidiMixRecordsTheSynthInput()
+	public void MidiMixAsksForTheSoundCardsSynthInput()
 	{
 		Assert.True(SeqMgr.InsertTrack(1));
 		TrkUtil.InsertMidiEvent(g.Tracks.Count(), 0, 0x9000, 0, 60, 100);
