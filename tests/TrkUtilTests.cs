@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
 using AsBase;
 using AsNative;
 using astudio;
@@ -251,6 +252,158 @@ public class TrkUtilTests
 		TrkUtil.InsertMetaEvent1(trk, 0, 0xFF58, "\x03\x02\x18\x08");
 		MidiEvent ev = TrkUtil.TrackFirstEvent1(trk);
 		Assert.Equal(0xFF58, ev.GetKind(out hr));
+	}
+
+	[Fact]
+	public void MeasureStartHoldsTheTicksAndAMeasureNumberFindsItsTime()
+	{
+		ITrack trk = NewSong(1);
+		int q = SeqMgr.TicksPerQNote();
+		TrkUtil.SetTrackTimeSig1(trk, 3 * 4 * q, 3, 4);
+		Assert.Equal(4 * q, TrkUtil.TrackMeasureStart1(trk, 6 * q));
+		Assert.Equal(12 * q + 3 * q, TrkUtil.TrackMeasureStart1(trk, 16 * q));
+		Assert.Equal(12 * q + 3 * q, TrkUtil.TrackFindTimeAtMeasure1(trk, 4));
+	}
+
+	[Fact]
+	public void VerseSyllablesGoOntoTheNotes()
+	{
+		ITrack trk = NewSong(1);
+		for (int i = 0; i < 3; i++)
+			TrkUtil.NoteInsert(1, 60 + 2 * i, 480 * i, 480, 100, 0);
+		bool fIncomplete = true, fExists = false;
+		int cEv = 0;
+		TrkUtil.SaveVerseToTrack(trk, 0, ' ', "do re", ref fIncomplete);
+		Assert.False(fIncomplete);
+		Assert.Equal(new[] { 0, 480 }, Times(trk, 0xFF05));
+		TrkUtil.SaveVerseToTrack(trk, 0, ' ', "do _ mi", ref fIncomplete);
+		Assert.Equal("do _ mi", TrkUtil.LoadVerseFromTrack(trk, 0, ' ', ref fExists, -1, ref cEv));
+	}
+
+	[Fact]
+	public void EraseKeepsTheSettingsAtTheStartAndEraseAllTakesThem()
+	{
+		ITrack trk = NewSong(1);
+		TrkUtil.NoteInsert(1, 60, 0, 480, 100, 0);
+		TrkUtil.InsertMidiEvent1(trk, 0, 0xC000, 0, 24, 0);
+		TrkUtil.SetTrackTimeSig1(trk, 0, 3, 4);
+		TrkUtil.EraseTrack(1, 0);
+		Assert.Equal(new[] { 0, 0 }, new[] { Times(trk, 0xC000).Single(), Times(trk, 0xFF58).Single() });
+		Assert.Empty(Times(trk, 0x9000));
+		TrkUtil.EraseTrack(1, -1);
+		Assert.Empty(Times(trk, 0xC000));
+	}
+
+	[Fact]
+	public void DiatonicTransposeMovesByStepsOfTheKey()
+	{
+		ITrack trk = NewSong(1);
+		TrkUtil.SetTrackKey1(trk, 0, 0);
+		for (int i = 0; i < 3; i++)
+			TrkUtil.NoteInsert(1, 36 + 2 * i, 480 * i, 480, 100, 0);
+		TrkUtil.TransposeTrackTieBreakEvents(trk, 2, 0, int.MaxValue, 0, 127, DlgTranspose.DLGTRANSPOSE_Diatonic, true);
+		Assert.Equal(new[] { 40, 41, 43 }, new[] { 0, 480, 960 }.Select(t => TrkUtil.NoteOfEvent(TrkUtil.TrackFirstEventOf1(trk, 0x9000, t))));
+		Assert.Equal(new[] { 1440 }, Times(trk, 0x8000).Skip(2));
+	}
+}
+
+// Track menu jobs and editors over the program's song.
+[Collection("Program")]
+public class TrackJobTests
+{
+	const BindingFlags BF = BindingFlags.Instance | BindingFlags.NonPublic;
+
+	// a new song: the conductor track and tracks, the first holding a half note B2 at 0
+	static int Song(int cTracks)
+	{
+		g.Core.SetTrackActive(-1);
+		MidiSequence seq;
+		g.HSnd.CreateSequence(out seq);
+		SeqMgr.SetSequenceCur(seq);
+		int iTrack;
+		for (int i = 0; i <= cTracks; i++)
+			g.Tracks.AddAt(-1, out iTrack);
+		TrkUtil.NoteInsert(2, 47, 0, 960, 100, 0);
+		return 2;
+	}
+
+	// answers the next modal form of type T on the message loop
+	static void Answer<T>(Action<T> fn) where T : Form
+	{
+		EventHandler idle = null;
+		idle = (s, e) => {
+			T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+			if (form == null)
+				return;
+			Application.Idle -= idle;
+			fn(form);
+		};
+		Application.Idle += idle;
+	}
+
+	static T Field<T>(object o, string strName) { return (T)o.GetType().GetField(strName, BF).GetValue(o); }
+
+	[Fact]
+	public void MergeTakesOnlyTheNotesOfTheLengthChosen()
+	{
+		int iTrack = Song(2);
+		TrkUtil.InsertMidiEvent(3, 0, 0xC000, 1, 40, 0);
+		TrkUtil.NoteInsertChan(g.Tracks[3], 72, 480, 480, 100, 1, 0);
+		TrkUtil.NoteInsertChan(g.Tracks[3], 74, 960, 240, 100, 1, 0);
+		g.Core.SetTrackActive(iTrack);
+		Answer<DlgMrgTrk>(dlg => {
+			UiCtrl.SetListIndexOfItemData(Field<ComboBox>(dlg, "ComboMrgTrack"), 3);
+			UiCtrl.SetListIndexOfItemData(Field<ComboBox>(dlg, "ComboInclude"), DlgMrgTrk.gp.nlenQ);
+			dlg.GetType().GetMethod("CmdOK_Click", BF).Invoke(dlg, new object[] { null, EventArgs.Empty });
+		});
+		TrkUtil.MergeIntoActiveTrack();
+		Assert.Equal(2, g.Tracks.Count());
+		Assert.Equal(new[] { 47, 72 }, new[] { 0, 480 }.Select(t => TrkUtil.NoteOfEvent(TrkUtil.TrackFirstEventOf(iTrack, 0x9000, t))));
+		Assert.Null(TrkUtil.TrackFirstEventOf(iTrack, 0x9000, 481));
+		Assert.Null(TrkUtil.TrackFirstEventOf(iTrack, 0xC000));
+	}
+
+	[Fact]
+	public void ChordBuilderInsertsTheChordShownAtThePosition()
+	{
+		int iTrack = Song(1), hr;
+		var cb = new ChordBuilder();
+		cb.SetTrackOrLoop(iTrack);
+		PosMgr.SetPosTicks(240);
+		cb.CmdInsert_Click(null, EventArgs.Empty);
+		var rgOn = new System.Collections.Generic.List<int[]>();
+		for (MidiEvent ev = TrkUtil.TrackFirstEventOf(iTrack, 0x9000, 1); ev != null; ev = TrkUtil.EvAdvanceToNext(ref ev, 0x9000) ? ev : null)
+			rgOn.Add(new[] { TrkUtil.NoteOfEvent(ev), ev.GetTicks(out hr) });
+		Assert.Equal(3, rgOn.Select(rg => rg[0]).Distinct().Count());
+		Assert.All(rgOn, rg => Assert.Equal(240, rg[1]));
+		Assert.Equal(960, TrkUtil.NoteDuration(TrkUtil.TrackFirstEventOf(iTrack, 0x9000)));
+	}
+
+	[Fact]
+	public void RhythmGridMenuRenamesTheTrack()
+	{
+		Song(1);
+		Assert.True(SeqMgr.InsertTrack(1));
+		int iTrack = g.Tracks.Count();
+		var roll = new TrkRoll();		// the grid of the track, as the sequencer tool's properties make it
+		roll.AddView(LoopMgr.ILoopMain(iTrack));
+		roll.SetActiveView(Field<ViewRoll[]>(roll, "m_rgView")[0]);
+		Answer<DlgMsg>(dlg => {
+			Field<TextBox>(dlg, "TextMsg").Text = "Drums A";
+			dlg.GetType().GetMethod("CmdOK_Click", BF).Invoke(dlg, new object[] { null, EventArgs.Empty });
+		});
+		roll.ContextMenuHandler(2);
+		roll.Dispose();
+		Assert.Equal("Drums A", TrkUtil.TrackName(iTrack));
+	}
+
+	[Fact]
+	public void RemovingTheActiveLastTrackLeavesNoActiveTrack()
+	{
+		Song(2);
+		g.Core.SetTrackActive(3);
+		TrkUtil.RemoveTrack(3);
+		Assert.Equal(-1, Core.TrackActive());
 	}
 }
 

@@ -120,7 +120,7 @@ namespace astudio
 			int ticksDur = compose != null ? compose.NoteDuration(-1) : SeqMgr.TicksPerQNote();
 			int iVol = compose != null ? PageMgr.Vol127OfVolUser(compose.GetNoteVol()) : 64;
 			for (int i = 0; i < cNotes; i++)
-				TrkUtil.NoteInsert1(trk, rgNotes[i], ticks, ticksDur, iVol, -1, 0);
+				TrkUtil.NoteInsertChan(trk, rgNotes[i], ticks, ticksDur, iVol, -1, 0);
 			if (CheckInsertLabel.Visible && UiCtrl.TestCheckBox(CheckInsertLabel) && !string.IsNullOrEmpty(m_strLabelCur))
 				TrkUtil.InsertChordLabel(trk, ticks, m_strLabelCur);
 			g.Core.FileContentChanged();

@@ -139,26 +139,50 @@ namespace astudio
 			return HrEventOfIndex(trk, iTrkEv, ref ev) == 0 && GetStaccatoEv(ev);
 		}
 
+		// the note's place on the scale of the key (7 a octave, from far below note 0) and its half steps
+		// above that scale note
+		static int DegreeOfNote(int iNote, int iKey, out int cHalf)
+		{
+			int r = iNote - ChordUtil.KeynoteOfKey(iKey) + 240, d = 6;
+			while (ChordUtil.NoteOfDegree(d, iKey) > r % 12)
+				d--;
+			cHalf = r % 12 - ChordUtil.NoteOfDegree(d, iKey);
+			return r / 12 * 7 + d;
+		}
+
+		// the note cSteps scale steps away in the key (fInvert: mirrored around note cSteps on the scale)
+		static int NoteMovedDiatonic(int iNote, int cSteps, int iKey, bool fInvert)
+		{
+			int cHalf, cHalfMid, iDegree = DegreeOfNote(iNote, iKey, out cHalf);
+			iDegree = fInvert ? 2 * DegreeOfNote(cSteps, iKey, out cHalfMid) - iDegree : iDegree + cSteps;
+			return ChordUtil.KeynoteOfKey(iKey) - 240 + iDegree / 7 * 12 + ChordUtil.NoteOfDegree(iDegree % 7, iKey) + (fInvert ? -cHalf : cHalf);
+		}
+
 		// notes in the range and pitch span move by cSteps (with DLGTRANSPOSE_Invert, 2, they mirror around
-		// note cSteps), tie breaks with them
+		// note cSteps), tie breaks with them; with DLGTRANSPOSE_Diatonic, 1, the steps are steps of the scale
+		// of the track's key at the note
 		// fAfterTrackTranspose: the notes were moved already by ITrack.Transpose (unless flag 1 skipped it),
 		// so only the tie breaks move here
 		public static void TransposeTrackTieBreakEvents(ITrack trk, int cSteps, int ticksStart, int ticksEnd, int iNoteLow, int iNoteHigh, int flags, bool fAfterTrackTranspose)
 		{
 			bool fNotesMoved = fAfterTrackTranspose && (flags & 1) == 0;
-			Func<int, byte> fnMove = n => (byte)Math.Max(0, Math.Min(127, (flags & 2) != 0 ? 2 * cSteps - n : n + cSteps));
+			Func<int, int, byte> fnMove = (n, iKey) => (byte)Math.Max(0, Math.Min(127, (flags & 1) != 0 ? NoteMovedDiatonic(n, cSteps, iKey, (flags & 2) != 0)
+				: (flags & 2) != 0 ? 2 * cSteps - n : n + cSteps));
 			List<RawEv> rg = RawEvents(trk);
-			Dictionary<int, int> mpOpen = new Dictionary<int, int>();
+			Dictionary<int, int> mpOpen = new Dictionary<int, int>(), mpKeyOn = new Dictionary<int, int>();
 			bool fChanged = false;
+			int iKeyCur = 0;
 			for (int i = 0; i < rg.Count; i++)
 			{
 				byte[] b = rg[i].body;
+				if (b[0] == 0xFF && b.Length > 3 && b[1] == 0x59)
+					iKeyCur = (sbyte)b[3];
 				if (SeqKindOfBody(b) == SEQSPEC_TieBreak)
 				{
 					int o = b.Length - 3;
 					if (rg[i].ticks >= ticksStart && rg[i].ticks <= ticksEnd && b[o] >= iNoteLow && b[o] <= iNoteHigh)
 					{
-						b[o] = fnMove(b[o]);
+						b[o] = fnMove(b[o], iKeyCur);
 						fChanged = true;
 					}
 					continue;
@@ -169,12 +193,15 @@ namespace astudio
 				bool fOn = (b[0] & 0xF0) == 0x90 && b[2] != 0;
 				int c = mpOpen.ContainsKey(key) ? mpOpen[key] : 0;
 				if (fOn && rg[i].ticks >= ticksStart && rg[i].ticks < ticksEnd && b[1] >= iNoteLow && b[1] <= iNoteHigh)
+				{
 					mpOpen[key] = c + 1;
+					mpKeyOn[key] = iKeyCur;
+				}
 				else if (!fOn && c > 0)
 					mpOpen[key] = c - 1;
 				else
 					continue;
-				b[1] = fnMove(b[1]);
+				b[1] = fnMove(b[1], mpKeyOn[key]);
 				fChanged = true;
 			}
 			if (fChanged)
@@ -303,38 +330,49 @@ namespace astudio
 			return rg;
 		}
 
-		// the syllables of verse iVerse joined by chSep; ev gets the count of lyric events
+		// the times that take a syllable each: the track's notes (a chord takes one) and its lyric events,
+		// with the lyric found at each
+		static SortedDictionary<int, string> LyricSlots(ITrack trk, List<MidiEvent> rg)
+		{
+			int hr;
+			SortedDictionary<int, string> mp = new SortedDictionary<int, string>();
+			for (MidiEvent ev = TrackFirstEventOf1(trk, 0x9000, 0); ev != null; ev = EvAdvanceToNext(ref ev, 0x9000) ? ev : null)
+				if (IsNoteOn(ev))
+					mp[ev.GetTicks(out hr)] = "";
+			foreach (MidiEvent ev in rg)
+				mp[ev.GetTicks(out hr)] = LyricOfEvent(ev);
+			return mp;
+		}
+
+		// the syllables of verse iVerse joined by chSep, '_' for a note without one; ev gets the count of lyric events
 		public static string LoadVerseFromTrack(ITrack trk, int iVerse, char chSep, ref bool fExists, int ticks, ref int cEv)
 		{
 			StringBuilder sb = new StringBuilder();
 			bool fMore = false;
+			int cch = 0;
 			List<MidiEvent> rg = LyricEvents(trk);
-			fExists = false;
-			foreach (MidiEvent ev in rg)
+			foreach (string strLyric in LyricSlots(trk, rg).Values)
 			{
-				string s = GetLineFromStr(iVerse, LyricOfEvent(ev), ref fMore);
-				fExists |= s.Length > 0;
+				string s = GetLineFromStr(iVerse, strLyric, ref fMore);
 				if (sb.Length > 0)
 					sb.Append(chSep);
 				sb.Append(s.Length > 0 ? s : "_");
+				if (s.Length > 0)
+					cch = sb.Length;
 			}
+			fExists = cch > 0;
 			cEv = rg.Count;
-			return fExists ? sb.ToString() : "";
+			return sb.ToString(0, cch);
 		}
 
-		// the syllables of the text go one by one into line iVerse of the lyric events
+		// the syllables of the text go one by one into line iVerse of the lyrics at the track's notes
 		public static void SaveVerseToTrack(ITrack trk, int iVerse, char chSep, string strText, ref bool fIncomplete)
 		{
-			int hr;
 			string[] rgSyl = (strText ?? "").Replace("\r\n", " ").Split(new char[] { chSep }, StringSplitOptions.RemoveEmptyEntries);
 			List<MidiEvent> rg = LyricEvents(trk);
-			List<int> rgTicks = new List<int>();
-			List<string> rgStr = new List<string>();
-			foreach (MidiEvent ev in rg)
-			{
-				rgTicks.Add(ev.GetTicks(out hr));
-				rgStr.Add(LyricOfEvent(ev));
-			}
+			SortedDictionary<int, string> mp = LyricSlots(trk, rg);
+			List<int> rgTicks = new List<int>(mp.Keys);
+			List<string> rgStr = new List<string>(mp.Values);
 			for (int i = rg.Count - 1; i >= 0; i--)
 				rg[i].DeleteEvent();
 			for (int i = 0; i < rgTicks.Count; i++)

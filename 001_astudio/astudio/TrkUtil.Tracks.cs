@@ -456,10 +456,19 @@ namespace astudio
 			return tpm;
 		}
 
-		public static int TrackMeasureStart(int iTrack, int iMeasure) { return TrackMeasureStart1(ValidTrack(iTrack) ? g.Tracks[iTrack] : null, iMeasure); }
+		public static int TrackMeasureStart(int iTrack, int ticks) { return TrackMeasureStart1(ValidTrack(iTrack) ? g.Tracks[iTrack] : null, ticks); }
+
+		// ticks where the measure holding ticks starts
+		public static int TrackMeasureStart1(ITrack trk, int ticks)
+		{
+			int num = 0, denom = 0, tpm = 0, ticksMeasure = 0, m = 0;
+			bool f = false;
+			TrackTimeSig1(trk, ticks, ref num, ref denom, ref tpm, ref ticksMeasure, ref m, ref f);
+			return ticksMeasure;
+		}
 
 		// ticks where the measure (0-based) starts
-		public static int TrackMeasureStart1(ITrack trk, int iMeasure)
+		public static int TrackFindTimeAtMeasure1(ITrack trk, int iMeasure)
 		{
 			int hr, ticksSig = 0, iMeasureSig = 0, tpm = TicksPerMeasureNumDenom(4, 4);
 			for (MidiEvent ev = trk == null ? null : TrackFirstEventOf1(trk, 0xFF58, 0); ev != null; ev = EvAdvanceToNext(ref ev, 0xFF58) ? ev : null)
@@ -476,7 +485,7 @@ namespace astudio
 			return ticksSig + (iMeasure - iMeasureSig) * tpm;
 		}
 
-		public static int TrackFindTimeAtMeasure(int iTrack, int iMeasure) { return TrackMeasureStart(iTrack, iMeasure); }
+		public static int TrackFindTimeAtMeasure(int iTrack, int iMeasure) { return TrackFindTimeAtMeasure1(ValidTrack(iTrack) ? g.Tracks[iTrack] : null, iMeasure); }
 
 		public static void SetTrackTimeSig(int iTrack, int ticks, int num, int denom) { SetTrackTimeSig1(g.Tracks[iTrack], ticks, num, denom); }
 		public static void SetTrackTimeSig1(ITrack trk, int ticks, int num, int denom)
@@ -511,13 +520,16 @@ namespace astudio
 
 		public static void EraseTrack(int iTrack, int flags) { EraseTrack1(iTrack, flags, false); }
 
-		// erases the events of the track; the start-of-track properties stay
+		// erases the events of the track; the start-of-track properties stay, and with flags 0 also the
+		// settings at its start (program, controllers, time and key signature: all at tick 0 but notes and lyrics)
 		public static void EraseTrack1(int iTrack, int flags, bool fUpdate)
 		{
+			int hr;
 			MidiEvent ev = TrackFirstEvent(iTrack);
 			while (ev != null)
 			{
-				if (IsStartOfTrackKind(ev))
+				if (IsStartOfTrackKind(ev) || (flags == 0 && ev.GetTicks(out hr) == 0
+					&& (ev.GetKind(out hr) & 0xE000) != 0x8000 && ev.GetKind(out hr) != KIND_LYRIC))
 				{
 					if (!EvAdvanceToNextEvent(ref ev))
 						break;
@@ -536,6 +548,9 @@ namespace astudio
 				return;
 			g.Tracks.Remove(iTrack);
 			NotifyTrackIndexChange(0, iTrack, -1);
+			// an active track past the end is none, as Core.DoFileTrackListChanged clears it
+			if (Core.TrackActive() > g.Tracks.Count())
+				g.Core.SetTrackActive(-1);
 			SeqMgr.SetSeqModified();
 		}
 
@@ -822,8 +837,14 @@ namespace astudio
 			DlgMrgTrk dlg = new DlgMrgTrk();
 			if (!dlg.ShowDlg(ref iTrackMerge, ref nlen) || iTrackMerge == iTrack || !ValidTrack(iTrackMerge))
 				return;
-			int c = 0;
-			MergeTrack1(g.Tracks[iTrackMerge], g.Tracks[iTrack], 0, int.MaxValue, 0, 0, 127, 0, MERGETRACK_CopyAll & ~MT_Meta, ref c);
+			// Include: all events, or only the notes at least the length chosen (shorter ones go with the merged track)
+			int c = 0, ticksMin = nlen == DlgMrgTrk.gp.nlenZ || nlen == DlgMrgTrk.gp.nlenA ? 0 : Quantize.TicksOfNlen(nlen);
+			for (MidiEvent ev = TrackFirstEventOf1(g.Tracks[iTrackMerge], 0x9000); ev != null; )
+				if (IsNoteOn(ev) && NoteDuration(ev) < ticksMin)
+					DeleteNoteOnOffEvents(ref ev, true);
+				else if (!EvAdvanceToNext(ref ev, 0x9000))
+					break;
+			MergeTrack1(g.Tracks[iTrackMerge], g.Tracks[iTrack], 0, int.MaxValue, 0, 0, 127, 0, nlen == DlgMrgTrk.gp.nlenZ ? MERGETRACK_CopyAll & ~MT_Meta : MT_Notes, ref c);
 			SetTrackChan1(g.Tracks[iTrack], TrackChan(iTrack));
 			RemoveTrack(iTrackMerge);
 			PosMgr.FileContentChanged();

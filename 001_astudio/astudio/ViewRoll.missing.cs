@@ -20,6 +20,23 @@ namespace astudio
 				case 0:
 					m_pformRoll.SetTrackShow(LoopMgr.ITrackOrLoopOfLoop(iLoopAct), true);
 					break;
+				case 1:
+					PageMgr.ShowStaffEditorForLoop(irgInst >= 0 ? iLoopAct : m_iLoop);
+					break;
+				case 2:
+					DlgMsg rt = new DlgMsg((int)DlgTemplateIds.DlgMsgOneText);
+					rt.Text = LoopMgr.IsLoop(m_iLoop) ? "Enter a new name for this loop" : "Enter a new name for this track";
+					rt.AddText(LoopMgr.LoopName(m_iLoop));
+					if (rt.ShowFormCentered() != DialogResult.Cancel) {
+						string strName = rt.GetText();
+						TrkUtil.SetTrackAttr1(m_trk, 0, strName);
+						if (!LoopMgr.IsLoop(m_iLoop)) {
+							TrkUtil.SetTrackAttr(m_iTrackSave, 0, strName);
+						}
+						m_pformRoll.InvalidateAllViews(true);
+						g.Core.FileContentChanged();
+					}
+					break;
 				case 3:
 					m_pformRoll.SetTrackShow(LoopMgr.ITrackOrLoopOfLoop(m_iLoop), false);
 					break;
@@ -62,6 +79,28 @@ namespace astudio
 					m_ticksSelEnd = TrkUtil.TrackDur1(m_trk);
 					EditReplaceWithLoop();
 					break;
+				case 11:
+					if (iClass == 1) {
+						DlgSamples.ShowDlgSamples(iLoopAct, true);
+					}
+					break;
+				case 12:
+					if (irgInst >= 0) {
+						int keyCode, iShiftAltCtrl;
+						unsafe {
+							LoopMgr.GetKeyToSndMappingOfInst(inst, &keyCode, &iShiftAltCtrl);
+						}
+						int keyCodeOld = keyCode;
+						if (new DlgAssignSoundToKey().ShowDlg(ref keyCode, ref iShiftAltCtrl)) {
+							if (keyCodeOld != -1 && keyCodeOld != keyCode) {
+								LoopMgr.KeyToSndAddMapping(keyCodeOld, 0, -1);
+							}
+							if (keyCode != -1) {
+								LoopMgr.KeyToSndAddMapping(keyCode, iShiftAltCtrl, inst);
+							}
+						}
+					}
+					break;
 				case 13:
 				case 14:
 					if (iClass == 2) {
@@ -80,10 +119,10 @@ namespace astudio
 			int ticksSquare = TicksPerSquare();
 			int ticks = m_ticksLeft - m_ticksLeft % ticksSquare;
 			int iMeasure = 0;
-			int ticksMeasure = TrkUtil.TrackMeasureStart1(m_trk, 0);
+			int ticksMeasure = TrkUtil.TrackFindTimeAtMeasure1(m_trk, 0);
 			for (; ticks <= m_ticksRight; ticks += ticksSquare) {
 				while (ticksMeasure < ticks) {
-					ticksMeasure = TrkUtil.TrackMeasureStart1(m_trk, ++iMeasure);
+					ticksMeasure = TrkUtil.TrackFindTimeAtMeasure1(m_trk, ++iMeasure);
 				}
 				int x = XOfTicks(ticks);
 				if (x >= m_xLeftGrid && x <= m_xRightGrid) {
@@ -95,7 +134,7 @@ namespace astudio
 		public void DrawSelTimes()
 		{
 			for (int iMeasure = 0; ; iMeasure++) {
-				int ticks = TrkUtil.TrackMeasureStart1(m_trk, iMeasure);
+				int ticks = TrkUtil.TrackFindTimeAtMeasure1(m_trk, iMeasure);
 				if (ticks > m_ticksRight) {
 					break;
 				}
