@@ -78,11 +78,15 @@ namespace AsBase
 				rg[i] = i < rgT.Length ? rgT[i].Trim() : "";
 			return rgT.Length == rg.Length;
 		}
+		// a string without a comma leaves s1 and s2 as they were (the Performer's GetParm then takes the whole line)
 		public static bool SplitString2(string str, ref string s1, ref string s2)
 		{
 			string[] rg = new string[2];
 			bool f = SplitN(str, rg);
-			s1 = rg[0]; s2 = rg[1];
+			if (f)
+			{
+				s1 = rg[0]; s2 = rg[1];
+			}
 			return f;
 		}
 		public static bool SplitString3(string str, ref string s1, ref string s2, ref string s3)

@@ -166,6 +166,8 @@ namespace astudio
 			MidiSequence seqTemp;
 			if ( ErrMgr.MsgIfHresult( g.HSnd.CreateSequence( out seqTemp ) ) )
 				return;
+			// no hidden first track: the Performer's tools and the Audio Lab count their tracks from 1
+			seqTemp.Format = 0;
 			SynthMgr.SetMidiStatusAtMost( 0 );
 			m_seqSave = g.Seq;
 			SetSequenceCur( seqTemp );

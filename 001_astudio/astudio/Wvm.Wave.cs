@@ -238,7 +238,7 @@ namespace astudio
 
 		public static string FolderForCreatedWavFiles()	{ return SeqMgr.SongDir(); }
 		// The song's file name: an audio track's file is named after it with a number added.
-		public static string WaveFilenameBase()		{ return SeqMgr.SongFilename(); }
+		public static string WaveFilenameBase()		{ return Performer.IsActive() ? Performer.ProgFilename() : SeqMgr.SongFilename(); }
 
 		static string FullPathOfName(string name)
 			{

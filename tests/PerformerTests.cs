@@ -1,0 +1,73 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using AsBase;
+using AsNative;
+using astudio;
+using Xunit;
+
+// The Performer page's default program (keyboard tool into a sound module): run from MIDI input,
+// saved as a .prg and opened again.
+[Collection("Program")]
+public class PerformerTests : IDisposable
+{
+	const BindingFlags BF = BindingFlags.Static | BindingFlags.Instance | BindingFlags.NonPublic;
+	readonly string m_dir = Path.Combine(Path.GetTempPath(), "astudio_perf_" + Guid.NewGuid().ToString("N"));
+	readonly EventHandler m_idle;
+
+	public PerformerTests()
+	{
+		Directory.CreateDirectory(m_dir);
+		// a message box would stop the test: it is answered and the test fails on what it checks
+		m_idle = (s, e) => { foreach (DlgMsg dlg in Application.OpenForms.OfType<DlgMsg>().Where(f => f.Visible).ToList()) dlg.Close(); };
+		Application.Idle += m_idle;
+		SeqMgr.SetSeqModifiedTo(false);		// no save prompt on the way to the Performer
+		PageMgr.ShowPageIfNotActive(g.PAGE_SOUND_BOARD);
+	}
+
+	public void Dispose()
+	{
+		typeof(Performer).GetField("m_fModified", BF).SetValue(null, false);		// "No" to saving the program
+		PageMgr.ShowMixer();
+		Assert.False(Performer.IsActive());
+		Application.Idle -= m_idle;
+		Environment.SetEnvironmentVariable("MIDIOUT_LOG", null);
+		// the folder stays: the Performer's recent programs name the saved one, which it opens when shown again
+	}
+
+	static Form Page() { return PageMgr.FormOf(PageMgr.iPerform); }
+	static void RunClick() { typeof(Performer).GetMethod("CmdRun_Click", BF).Invoke(Page(), new object[] { null, EventArgs.Empty }); }
+
+	[Fact]
+	public void RunSendsMidiInputThroughTheKeyboardToolToTheSoundModule()
+	{
+		Assert.Equal(0, SeqMgr.g_fHideTrack1);		// the tools' tracks count from 1
+		string strLog = Path.Combine(m_dir, "out.log");
+		Environment.SetEnvironmentVariable("MIDIOUT_LOG", strLog);
+		RunClick();
+		Assert.True((bool)typeof(Performer).GetField("m_fRunning", BF).GetValue(null));
+		Performer.HandleMidiEvent(0, EV.NOTE_ON, 60, 100);
+		for (int i = 0; i < 20 && !(File.Exists(strLog) && File.ReadAllText(strLog).Contains("903C64")); i++)
+			System.Threading.Thread.Sleep(100);
+		RunClick();
+		Assert.Contains("903C64", File.ReadAllText(strLog));
+	}
+
+	[Fact]
+	public void SavedProgramOpensAgainAfterFileNew()
+	{
+		string strPath = Path.Combine(m_dir, "two.prg");
+		Assert.True(Performer.SaveProg(strPath));
+		string strSong = SeqMgr.SongFilename();
+		SeqMgr.SetSongFilename("Untitled1");		// the song put aside is untitled, as after the start
+		((Performer)Page()).DoFilePerfMenu(MNI.FilePerformNewSource);
+		SeqMgr.SetSongFilename(strSong);
+		Assert.True(File.Exists(strPath));
+		Performer.DoOpenProg(strPath);
+		Assert.Equal("two", Performer.ProgFilename());
+		var ws = (PtoolSet)typeof(Performer).GetField("m_wsRun", BF).GetValue(null);
+		Assert.Equal(new[] { "PtoolKybd", "PtoolSndMod" }, ws.rgWid.Take(ws.cWids).Where(w => w.instTool != null).Select(w => w.instTool.GetType().Name));
+	}
+}
