@@ -578,19 +578,21 @@ namespace astudio
 				TrackScaleTime((MidiSequence)null, trk, (double)ticksTo / ticksFrom, 0, 0);
 		}
 
-		// times at or after ticksStart are scaled by ratio about ticksStart; a null track scales every track
-		public static void TrackScaleTime(MidiSequence seq, ITrack trk, double ratio, int iTrkEv, int ticksStart)
+		// times after ticksStart and before ticksEnd are scaled by ratio about ticksStart, those from ticksEnd
+		// on move by the change in length; a null track scales every track
+		public static void TrackScaleTime(MidiSequence seq, ITrack trk, double ratio, int iTrkEv, int ticksStart, int ticksEnd = int.MaxValue)
 		{
 			if (trk == null)
 			{
 				for (int i = 1; i <= g.Tracks.Count(); i++)
-					TrackScaleTime(seq, g.Tracks[i], ratio, iTrkEv, ticksStart);
+					TrackScaleTime(seq, g.Tracks[i], ratio, iTrkEv, ticksStart, ticksEnd);
 				return;
 			}
 			List<RawEv> rg = RawEvents(trk);
+			int dticks = ticksEnd == int.MaxValue ? 0 : (int)Math.Round((ticksEnd - ticksStart) * ratio) - (ticksEnd - ticksStart);
 			for (int i = 0; i < rg.Count; i++)
 				if (rg[i].ticks > ticksStart)
-					rg[i] = new RawEv { ticks = ticksStart + (int)Math.Round((rg[i].ticks - ticksStart) * ratio), body = rg[i].body };
+					rg[i] = new RawEv { ticks = rg[i].ticks < ticksEnd ? ticksStart + (int)Math.Round((rg[i].ticks - ticksStart) * ratio) : rg[i].ticks + dticks, body = rg[i].body };
 			PutRawEvents(trk, rg);
 		}
 

@@ -869,12 +869,7 @@ namespace astudio
 			if (fStretch)
 			{
 				Undo.CaptureUndoTrack(iTrack, "Stretch / Compress time");
-				List<RawEv> rg = RawEvents(g.Tracks[iTrack]);
-				int dticks = (int)Math.Round((ticksEnd - ticksStart) * scale) - (ticksEnd - ticksStart);
-				for (int i = 0; i < rg.Count; i++)
-					if (rg[i].ticks > ticksStart)
-						rg[i] = new RawEv { ticks = rg[i].ticks < ticksEnd ? ticksStart + (int)Math.Round((rg[i].ticks - ticksStart) * scale) : rg[i].ticks + dticks, body = rg[i].body };
-				PutRawEvents(g.Tracks[iTrack], rg);
+				TrackScaleTime((MidiSequence)null, g.Tracks[iTrack], scale, 0, ticksStart, ticksEnd);
 				SeqMgr.SetSeqModified();
 				PosMgr.FileContentChanged();
 				return;
