@@ -38,4 +38,19 @@ public class EditMenuTests
 		Assert.Equal(new[] { 60 }, ViewsTests.NoteOns(g.Tracks[iTrack]));
 		Assert.Equal(50, TrkUtil.NoteVol(TrkUtil.TrackFirstEventOf1(g.Tracks[iTrack], 0x9000)));
 	}
+
+	// Insert MIDI Event's Program Change (track, bank/program, caret) lands at the caret on the track's channel;
+	// the Synthesizers page's ticks -1 sets the track's starting program.
+	[Fact]
+	public void ProgramChangeLandsAtTheCaretOnTheTrackChannel()
+	{
+		int hr, iTrack = ViewsTests.TwoNoteTrack();
+		TrkUtil.SetTrackChan(iTrack, 1);
+		TrkUtil.SetTrackBankProgAt(iTrack, 40, 960);
+		TrkUtil.SetTrackBankProgAt(iTrack, 41, -1, 1);
+		MidiEvent ev = TrkUtil.TrackFirstEventOf(iTrack, 0xC000);
+		Assert.Equal(new[] { 0, 41, 1 }, new[] { ev.GetTicks(out hr), ev.GetP1(out hr), ev.GetChan(out hr) });
+		Assert.True(TrkUtil.EvAdvanceToNext(ref ev, 0xC000));
+		Assert.Equal(new[] { 960, 40, 1 }, new[] { ev.GetTicks(out hr), ev.GetP1(out hr), ev.GetChan(out hr) });
+	}
 }

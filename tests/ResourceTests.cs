@@ -38,7 +38,7 @@ public class ResourceTests
 		string dir = AppDomain.CurrentDomain.BaseDirectory;
 		while (!Directory.Exists(Path.Combine(dir, "001_astudio", "src")))
 			dir = Path.GetDirectoryName(dir);
-		var rx = new Regex(@"(?:(?:ShowHtmlPage|ShowHtmlHelpInNewWindow|BookShowUrl|SearchHtmlFile|SearchEmbeddedHtmlFile|ShowDlg)\(\s*@?|url(?:Help)?\s*=\s*)""(\w+)(?:#(\w*))?""|""(\w+)#([A-Za-z]\w*)""");
+		var rx = new Regex(@"(?:(?:ShowHtmlPage|ShowHtmlHelpInNewWindow|BookShowUrl|SearchHtmlFile|SearchEmbeddedHtmlFile|ShowDlg)\s*\(\s*@?|url(?:Help)?\s*=\s*)""(\w+)(?:#(\w*))?""|""(\w+)#([A-Za-z]\w*)""");
 		var refs = Directory.GetFiles(Path.Combine(dir, "001_astudio", "src"), "*", SearchOption.AllDirectories)
 			.Where(f => f.EndsWith(".cs", StringComparison.OrdinalIgnoreCase))
 			.SelectMany(f => File.ReadAllLines(f).Where(l => !l.TrimStart().StartsWith("//")))

@@ -299,14 +299,15 @@ namespace astudio
 			return bp;
 		}
 
-		public static void SetTrackBankProg(int iTrack, int bankProg) { SetTrackBankProgAt(iTrack, 0, bankProg); }
-		public static void SetTrackBankProgAt(int iTrack, int ticks, int bankProg) { SetTrackBankProgAt(iTrack, ticks, bankProg, TrackChan(iTrack)); }
+		public static void SetTrackBankProg(int iTrack, int bankProg) { SetTrackBankProgAt(iTrack, bankProg, 0); }
+		public static void SetTrackBankProgAt(int iTrack, int bankProg, int ticks) { SetTrackBankProgAt(iTrack, bankProg, ticks, TrackChan(iTrack)); }
 
-		// replaces the bank selects and program change at ticks; they go before the notes there,
-		// after the start-of-track events
-		public static void SetTrackBankProgAt(int iTrack, int ticks, int bankProg, int iChan)
+		// replaces the bank selects and program change at ticks (-1: the track's start); they go
+		// before the notes there, after the start-of-track events
+		public static void SetTrackBankProgAt(int iTrack, int bankProg, int ticks, int iChan)
 		{
 			int hr, iBank = 0, iProg = 0;
+			ticks = Math.Max(0, ticks);
 			ITrack trk = g.Tracks[iTrack];
 			MidiEvent ev = TrackFirstEventAtOrAfter1(trk, ticks);
 			while (ev != null && ev.GetTicks(out hr) == ticks)
