@@ -90,7 +90,8 @@ public class EditToolsTests
 	static void Press(Form f, string strName) { ((Button)Ctl(f, strName)).PerformClick(); }
 
 	// Copy selected notes to Riff lists "New Riff" and keeps the notes under the name typed; Insert
-	// Riff puts them at the caret and leaves the riff in the library.
+	// Riff puts them at the caret and leaves the riff in the library, still there after an exit and a
+	// new start.
 	[Fact]
 	public void RiffIsCopiedInsertedAndKept()
 	{
@@ -110,11 +111,13 @@ public class EditToolsTests
 			Press(f, "OK");
 		}, () => view.DispatchEdit(Edit(29)));
 		Assert.Equal(new[] { 60, tq * 1000 + 64, 2 * tq * 1000 + 60, 3 * tq * 1000 + 64 }, NoteOns(iTrack));
+		RiffMgr.Term();
+		RiffMgr.Init();
 		Assert.NotEqual(-1, RiffMgr.HriffOfName(strRiff));
 	}
 
 	// New cue: a marker of the name at the song position, listed in the cue list; choosing it there
-	// goes back to it, delete takes it out.
+	// goes back to it, delete takes it out. Both leave the song modified (to be saved).
 	[Fact]
 	public void NewCueIsMarkerAtPositionInCueList()
 	{
@@ -122,6 +125,7 @@ public class EditToolsTests
 		g.Core.SetTrackActive(iTrack);
 		PosMgr.SetPosTicks(960);
 		g.Core.InsertCue("verse");
+		Assert.True(SeqMgr.IsSeqModified());
 		MidiEvent ev = TrkUtil.TrackFirstEventOf(iTrack, 0xFF06);
 		int hr;
 		Assert.Equal(960, ev.GetTicks(out hr));
@@ -131,8 +135,10 @@ public class EditToolsTests
 		PosMgr.SetPosTicks(0);
 		g.Core.SetPosOfCue("verse");
 		Assert.Equal(960, PosMgr.GetPosTicks());
+		SeqMgr.SetSeqModifiedTo(false);
 		typeof(Core).GetMethod("DeleteCue_Click", BF).Invoke(g.Core, new object[] { null, EventArgs.Empty });
 		Assert.Null(TrkUtil.TrackFirstEventOf(iTrack, 0xFF06));
+		Assert.True(SeqMgr.IsSeqModified());
 	}
 
 	// Move Selection to another track, then Undo: one step puts back both tracks.

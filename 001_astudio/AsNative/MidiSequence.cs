@@ -14,6 +14,8 @@ namespace AsNative
 		AsNative.Tracks m_tracks = new AsNative.Tracks();
 		int m_flags;
 		MidiEvent[] m_rgevNext;
+		sbyte m_fModified;
+		int m_verSaved;	// the tracks' versions when Modified was set: a track changed since marks the song modified
 
 		public MidiSequence()
 		{
@@ -22,7 +24,7 @@ namespace AsNative
 		}
 
 		public int Format { get; set; }
-		public sbyte Modified { get; set; }
+		public sbyte Modified { get { return (sbyte)(m_fModified != 0 || Ver() != m_verSaved ? 1 : 0); } set { m_fModified = value; m_verSaved = Ver(); } }
 		public string Path { get; set; }
 		public int TimeDivision { get; set; }
 		public AsNative.Tracks Tracks { get { return m_tracks; } set { m_tracks = value; } }
@@ -31,6 +33,14 @@ namespace AsNative
 		void ISequence.Load() { Load(); }
 		void ISequence.Save() { Save(); }
 		void ISequence.SetTempoAt(int p0, int p1) { SetTempoAt(p0, p1); }
+
+		int Ver()
+		{
+			int ver = 0;
+			for (int i = 1; i <= m_tracks.Count(); i++)
+				ver += m_tracks[i].Version;
+			return ver;
+		}
 
 		/*---- file ----*/
 		public int Load()
