@@ -131,4 +131,30 @@ public class MidiPagesTests : IDisposable
 		}
 		SynthMgr.MidiMacroSetEvent(1, -1, -1);
 	}
+
+	// Track > Create > Rhythm Track (Grid/Loop editor) makes a track that plays: its synth's drum channel, not "(none)".
+	[Fact]
+	public void GridRhythmTrackGetsItsSynthsDrums()
+	{
+		MDI.DoMenu((int)AsBase.MenuBarId.ICreateTrack, 2);	// Rhythm Track (Grid/Loop editor)
+		int iTrack = g.Tracks.Count();
+		Assert.Equal(1, TrkUtil.TrackKind(iTrack));
+		Assert.NotEqual(-1, TrkUtil.TrackSynth(iTrack));
+		Assert.Equal(SynthMgr.SynthDrumChan(TrkUtil.TrackSynth(iTrack)), TrkUtil.TrackChan(iTrack));
+	}
+
+	// A key assigned to a sound of the grid plays that sound, though the keyboard's drum keys have no row for it.
+	[Fact]
+	public void GridKeyAssignedToSoundPlaysIt()
+	{
+		MDI.DoMenu((int)AsBase.MenuBarId.ICreateTrack, 2);	// Rhythm Track (Grid/Loop editor)
+		MDI.DoMenu(g.MENU_VIEW, 3);			// Composer: the grid, its snare row
+		LoopMgr.KeyToSndAddMapping((int)Keys.Q, 0, 38);
+		try {
+			Assert.True(TrkRoll.Active().KeyEvent((int)Keys.Q, 0));
+		} finally {
+			LoopMgr.KeyToSndAddMapping((int)Keys.Q, 0, -1);
+		}
+		Assert.Contains("992640", Log());
+	}
 }

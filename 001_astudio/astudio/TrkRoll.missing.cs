@@ -9,16 +9,23 @@ namespace astudio
 {
 	partial class TrkRoll
 	{
-		// PC keys play the rows of the active view, as they play drums on the keyboard
-		// (PageMgr.MapKeyToDrum); Ctrl and Alt keys are left to the menu shortcuts.
+		// PC keys play the rows of the active view: a key assigned to a sound (LoopMgr key mappings) plays
+		// that sound's row, other keys the rows as they play drums on the keyboard (PageMgr.MapKeyToDrum);
+		// Ctrl and Alt keys are left to the menu shortcuts.
 		public bool KeyEvent(int keyCode, int iShiftAltCtrl)
 		{
 			if ((iShiftAltCtrl & (KMASK.Ctrl | KMASK.Alt)) != 0 || m_iViewActive < 0 || m_iViewActive >= m_cView)
 				return false;
-			int irgInst = PageMgr.MapKeyToDrum(keyCode);
+			ViewRoll vr = m_rgView[m_iViewActive];
+			int iInst = -1;
+			int irgInst = LoopMgr.GetKeyToSndMappingOfKey(keyCode, iShiftAltCtrl & ~KMASK.KeyUp, ref iInst) ? vr.IrgInstOfInst(iInst) : -1;
+			if (irgInst >= 0 && TrkUtil.TrackKind(vr.TrackIndex) == 0)
+				irgInst = vr.CInst() - irgInst - 1;		// ViewRoll.KeyEvent counts a piano track's rows from the other end
+			else if (irgInst < 0)
+				irgInst = PageMgr.MapKeyToDrum(keyCode);
 			if (irgInst < 0)
 				return false;
-			m_rgView[m_iViewActive].KeyEvent(irgInst, (iShiftAltCtrl & KMASK.KeyUp) != 0);
+			vr.KeyEvent(irgInst, (iShiftAltCtrl & KMASK.KeyUp) != 0);
 			return true;
 		}
 

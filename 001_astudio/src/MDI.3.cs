@@ -716,6 +716,7 @@ namespace astudio
                     break;
                 case 2:                             // rhythm track (grid/loop editor)
                     SeqMgr.InsertTrack(SeqMgr.InsertRewireTrack);
+                    TrkUtil.EnsureTrackHasDrums(((ITracks)g.Tracks).Count());
                     TrkUtil.InsertEndOfRest(((ITracks)g.Tracks).Count(), ticks, false);
                     PosMgr.SetPosTicksFlags(ticks, PosMgr.SetPosNew);
                     break;
