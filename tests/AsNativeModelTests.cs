@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using AsNative;
 using astudio;
 using Xunit;
@@ -154,5 +155,34 @@ public class AsNativeModelTests
 		Assert.Equal(16, (int)wave2.BitsPerSample);
 		Assert.Equal(400, wave2.CbData);
 		Assert.Equal(wave.Data, wave2.Data);
+	}
+
+	// Audio Lab, Copy, Paste into a stereo track: the Lab writes its mono tone into the scratch wave, and
+	// the paste reuses that wave, unloaded, to make the clip stereo: it starts from the wave's beginning.
+	[Fact]
+	public void LabTonePastesIntoStereoWave()
+	{
+		Wave[] rgWaveSave = Wvm.g_rgWave;
+		Wvm.g_rgWave = new[] { new Wave() };
+		try
+		{
+			Wave waveLab = Wvm.g_rgWave[Wvm.g_iwaveTmp0];
+			waveLab.Channels = 1;
+			waveLab.SetPosition(0);
+			IntPtr h = AsBase.InteropUtil.HandleOfRgs(new short[] { 8192, -8192 }, 2);
+			int cb;
+			Assert.Equal(0, waveLab.Write((int)h, 0, out cb));
+			ClipUtl.WaveClipCopy(waveLab, 0, waveLab.CbData);
+			Wvm.WaveUnload(waveLab);	// the Lab hidden
+
+			Wave wave = new Wave();
+			wave.SetCbData(40);
+			Assert.True(ClipUtl.WaveClipPaste(wave, 8, 40, 0));
+			Assert.Equal(new[] { 0.0, 0.0, 0.25, 0.25, -0.25, -0.25, 0.0 }, new[] { 0, 2, 8, 10, 12, 14, 16 }.Select(ob => wave.Sample(ob)));
+		}
+		finally
+		{
+			Wvm.g_rgWave = rgWaveSave;
+		}
 	}
 }

@@ -176,18 +176,21 @@ namespace astudio
 			return 0;
 			}
 
-		// Frees the wave's data; its path stays, so it can be loaded again.
+		// Frees the wave's data and moves its position back to the start; its path stays, so it
+		// can be loaded again.
 		public static void WaveUnload(AsNative.Wave wave)
 			{
-			if (wave != null)
-				wave.CbData = 0;
+			if (wave == null)
+				return;
+			wave.CbData = 0;
+			wave.SetPosition(0);
 			}
 
 		public static void WaveUnloadAndReset(AsNative.Wave wave)
 			{
 			if (wave == null)
 				return;
-			wave.CbData = 0;
+			WaveUnload(wave);
 			wave.Path = null;
 			wave.Channels = (short) m_cChannelsOut;
 			wave.BitsPerSample = (short) m_cBitsPerSampleOut;
