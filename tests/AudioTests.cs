@@ -204,13 +204,14 @@ public class AudioTests : IDisposable
 		Assert.Equal(rgs.Take(1000).Concat(rgs.Take(100)).Concat(rgs.Skip(1000)), ReadWav(pathOut));
 	}
 
-	// Audio editor, Filter: low-pass 500 Hz, 40 dB, as DlgFilter hands it over (its low cutoff unused).
+	// Audio editor, Filter: low-pass 500 Hz, 40 dB at the best quality, as DlgFilter hands it over (its low cutoff
+	// unused): 100 Hz stays at its level, 1000 Hz (an octave above) is cut by 40 dB.
 	[Fact]
-	public void LowPassFilterCutsAboveItsCutoff()
+	public void LowPassFilterKeepsItsBandAndCutsAnOctaveAbove()
 	{
 		short[] rgs = new short[8820];
 		for (int i = 0; i < rgs.Length; i++)
-			rgs[i] = (short)(10000 * Math.Sin(2 * Math.PI * 5000 * i / 44100));
+			rgs[i] = (short)(8000 * Math.Sin(2 * Math.PI * 100 * i / 44100) + 8000 * Math.Sin(2 * Math.PI * 1000 * i / 44100));
 		int iTrack = AudioTrackOf(rgs, "hi.wav");
 		g.Core.SetTrackActive(iTrack);
 		TrkWave trkwave = (TrkWave)PageMgr.FormOf(14);		// the Audio Editor, as its page shows it
@@ -222,7 +223,8 @@ public class AudioTests : IDisposable
 		finally { trkwave.ShowHide(64); }
 		string pathOut = Path.Combine(m_dir, "out.wav");
 		Assert.True(WaveConv.ExportWaveInFormat(Wvm.GetWaveOfTrack(iTrack), pathOut, null, false));
-		Assert.InRange(ReadWav(pathOut).Skip(200).Take(8000).Max(v => Math.Abs((int)v)), 1, 10000 / 50);
+		short[] rgsOut = ReadWav(pathOut);
+		Assert.InRange(Enumerable.Range(1000, 6800).Max(i => Math.Abs(rgsOut[i] - 8000 * Math.Sin(2 * Math.PI * 100 * i / 44100))), 0, 8000 / 70);
 	}
 
 	// Audio Out: another rate and OK opens the device in use (selected in the list) at that rate.

@@ -143,21 +143,30 @@ namespace AsNative
 
 		public int DevPropOutStr(int p0, int p1, out string p2) { p2 = ""; return 0; }
 
-		// filters p2 frames from p1 with a windowed-sinc filter of 2 * p6 + 1 taps: the band from p3 to p4
-		// (fractions of the rate; p4 0: open end) stays and the rest is cut by p5 dB; p3 above p4 cuts
-		// the band from p4 to p3 instead. p6 0 takes the average out, -1 normalizes to full scale.
+		// filters p2 frames from p1 with a Hamming-windowed sinc: the band from p3 to p4 (fractions of the rate;
+		// p4 0: open end) stays and the rest is cut by p5 dB; p3 above p4 cuts the band from p4 to p3 instead.
+		// p6 is the caller's length figure (0.58 / cutoff at the best quality, less at a lower one): 16 * p6 + 1
+		// taps, whose transition (3.3 / taps) lies on the cut side of each cutoff, within an octave of it at the
+		// best quality; the taps have unit gain in the band. p6 0 takes the average out, -1 normalizes to full scale.
 		public int Filter1(int p0, int p1, int p2, double p3, double p4, double p5, short p6)
 		{
 			Range(ref p1, ref p2);
-			int n = Math.Max(6, (int)p6);
+			int n = 8 * Math.Max(6, (int)p6);
 			bool fStop = p4 > 0 && p3 > p4;
 			double fLo = fStop ? p4 : p3, fHi = fStop ? p3 : p4 > 0 ? p4 : 0.5;
+			double w = fStop ? -Math.Min(1.65 / (2 * n + 1), (fHi - fLo) / 4) : 1.65 / (2 * n + 1);
+			fLo = fLo > 0 ? Math.Max(0, fLo - w) : 0;
+			fHi = fHi < 0.5 ? Math.Min(0.5, fHi + w) : 0.5;
+			double f0 = fLo == 0 ? 0 : fHi == 0.5 ? 0.5 : (fLo + fHi) / 2, gain = 0;
 			double[] h = new double[2 * n + 1];
 			for (int k = -n; k <= n; k++)
 			{
 				double sinc = k == 0 ? 2 * (fHi - fLo) : (Math.Sin(2 * Math.PI * fHi * k) - Math.Sin(2 * Math.PI * fLo * k)) / (Math.PI * k);
 				h[k + n] = sinc * (0.54 + 0.46 * Math.Cos(Math.PI * k / n));
+				gain += h[k + n] * Math.Cos(2 * Math.PI * f0 * k);
 			}
+			for (int k = 0; k <= 2 * n; k++)
+				h[k] /= gain;
 			double cut = 1 - Math.Pow(10, -p5 / 20), peak = 0;
 			double[][] rgx = new double[Channels][];
 			for (int ch = 0; ch < Channels; ch++)
@@ -179,9 +188,8 @@ namespace AsNative
 				for (int i = 0; i < p2; i++)
 				{
 					double band = 0;
-					for (int k = -n; k <= n && p6 > 0; k++)
-						if (i - k >= 0 && i - k < p2)
-							band += h[k + n] * x[i - k];
+					for (int k = Math.Max(-n, i - p2 + 1); k <= Math.Min(n, i) && p6 > 0; k++)
+						band += h[k + n] * x[i - k];
 					double y = p6 == 0 ? x[i] - mean : p6 < 0 ? (peak > 0 ? x[i] / peak : 0) : fStop ? x[i] - cut * band : x[i] - cut * (x[i] - band);
 					SetSample((p1 + i) * BytesPerFrame + ch * CbSample, y);
 				}
