@@ -39,6 +39,8 @@ public class PerformerTests : IDisposable
 
 	static Form Page() { return PageMgr.FormOf(PageMgr.iPerform); }
 	static void RunClick() { typeof(Performer).GetMethod("CmdRun_Click", BF).Invoke(Page(), new object[] { null, EventArgs.Empty }); }
+	static object Call(string name, params object[] args) { return typeof(Performer).GetMethod(name, BF).Invoke(Page(), args); }
+	static void Mouse(string name, int x, int y) { Call(name, new MouseEventArgs(MouseButtons.Left, 1, x, y, 0)); }
 
 	[Fact]
 	public void RunSendsMidiInputThroughTheKeyboardToolToTheSoundModule()
@@ -69,5 +71,36 @@ public class PerformerTests : IDisposable
 		Assert.Equal("two", Performer.ProgFilename());
 		var ws = (PtoolSet)typeof(Performer).GetField("m_wsRun", BF).GetValue(null);
 		Assert.Equal(new[] { "PtoolKybd", "PtoolSndMod" }, ws.rgWid.Take(ws.cWids).Where(w => w.instTool != null).Select(w => w.instTool.GetType().Name));
+	}
+
+	[Fact]
+	public void RunButtonReadsStopWhileRunningAndRunWhenStopped()
+	{
+		Control cmdRun = Page().Controls.Find("CmdRun", true)[0];
+		RunClick();
+		Assert.Equal("Stop", cmdRun.Text);
+		RunClick();
+		Assert.Equal("Run", cmdRun.Text);
+	}
+
+	[Fact]
+	public void DragFromTheKeyboardsOutPlugLinksIntoTheShiftTool()
+	{
+		((Performer)Page()).DoFilePerfMenu(MNI.FilePerformNewSource);		// keyboard tool at 30,30
+		int iShift = (int)Call("AddRunPtool", 2, 200, 100);
+		var ws = (PtoolSet)typeof(Performer).GetField("m_wsRun", BF).GetValue(null);
+		Mouse("OnMouseDown", ws.xOrigin + 30 + 25, ws.yOrigin + 30 + 5);		// the keyboard's out plug
+		Mouse("OnMouseUp", ws.xOrigin + 200 + 16, ws.yOrigin + 100 + 16);		// the Shift tool's body
+		Assert.NotEqual(-1, (int)Call("FindLink", iShift, TFLAGS.T_NEW_TOOL));
+	}
+
+	[Fact]
+	public void SavedProgramKeepsTheLinksSourcePlug()
+	{
+		((Performer)Page()).DoFilePerfMenu(MNI.FilePerformNewSource);		// the keyboard's out plug linked to the sound module
+		string strPath = Path.Combine(m_dir, "plug.prg");
+		Assert.True(Performer.SaveProg(strPath));
+		Performer.DoOpenProg(strPath);
+		Assert.NotEqual(-1, (int)Call("FindLink", 0, TFLAGS.T_NO_CHG));
 	}
 }

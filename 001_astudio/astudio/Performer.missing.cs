@@ -62,7 +62,7 @@ namespace astudio
 					}
 					for (int iLink = -1; NextLink(ref iLink); )
 						w.WriteLine(m_rgLink[iLink].iWidSrc + "," + m_rgLink[iLink].iWidDst + ","
-							+ (-m_rgLink[iLink].iConnSrc) + "," + m_rgLink[iLink].iConnDst);
+							+ m_rgLink[iLink].iConnSrc + "," + m_rgLink[iLink].iConnDst);
 					w.WriteLine(StrUtl.Quote("EndProg"));
 				}
 			}
