@@ -34,6 +34,7 @@ public class MidiPagesTests : IDisposable
 					dlg.Close();
 		};
 		m_timer.Start();
+		LoopMgr.LoopsRenderToTracks(true);	// as a save: the grid's notes of an earlier test are in its track
 		SeqMgr.SetSeqModifiedTo(false);
 		SeqMgr.FileNew();
 		SeqMgr.SetSeqModifiedTo(false);

@@ -71,6 +71,7 @@ public class OwnClassesTests
 		RegUtilAs.ClearRegBit(140);
 		RegUtilAs.SetRegBit(141);
 		Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.MyMusic));
+		LoopMgr.LoopsRenderToTracks(true);	// as a save: a grid edit of an earlier test leaves the song unmodified
 		SeqMgr.SetSeqModifiedTo(false);
 		MDI.DoMenu(g.MENU_VIEW, 14);
 		Latency lat = (Latency)PageMgr.FormOf(Core.PAGE_LANDMARK);
