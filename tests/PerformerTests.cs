@@ -103,4 +103,30 @@ public class PerformerTests : IDisposable
 		Performer.DoOpenProg(strPath);
 		Assert.NotEqual(-1, (int)Call("FindLink", 0, TFLAGS.T_NO_CHG));
 	}
+
+	[Fact]
+	public void ShiftToolsPropertiesSetTheChannelAndVolumePicked()
+	{
+		int iShift = (int)Call("AddRunPtool", 2, 200, 100);
+		typeof(Performer).GetField("m_iWidPopup", BF).SetValue(null, iShift);
+		bool fPressed = false;
+		EventHandler idle = (s, e) => {
+			Form f = Application.OpenForms.OfType<DlgPtoolProp>().FirstOrDefault(x => x.Visible);
+			if (f == null)
+				return;
+			if (!fPressed)
+			{
+				((ComboBox)f.Controls.Find("Combo_0", true)[0]).SelectedIndex = 3;		// channel 3, after "(no channel)"
+				((asUiCtrls.Slider)f.Controls.Find("Slider", true)[0]).Value = 40;
+			}
+			((Button)f.Controls.Find(fPressed ? "Cancel" : "OK", true)[0]).PerformClick();		// Cancel if OK was refused
+			fPressed = true;
+		};
+		Application.Idle += idle;
+		Call("DispatchPToolContextMenu", 0);		// the tool's context menu: Properties
+		Application.Idle -= idle;
+		object tool = ((PtoolSet)typeof(Performer).GetField("m_wsRun", BF).GetValue(null)).rgWid[iShift].instTool;
+		Assert.Equal(2, (int)typeof(PtoolShift).GetField("m_iChan", BF).GetValue(tool));
+		Assert.Equal(128 + 40, (int)typeof(PtoolShift).GetField("m_iVol", BF).GetValue(tool));		// 40 around 64, Constant left off
+	}
 }

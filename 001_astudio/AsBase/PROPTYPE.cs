@@ -7,10 +7,12 @@ using IAddins;
 
 namespace AsBase
 {
+	// DlgPtoolProp's control kinds, passed in place of a minimum: 10000 the key combo, 10004 the
+	// channel combo, 10005 the volume slider with its Constant box
 	public enum PROPTYPE
 	{
-		RELVOL = 0,
-		TRKCHANNEL = 1,
-		TRKWEIGHTEDKEY = 2,
+		RELVOL = 10005,
+		TRKCHANNEL = 10004,
+		TRKWEIGHTEDKEY = 10000,
 	}
 }
