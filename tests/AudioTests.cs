@@ -204,6 +204,40 @@ public class AudioTests : IDisposable
 		Assert.Equal(rgs.Take(1000).Concat(rgs.Take(100)).Concat(rgs.Skip(1000)), ReadWav(pathOut));
 	}
 
+	// Mixer, the track's Notes column: Paste Over and Silence on a selection leave the wave's size as it is, and
+	// their samples reach the track's .wav file (File > Save writes no wave).
+	[Fact]
+	public void NotesColumnPasteOverAndSilenceReachTheTracksFile()
+	{
+		SeqMgr.SetSongFilePath(Path.Combine(m_dir, "notes.mid"));	// a saved song: the paste asks for no name
+		int iTrack = AudioTrackOf(Tone(4000, 40, 8000), "in.wav");
+		AsNative.Wave wave = Wvm.GetWaveOfTrack(iTrack);
+		ClipUtl.WaveClipCopy(wave, 0, 200);
+		PageMgr.ShowPageForce(0);		// the Mixer
+		Action<int, int> edit = (ticks, iItem) => {
+			typeof(Core).GetMethod("TrkNotesSelSet", BF).Invoke(g.Core, new object[] { iTrack, ticks, ticks + 4 });
+			Assert.Equal("", WithDialogs(() => g.Core.DispatchEdit(g.MDI.EditMenuBar.DropDown.Items[iItem])));
+		};
+		edit(20, 4);		// Paste Over
+		edit(60, 10);		// Silence
+		short[] rgsFile = ReadWav(Wvm.WavePathOfTrack(iTrack));	// as imported in the output's channels
+		Assert.Equal(rgsFile.Take(100), rgsFile.Skip(SeqMgr.SamplesOfTicks(20) * wave.Channels).Take(100));
+		Assert.All(rgsFile.Skip(SeqMgr.SamplesOfTicks(60) * wave.Channels).Take(100), s => Assert.Equal(0, s));
+	}
+
+	// File > Open of a .wav loads it through the paste's scratch wave; unloaded, the scratch wave keeps no
+	// path, so a later paste may use it.
+	[Fact]
+	public void PasteWorksAfterAWavOpenedAsSong()
+	{
+		string path = WriteWav("song.wav", Tone(3000, 40, 8000));
+		SeqMgr.SetSeqModifiedTo(false);
+		Assert.Equal("", WithDialogs(() => Assert.True(SeqMgr.LoadSong1(path))));
+		AsNative.Wave wave = Wvm.GetWaveOfTrack(SeqMgr.g_fHideTrack1 + 1);
+		ClipUtl.WaveClipCopy(wave, 0, 200);
+		Assert.Equal("", WithDialogs(() => Assert.True(ClipUtl.WaveClipPaste(wave, 2000, Wvm.CbMaxAudioTrack(wave), 0))));
+	}
+
 	// Audio editor, Filter: low-pass 500 Hz, 40 dB at the best quality, as DlgFilter hands it over (its low cutoff
 	// unused): 100 Hz stays at its level, 1000 Hz (an octave above) is cut by 40 dB.
 	[Fact]

@@ -101,7 +101,8 @@ namespace AsNative
 		}
 
 		// the clipboard at the position; flags & 1 inserts it there, flags & 6 mixes it into the
-		// samples there, else it replaces them; nothing is written past the end of the data
+		// samples there, else it replaces them; nothing is written past the end of the data; a
+		// wave with a file saves it
 		public int ClipPaste(int p0)
 		{
 			if (s_rgbClip == null)
@@ -121,7 +122,7 @@ namespace AsNative
 				m_rgb = rgbData;
 				SetSample(ob + i, (p0 & 6) != 0 ? Sample(ob + i) + v : v);
 			}
-			return 0;
+			return string.IsNullOrEmpty(Path) ? 0 : Save();
 		}
 
 		public void Close() { IsOpen = false; }

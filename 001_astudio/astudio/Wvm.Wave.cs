@@ -176,13 +176,13 @@ namespace astudio
 			return 0;
 			}
 
-		// Frees the wave's data and moves its position back to the start; its path stays, so it
-		// can be loaded again.
+		// Frees the wave's data, lets go of its file and moves its position back to the start.
 		public static void WaveUnload(AsNative.Wave wave)
 			{
 			if (wave == null)
 				return;
 			wave.CbData = 0;
+			wave.Path = null;
 			wave.SetPosition(0);
 			}
 
@@ -191,7 +191,6 @@ namespace astudio
 			if (wave == null)
 				return;
 			WaveUnload(wave);
-			wave.Path = null;
 			wave.Channels = (short) m_cChannelsOut;
 			wave.BitsPerSample = (short) m_cBitsPerSampleOut;
 			wave.SamplesPerSecond = m_cSamplesPerSec;
@@ -538,12 +537,14 @@ namespace astudio
 			return RewriteWave(wave, rgdNew);
 			}
 
-		// Editor changes stay in the wave until StoreLinkToWaveCtl saves it.
+		// The silence reaches the wave's file, as a paste into it does.
 		public static void ClearSamples(AsNative.Wave wave, int iSample1st, int cSamples)
 			{
 			int cbSample = BytesPerSample(wave) / wave.Channels;
 			for (int ob = iSample1st * BytesPerSample(wave); ob < (iSample1st + cSamples) * BytesPerSample(wave) && ob < wave.CbData; ob += cbSample)
 				wave.SetSample(ob, 0);
+			if (!string.IsNullOrEmpty(wave.Path))
+				ErrMgr.MsgIfHresult(wave.Save());
 			InvalidateWaveView(wave);
 			}
 
