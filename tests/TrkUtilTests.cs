@@ -451,6 +451,7 @@ public class SongFileTests : IDisposable
 		Assert.True(SeqMgr.FileSaveSong(c, &flags));
 		SeqMgr.FileOpenSong(c);
 		Assert.True(SeqMgr.FileSaveSong(b, &flags));
+		Assert.False(SeqMgr.IsSeqModified());		// Exit after a save asks nothing
 		Assert.Equal(File.ReadAllBytes(c), File.ReadAllBytes(b));
 
 		SeqMgr.FileMergeSong(a);

@@ -961,14 +961,17 @@ namespace astudio
 				SetTrackBytes(seq.Tracks[i], RgbOfRawEvents(RawEvents(seq.Tracks[i])));
 		}
 
+		// What SetEndOfTracks added for the file goes again; the song stays as saved.
 		public static void StripEndOfTracks()
 		{
+			sbyte fModified = g.Seq.Modified;
 			for (int i = 1; i <= g.Tracks.Count(); i++)
 			{
 				byte[] rgb = RgbOfRawEvents(RawEvents(g.Tracks[i]));
 				Array.Resize(ref rgb, rgb.Length - 4);
 				SetTrackBytes(g.Tracks[i], rgb);
 			}
+			g.Seq.Modified = fModified;
 		}
 	}
 }
