@@ -293,4 +293,15 @@ public class ViewsTests
 		Assert.Equal(new[] { 60, 2 * tq * 1000 + 64 }, NoteOns(g.Tracks[iTrack]));
 		Assert.Equal(2 * tq, TrkUtil.NoteDuration(TrkUtil.TrackFirstEventOf1(g.Tracks[iTrack], 0x9000)));
 	}
+
+	// View > Mixer Automation lays the automation page out under the mixer (its resize used to resize
+	// it again without end).
+	[Fact]
+	public void ViewMixerAutomationShowsPage()
+	{
+		TwoNoteTrack();
+		g.MDI.ViewMenu_MixerAutomation.PerformClick();
+		Assert.True(PageMgr.HasFormBeenAddedToMDI(18));
+		PageMgr.ShowPageForce(0);
+	}
 }

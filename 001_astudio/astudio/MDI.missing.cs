@@ -41,7 +41,11 @@ namespace astudio
 			if (sender == ViewMenu_Synthesizers && iTag == 13)
 				PageMgr.ShowPageIfNotActive(PageMgr.PAGE_Synths);
 			else if (sender == ViewMenu_MixerAutomation && iTag == 1)
+			{
+				StartAddingForms();
 				PageMgr.ShowViewMixerAutomation();
+				DoneAddingForms();
+			}
 			else if (sender == FileMenu_Print && iTag == 16)
 				PageMgr.PromptShowHtmlWebSheet();
 			else

@@ -377,11 +377,12 @@ namespace astudio
 
     protected override void OnResize ( EventArgs e )
       {
-      // The border style is forced to None on every resize and the bounds are restored, because
-      // changing the style can move or resize the window.
+      // The border style is forced to None when a resize finds it changed, and the bounds are
+      // restored, because changing the style can move or resize the window.
       Point location = Location ;
       Size size = Size ;
-      FormBorderStyle = FormBorderStyle . None ;
+      if ( FormBorderStyle != FormBorderStyle . None )
+          FormBorderStyle = FormBorderStyle . None ;
       Location = location ;
       Size = size ;
       }
