@@ -9,8 +9,8 @@ namespace AsBase
 {
 	public enum STAMP_BUTTON
 	{
-		KEYBOARD = 0,
-		NOTE_CONVERTER = 1,
-		RANDOM_NOTE = 2,
+		KEYBOARD = 31,
+		NOTE_CONVERTER = 33,
+		RANDOM_NOTE = 34,
 	}
 }
