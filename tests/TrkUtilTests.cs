@@ -397,6 +397,23 @@ public class TrackJobTests
 		Assert.Equal("Drums A", TrkUtil.TrackName(iTrack));
 	}
 
+	// Ctrl+digit set to record a new rhythm track: the track gets its synth's drum channel, so recording starts
+	[Fact]
+	public void CtrlRecNewRhythmTrackGetsTheDrumChannel()
+	{
+		SeqMgr.SetSeqModifiedTo(false);
+		SeqMgr.FileNew();
+		SkMgr.SetCtrlRecAction(0, SkMgr.CTRLREC_ACTION_NewTrack | 1);
+		EventHandler idle = (s, e) => { foreach (DlgMsg dlg in Application.OpenForms.OfType<DlgMsg>().ToList()) dlg.Close(); };
+		Application.Idle += idle;		// a track with no device is refused with a prompt
+		SkMgr.CtrlRecDispatch(0);
+		Application.Idle -= idle;
+		bool fRec = RecPlay.IsRecording();
+		RecPlay.StopButton();
+		Assert.True(fRec);
+		Assert.Equal(9, TrkUtil.TrackChan(g.Tracks.Count()));
+	}
+
 	[Fact]
 	public void RemovingTheActiveLastTrackLeavesNoActiveTrack()
 	{

@@ -905,6 +905,7 @@ namespace astudio
             TrkUtil.SetTrackAttr(iTrk, 0, ToolTipText());
             iSynthChan = m_iSynth;
             if (iSynthChan != -1) TrkUtil.SetTrackSynth(iTrk, iSynthChan);
+            if (m_fRhythm) TrkUtil.EnsureTrackHasDrums(iTrk);
 
             viewer = new TrkRoll();
 

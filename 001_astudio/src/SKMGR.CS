@@ -490,6 +490,7 @@ namespace astudio
                     SeqMgr.InsertTrack(iTKind);
                     iTrack = g.Tracks.Count();
                 }
+                if(iTKind == 1) { TrkUtil.EnsureTrackHasDrums(iTrack); }   // rhythm track
 
                 if(iTKind == 2)   // wave track
                 {

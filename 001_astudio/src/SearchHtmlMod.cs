@@ -368,6 +368,8 @@ namespace astudio
                             // The return value is not used. The call only refreshes the
                             // active-track state after the insert.
                             Core.TrackActive();  // Just to update TrackActive variables
+                            if (iTrackType == TRACK_KIND_PERCUSSION)
+                                TrkUtil.EnsureTrackHasDrums(Core.TrackActive());
                         }
                     }
 
