@@ -128,5 +128,6 @@ public class PerformerTests : IDisposable
 		object tool = ((PtoolSet)typeof(Performer).GetField("m_wsRun", BF).GetValue(null)).rgWid[iShift].instTool;
 		Assert.Equal(2, (int)typeof(PtoolShift).GetField("m_iChan", BF).GetValue(tool));
 		Assert.Equal(128 + 40, (int)typeof(PtoolShift).GetField("m_iVol", BF).GetValue(tool));		// 40 around 64, Constant left off
+		Assert.True(g.MDI.Enabled && Page().Enabled);		// the windows the dialog disabled are enabled again
 	}
 }

@@ -569,7 +569,7 @@ namespace astudio
                     );
             this.Top = g.MDI.Top + MDI.ScaleY(60);
             this.Left = g.MDI.Left + MDI.ScaleX(105);
-            // Blocks until OK or Cancel hides the dialog; everything after reads the state the
+            // Blocks until OK or Cancel closes the dialog; everything after reads the state the
             // user left.
             this.ShowDialog();
 
@@ -932,7 +932,7 @@ namespace astudio
         private void Cancel_Click(Object sender, System.EventArgs e)
         {
             m_fCancel = true;
-            Hide();
+            Close();
         }
 
         private void Cancel_MouseDown(Object sender, MouseEventArgs e)
@@ -1025,7 +1025,7 @@ namespace astudio
         {
             if (Validated())
             {
-                Hide();
+                Close();
             }
         }
 
