@@ -158,4 +158,15 @@ public class MidiPagesTests : IDisposable
 		}
 		Assert.Contains("992640", Log());
 	}
+
+	// The Performer's palette holds its six design tools once, though the page's layout shows it twice.
+	[Fact]
+	public void PerformerPaletteHoldsSixTools()
+	{
+		PageMgr.ShowPageIfNotActive(g.PAGE_SOUND_BOARD);		// View > Performer
+		var ws = (PtoolSet)Field(PageMgr.FormOf(PageMgr.iPerform), "m_wsDesign");
+		typeof(Performer).GetField("m_fModified", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+		PageMgr.ShowMixer();
+		Assert.Equal(6, ws.cWids);
+	}
 }
