@@ -304,4 +304,77 @@ public class ViewsTests
 		Assert.True(PageMgr.HasFormBeenAddedToMDI(18));
 		PageMgr.ShowPageForce(0);
 	}
+
+	// Opens a modal dialog as the program does and presses "Form.Button" each time that form shows,
+	// in turn (fill first sets what the user picks), then tells whether the main window is enabled:
+	// Mono enables the windows that ShowDialog disabled when the dialog closes, not when it hides.
+	static bool MainEnabledAfter(Action open, Action<Form> fill, params string[] rgPress)
+	{
+		int i = 0;
+		EventHandler idle = (s, e) => {
+			string[] rg = i < rgPress.Length ? rgPress[i].Split('.') : null;
+			Form f = rg == null ? null : Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Visible && x.GetType().Name == rg[0]);
+			if (f == null)
+				return;
+			if (i++ == 0 && fill != null)
+				fill(f);
+			((Button)f.Controls.Find(rg[1], true)[0]).PerformClick();
+		};
+		Application.Idle += idle;
+		open();
+		Application.Idle -= idle;
+		return g.MDI.Enabled;
+	}
+
+	// The Composer's key signature button: OK sets the key picked (D flat major) and enables the
+	// main window again.
+	[Fact]
+	public void KeySigDialogOkEnablesMainWindow()
+	{
+		int iTrack = TwoNoteTrack();
+		g.Core.SetTrackActive(iTrack);
+		PageMgr.ShowPageForce(Core.PAGE_TRACK);
+		bool fEnabled = MainEnabledAfter(() => TrkCompose.Active().CmdKeySig_Click(null, EventArgs.Empty),
+			f => ((ComboBox)f.Controls.Find("ComboRootNote", true)[0]).SelectedIndex = 2, "DlgKeySig.CmdOK");
+		PageMgr.ShowPageForce(0);
+		Assert.True(fEnabled);
+		Assert.Equal(-5, TrkUtil.TrackKey1(g.Tracks[iTrack], 0));
+	}
+
+	// The Performer's sequence tool: Properties opens its loop editor modally; OK there enables
+	// the main window again.
+	[Fact]
+	public void SequenceToolPropertiesOkEnablesMainWindow()
+	{
+		const System.Reflection.BindingFlags BF = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+		SeqMgr.SetSeqModifiedTo(false);
+		PageMgr.ShowPageIfNotActive(g.PAGE_SOUND_BOARD);
+		Form page = PageMgr.FormOf(PageMgr.iPerform);
+		typeof(Performer).GetField("m_iWidPopup", BF).SetValue(null, typeof(Performer).GetMethod("AddRunPtool", BF).Invoke(null, new object[] { 5, 200, 100 }));
+		bool fEnabled = MainEnabledAfter(() => typeof(Performer).GetMethod("DispatchPToolContextMenu", BF).Invoke(page, new object[] { 0 }), null, "TrkRoll.OK");
+		typeof(Performer).GetField("m_fModified", BF).SetValue(null, false);		// "No" to saving the program
+		PageMgr.ShowMixer();
+		Assert.True(fEnabled);
+	}
+
+	// Composer > Samples: Edit opens the sample in the wave editor; its Close goes back to the
+	// samples dialog, and closing that leaves the main window enabled.
+	[Fact]
+	public void WaveEditorCloseEnablesMainWindow()
+	{
+		TwoNoteTrack();
+		string strDir = SeqMgr.SongDir(), strSong = SeqMgr.SongFilename();
+		string strDirNew = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "astudio_samples_" + Guid.NewGuid().ToString("N"));
+		System.IO.Directory.CreateDirectory(strDirNew);
+		SeqMgr.SetSongDir(strDirNew + System.IO.Path.DirectorySeparatorChar);		// the sample's new wave file goes here
+		SeqMgr.SetSongFilename("samples");		// a named song: no Save As first
+		SampleMgr.AddSample("tone");
+		bool fEnabled = MainEnabledAfter(() => DlgSamples.ShowDlgSamples(-1, true), null,
+			"DlgSamples.CmdEditSample", "TrkWave.CloseBtn", "DlgSamples.CmdClose");
+		SampleMgr.UnloadSamples();
+		SeqMgr.SetSongDir(strDir);
+		SeqMgr.SetSongFilename(strSong);
+		System.IO.Directory.Delete(strDirNew, true);
+		Assert.True(fEnabled);
+	}
 }

@@ -190,7 +190,7 @@ namespace astudio
 
 		private void CmdOK_Click(object sender, System.EventArgs e)
 		{
-			Hide();
+			Close();
 		}
 
 		private void CheckMatchAnyKey_CheckedChanged(object sender, EventArgs e)

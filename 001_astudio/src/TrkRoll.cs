@@ -717,7 +717,7 @@ public partial class TrkRoll : IAsEditForm
 				MDI.SetTopLeftWithinMDI(this);
 				MDI.InModalDialog = true;
 
-				// This blocks until CmdOK or CmdCancel hides the form.
+				// This blocks until CmdOK or CmdCancel closes the form.
 				this.ShowDialog();
 
 				PageMgr.SetKeyHandler(0);
@@ -880,7 +880,7 @@ public partial class TrkRoll : IAsEditForm
 	{
 		PageMgr.FormIsUnloaded(11);
 
-		base.OnClosed(e);
+		base.OnFormClosed(e);
 	}
 
 	protected override void OnMouseDown(MouseEventArgs e)
@@ -2230,7 +2230,7 @@ public partial class TrkRoll : IAsEditForm
 
 	private void CmdOK_Click(object sender, System.EventArgs e)
 	{
-		Hide();
+		Close();
 	}
 
 	private void CmdCancel_Click(object sender, System.EventArgs e)

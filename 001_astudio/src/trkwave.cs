@@ -2371,7 +2371,7 @@ namespace astudio
         private void CloseBtn_Click(object sender, System.EventArgs e)
         {
             LogUtil1.LogControlClick(this.CloseBtn);
-            Hide();
+            Close();
         }
 
         private void LouderBtn_Click(object sender, System.EventArgs e)
