@@ -117,7 +117,7 @@ public class PerformerTests : IDisposable
 			if (!fPressed)
 			{
 				((ComboBox)f.Controls.Find("Combo_0", true)[0]).SelectedIndex = 3;		// channel 3, after "(no channel)"
-				((asUiCtrls.Slider)f.Controls.Find("Slider", true)[0]).Value = 40;
+				((asUiCtrls.Slider)f.Controls.Find("Slider", true)[0]).Value = 120;
 			}
 			((Button)f.Controls.Find(fPressed ? "Cancel" : "OK", true)[0]).PerformClick();		// Cancel if OK was refused
 			fPressed = true;
@@ -127,7 +127,7 @@ public class PerformerTests : IDisposable
 		Application.Idle -= idle;
 		object tool = ((PtoolSet)typeof(Performer).GetField("m_wsRun", BF).GetValue(null)).rgWid[iShift].instTool;
 		Assert.Equal(2, (int)typeof(PtoolShift).GetField("m_iChan", BF).GetValue(tool));
-		Assert.Equal(128 + 40, (int)typeof(PtoolShift).GetField("m_iVol", BF).GetValue(tool));		// 40 around 64, Constant left off
+		Assert.Equal(128 + 120, (int)typeof(PtoolShift).GetField("m_iVol", BF).GetValue(tool));		// 120 around 64 (the slider runs to 127), Constant left off
 		Assert.True(g.MDI.Enabled && Page().Enabled);		// the windows the dialog disabled are enabled again
 	}
 }

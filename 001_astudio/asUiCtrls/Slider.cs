@@ -26,7 +26,7 @@ namespace asUiCtrls
 		public EventHandler ValueChanged;
 
 		int m_iMin = 0;
-		int m_iMax = 100;
+		int m_iMax = 127;		// slider units of MIDI values; callers that want another range set Maximum
 		int m_iValue = 0;
 		int m_iSensitivity = EnumSliderSensitivity.NORMAL;
 		Color m_clrBorder = Color.DarkGray;
