@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Windows.Forms;
 using AsBase;
 using AsNative;
 using astudio;
@@ -52,5 +54,28 @@ public class EditMenuTests
 		Assert.Equal(new[] { 0, 41, 1 }, new[] { ev.GetTicks(out hr), ev.GetP1(out hr), ev.GetChan(out hr) });
 		Assert.True(TrkUtil.EvAdvanceToNext(ref ev, 0xC000));
 		Assert.Equal(new[] { 960, 40, 1 }, new[] { ev.GetTicks(out hr), ev.GetP1(out hr), ev.GetChan(out hr) });
+	}
+
+	// Delete Selection from All Tracks (the dialog's OK) is one undo step that puts the notes back.
+	[Fact]
+	public void DeleteTimeFromAllTracksIsUndone()
+	{
+		int iTrack = ViewsTests.TwoNoteTrack();
+		int[] rg = ViewsTests.NoteOns(g.Tracks[iTrack]);
+		Sel sel = new Sel();
+		sel.SetTicks(0, SeqMgr.TicksPerQNote());
+		EventHandler idle = null;
+		idle = (s, e) => {
+			Form f = Application.OpenForms.OfType<DlgInsDelTime>().FirstOrDefault(x => x.Visible);
+			if (f == null)
+				return;
+			Application.Idle -= idle;
+			((Button)f.Controls.Find("CmdOK", true)[0]).PerformClick();
+		};
+		Application.Idle += idle;
+		TrkUtil.EditTrackInsDelTimeMenu(6, sel);
+		Assert.NotEqual(rg, ViewsTests.NoteOns(g.Tracks[iTrack]));
+		Undo.UndoDispatch();
+		Assert.Equal(rg, ViewsTests.NoteOns(g.Tracks[iTrack]));
 	}
 }

@@ -628,6 +628,12 @@ namespace astudio
 			DlgInsDelTime dlg = new DlgInsDelTime();
 			if (!dlg.ShowDlg(ref flags, Core.TrackActive(), sel))
 				return false;
+			// one undo step for all the MIDI tracks it changes
+			Undo.BeginMultitrackUndoRecord();
+			for (int i = 1; i <= g.Tracks.Count(); i++)
+				if (IsTrackMidi(i) && (flags & (int)DeleteTrackFlags.Midi) != 0)
+					Undo.CaptureUndoTrack(i, (flags & (int)DeleteTrackFlags.Insert) != 0 ? "Insert time" : "Delete time");
+			Undo.EndMultitrackUndoRecord();
 			return InsDelTime(flags, sel.TicksStart(), sel.TicksSelected());
 		}
 
