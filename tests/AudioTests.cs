@@ -261,6 +261,26 @@ public class AudioTests : IDisposable
 		Assert.InRange(Enumerable.Range(1000, 6800).Max(i => Math.Abs(rgsOut[i] - 8000 * Math.Sin(2 * Math.PI * 100 * i / 44100))), 0, 8000 / 70);
 	}
 
+	// Audio editor, Filter, Change Pitch: the slider right of its middle (+6) raises the pitch, so the wave gets shorter.
+	[Fact]
+	public void ChangePitchUpShortensTheWave()
+	{
+		int iTrack = AudioTrackOf(Tone(12000, 40, 8000), "pitch.wav");
+		g.Core.SetTrackActive(iTrack);
+		TrkWave trkwave = (TrkWave)PageMgr.FormOf(14);
+		Assert.True(trkwave.ShowHide(2));
+		try {
+			trkwave.FilterBtn.PerformClick();
+			DlgFilter dlg = (DlgFilter)typeof(TrkWave).GetField("m_pdlgFilter", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+			UiCtrl.SetListIndexOfItemData(Field<ListBox>(dlg, "KindCombo"), DlgFilter.FILTERKIND_PitchChange);
+			UiCtrl.SetCtrlValue(Field<asUiCtrls.Slider>(dlg, "SliderPitch"), 17);
+			Assert.Equal("", WithDialogs(() => Field<Button>(dlg, "CmdApply").PerformClick()));
+			dlg.Close();
+		}
+		finally { trkwave.ShowHide(64); }
+		Assert.Equal(9000, Wvm.CSamplesInWave(Wvm.GetWaveOfTrack(iTrack)));		// 3/4, from the half-step table
+	}
+
 	// Audio Out: another rate and OK opens the device in use (selected in the list) at that rate.
 	[Fact]
 	public void AudioOutDialogChangesTheRate()

@@ -49,18 +49,18 @@ namespace AsNative
 			return 0;
 		}
 
-		// raises the pitch by p3/p4: the range is resampled to p2 * p4 / p3 frames
+		// lowers the pitch by p3/p4 (DlgFilter: 13/24 is 11 half steps up): the range is resampled to p2 * p3 / p4 frames
 		public int ChangePitch(int p0, int p1, int p2, short p3, short p4, int p5)
 		{
 			if (p3 <= 0 || p4 <= 0)
 				return E_FAIL;
 			Range(ref p1, ref p2);
-			int cNew = (int)((long)p2 * p4 / p3), cbFrame = BytesPerFrame;
+			int cNew = (int)((long)p2 * p3 / p4), cbFrame = BytesPerFrame;
 			byte[] rgbNew = new byte[cNew * cbFrame];
 			byte[] rgbOld = m_rgb;
 			for (int i = 0; i < cNew; i++)
 			{
-				double x = (double)i * p3 / p4;
+				double x = (double)i * p4 / p3;
 				int i0 = Math.Min(p2 - 1, (int)x);
 				int i1 = Math.Min(p2 - 1, i0 + 1);
 				for (int ch = 0; ch < Channels; ch++)
