@@ -281,6 +281,22 @@ public class AudioTests : IDisposable
 		Assert.Equal(9000, Wvm.CSamplesInWave(Wvm.GetWaveOfTrack(iTrack)));		// 3/4, from the half-step table
 	}
 
+	// Audio Samples, Save Set: a name typed without its extension is given .asl by the file dialog's filter.
+	[Fact]
+	public void SampleSetNameTypedAloneGetsAsl()
+	{
+		string path = null;
+		Assert.Equal("", WithDialogs(() => Assert.True(PageMgr.PromptPathSample(ref path, 514)), f => {
+			var rg = new System.Collections.Generic.List<Control>();
+			Action<Control> all = null;
+			all = c => { foreach (Control d in c.Controls) { rg.Add(d); all(d); } };
+			all(f);
+			rg.OfType<ComboBox>().ElementAt(1).Text = Path.Combine(m_dir, "set");
+			rg.OfType<Button>().First(b => b.Text.Replace("&", "") == "Save").PerformClick();
+		}));
+		Assert.Equal(Path.Combine(m_dir, "set.asl"), path);
+	}
+
 	// Audio Out: another rate and OK opens the device in use (selected in the list) at that rate.
 	[Fact]
 	public void AudioOutDialogChangesTheRate()
