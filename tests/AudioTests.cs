@@ -297,6 +297,32 @@ public class AudioTests : IDisposable
 		Assert.Equal(Path.Combine(m_dir, "set.asl"), path);
 	}
 
+	// Audio Samples, Record and Stop: the current sample records from the audio in, into its file.
+	[Fact]
+	public void SampleRecordsFromTheAudioIn()
+	{
+		short[] rgsIn = Tone(44100, 60, 8000);
+		Environment.SetEnvironmentVariable("AUDIOIN_WAV", WriteWav("in.wav", rgsIn));
+		SeqMgr.SetSongFilePath(Path.Combine(m_dir, "rec.mid"));
+		int iSample = SampleMgr.AddSample("rec");
+		try {
+			Assert.Equal("", WithDialogs(() => DlgSamples.ShowDlgSamples(iSample, false), f => {
+				Field<Button>(f, "CmdRecordSample").PerformClick();
+				System.Threading.Thread.Sleep(300);
+				Field<Button>(f, "CmdRecordSample").PerformClick();
+				Field<Button>(f, "CmdClose").PerformClick();
+			}));
+			short[] rgs = ReadWav(SampleMgr.Sample(iSample).GetPath());
+			int cChannels = SampleMgr.Sample(iSample).Wave().Channels;
+			Assert.InRange(rgs.Length / cChannels, 4410, 44100);
+			Assert.Equal(rgsIn.Take(100), Enumerable.Range(0, 100).Select(i => rgs[i * cChannels]));
+		}
+		finally {
+			Environment.SetEnvironmentVariable("AUDIOIN_WAV", null);
+			SampleMgr.UnloadSamples();
+		}
+	}
+
 	// Audio Out: another rate and OK opens the device in use (selected in the list) at that rate.
 	[Fact]
 	public void AudioOutDialogChangesTheRate()

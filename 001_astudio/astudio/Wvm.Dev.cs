@@ -153,17 +153,20 @@ namespace astudio
 		static int m_hrWaveIn = 0;
 		const int E_NO_AUDIO_IN = unchecked((int) 0x80004005);	// E_FAIL
 
-		// Opens the engine's recorder (the wave's input device) for the wave.
+		// Opens the engine's recorder (the wave's input device) for the wave; flags with 8 (the samples
+		// dialog's Record passes 12) start recording into it, the duplex test's 784 only opens the device.
 		public static bool WaveOpenIn(AsNative.Wave wave, int flags)
 			{
 			int iDev = wave.GetDevIdIn();
 			m_hrWaveIn = (iDev >= 0 && iDev < WaveInDeviceCount()) ? 0 : E_NO_AUDIO_IN;
 			m_waveIn = (m_hrWaveIn == 0) ? wave : null;
+			if (m_waveIn != null && (flags & 8) != 0)
+				m_hrWaveIn = g.HSnd.WaveInStart(wave);
 			return m_hrWaveIn == 0;
 			}
 
 		public static int WaveOpenInErr()				{ return m_hrWaveIn; }
-		public static void WaveCloseIn(AsNative.Wave wave)	{ if (wave == m_waveIn) m_waveIn = null; }
+		public static void WaveCloseIn(AsNative.Wave wave)	{ if (wave == m_waveIn && wave != null) { m_waveIn = null; g.HSnd.WaveInStop(wave); FlushRecordingWave(wave); } }
 		public static bool IsWaveInOpen()				{ return m_waveIn != null; }
 		public static bool WarnIfAudioSrcIsNotMicOrLineIn()	{ return !WarnIfNoAudioIn(false); }
 		public static bool IsRecordingLoopback()	{ return false; }
