@@ -360,6 +360,42 @@ public class AudioTests : IDisposable
 		finally { DXUtil.EffUnload(); }
 	}
 
+	// Audio editor, wave menu "Set punch-in limits" on a selection with Recorded ticked: Rec from the start, then
+	// Stop, replace only that part of the track.
+	[Fact]
+	public void PunchInLimitsKeepTheRecordingToTheSelection()
+	{
+		short[] rgs = Tone(44100, 40, 8000), rgsIn = Tone(44100, 100, 3000);
+		int iTrack = AudioTrackOf(rgs, "punch.wav");
+		g.Core.SetTrackActive(iTrack);
+		Environment.SetEnvironmentVariable("AUDIOIN_WAV", WriteWav("in.wav", rgsIn));
+		TrkWave trkwave = (TrkWave)PageMgr.FormOf(14);
+		Assert.True(trkwave.ShowHide(2));
+		try {
+			ViewWav view = (ViewWav)Field<Array>(trkwave, "m_rgView").GetValue(Field<int>(trkwave, "m_iViewFocus"));
+			typeof(ViewWav).GetField("m_iSampleSelStart", BF).SetValue(view, 4410);
+			typeof(ViewWav).GetField("m_iSampleSelEnd", BF).SetValue(view, 8820);
+			Assert.Equal("", WithDialogs(() => trkwave.WaveContextMenuHandler(6), f => {
+				Field<CheckBox>(f, "CheckLimitsRecord").Checked = true;
+				Field<Button>(f, "CmdOK").PerformClick();
+			}));
+			PosMgr.SetPosTicks(0);
+			g.Core.TapeBtnClick(Core.TAPEBTN_RECORD);
+			System.Threading.Thread.Sleep(500);
+			g.Core.TapeBtnClick(Core.TAPEBTN_STOP);
+		}
+		finally {
+			trkwave.ShowHide(64);
+			Environment.SetEnvironmentVariable("AUDIOIN_WAV", null);
+		}
+		int iStart = SeqMgr.SamplesOfMsec(RecPlay.MsecStartRecPlay()), iEnd = SeqMgr.SamplesOfMsec(RecPlay.MsecEndRecPlay());
+		RecPlay.StartEndReset();
+		string pathOut = Path.Combine(m_dir, "out.wav");
+		Assert.True(WaveConv.ExportWaveInFormat(Wvm.GetWaveOfTrack(iTrack), pathOut, null, false));
+		short[] rgsOut = ReadWav(pathOut);
+		Assert.Equal(rgs.Take(iStart).Concat(rgsIn.Skip(iStart).Take(iEnd - iStart)).Concat(rgs.Skip(iEnd)), rgsOut);
+	}
+
 	[Fact]
 	public void RecordingGoesIntoTheArmedTrack()
 	{

@@ -124,9 +124,18 @@ namespace astudio
 			AsNative.Wave wave = GetWaveOfTrack(iTrack);
 			double[] rgdTrack = (wave != null && wave.Channels == cTrackChannels) ? ReadWave(wave) : new double[0];
 			int ib = Math.Max(0, SeqMgr.SamplesOfMsec(RecPlay.MsecPosRecordingStarted()) - SeqMgr.SamplesOfMsec(TrkUtil.TrackMsecShift(iTrack))) * cTrackChannels;
-			if (ib + rgd.Length - cClip > rgdTrack.Length)
-				Array.Resize(ref rgdTrack, ib + rgd.Length - cClip);
-			Array.Copy(rgd, cClip, rgdTrack, ib, rgd.Length - cClip);
+			int cCopy = rgd.Length - cClip;
+			// start and end times that limit recording (punch-in) keep only what was recorded between them
+			if (RecPlay.StartEndLimitsRecord() && RecPlay.MsecStartRecPlay() >= 0 && RecPlay.MsecEndRecPlay() >= 0) {
+				int ibStart = Math.Max(0, SeqMgr.SamplesOfMsec(RecPlay.MsecStartRecPlay()) - SeqMgr.SamplesOfMsec(TrkUtil.TrackMsecShift(iTrack))) * cTrackChannels;
+				int ibEnd = Math.Max(0, SeqMgr.SamplesOfMsec(RecPlay.MsecEndRecPlay()) - SeqMgr.SamplesOfMsec(TrkUtil.TrackMsecShift(iTrack))) * cTrackChannels;
+				cClip = Math.Min(rgd.Length, cClip + Math.Max(0, ibStart - ib));
+				ib = Math.Max(ib, ibStart);
+				cCopy = Math.Max(0, Math.Min(rgd.Length - cClip, ibEnd - ib));
+				}
+			if (ib + cCopy > rgdTrack.Length)
+				Array.Resize(ref rgdTrack, ib + cCopy);
+			Array.Copy(rgd, cClip, rgdTrack, ib, cCopy);
 			if (wave != null && IsGeneratedPath(wave.Path))
 				pathToKill = wave.Path;
 			AsNative.Wave waveNew = new AsNative.Wave();
