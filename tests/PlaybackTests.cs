@@ -133,6 +133,20 @@ public class PlaybackTests : IDisposable
 		Assert.InRange(rg.Count(str => str == "F8"), 20, 40);
 	}
 
+	// The Metronome page's Advanced button reads "<< Less" while it shows the advanced tabs, "Advanced >>" after hiding them
+	[Fact]
+	public void MetronomeAdvancedButtonTellsWhatItDoes()
+	{
+		PageMgr.ShowPageForce(4);
+		Form met = Application.OpenForms.Cast<Form>().First(f => f is Met);
+		Control tabs = met.Controls.Find("tabCtrl", true)[0];
+		Button adv = (Button)met.Controls.Find("CmdAdvanced", true)[0];
+		for (int i = 0; i < 2; i++) {
+			adv.PerformClick();
+			Assert.Equal(tabs.Visible ? "<< Less" : "Advanced >>", adv.Text);
+		}
+	}
+
 	// The track's note-ons as { ticks, note }
 	static List<int[]> NotesOf(int iTrack)
 	{
