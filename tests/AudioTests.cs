@@ -261,6 +261,68 @@ public class AudioTests : IDisposable
 		Assert.InRange(Enumerable.Range(1000, 6800).Max(i => Math.Abs(rgsOut[i] - 8000 * Math.Sin(2 * Math.PI * 100 * i / 44100))), 0, 8000 / 70);
 	}
 
+	// Audio editor, Filter, Change Pitch: the slider right of its middle (+6) raises the pitch, so the wave gets shorter.
+	[Fact]
+	public void ChangePitchUpShortensTheWave()
+	{
+		int iTrack = AudioTrackOf(Tone(12000, 40, 8000), "pitch.wav");
+		g.Core.SetTrackActive(iTrack);
+		TrkWave trkwave = (TrkWave)PageMgr.FormOf(14);
+		Assert.True(trkwave.ShowHide(2));
+		try {
+			trkwave.FilterBtn.PerformClick();
+			DlgFilter dlg = (DlgFilter)typeof(TrkWave).GetField("m_pdlgFilter", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+			UiCtrl.SetListIndexOfItemData(Field<ListBox>(dlg, "KindCombo"), DlgFilter.FILTERKIND_PitchChange);
+			UiCtrl.SetCtrlValue(Field<asUiCtrls.Slider>(dlg, "SliderPitch"), 17);
+			Assert.Equal("", WithDialogs(() => Field<Button>(dlg, "CmdApply").PerformClick()));
+			dlg.Close();
+		}
+		finally { trkwave.ShowHide(64); }
+		Assert.Equal(9000, Wvm.CSamplesInWave(Wvm.GetWaveOfTrack(iTrack)));		// 3/4, from the half-step table
+	}
+
+	// Audio Samples, Save Set: a name typed without its extension is given .asl by the file dialog's filter.
+	[Fact]
+	public void SampleSetNameTypedAloneGetsAsl()
+	{
+		string path = null;
+		Assert.Equal("", WithDialogs(() => Assert.True(PageMgr.PromptPathSample(ref path, 514)), f => {
+			var rg = new System.Collections.Generic.List<Control>();
+			Action<Control> all = null;
+			all = c => { foreach (Control d in c.Controls) { rg.Add(d); all(d); } };
+			all(f);
+			rg.OfType<ComboBox>().ElementAt(1).Text = Path.Combine(m_dir, "set");
+			rg.OfType<Button>().First(b => b.Text.Replace("&", "") == "Save").PerformClick();
+		}));
+		Assert.Equal(Path.Combine(m_dir, "set.asl"), path);
+	}
+
+	// Audio Samples, Record and Stop: the current sample records from the audio in, into its file.
+	[Fact]
+	public void SampleRecordsFromTheAudioIn()
+	{
+		short[] rgsIn = Tone(44100, 60, 8000);
+		Environment.SetEnvironmentVariable("AUDIOIN_WAV", WriteWav("in.wav", rgsIn));
+		SeqMgr.SetSongFilePath(Path.Combine(m_dir, "rec.mid"));
+		int iSample = SampleMgr.AddSample("rec");
+		try {
+			Assert.Equal("", WithDialogs(() => DlgSamples.ShowDlgSamples(iSample, false), f => {
+				Field<Button>(f, "CmdRecordSample").PerformClick();
+				System.Threading.Thread.Sleep(300);
+				Field<Button>(f, "CmdRecordSample").PerformClick();
+				Field<Button>(f, "CmdClose").PerformClick();
+			}));
+			short[] rgs = ReadWav(SampleMgr.Sample(iSample).GetPath());
+			int cChannels = SampleMgr.Sample(iSample).Wave().Channels;
+			Assert.InRange(rgs.Length / cChannels, 4410, 44100);
+			Assert.Equal(rgsIn.Take(100), Enumerable.Range(0, 100).Select(i => rgs[i * cChannels]));
+		}
+		finally {
+			Environment.SetEnvironmentVariable("AUDIOIN_WAV", null);
+			SampleMgr.UnloadSamples();
+		}
+	}
+
 	// Audio Out: another rate and OK opens the device in use (selected in the list) at that rate.
 	[Fact]
 	public void AudioOutDialogChangesTheRate()
@@ -296,6 +358,42 @@ public class AudioTests : IDisposable
 			Assert.Equal(new[] { 1, 1 }, new[] { DXUtil.EffOfIefft(0).iTrack, DXUtil.EffOfIefft(1).iTrack });
 		}
 		finally { DXUtil.EffUnload(); }
+	}
+
+	// Audio editor, wave menu "Set punch-in limits" on a selection with Recorded ticked: Rec from the start, then
+	// Stop, replace only that part of the track.
+	[Fact]
+	public void PunchInLimitsKeepTheRecordingToTheSelection()
+	{
+		short[] rgs = Tone(44100, 40, 8000), rgsIn = Tone(44100, 100, 3000);
+		int iTrack = AudioTrackOf(rgs, "punch.wav");
+		g.Core.SetTrackActive(iTrack);
+		Environment.SetEnvironmentVariable("AUDIOIN_WAV", WriteWav("in.wav", rgsIn));
+		TrkWave trkwave = (TrkWave)PageMgr.FormOf(14);
+		Assert.True(trkwave.ShowHide(2));
+		try {
+			ViewWav view = (ViewWav)Field<Array>(trkwave, "m_rgView").GetValue(Field<int>(trkwave, "m_iViewFocus"));
+			typeof(ViewWav).GetField("m_iSampleSelStart", BF).SetValue(view, 4410);
+			typeof(ViewWav).GetField("m_iSampleSelEnd", BF).SetValue(view, 8820);
+			Assert.Equal("", WithDialogs(() => trkwave.WaveContextMenuHandler(6), f => {
+				Field<CheckBox>(f, "CheckLimitsRecord").Checked = true;
+				Field<Button>(f, "CmdOK").PerformClick();
+			}));
+			PosMgr.SetPosTicks(0);
+			g.Core.TapeBtnClick(Core.TAPEBTN_RECORD);
+			System.Threading.Thread.Sleep(500);
+			g.Core.TapeBtnClick(Core.TAPEBTN_STOP);
+		}
+		finally {
+			trkwave.ShowHide(64);
+			Environment.SetEnvironmentVariable("AUDIOIN_WAV", null);
+		}
+		int iStart = SeqMgr.SamplesOfMsec(RecPlay.MsecStartRecPlay()), iEnd = SeqMgr.SamplesOfMsec(RecPlay.MsecEndRecPlay());
+		RecPlay.StartEndReset();
+		string pathOut = Path.Combine(m_dir, "out.wav");
+		Assert.True(WaveConv.ExportWaveInFormat(Wvm.GetWaveOfTrack(iTrack), pathOut, null, false));
+		short[] rgsOut = ReadWav(pathOut);
+		Assert.Equal(rgs.Take(iStart).Concat(rgsIn.Skip(iStart).Take(iEnd - iStart)).Concat(rgs.Skip(iEnd)), rgsOut);
 	}
 
 	[Fact]
