@@ -178,6 +178,20 @@ public class EditToolsTests
 		Assert.Equal(rg2, NoteOns(iTrack + 1));
 	}
 
+	// With a grid in the Composer, notes go on a time line: a quarter note two 8th-grid steps on.
+	[Fact]
+	public void GridPutsNotesAtGridSteps()
+	{
+		int tq = SeqMgr.TicksPerQNote(), ticksEnd = 0, ticksLast = 0;
+		ViewStaff view = StaffOf(NewSong(60));
+		TrkStaff.Active().SetGrid(3);
+		using (var bmp = new System.Drawing.Bitmap(900, 300))
+			view.Draw1(System.Drawing.Graphics.FromImage(bmp), new System.Drawing.Rectangle(0, 0, 900, 300), 0, int.MaxValue, 0, ref ticksEnd, ref ticksLast);
+		float xv0 = view.XvOfTicks(0), xv8 = view.XvOfTicks(tq / 2);
+		Assert.True(xv0 > 0 && xv8 > xv0);
+		Assert.Equal(2 * (xv8 - xv0), view.XvOfTicks(tq) - xv0);
+	}
+
 	// Edit > Preferences... shows the Options page.
 	[Fact]
 	public void PreferencesShowsOptionsPage()

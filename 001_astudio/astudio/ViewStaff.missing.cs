@@ -774,7 +774,9 @@ namespace astudio
 			}
 			PageMgr.Dispose(dlg);
 		}
-		// the staff lines (both staves with two clefs) across the view, then the clef and the signatures
+		// the staff lines (both staves with two clefs) across the view, then the clef and the signatures;
+		// with a grid, the time line past them: one grid length per quarter note space (23, as the
+		// mouse reads it) from the grid start the preamble snapped to, where SetGridXvOfTicks puts notes
 		public void StaffDraw()
 		{
 			float yv2 = (m_cClefs == 2 ? m_yv3StaffAdj : m_yv1StaffAdj) + 32f;
@@ -784,6 +786,11 @@ namespace astudio
 			}
 			DrawStaffStyle();
 			DrawSignatures();
+			m_xvGrid0 = XVNoteNextStaff();
+			for (int iGrid = 0; m_nlenGrid != 0 && m_xvGrid0 + iGrid * 23f <= m_xvWidth; iGrid++)
+			{
+				RecordXvOfTicks(m_xvGrid0 + iGrid * 23f, m_ticksMeasurePrev + iGrid * Quantize.TicksOfNlen(m_nlenGrid));
+			}
 		}
 		// What the note properties changed goes to the note InitNoteProps showed them for (by its
 		// place in the track), or with ina -2 to the notes selected; a cancel puts the note's own
