@@ -422,6 +422,20 @@ public class TrackJobTests
 		TrkUtil.RemoveTrack(3);
 		Assert.Equal(-1, Core.TrackActive());
 	}
+
+	// the wave editor shown modally (Samples > Edit) borrows the Edit menu; after Close it is back once, second on the bar
+	[Fact]
+	public void WaveEditorGivesTheEditMenuBackOnce()
+	{
+		EventHandler idle = (s, e) => {
+			foreach (TrkWave f in Application.OpenForms.OfType<TrkWave>().Where(f => f.Visible && f.Modal).ToList())
+				((Button)f.Controls.Find("CloseBtn", true)[0]).PerformClick();
+		};
+		Application.Idle += idle;
+		new TrkWave().ShowDlg(new Wave(), "tone");
+		Application.Idle -= idle;
+		Assert.Equal(new[] { "&File", "&Edit", "&Track" }, g.MDI.MainMenu.Items.Cast<ToolStripItem>().Take(3).Select(it => it.Text));
+	}
 }
 
 // Save, reopen and merge songs through SeqMgr as the File menu does.

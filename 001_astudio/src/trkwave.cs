@@ -794,6 +794,7 @@ namespace astudio
             this.MainMenu1 = new System.Windows.Forms.MenuStrip();
             g.MDI.EditMenuBar.Visible = true;
             g.MDI.EditMenuBar.Enabled = true;
+            g.MDI.MainMenu.Items.Remove(g.MDI.EditMenuBar);
             this.MainMenu1.Items.AddRange(new System.Windows.Forms.ToolStripMenuItem[] { g.MDI.EditMenuBar });
             this.MainMenu1.Dock = DockStyle.Top;
             this.MainMenuStrip = this.MainMenu1;
