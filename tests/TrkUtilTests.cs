@@ -436,6 +436,22 @@ public class TrackJobTests
 		Application.Idle -= idle;
 		Assert.Equal(new[] { "&File", "&Edit", "&Track" }, g.MDI.MainMenu.Items.Cast<ToolStripItem>().Take(3).Select(it => it.Text));
 	}
+
+	// File > Open and Play: its page has no caption, and the title still follows the page
+	[Fact]
+	public void OpenAndPlayPageUpdatesTheTitle()
+	{
+		string strDir = SeqMgr.SongDir();
+		SeqMgr.SetSongDir(Path.GetTempPath());		// the page lists the song folder's songs
+		PageMgr.ShowPageForce(PageMgr.PAGE_OpenAndPlay);
+		SeqMgr.SetSongDir(strDir);
+		g.MDI.Text = "";
+		Core.UpdateCaption();
+		g.Core.DoUpdates();
+		string str = g.MDI.Text;
+		PageMgr.ShowMixer();
+		Assert.EndsWith("version " + MDI.AppVersion1(), str);
+	}
 }
 
 // Save, reopen and merge songs through SeqMgr as the File menu does.

@@ -40,7 +40,7 @@ namespace AsBase
 
 		/*---- edits ----*/
 		public static void FilterOut(ref string str, string strOut) { str = str.Replace(strOut, ""); }
-		public static void StrReplace(ref string str, string strOld, string strNew) { str = str.Replace(strOld, strNew); }
+		public static void StrReplace(ref string str, string strOld, string strNew) { if (str != null) str = str.Replace(strOld, strNew); }
 		public static void ReplaceCharInString(ref string str, int ich, char ch)
 		{
 			StringBuilder sb = new StringBuilder(str);
