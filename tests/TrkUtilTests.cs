@@ -423,6 +423,22 @@ public class TrackJobTests
 		Assert.Equal(-1, Core.TrackActive());
 	}
 
+	// Track > Align notes: the starts move to the grid of the length picked, the durations stay unless asked
+	[Fact]
+	public void QuantizeMovesStartsToTheLengthPicked()
+	{
+		int iTrack = Song(1), hr;
+		TrkUtil.NoteInsert(iTrack, 60, 300, 100, 100, 0);
+		g.Core.SetTrackActive(iTrack);
+		Answer<DlgQuant>(dlg => {
+			Field<ComboBox>(dlg, "ComboResolutionStart").SelectedIndex = 0;		// Quarter (1/4) Note
+			dlg.GetType().GetMethod("CmdOk_Click", BF).Invoke(dlg, new object[] { null, EventArgs.Empty });
+		});
+		TrkUtil.QuantizeMenu(false, false);
+		MidiEvent ev = TrkUtil.TrackFirstEventOf(iTrack, 0x9000, 1);
+		Assert.Equal(new[] { 480, 100 }, new[] { ev.GetTicks(out hr), TrkUtil.NoteDuration(ev) });
+	}
+
 	// the wave editor shown modally (Samples > Edit) borrows the Edit menu; after Close it is back once, second on the bar
 	[Fact]
 	public void WaveEditorGivesTheEditMenuBackOnce()

@@ -9,10 +9,10 @@ namespace AsBase
 {
 	public enum QCODE
 	{
-		QN_32ND = 0,
-		QN_64TH = 1,
-		QN_EIGHTH = 2,
-		QN_QUARTER = 3,
+		QN_32ND = 5,
+		QN_64TH = 6,
+		QN_EIGHTH = 3,
+		QN_QUARTER = 2,
 		QN_SIXTEENTH = 4,
 	}
 }

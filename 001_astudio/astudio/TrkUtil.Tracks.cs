@@ -857,7 +857,7 @@ namespace astudio
 		// selection of the active track; what starts in it is scaled from its start, what follows moves with its end
 		public static unsafe void QuantizeMenu(bool fAll, bool fStretch)
 		{
-			int nlenStart = 0, nlenDur = 0, flags = fAll ? 0x80 : 0, strength = 100, sens = 100, rnd = 0, flagsTempo = 0;
+			int nlenStart = (int)QCODE.QN_SIXTEENTH, nlenDur = (int)QCODE.QN_SIXTEENTH, flags = fAll ? 0x80 : 0, strength = 100, sens = 100, rnd = 0, flagsTempo = 0;
 			int ticksStart = 0, ticksEnd = 0, iTrack = Core.TrackActive();
 			double scale = 1.0;
 			if (fStretch && !(TrkStaff.IsEditFormVisible() && TrkStaff.Active().GetSelection(&ticksStart, &ticksEnd) && IsTrackMidi(iTrack)))
@@ -882,7 +882,7 @@ namespace astudio
 				{
 					Undo.CaptureUndoTrack(i, "Quantize");
 					QuantizeTrack(g.Tracks[i], nlenStart > 0 ? Quantize.TicksOfNlen(nlenStart) : 0,
-						nlenDur > 0 ? Quantize.TicksOfNlen(nlenDur) : 0, strength);
+						(flags & 0x20) != 0 && nlenDur > 0 ? Quantize.TicksOfNlen(nlenDur) : 0, strength);
 				}
 			Undo.EndMultitrackUndoRecord();
 			SeqMgr.SetSeqModified();
