@@ -422,6 +422,52 @@ public class TrackJobTests
 		TrkUtil.RemoveTrack(3);
 		Assert.Equal(-1, Core.TrackActive());
 	}
+
+	// Track > Align notes: the starts move to the grid of the length picked, the durations stay unless asked
+	[Fact]
+	public void QuantizeMovesStartsToTheLengthPicked()
+	{
+		int iTrack = Song(1), hr;
+		TrkUtil.NoteInsert(iTrack, 60, 300, 100, 100, 0);
+		g.Core.SetTrackActive(iTrack);
+		Answer<DlgQuant>(dlg => {
+			Field<ComboBox>(dlg, "ComboResolutionStart").SelectedIndex = 0;		// Quarter (1/4) Note
+			dlg.GetType().GetMethod("CmdOk_Click", BF).Invoke(dlg, new object[] { null, EventArgs.Empty });
+		});
+		TrkUtil.QuantizeMenu(false, false);
+		MidiEvent ev = TrkUtil.TrackFirstEventOf(iTrack, 0x9000, 1);
+		Assert.Equal(new[] { 480, 100 }, new[] { ev.GetTicks(out hr), TrkUtil.NoteDuration(ev) });
+	}
+
+	// the wave editor shown modally (Samples > Edit) borrows the Edit menu; after Close it is back once, second on the bar
+	[Fact]
+	public void WaveEditorGivesTheEditMenuBackOnce()
+	{
+		EventHandler idle = (s, e) => {
+			foreach (TrkWave f in Application.OpenForms.OfType<TrkWave>().Where(f => f.Visible && f.Modal).ToList())
+				((Button)f.Controls.Find("CloseBtn", true)[0]).PerformClick();
+		};
+		Application.Idle += idle;
+		new TrkWave().ShowDlg(new Wave(), "tone");
+		Application.Idle -= idle;
+		Assert.Equal(new[] { "&File", "&Edit", "&Track" }, g.MDI.MainMenu.Items.Cast<ToolStripItem>().Take(3).Select(it => it.Text));
+	}
+
+	// File > Open and Play: its page has no caption, and the title still follows the page
+	[Fact]
+	public void OpenAndPlayPageUpdatesTheTitle()
+	{
+		string strDir = SeqMgr.SongDir();
+		SeqMgr.SetSongDir(Path.GetTempPath());		// the page lists the song folder's songs
+		PageMgr.ShowPageForce(PageMgr.PAGE_OpenAndPlay);
+		SeqMgr.SetSongDir(strDir);
+		g.MDI.Text = "";
+		Core.UpdateCaption();
+		g.Core.DoUpdates();
+		string str = g.MDI.Text;
+		PageMgr.ShowMixer();
+		Assert.EndsWith("version " + MDI.AppVersion1(), str);
+	}
 }
 
 // Save, reopen and merge songs through SeqMgr as the File menu does.
