@@ -106,4 +106,33 @@ public class SynthLibTests
 			Directory.Delete(strDir, true);
 		}
 	}
+
+	// Options, General: clearing Show Help lays the Options page out again without the help pane. The layout closes the
+	// page first; the page shown again must be a new one, not the closed one (that gave an exception box).
+	[Fact]
+	public void ClearingShowHelpShowsTheOptionsPageAgain()
+	{
+		bool fHelp = Profile.IsHelpActive();
+		MDI.DoMenu(g.MENU_VIEW, 27);			// Options
+		CheckBox cb = (CheckBox)typeof(Options).GetField("CheckHelp", BF).GetValue(Application.OpenForms.OfType<Options>().First());
+		string strMsg = null;
+		var timer = new Timer { Interval = 200 };
+		timer.Tick += (s, e) => { foreach (DlgMsg f in Application.OpenForms.OfType<DlgMsg>().ToList()) { strMsg = All(f).First(c => c.Name == "TextMsg").Text; f.Close(); } };
+		timer.Start();
+		try
+		{
+			typeof(Control).GetMethod("OnClick", BF).Invoke(cb, new object[] { EventArgs.Empty });
+			Assert.Null(strMsg);
+			Assert.Contains(Application.OpenForms.OfType<Options>(), f => f.Visible && !f.IsDisposed);
+		}
+		finally
+		{
+			timer.Dispose();
+			RegUtilAs.SetRegBitTo(161, !fHelp);
+			Profile.SetIsHelpActive(fHelp);
+			PageMgr.HelpTerm();
+			PageMgr.HelpInit();
+			MDI.DoMenu(g.MENU_VIEW, 0);			// Mixer
+		}
+	}
 }

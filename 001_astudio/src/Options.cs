@@ -237,6 +237,7 @@ namespace astudio {
 				SynthMgr.SetMidiHandlerDefault();
 			}
 			if((flags & (int)SI.SHF_CLOSE)!=0) {
+				PageMgr.FormIsUnloaded(1);
 				Hide();
 				Close();
 			}
