@@ -135,4 +135,31 @@ public class SynthLibTests
 			MDI.DoMenu(g.MENU_VIEW, 0);			// Mixer
 		}
 	}
+
+	// Options, MIDI: the ticks per quarter note typed for new songs is the division of the song File > New makes.
+	[Fact]
+	public void FileNewTakesTheTicksPerQuarterNoteOfTheOptions()
+	{
+		MDI.DoMenu(g.MENU_VIEW, 27);			// Options
+		Options page = Application.OpenForms.OfType<Options>().First();
+		var timer = new Timer { Interval = 200 };	// "effective the next time you select New"
+		timer.Tick += (s, e) => { foreach (DlgMsg f in Application.OpenForms.OfType<DlgMsg>().ToList()) f.Close(); };
+		timer.Start();
+		try
+		{
+			foreach (string strTicks in new[] { "240", "480" })	// the song left as the other tests had it
+			{
+				((TextBox)typeof(Options).GetField("TextTicksPerQNoteNew", BF).GetValue(page)).Text = strTicks;
+				typeof(Options).GetMethod("TextTicksPerQNoteNew_LostFocus", BF).Invoke(page, new object[] { null, EventArgs.Empty });
+				SeqMgr.SetSeqModifiedTo(false);
+				MDI.DoMenu(g.MENU_FILE, 0);		// New Song
+				Assert.Equal(int.Parse(strTicks), SeqMgr.TicksPerQNote());
+			}
+		}
+		finally
+		{
+			timer.Dispose();
+			MDI.DoMenu(g.MENU_VIEW, 0);			// Mixer
+		}
+	}
 }

@@ -35,7 +35,10 @@ namespace astudio
 			if ( !String.IsNullOrEmpty( strTemplate ) && BaseFileUtil.FileExists( strTemplate ) && LoadSong1( strTemplate ) )
 				m_pathTemplate = strTemplate;
 			else
+				{
+				g.Seq.TimeDivision = RegUtilAs.GetRegSettingLong( SZ_TicksQNote, 960 );	// Options, MIDI: ticks per quarter note for new songs
 				NewSong();
+				}
 			SetSongFilePath( CreateUntitledFile( PageMgr.SZ_mid ) );
 			g.Seq.Path = m_songFullpath;
 			m_songDirLoaded = "";
