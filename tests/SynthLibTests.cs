@@ -184,4 +184,23 @@ public class SynthLibTests
 			MDI.DoMenu(g.MENU_VIEW, 0);			// Mixer
 		}
 	}
+
+	// Mixer track menu, Change Volume for multiple tracks, by percent: the slider at 48 (60% quieter) scales the
+	// volume by 60 / ((80 - 48) * 3), 100 to 63.
+	[Fact]
+	public void TrackVolumeByPercentScalesTheVolume()
+	{
+		SeqMgr.SetSeqModifiedTo(false);
+		MDI.DoMenu(g.MENU_FILE, 0);			// New Song: one MIDI track
+		int iTrack = SeqMgr.g_fHideTrack1 + 1;
+		TrkUtil.SetTrackVol(iTrack, 100);
+		Core.m_iTrackMenu = iTrack;
+		g.Core.TrkListContextMenuHandler(7);
+		DlgTrackPanVol dlg = Application.OpenForms.OfType<DlgTrackPanVol>().First();
+		((RadioButton)typeof(DlgTrackPanVol).GetField("radioPercent", BF).GetValue(dlg)).Checked = true;
+		((TrackBar)typeof(DlgTrackPanVol).GetField("trackPercent", BF).GetValue(dlg)).Value = 48;
+		((Button)typeof(DlgTrackPanVol).GetField("CmdOK", BF).GetValue(dlg)).PerformClick();
+		Assert.Equal(63, TrkUtil.TrackVol(iTrack));
+		SeqMgr.SetSeqModifiedTo(false);
+	}
 }

@@ -375,7 +375,7 @@ namespace astudio
 			return true;
 		}
 
-		public static void ChangeTrackVolByPercent(int iTrack, float percent) { SetTrackVol(iTrack, (int)(TrackVol(iTrack) * percent / 100f + 0.5f)); }
+		public static void ChangeTrackVolByPercent(int iTrack, float percent) { SetTrackVol(iTrack, (int)(TrackVol(iTrack) * percent + 0.5f)); }
 
 		/*---- swing ----*/
 
