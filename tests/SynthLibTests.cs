@@ -203,4 +203,32 @@ public class SynthLibTests
 		Assert.Equal(63, TrkUtil.TrackVol(iTrack));
 		SeqMgr.SetSeqModifiedTo(false);
 	}
+
+	// A track's instrument (Mixer, Instrument column): the preview box shows whether a pick plays a preview note.
+	[Fact]
+	public void InstrumentDialogShowsPreviewSetting()
+	{
+		SeqMgr.SetSeqModifiedTo(false);
+		MDI.DoMenu(g.MENU_FILE, 0);			// New Song: one MIDI track
+		bool? fShown = null;
+		var timer = new Timer { Interval = 200 };
+		timer.Tick += (s, e) => {
+			foreach (DlgSelInstr f in Application.OpenForms.OfType<DlgSelInstr>().ToList())
+			{
+				fShown = ((CheckBox)typeof(DlgSelInstr).GetField("CheckPreviewSound", BF).GetValue(f)).Checked;
+				((Button)typeof(DlgSelInstr).GetField("CmdCancel", BF).GetValue(f)).PerformClick();
+			}
+		};
+		timer.Start();
+		try
+		{
+			SynthMgr.PromptTrackSynthBankProg(SeqMgr.g_fHideTrack1 + 1, -1, -1);
+			Assert.Equal(!RegUtilAs.TestRegBit(195), fShown);
+		}
+		finally
+		{
+			timer.Dispose();
+			SeqMgr.SetSeqModifiedTo(false);
+		}
+	}
 }

@@ -823,6 +823,11 @@ namespace astudio
         //
         private void SetCheckboxes()
         {
+            // Registry bit 195 set means preview is off, so the checkbox shows its inverse.
+            // CheckPreviewSound_Click stores it inverted again.
+            var fPlaySound = RegUtilAs.TestRegBit(195) ? false : true;
+
+            UiCtrl.SetCheckBox(CheckPreviewSound,     fPlaySound);
             if ((m_flagsSelInstr & FLAGS_SELINST_Global) != 0)
             {
                 var fIgnoreEventsOrg = m_fIgnoreEvents;
@@ -837,11 +842,6 @@ namespace astudio
                 // 0x205 does not.
                 var fBankProgSame = b && ((BankProgCur() ^ m_iBankProgDefault) & -128) == 0;  // Compare the bank
                 var fBankProgSame2 = b && m_iBankProgDefault == BankProgCur();           // Compare the bank and program
-                // Registry bit 195 set means preview is off, so the checkbox shows its inverse.
-                // CheckPreviewSound_Click stores it inverted again.
-                var fPlaySound = RegUtilAs.TestRegBit(195) ? false : true;
-
-                UiCtrl.SetCheckBox(CheckPreviewSound,     fPlaySound);
                 UiCtrl.SetCheckBox(CheckDefaultSynth,     b);
                 UiCtrl.SetCheckBox(CheckDefaultBank,      fBankProgSame);
                 UiCtrl.SetCheckBox(CheckDefaultBankProg,  fBankProgSame2);
