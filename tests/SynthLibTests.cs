@@ -231,4 +231,53 @@ public class SynthLibTests
 			SeqMgr.SetSeqModifiedTo(false);
 		}
 	}
+
+	// Options, MIDI, "Record Program Change Events": a take holding a program change joins the track's notes.
+	[Fact]
+	public void RecordedProgramChangeKeepsTheTracksNotes()
+	{
+		string strDir = Path.Combine(Path.GetTempPath(), "astudio_recpc_" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(strDir);
+		string strSong = Path.Combine(strDir, "one.mid");	// 480 ticks a quarter, note 64 at 0
+		File.WriteAllBytes(strSong, new byte[] { 0x4D, 0x54, 0x68, 0x64, 0, 0, 0, 6, 0, 1, 0, 2, 1, 0xE0, 0x4D, 0x54, 0x72, 0x6B, 0, 0, 0, 4,
+			0, 0xFF, 0x2F, 0, 0x4D, 0x54, 0x72, 0x6B, 0, 0, 0, 13, 0, 0x90, 64, 100, 0x83, 0x60, 0x80, 64, 0, 0, 0xFF, 0x2F, 0 });
+		File.WriteAllLines(Path.Combine(strDir, "in.txt"), new[] { "100 C005", "200 903C64", "400 803C00" });
+		Environment.SetEnvironmentVariable("MIDIIN_FILE", Path.Combine(strDir, "in.txt"));
+		bool fRecProg = RegUtilAs.TestRegBit(197);
+		string strMsg = null;
+		var timer = new Timer { Interval = 200 };
+		timer.Tick += (s, e) => { foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList()) { strMsg += f.GetType().Name + ":" + string.Join("|", All(f).Select(c => c.Text)); f.Close(); } };
+		timer.Start();
+		try
+		{
+			SeqMgr.SetSeqModifiedTo(false);
+			SeqMgr.FileOpenSong(strSong);
+			Assert.Null(strMsg);
+			int iTrack = SeqMgr.g_fHideTrack1 + 1;
+			g.Core.SetTrackActive(iTrack);
+			RegUtilAs.SetRegBit(197);
+			PosMgr.SetPosTicks(0);
+			g.Core.TapeBtnClick(Core.TAPEBTN_RECORD);
+			for (int i = 0; i < 300 && PosMgr.ClkPosTicks() < 960; i++)
+			{
+				Application.DoEvents();
+				System.Threading.Thread.Sleep(10);
+			}
+			g.Core.TapeBtnClick(Core.TAPEBTN_STOP);
+			var rgNote = new System.Collections.Generic.List<int>();
+			int hr;
+			for (AsNative.MidiEvent ev = TrkUtil.TrackFirstEvent1(g.Tracks[iTrack]); ev != null; ev = TrkUtil.EvAdvanceToNextEvent(ref ev) ? ev : null)
+				if (ev.GetKind(out hr) == 0x9000)
+					rgNote.Add(ev.GetP1(out hr));
+			Assert.Null(strMsg);
+			Assert.Equal(new[] { 64, 60 }, rgNote);
+		}
+		finally
+		{
+			timer.Dispose();
+			RegUtilAs.SetRegBitTo(197, fRecProg);
+			Environment.SetEnvironmentVariable("MIDIIN_FILE", null);
+			SeqMgr.SetSeqModifiedTo(false);
+		}
+	}
 }
