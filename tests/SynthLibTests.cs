@@ -106,4 +106,178 @@ public class SynthLibTests
 			Directory.Delete(strDir, true);
 		}
 	}
+
+	// Options, General: clearing Show Help lays the Options page out again without the help pane. The layout closes the
+	// page first; the page shown again must be a new one, not the closed one (that gave an exception box).
+	[Fact]
+	public void ClearingShowHelpShowsTheOptionsPageAgain()
+	{
+		bool fHelp = Profile.IsHelpActive();
+		MDI.DoMenu(g.MENU_VIEW, 27);			// Options
+		CheckBox cb = (CheckBox)typeof(Options).GetField("CheckHelp", BF).GetValue(Application.OpenForms.OfType<Options>().First());
+		string strMsg = null;
+		var timer = new Timer { Interval = 200 };
+		timer.Tick += (s, e) => { foreach (DlgMsg f in Application.OpenForms.OfType<DlgMsg>().ToList()) { strMsg = All(f).First(c => c.Name == "TextMsg").Text; f.Close(); } };
+		timer.Start();
+		try
+		{
+			typeof(Control).GetMethod("OnClick", BF).Invoke(cb, new object[] { EventArgs.Empty });
+			Assert.Null(strMsg);
+			Assert.Contains(Application.OpenForms.OfType<Options>(), f => f.Visible && !f.IsDisposed);
+		}
+		finally
+		{
+			timer.Dispose();
+			RegUtilAs.SetRegBitTo(161, !fHelp);
+			Profile.SetIsHelpActive(fHelp);
+			PageMgr.HelpTerm();
+			PageMgr.HelpInit();
+			MDI.DoMenu(g.MENU_VIEW, 0);			// Mixer
+		}
+	}
+
+	// Options, MIDI: the ticks per quarter note typed for new songs is the division of the song File > New makes.
+	[Fact]
+	public void FileNewTakesTheTicksPerQuarterNoteOfTheOptions()
+	{
+		MDI.DoMenu(g.MENU_VIEW, 27);			// Options
+		Options page = Application.OpenForms.OfType<Options>().First();
+		var timer = new Timer { Interval = 200 };	// "effective the next time you select New"
+		timer.Tick += (s, e) => { foreach (DlgMsg f in Application.OpenForms.OfType<DlgMsg>().ToList()) f.Close(); };
+		timer.Start();
+		try
+		{
+			foreach (string strTicks in new[] { "240", "480" })	// the song left as the other tests had it
+			{
+				((TextBox)typeof(Options).GetField("TextTicksPerQNoteNew", BF).GetValue(page)).Text = strTicks;
+				typeof(Options).GetMethod("TextTicksPerQNoteNew_LostFocus", BF).Invoke(page, new object[] { null, EventArgs.Empty });
+				SeqMgr.SetSeqModifiedTo(false);
+				MDI.DoMenu(g.MENU_FILE, 0);		// New Song
+				Assert.Equal(int.Parse(strTicks), SeqMgr.TicksPerQNote());
+			}
+		}
+		finally
+		{
+			timer.Dispose();
+			MDI.DoMenu(g.MENU_VIEW, 0);			// Mixer
+		}
+	}
+
+	// Metronome: the button that shows the advanced settings offers "Advanced >>"; with them shown it offers "<< Less".
+	[Fact]
+	public void MetronomeAdvancedButtonOffersWhatItDoes()
+	{
+		MDI.DoMenu(g.MENU_VIEW, 15);			// Metronome
+		Met page = Application.OpenForms.OfType<Met>().First();
+		Button cmd = (Button)typeof(Met).GetField("CmdAdvanced", BF).GetValue(page);
+		Control cmdClickTrack = (Control)typeof(Met).GetField("CmdCreateClickTrack", BF).GetValue(page);
+		try
+		{
+			for (int i = 0; i < 2; i++)
+			{
+				typeof(Met).GetMethod("CmdAdvanced_Click", BF).Invoke(page, new object[] { null, EventArgs.Empty });
+				Assert.Equal(cmdClickTrack.Visible ? "<< Less" : "Advanced >>", cmd.Text);
+			}
+		}
+		finally
+		{
+			MDI.DoMenu(g.MENU_VIEW, 0);			// Mixer
+		}
+	}
+
+	// Mixer track menu, Change Volume for multiple tracks, by percent: the slider at 48 (60% quieter) scales the
+	// volume by 60 / ((80 - 48) * 3), 100 to 63.
+	[Fact]
+	public void TrackVolumeByPercentScalesTheVolume()
+	{
+		SeqMgr.SetSeqModifiedTo(false);
+		MDI.DoMenu(g.MENU_FILE, 0);			// New Song: one MIDI track
+		int iTrack = SeqMgr.g_fHideTrack1 + 1;
+		TrkUtil.SetTrackVol(iTrack, 100);
+		Core.m_iTrackMenu = iTrack;
+		g.Core.TrkListContextMenuHandler(7);
+		DlgTrackPanVol dlg = Application.OpenForms.OfType<DlgTrackPanVol>().First();
+		((RadioButton)typeof(DlgTrackPanVol).GetField("radioPercent", BF).GetValue(dlg)).Checked = true;
+		((TrackBar)typeof(DlgTrackPanVol).GetField("trackPercent", BF).GetValue(dlg)).Value = 48;
+		((Button)typeof(DlgTrackPanVol).GetField("CmdOK", BF).GetValue(dlg)).PerformClick();
+		Assert.Equal(63, TrkUtil.TrackVol(iTrack));
+		SeqMgr.SetSeqModifiedTo(false);
+	}
+
+	// A track's instrument (Mixer, Instrument column): the preview box shows whether a pick plays a preview note.
+	[Fact]
+	public void InstrumentDialogShowsPreviewSetting()
+	{
+		SeqMgr.SetSeqModifiedTo(false);
+		MDI.DoMenu(g.MENU_FILE, 0);			// New Song: one MIDI track
+		bool? fShown = null;
+		var timer = new Timer { Interval = 200 };
+		timer.Tick += (s, e) => {
+			foreach (DlgSelInstr f in Application.OpenForms.OfType<DlgSelInstr>().ToList())
+			{
+				fShown = ((CheckBox)typeof(DlgSelInstr).GetField("CheckPreviewSound", BF).GetValue(f)).Checked;
+				((Button)typeof(DlgSelInstr).GetField("CmdCancel", BF).GetValue(f)).PerformClick();
+			}
+		};
+		timer.Start();
+		try
+		{
+			SynthMgr.PromptTrackSynthBankProg(SeqMgr.g_fHideTrack1 + 1, -1, -1);
+			Assert.Equal(!RegUtilAs.TestRegBit(195), fShown);
+		}
+		finally
+		{
+			timer.Dispose();
+			SeqMgr.SetSeqModifiedTo(false);
+		}
+	}
+
+	// Options, MIDI, "Record Program Change Events": a take holding a program change joins the track's notes.
+	[Fact]
+	public void RecordedProgramChangeKeepsTheTracksNotes()
+	{
+		string strDir = Path.Combine(Path.GetTempPath(), "astudio_recpc_" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(strDir);
+		string strSong = Path.Combine(strDir, "one.mid");	// 480 ticks a quarter, note 64 at 0
+		File.WriteAllBytes(strSong, new byte[] { 0x4D, 0x54, 0x68, 0x64, 0, 0, 0, 6, 0, 1, 0, 2, 1, 0xE0, 0x4D, 0x54, 0x72, 0x6B, 0, 0, 0, 4,
+			0, 0xFF, 0x2F, 0, 0x4D, 0x54, 0x72, 0x6B, 0, 0, 0, 13, 0, 0x90, 64, 100, 0x83, 0x60, 0x80, 64, 0, 0, 0xFF, 0x2F, 0 });
+		File.WriteAllLines(Path.Combine(strDir, "in.txt"), new[] { "100 C005", "200 903C64", "400 803C00" });
+		Environment.SetEnvironmentVariable("MIDIIN_FILE", Path.Combine(strDir, "in.txt"));
+		bool fRecProg = RegUtilAs.TestRegBit(197);
+		string strMsg = null;
+		var timer = new Timer { Interval = 200 };
+		timer.Tick += (s, e) => { foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList()) { strMsg += f.GetType().Name + ":" + string.Join("|", All(f).Select(c => c.Text)); f.Close(); } };
+		timer.Start();
+		try
+		{
+			SeqMgr.SetSeqModifiedTo(false);
+			SeqMgr.FileOpenSong(strSong);
+			Assert.Null(strMsg);
+			int iTrack = SeqMgr.g_fHideTrack1 + 1;
+			g.Core.SetTrackActive(iTrack);
+			RegUtilAs.SetRegBit(197);
+			PosMgr.SetPosTicks(0);
+			g.Core.TapeBtnClick(Core.TAPEBTN_RECORD);
+			for (int i = 0; i < 300 && PosMgr.ClkPosTicks() < 960; i++)
+			{
+				Application.DoEvents();
+				System.Threading.Thread.Sleep(10);
+			}
+			g.Core.TapeBtnClick(Core.TAPEBTN_STOP);
+			var rgNote = new System.Collections.Generic.List<int>();
+			int hr;
+			for (AsNative.MidiEvent ev = TrkUtil.TrackFirstEvent1(g.Tracks[iTrack]); ev != null; ev = TrkUtil.EvAdvanceToNextEvent(ref ev) ? ev : null)
+				if (ev.GetKind(out hr) == 0x9000)
+					rgNote.Add(ev.GetP1(out hr));
+			Assert.Null(strMsg);
+			Assert.Equal(new[] { 64, 60 }, rgNote);
+		}
+		finally
+		{
+			timer.Dispose();
+			RegUtilAs.SetRegBitTo(197, fRecProg);
+			Environment.SetEnvironmentVariable("MIDIIN_FILE", null);
+			SeqMgr.SetSeqModifiedTo(false);
+		}
+	}
 }
