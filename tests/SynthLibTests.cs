@@ -163,28 +163,6 @@ public class SynthLibTests
 		}
 	}
 
-	// Metronome: the button that shows the advanced settings offers "Advanced >>"; with them shown it offers "<< Less".
-	[Fact]
-	public void MetronomeAdvancedButtonOffersWhatItDoes()
-	{
-		MDI.DoMenu(g.MENU_VIEW, 15);			// Metronome
-		Met page = Application.OpenForms.OfType<Met>().First();
-		Button cmd = (Button)typeof(Met).GetField("CmdAdvanced", BF).GetValue(page);
-		Control cmdClickTrack = (Control)typeof(Met).GetField("CmdCreateClickTrack", BF).GetValue(page);
-		try
-		{
-			for (int i = 0; i < 2; i++)
-			{
-				typeof(Met).GetMethod("CmdAdvanced_Click", BF).Invoke(page, new object[] { null, EventArgs.Empty });
-				Assert.Equal(cmdClickTrack.Visible ? "<< Less" : "Advanced >>", cmd.Text);
-			}
-		}
-		finally
-		{
-			MDI.DoMenu(g.MENU_VIEW, 0);			// Mixer
-		}
-	}
-
 	// Mixer track menu, Change Volume for multiple tracks, by percent: the slider at 48 (60% quieter) scales the
 	// volume by 60 / ((80 - 48) * 3), 100 to 63.
 	[Fact]

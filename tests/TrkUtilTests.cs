@@ -427,8 +427,8 @@ public class TrackJobTests
 	[Fact]
 	public void QuantizeMovesStartsToTheLengthPicked()
 	{
-		int iTrack = Song(1), hr;
-		TrkUtil.NoteInsert(iTrack, 60, 300, 100, 100, 0);
+		int iTrack = Song(1), hr, q = SeqMgr.TicksPerQNote();		// the quantize lengths follow the last new song's
+		TrkUtil.NoteInsert(iTrack, 60, q * 5 / 8, 100, 100, 0);
 		g.Core.SetTrackActive(iTrack);
 		Answer<DlgQuant>(dlg => {
 			Field<ComboBox>(dlg, "ComboResolutionStart").SelectedIndex = 0;		// Quarter (1/4) Note
@@ -436,7 +436,7 @@ public class TrackJobTests
 		});
 		TrkUtil.QuantizeMenu(false, false);
 		MidiEvent ev = TrkUtil.TrackFirstEventOf(iTrack, 0x9000, 1);
-		Assert.Equal(new[] { 480, 100 }, new[] { ev.GetTicks(out hr), TrkUtil.NoteDuration(ev) });
+		Assert.Equal(new[] { q, 100 }, new[] { ev.GetTicks(out hr), TrkUtil.NoteDuration(ev) });
 	}
 
 	// the wave editor shown modally (Samples > Edit) borrows the Edit menu; after Close it is back once, second on the bar
