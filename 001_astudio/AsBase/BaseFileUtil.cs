@@ -90,7 +90,10 @@ namespace AsBase
 			using (dlg) {
 				dlg.CheckFileExists = (flags & FileMustExist) != 0;
 				dlg.DereferenceLinks = (flags & NoDereferenceLinks) == 0;
-				dlg.Filter = filter;
+				string[] rgstrFilter = filter.Split('|');
+				for (int i = 1; i < rgstrFilter.Length; i += 2)
+					rgstrFilter[i] = rgstrFilter[i].Replace(" ", "");	// a pattern holds no spaces: " * .asl" is *.asl
+				dlg.Filter = string.Join("|", rgstrFilter);
 				dlg.Title = title;
 				dlg.DefaultExt = (ext ?? "").TrimStart('.');
 				string dir = "", filename = "", extT = "";

@@ -1506,13 +1506,13 @@ namespace astudio
             }
             else if (iKind == (PROMPT_PATH_Open | PROMPT_SAMPLE_List))
             {
-                res = FileOpen1(false, ref fullpath, "asl", "Anvil Sample List|*.asl|All files|*.*",
+                res = FileOpen1(false, ref fullpath, "asl", "Anvil Sample List| * .asl|All files| * . * ",
                     "Load an entire set of samples", BaseFileUtil.FileMustExist | BaseFileUtil.HideReadOnly);
             }
             else if (iKind == (PROMPT_PATH_Save | PROMPT_SAMPLE_List))
             {
                 flags = BaseFileUtil.NoDereferenceLinks | BaseFileUtil.OverwritePrompt;
-                res = FileOpen1(true, ref fullpath, "asl", "Anvil Sample List|*.asl|All files|*.*",
+                res = FileOpen1(true, ref fullpath, "asl", "Anvil Sample List| * .asl|All files| * . * ",
                     "Give a name to the file where this set of samples is to be saved",
                     BaseFileUtil.HideReadOnly | flags);
             }
