@@ -630,8 +630,8 @@ namespace astudio
 				return false;
 			// one undo step for all the MIDI tracks it changes
 			Undo.BeginMultitrackUndoRecord();
-			for (int i = 1; i <= g.Tracks.Count(); i++)
-				if (IsTrackMidi(i) && (flags & (int)DeleteTrackFlags.Midi) != 0)
+			for (int i = 1; i <= g.Tracks.Count() && (flags & (int)DeleteTrackFlags.Midi) != 0; i++)
+				if (IsTrackMidi(i))
 					Undo.CaptureUndoTrack(i, (flags & (int)DeleteTrackFlags.Insert) != 0 ? "Insert time" : "Delete time");
 			Undo.EndMultitrackUndoRecord();
 			return InsDelTime(flags, sel.TicksStart(), sel.TicksSelected());

@@ -123,12 +123,13 @@ namespace astudio
 			int cClip = Math.Min(rgd.Length, SeqMgr.SamplesOfMsec(msecClipStart) * cTrackChannels);
 			AsNative.Wave wave = GetWaveOfTrack(iTrack);
 			double[] rgdTrack = (wave != null && wave.Channels == cTrackChannels) ? ReadWave(wave) : new double[0];
-			int ib = Math.Max(0, SeqMgr.SamplesOfMsec(RecPlay.MsecPosRecordingStarted()) - SeqMgr.SamplesOfMsec(TrkUtil.TrackMsecShift(iTrack))) * cTrackChannels;
+			int cShift = SeqMgr.SamplesOfMsec(TrkUtil.TrackMsecShift(iTrack));
+			int ib = Math.Max(0, SeqMgr.SamplesOfMsec(RecPlay.MsecPosRecordingStarted()) - cShift) * cTrackChannels;
 			int cCopy = rgd.Length - cClip;
 			// start and end times that limit recording (punch-in) keep only what was recorded between them
 			if (RecPlay.StartEndLimitsRecord() && RecPlay.MsecStartRecPlay() >= 0 && RecPlay.MsecEndRecPlay() >= 0) {
-				int ibStart = Math.Max(0, SeqMgr.SamplesOfMsec(RecPlay.MsecStartRecPlay()) - SeqMgr.SamplesOfMsec(TrkUtil.TrackMsecShift(iTrack))) * cTrackChannels;
-				int ibEnd = Math.Max(0, SeqMgr.SamplesOfMsec(RecPlay.MsecEndRecPlay()) - SeqMgr.SamplesOfMsec(TrkUtil.TrackMsecShift(iTrack))) * cTrackChannels;
+				int ibStart = Math.Max(0, SeqMgr.SamplesOfMsec(RecPlay.MsecStartRecPlay()) - cShift) * cTrackChannels;
+				int ibEnd = Math.Max(0, SeqMgr.SamplesOfMsec(RecPlay.MsecEndRecPlay()) - cShift) * cTrackChannels;
 				cClip = Math.Min(rgd.Length, cClip + Math.Max(0, ibStart - ib));
 				ib = Math.Max(ib, ibStart);
 				cCopy = Math.Max(0, Math.Min(rgd.Length - cClip, ibEnd - ib));
