@@ -323,6 +323,25 @@ public class AudioTests : IDisposable
 		}
 	}
 
+	// Audio Samples, Delete: the sample shown goes from the list and the drop-down, and the other is shown.
+	[Fact]
+	public void SampleDeleteShowsTheOtherSample()
+	{
+		SeqMgr.SetSongFilePath(Path.Combine(m_dir, "del.mid"));
+		SampleMgr.AddSample("Tone");
+		int iSample = SampleMgr.AddSample("Two");
+		string str = "";
+		try {
+			Assert.Equal("", WithDialogs(() => DlgSamples.ShowDlgSamples(iSample, false), f => {
+				Field<Button>(f, "CmdDeleteSample").PerformClick();
+				str = SampleMgr.SampleCount() + " " + Field<ComboBox>(f, "CbCurrent").Items.Count + " " + Field<AsSample>(f, "m_sampleCur").Name();
+				Field<Button>(f, "CmdClose").PerformClick();
+			}));
+			Assert.Equal("1 1 Tone", str);
+		}
+		finally { SampleMgr.UnloadSamples(); }
+	}
+
 	// Audio Out: another rate and OK opens the device in use (selected in the list) at that rate.
 	[Fact]
 	public void AudioOutDialogChangesTheRate()

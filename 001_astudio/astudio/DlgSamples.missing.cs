@@ -8,7 +8,7 @@ namespace astudio
 	{
 		public void CbCurrent_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
-			if (!m_fIgnoreEvents)
+			if (!m_fIgnoreEvents && CbCurrent.SelectedIndex != -1)
 				ActivateSample(CbCurrent.SelectedIndex);
 		}
 
