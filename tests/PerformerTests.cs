@@ -130,4 +130,35 @@ public class PerformerTests : IDisposable
 		Assert.Equal(128 + 120, (int)typeof(PtoolShift).GetField("m_iVol", BF).GetValue(tool));		// 120 around 64 (the slider runs to 127), Constant left off
 		Assert.True(g.MDI.Enabled && Page().Enabled);		// the windows the dialog disabled are enabled again
 	}
+
+	// The Sound Module's Properties, Audio Samples tab: the sample's Play reads "Play" again once the sample has ended.
+	[Fact]
+	public void SoundModulesSamplePlayReadsPlayAgainWhenTheSampleEnds()
+	{
+		SeqMgr.SetSongFilePath(Path.Combine(m_dir, "s.mid"));		// the sample's wave file goes beside the song
+		int iSample = SampleMgr.ImportWavPath(AudioTests.WriteWavAt(Path.Combine(m_dir, "s.wav"), new short[4410]));
+		var ws = (PtoolSet)typeof(Performer).GetField("m_wsRun", BF).GetValue(null);
+		typeof(Performer).GetField("m_iWidPopup", BF).SetValue(null, Array.FindIndex(ws.rgWid, w => w.instTool is PtoolSndMod));
+		string strCaption = null;
+		EventHandler idle = (s, e) => {
+			Form f = Application.OpenForms.OfType<DlgSndModProps>().FirstOrDefault(x => x.Visible);
+			if (f == null || (strCaption != null && RecPlay.IsPlaying()))
+				return;
+			Button play = (Button)f.Controls.Find("CmdPlayItNow", true)[0];
+			if (strCaption == null)
+			{
+				((TabControl)f.Controls.Find("ts", true)[0]).SelectedIndex = 1;
+				((ComboBox)f.Controls.Find("ComboSamples", true)[0]).SelectedIndex = iSample + 1;		// after "(none)"
+				play.PerformClick();
+				strCaption = play.Text;
+				return;
+			}
+			strCaption = play.Text;
+			((Button)f.Controls.Find("Cancel", true)[0]).PerformClick();
+		};
+		Application.Idle += idle;
+		try { Call("DispatchPToolContextMenu", 0); }		// the tool's context menu: Properties
+		finally { Application.Idle -= idle; SampleMgr.UnloadSamples(); }
+		Assert.Equal("Play", strCaption);
+	}
 }

@@ -621,7 +621,7 @@ namespace astudio
 
 		public static bool IsOpenToWaveOut()	{ return m_fOpenToWaveOut; }
 		public static void NotifyCloseOut()		{ m_fOpenToWaveOut = false; }
-		public static void WaveDonePlaying()	{ m_fOpenToWaveOut = false; }
+		public static void WaveDonePlaying()	{ m_fOpenToWaveOut = false; SampleMgr.SampleDonePlaying(); }
 		public static void MonitorDonePlaying()	{ }
 		public static void WaveOutUnload()		{ WaveCloseOut(); }
 
