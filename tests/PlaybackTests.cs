@@ -147,6 +147,41 @@ public class PlaybackTests : IDisposable
 		}
 	}
 
+	// The Metronome page's Audio tab: Play clicks into the audio out, the accent (an octave above) then a beat on each beat by the tempo map
+	[Fact]
+	public void AudioMetronomeClicksOnEachBeatIntoTheAudioOut()
+	{
+		SeqMgr.FileOpenSong(WriteSong());
+		PageMgr.ShowPageForce(4);
+		Form met = Application.OpenForms.Cast<Form>().First(f => f is Met);
+		TabControl tabs = (TabControl)met.Controls.Find("tabCtrl", true)[0];
+		if (!tabs.Visible)
+			((Button)met.Controls.Find("CmdAdvanced", true)[0]).PerformClick();	// Advanced >>, then the Audio tab
+		tabs.SelectedIndex = 1;
+		Met.Start();
+		string strWav = Path.Combine(m_dir, "out.wav");
+		Environment.SetEnvironmentVariable("AUDIOOUT_WAV", strWav);
+		PosMgr.SetPosTicks(0);
+		g.Core.TapeBtnClick(Core.TAPEBTN_PLAY);
+		Environment.SetEnvironmentVariable("AUDIOOUT_WAV", null);	// the metronome's idle mix, opened again at the end
+		WaitWhile(() => RecPlay.IsPlaying());
+		tabs.SelectedIndex = 0;		// back to the MIDI tab while on: the metronome's idle audio mix closes
+		Met.Stop();
+		Wave wave = new Wave { Path = strWav };
+		Assert.Equal(0, wave.Load());
+		// each click as { its start in ms, its zero crossings in 10 ms }
+		List<int[]> rg = new List<int[]>();
+		int cb = wave.BytesPerFrame, cFrames = wave.CbData / cb, rate = wave.SamplesPerSecond, iLoud = -rate;
+		for (int i = 0; i < cFrames; i++)
+			if (Math.Abs(wave.Sample(i * cb)) > 0.1) {
+				if (i - iLoud > rate / 10)
+					rg.Add(new[] { i * 1000 / rate, Enumerable.Range(i, rate / 100).Count(j => j + 1 < cFrames && wave.Sample(j * cb) * wave.Sample(j * cb + cb) < 0) });
+				iLoud = i;
+			}
+		Assert.Equal(new[] { true, false, false }, rg.Take(3).Select(rgi => rgi[1] > 26));
+		Assert.All(Enumerable.Range(0, 3), k => Assert.InRange(rg[k][0] - 500 * k, -20, 30));
+	}
+
 	// The track's note-ons as { ticks, note }
 	static List<int[]> NotesOf(int iTrack)
 	{

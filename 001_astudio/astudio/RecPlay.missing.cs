@@ -15,9 +15,9 @@ partial class RecPlay {
    }
 
 
-   // Decide what plays from the song position: MIDI tracks (1), audio tracks (2), and with
-   // START_FLAGS_MonitorAudioTracks only the monitored tracks (4). True with nothing to play
-   // means the start failed early; false means a message was already given.
+   // Decide what plays from the song position: MIDI tracks (1), audio tracks (2), the metronome's
+   // audio clicks (64), and with START_FLAGS_MonitorAudioTracks only the monitored tracks (4). True
+   // with nothing to play means the start failed early; false means a message was already given.
    public static bool  StartPlaying1( int flagsStart) {
       if((m_flagsOnStack & FL_ONSTACK_StartPlay) != 0 || m_fStopping)
          return false;
@@ -36,6 +36,8 @@ partial class RecPlay {
       }
       if((m_iSeqSummaryPlaying & 2) != 0)
          flags |= 2;
+      if(Met.IsOn() && Met.IsUsingAudio())
+         flags |= 64;
       if((flagsStart & START_FLAGS_MonitorAudioTracks) != 0)
          flags |= 4;
       m_flagsPlaying = flags;
@@ -50,6 +52,8 @@ partial class RecPlay {
          return true;
       m_flagsOnStack |= FL_ONSTACK_StartPlay;
       try {
+         // the audio out plays the song now, no longer the idle mix of the metronome
+         Rtas.CloseMix();
          ((AsNative.IHostSound)g.HSnd).ClockSetParam(HostSound.WE_CLK_SET_SAMPLE, PosMgr.GetPosSample());
          // the clock stops (or loops) at the end time only where that limits playing, not recording alone
          ((AsNative.IHostSound)g.HSnd).ClockSetParam(HostSound.WE_CLK_END,

@@ -659,20 +659,29 @@ namespace astudio
 			return WaveSend((AsNative.ISrcWave) pmix, 0, (wave != null) ? CSamplesInWave(wave) : 0);
 			}
 
-		// Playing the song: the enabled audio tracks are mixed into the mix wave, which the
-		// engine's audio player plays from the song position.
+		// Playing the song: the enabled audio tracks are mixed into the mix wave, which the engine's audio
+		// player plays from the song position through the real-time mix, with the metronome's audio clicks
+		// (these to the end of the song).
 		public static void CaptureStartPlayingTime()
 			{
-			if (!m_fWaveMixValid) {
+			if (!m_fWaveMixValid && SamplesDurationWave() > 0) {
 				string fullpathMix = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "asmix.wav");
-				if (SamplesDurationWave() <= 0 || !MixAudioTracks(fullpathMix, m_cChannelsOut, WaveOutBitsPerSample(), m_cSamplesPerSec)
+				if (!MixAudioTracks(fullpathMix, m_cChannelsOut, WaveOutBitsPerSample(), m_cSamplesPerSec)
 						|| !LoadWavePath(m_waveMix, fullpathMix))
 					return;
 				m_fWaveMixValid = true;
 				}
-			int iSample = PosMgr.GetPosSample();
-			if (iSample < CSamplesInWave(m_waveMix))
-				WaveSend((AsNative.ISrcWave) (object) m_waveMix, iSample, CSamplesInWave(m_waveMix) - iSample);
+			int iSample = PosMgr.GetPosSample(), cUnits = 127 + Met.VolumeUnits(), hEvent, iWave;
+			int cSamples = Math.Max(m_fWaveMixValid ? CSamplesInWave(m_waveMix) : 0, (cUnits > 127) ? SeqMgr.SamplesOfMsec(SeqMgr.MsecDuration()) : 0) - iSample;
+			if (cSamples <= 0)
+				return;
+			AsNative.Mix pmix = PMix();
+			pmix.Close();
+			pmix.SetFormat(WaveOutChannels(), m_cSamplesPerSec, WaveOutBitsPerSample(), 0);
+			if (m_fWaveMixValid)
+				pmix.AddWave2((AsNative.ISrcWave) (object) m_waveMix, cUnits * 63, 0, out hEvent, out iWave, 0);
+			Met.PrepareToMixAudio(pmix, cUnits);
+			WaveSend((AsNative.ISrcWave) pmix, iSample, cSamples);
 			}
 	}
 }
