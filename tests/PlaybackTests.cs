@@ -152,13 +152,7 @@ public class PlaybackTests : IDisposable
 	public void AudioMetronomeClicksOnEachBeatIntoTheAudioOut()
 	{
 		SeqMgr.FileOpenSong(WriteSong());
-		PageMgr.ShowPageForce(4);
-		Form met = Application.OpenForms.Cast<Form>().First(f => f is Met);
-		TabControl tabs = (TabControl)met.Controls.Find("tabCtrl", true)[0];
-		if (!tabs.Visible)
-			((Button)met.Controls.Find("CmdAdvanced", true)[0]).PerformClick();	// Advanced >>, then the Audio tab
-		tabs.SelectedIndex = 1;
-		Met.Start();
+		TabControl tabs = StartMetronomeOnAudioTab();
 		string strWav = Path.Combine(m_dir, "out.wav");
 		Environment.SetEnvironmentVariable("AUDIOOUT_WAV", strWav);
 		PosMgr.SetPosTicks(0);
@@ -180,6 +174,40 @@ public class PlaybackTests : IDisposable
 			}
 		Assert.Equal(new[] { true, false, false }, rg.Take(3).Select(rgi => rgi[1] > 26));
 		Assert.All(Enumerable.Range(0, 3), k => Assert.InRange(rg[k][0] - 500 * k, -20, 30));
+	}
+
+	// Metronome page, Advanced >>, the Audio tab, metronome on: its idle audio mix holds the audio out
+	static TabControl StartMetronomeOnAudioTab()
+	{
+		PageMgr.ShowPageForce(4);
+		Form met = Application.OpenForms.Cast<Form>().First(f => f is Met);
+		TabControl tabs = (TabControl)met.Controls.Find("tabCtrl", true)[0];
+		if (!tabs.Visible)
+			((Button)met.Controls.Find("CmdAdvanced", true)[0]).PerformClick();
+		tabs.SelectedIndex = 1;
+		Met.Start();
+		return tabs;
+	}
+
+	// View > Audio Lab with the audio metronome on: the lab opens (it recursed until the stack overflowed) and its Play plays its wave
+	[Fact]
+	public void AudioLabPlaysBesideTheAudioMetronome()
+	{
+		TabControl tabs = StartMetronomeOnAudioTab();
+		Assert.True(Rtas.IsOpenToWaveOut());
+		g.MDI.ViewMenu_AudioLab.PerformClick();
+		Form lab = Application.OpenForms.Cast<Form>().First(f => f is WaveLab);
+		string strWav = Path.Combine(m_dir, "lab.wav");
+		Environment.SetEnvironmentVariable("AUDIOOUT_WAV", strWav);
+		((Button)lab.Controls.Find("CmdPlay", true)[0]).PerformClick();
+		Environment.SetEnvironmentVariable("AUDIOOUT_WAV", null);
+		WaitWhile(() => !Rtas.IsOpenToWaveOut());	// the lab's wave has ended, the idle mix is back
+		lab.Close();
+		tabs.SelectedIndex = 0;
+		Met.Stop();
+		Wave wave = new Wave { Path = strWav };
+		Assert.Equal(0, wave.Load());
+		Assert.Equal(wave.SamplesPerSecond / 5, wave.CbData / wave.BytesPerFrame);	// 0.2 s, the lab's duration
 	}
 
 	// The track's note-ons as { ticks, note }

@@ -436,7 +436,7 @@ namespace astudio
 		}
 		private bool IsPlaying()
 		{
-			return  WOut.IsPlaying();
+			return  WOut.IsPlaying() && !Rtas.IsOpenToWaveOut();	// the metronome's idle mix is not the lab playing
 		}
 		/// <summary>
 		/// Piecewise scale with integer truncation. y=0.25 gives 100 Hz. y=0.5 gives 200, then
