@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using AsNative;
+using astudio;
 using Xunit;
 
 // The engine's wave mixer played through the audio player to the audio out stand-in (AUDIOOUT_WAV), and the
@@ -143,4 +145,45 @@ public class EngineMixTests : IAsNativeEventHandler, IDisposable
 	void IAsNativeEventHandler.Handle_PlayerPianoEvent() { }
 	void IAsNativeEventHandler.Handle_EventFlags() { }
 	void IAsNativeEventHandler.Handle_EffectAutomation(int tagEffect, int index, float value) { }
+}
+
+// The Performer's sound module playing audio samples: Run puts the samples into the engine mix.
+[Collection("Program")]
+public class SampleMixTests : IDisposable
+{
+	const BindingFlags BF = BindingFlags.Static | BindingFlags.Instance | BindingFlags.NonPublic;
+	readonly string m_dir = Path.Combine(Path.GetTempPath(), "samplemix" + Guid.NewGuid().ToString("N"));
+	object m_sndMod;
+
+	public SampleMixTests()
+	{
+		Directory.CreateDirectory(m_dir);
+		SeqMgr.SetSongDir(m_dir + Path.DirectorySeparatorChar);
+		SeqMgr.SetSeqModifiedTo(false);
+		PageMgr.ShowPageIfNotActive(g.PAGE_SOUND_BOARD);
+	}
+
+	public void Dispose()
+	{
+		if (m_sndMod != null)
+			typeof(PtoolSndMod).GetField("m_rgSampRef", BF).SetValue(m_sndMod, null);
+		typeof(Performer).GetField("m_fModified", BF).SetValue(null, false);
+		PageMgr.ShowMixer();
+		SampleMgr.UnloadSamples();
+	}
+
+	static void RunClick() { typeof(Performer).GetMethod("CmdRun_Click", BF).Invoke(PageMgr.FormOf(PageMgr.iPerform), new object[] { null, EventArgs.Empty }); }
+
+	[Fact]
+	public void RunWithANoteMappedToASampleStartsTheSampleMix()
+	{
+		Assert.Equal(0, SampleMgr.ImportWavPath(AudioTests.WriteWavAt(Path.Combine(m_dir, "s.wav"), new short[4410])));
+		// the default program's sound module, C4 mapped to the sample as its Audio Samples tab maps it
+		m_sndMod = ((PtoolSet)typeof(Performer).GetField("m_wsRun", BF).GetValue(null)).rgWid[1].instTool;
+		typeof(PtoolSndMod).GetField("m_rgSampRef", BF).SetValue(m_sndMod, new[] { 0 });
+		RunClick();
+		Assert.True((bool)typeof(Performer).GetField("m_fRunning", BF).GetValue(null));
+		Assert.NotNull(typeof(SampleMgr).GetField("m_rghMixWavDyn", BF).GetValue(null));
+		RunClick();
+	}
 }

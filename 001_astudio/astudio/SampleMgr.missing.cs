@@ -30,11 +30,12 @@ namespace astudio
 			if (pMix == null)
 				return true;
 			int[] rgh = new int[m_cSamples];
+			int cBitsMix = 0;
 			for (int i = 0; i < m_cSamples && i < Wvm.g_cWaveSample; i++) {
 				rgh[i] = -1;
 				if (m_rgSamples[i] == null || m_rgSamples[i].Wave() == null || m_rgSamples[i].Wave().CbData == 0)
 					continue;
-				if (AddSampleToMix(i, pMix, iVol * 20, 127 * 63 / 50, ref rgh[i], null) != 0 || pMix.AddEvent(rgh[i], int.MaxValue) != 0)
+				if (AddSampleToMix(i, pMix, iVol * 20, 127 * 63 / 50, ref rgh[i], &cBitsMix) != 0 || pMix.AddEvent(rgh[i], int.MaxValue) != 0)
 					return false;
 			}
 			m_rghMixWavDyn = rgh;
