@@ -147,40 +147,53 @@ public class EngineMixTests : IAsNativeEventHandler, IDisposable
 	void IAsNativeEventHandler.Handle_EffectAutomation(int tagEffect, int index, float value) { }
 }
 
-// The Performer's sound module playing audio samples: Run puts the samples into the engine mix.
+// The Performer's sound module: Run sends its instrument and puts its audio samples into the engine mix.
 [Collection("Program")]
-public class SampleMixTests : IDisposable
+public class SoundModuleRunTests : IDisposable
 {
 	const BindingFlags BF = BindingFlags.Static | BindingFlags.Instance | BindingFlags.NonPublic;
-	readonly string m_dir = Path.Combine(Path.GetTempPath(), "samplemix" + Guid.NewGuid().ToString("N"));
-	object m_sndMod;
+	readonly string m_dir = Path.Combine(Path.GetTempPath(), "sndmod" + Guid.NewGuid().ToString("N"));
+	readonly object m_sndMod;
+	readonly short m_iBankProg;
 
-	public SampleMixTests()
+	public SoundModuleRunTests()
 	{
 		Directory.CreateDirectory(m_dir);
 		SeqMgr.SetSongDir(m_dir + Path.DirectorySeparatorChar);
 		SeqMgr.SetSeqModifiedTo(false);
 		PageMgr.ShowPageIfNotActive(g.PAGE_SOUND_BOARD);
+		m_sndMod = ((PtoolSet)typeof(Performer).GetField("m_wsRun", BF).GetValue(null)).rgWid[1].instTool;		// the default program's
+		m_iBankProg = (short)typeof(PtoolSndMod).GetField("m_iBankProg", BF).GetValue(m_sndMod);
 	}
 
 	public void Dispose()
 	{
-		if (m_sndMod != null)
-			typeof(PtoolSndMod).GetField("m_rgSampRef", BF).SetValue(m_sndMod, null);
+		typeof(PtoolSndMod).GetField("m_rgSampRef", BF).SetValue(m_sndMod, null);
+		typeof(PtoolSndMod).GetField("m_iBankProg", BF).SetValue(m_sndMod, m_iBankProg);
 		typeof(Performer).GetField("m_fModified", BF).SetValue(null, false);
 		PageMgr.ShowMixer();
 		SampleMgr.UnloadSamples();
+		Environment.SetEnvironmentVariable("MIDIOUT_LOG", null);
 	}
 
 	static void RunClick() { typeof(Performer).GetMethod("CmdRun_Click", BF).Invoke(PageMgr.FormOf(PageMgr.iPerform), new object[] { null, EventArgs.Empty }); }
 
 	[Fact]
+	public void RunSendsTheInstrumentPickedInTheProperties()
+	{
+		string strLog = Path.Combine(m_dir, "out.log");
+		Environment.SetEnvironmentVariable("MIDIOUT_LOG", strLog);
+		typeof(PtoolSndMod).GetField("m_iBankProg", BF).SetValue(m_sndMod, (short)33);		// Electric Bass (finger), as DlgSelInstr hands it back
+		RunClick();
+		RunClick();
+		Assert.Contains("C021", File.ReadAllText(strLog));
+	}
+
+	[Fact]
 	public void RunWithANoteMappedToASampleStartsTheSampleMix()
 	{
 		Assert.Equal(0, SampleMgr.ImportWavPath(AudioTests.WriteWavAt(Path.Combine(m_dir, "s.wav"), new short[4410])));
-		// the default program's sound module, C4 mapped to the sample as its Audio Samples tab maps it
-		m_sndMod = ((PtoolSet)typeof(Performer).GetField("m_wsRun", BF).GetValue(null)).rgWid[1].instTool;
-		typeof(PtoolSndMod).GetField("m_rgSampRef", BF).SetValue(m_sndMod, new[] { 0 });
+		typeof(PtoolSndMod).GetField("m_rgSampRef", BF).SetValue(m_sndMod, new[] { 0 });		// C4 mapped to the sample, as the Audio Samples tab maps it
 		RunClick();
 		Assert.True((bool)typeof(Performer).GetField("m_fRunning", BF).GetValue(null));
 		Assert.NotNull(typeof(SampleMgr).GetField("m_rghMixWavDyn", BF).GetValue(null));

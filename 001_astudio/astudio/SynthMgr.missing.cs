@@ -32,9 +32,10 @@ namespace astudio
 		public const int E_FAIL = unchecked((int)0x80004005);
 		public const int ERR_NoFreeChanForInstrument = 3104;
 		public const int ERR_SetChanOrPort = 3105;
-		// MidiOutPortType.flags bits beside PRTFLG and MidiDeviceFlags: opened for MIDI in echo, programs synced
+		// MidiOutPortType.flags bits beside PRTFLG and MidiDeviceFlags: opened for MIDI in echo; programs synced,
+		// the bit ResyncPort clears so that SyncPortChanProgs sends them again
 		public const int fMidiOutInput = 32;
-		public const short fMidiOutSynced = 64;
+		public const short fMidiOutSynced = (short)MidiDeviceFlags.kfPortJustSynced;
 		// synth flags: 1 software synth, 2 flag 1 computed, 4 no echo of the active track's notes
 		public const int fSynthEchoNotify = 4;
 		public const int LOGSYN_MacroRemote = 29;
