@@ -1,7 +1,10 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Windows.Forms;
+using AsBase;
 using AsNative;
 using astudio;
 using Xunit;
@@ -147,14 +150,16 @@ public class EngineMixTests : IAsNativeEventHandler, IDisposable
 	void IAsNativeEventHandler.Handle_EffectAutomation(int tagEffect, int index, float value) { }
 }
 
-// The Performer's sound module: Run sends its instrument and puts its audio samples into the engine mix.
+// The Performer's sound module: Run sends its instrument and its notes, and puts its audio samples into the engine mix.
 [Collection("Program")]
 public class SoundModuleRunTests : IDisposable
 {
 	const BindingFlags BF = BindingFlags.Static | BindingFlags.Instance | BindingFlags.NonPublic;
 	readonly string m_dir = Path.Combine(Path.GetTempPath(), "sndmod" + Guid.NewGuid().ToString("N"));
+	readonly string m_strLog;
 	readonly object m_sndMod;
-	readonly short m_iBankProg;
+	static readonly string[] s_rgField = { "m_iSynth", "m_iBankProg", "m_iPort1st", "m_iPortLast", "m_rgSampRef" };
+	readonly object[] m_rgoSaved;
 
 	public SoundModuleRunTests()
 	{
@@ -163,13 +168,15 @@ public class SoundModuleRunTests : IDisposable
 		SeqMgr.SetSeqModifiedTo(false);
 		PageMgr.ShowPageIfNotActive(g.PAGE_SOUND_BOARD);
 		m_sndMod = ((PtoolSet)typeof(Performer).GetField("m_wsRun", BF).GetValue(null)).rgWid[1].instTool;		// the default program's
-		m_iBankProg = (short)typeof(PtoolSndMod).GetField("m_iBankProg", BF).GetValue(m_sndMod);
+		m_rgoSaved = s_rgField.Select(n => typeof(PtoolSndMod).GetField(n, BF).GetValue(m_sndMod)).ToArray();
+		m_strLog = Path.Combine(m_dir, "out.log");
+		Environment.SetEnvironmentVariable("MIDIOUT_LOG", m_strLog);
 	}
 
 	public void Dispose()
 	{
-		typeof(PtoolSndMod).GetField("m_rgSampRef", BF).SetValue(m_sndMod, null);
-		typeof(PtoolSndMod).GetField("m_iBankProg", BF).SetValue(m_sndMod, m_iBankProg);
+		for (int i = 0; i < s_rgField.Length; i++)
+			typeof(PtoolSndMod).GetField(s_rgField[i], BF).SetValue(m_sndMod, m_rgoSaved[i]);
 		typeof(Performer).GetField("m_fModified", BF).SetValue(null, false);
 		PageMgr.ShowMixer();
 		SampleMgr.UnloadSamples();
@@ -181,12 +188,35 @@ public class SoundModuleRunTests : IDisposable
 	[Fact]
 	public void RunSendsTheInstrumentPickedInTheProperties()
 	{
-		string strLog = Path.Combine(m_dir, "out.log");
-		Environment.SetEnvironmentVariable("MIDIOUT_LOG", strLog);
 		typeof(PtoolSndMod).GetField("m_iBankProg", BF).SetValue(m_sndMod, (short)33);		// Electric Bass (finger), as DlgSelInstr hands it back
 		RunClick();
 		RunClick();
-		Assert.Contains("C021", File.ReadAllText(strLog));
+		Assert.Contains("C021", File.ReadAllText(m_strLog));
+	}
+
+	[Fact]
+	public void AllMidiPortsPickedInThePropertiesGetTheNotes()
+	{
+		EventHandler idle = (s, e) => {
+			foreach (DlgMsg dlg in Application.OpenForms.OfType<DlgMsg>().Where(x => x.Visible).ToList())
+				dlg.Close();		// an error box is answered; the test fails on what it checks
+			Form f = Application.OpenForms.OfType<DlgSndModProps>().FirstOrDefault(x => x.Visible);
+			if (f == null)
+				return;
+			((RadioButton)f.Controls.Find("Options_AllSynths", true)[0]).Checked = true;
+			((Button)f.Controls.Find("OK", true)[0]).PerformClick();
+		};
+		Application.Idle += idle;
+		typeof(Performer).GetField("m_iWidPopup", BF).SetValue(null, 1);
+		typeof(Performer).GetMethod("DispatchPToolContextMenu", BF).Invoke(PageMgr.FormOf(PageMgr.iPerform), new object[] { 0 });		// Properties
+		try {
+			RunClick();
+			Performer.HandleMidiEvent(0, EV.NOTE_ON, 60, 100);
+			RunClick();
+		} finally {
+			Application.Idle -= idle;
+		}
+		Assert.Contains("903C64", File.ReadAllText(m_strLog));
 	}
 
 	[Fact]

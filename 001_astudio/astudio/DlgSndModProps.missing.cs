@@ -10,8 +10,8 @@ namespace astudio
 	partial class DlgSndModProps
 	{
 		// Takes the chosen routing into the fields ShowDlg hands back: on the MIDI tab the synth
-		// option (all ports: -1; default synth: bank/program -1) and the channels; on the samples tab
-		// the note-to-sample table sized to the range.
+		// option (all ports: synth and bank/program -1, as LoadProg has them; default synth: bank/program -1)
+		// and the channels; on the samples tab the note-to-sample table sized to the range.
 		public void OK_Click(object sender, System.EventArgs e)
 		{
 			if (m_fPlaying)
@@ -19,7 +19,10 @@ namespace astudio
 			if (ts.SelectedIndex == TAB_MIDI)
 			{
 				if (Options_AllSynths.Checked)
+				{
 					m_iSynth = -1;
+					m_iBankProg = -1;
+				}
 				else if (Options_DefaultSynth.Checked)
 				{
 					m_iSynth = SynthMgr.GetDefaultSynth();
