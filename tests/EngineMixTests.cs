@@ -183,14 +183,12 @@ public class SoundModuleRunTests : IDisposable
 		Environment.SetEnvironmentVariable("MIDIOUT_LOG", null);
 	}
 
-	static void RunClick() { typeof(Performer).GetMethod("CmdRun_Click", BF).Invoke(PageMgr.FormOf(PageMgr.iPerform), new object[] { null, EventArgs.Empty }); }
-
 	[Fact]
 	public void RunSendsTheInstrumentPickedInTheProperties()
 	{
 		typeof(PtoolSndMod).GetField("m_iBankProg", BF).SetValue(m_sndMod, (short)33);		// Electric Bass (finger), as DlgSelInstr hands it back
-		RunClick();
-		RunClick();
+		PerformerTests.RunClick();
+		PerformerTests.RunClick();
 		Assert.Contains("C021", File.ReadAllText(m_strLog));
 	}
 
@@ -208,11 +206,11 @@ public class SoundModuleRunTests : IDisposable
 		};
 		Application.Idle += idle;
 		typeof(Performer).GetField("m_iWidPopup", BF).SetValue(null, 1);
-		typeof(Performer).GetMethod("DispatchPToolContextMenu", BF).Invoke(PageMgr.FormOf(PageMgr.iPerform), new object[] { 0 });		// Properties
+		PerformerTests.Call("DispatchPToolContextMenu", 0);		// Properties
 		try {
-			RunClick();
+			PerformerTests.RunClick();
 			Performer.HandleMidiEvent(0, EV.NOTE_ON, 60, 100);
-			RunClick();
+			PerformerTests.RunClick();
 		} finally {
 			Application.Idle -= idle;
 		}
@@ -224,9 +222,9 @@ public class SoundModuleRunTests : IDisposable
 	{
 		Assert.Equal(0, SampleMgr.ImportWavPath(AudioTests.WriteWavAt(Path.Combine(m_dir, "s.wav"), new short[4410])));
 		typeof(PtoolSndMod).GetField("m_rgSampRef", BF).SetValue(m_sndMod, new[] { 0 });		// C4 mapped to the sample, as the Audio Samples tab maps it
-		RunClick();
+		PerformerTests.RunClick();
 		Assert.True((bool)typeof(Performer).GetField("m_fRunning", BF).GetValue(null));
 		Assert.NotNull(typeof(SampleMgr).GetField("m_rghMixWavDyn", BF).GetValue(null));
-		RunClick();
+		PerformerTests.RunClick();
 	}
 }

@@ -38,8 +38,8 @@ public class PerformerTests : IDisposable
 	}
 
 	static Form Page() { return PageMgr.FormOf(PageMgr.iPerform); }
-	static void RunClick() { typeof(Performer).GetMethod("CmdRun_Click", BF).Invoke(Page(), new object[] { null, EventArgs.Empty }); }
-	static object Call(string name, params object[] args) { return typeof(Performer).GetMethod(name, BF).Invoke(Page(), args); }
+	internal static void RunClick() { typeof(Performer).GetMethod("CmdRun_Click", BF).Invoke(Page(), new object[] { null, EventArgs.Empty }); }
+	internal static object Call(string name, params object[] args) { return typeof(Performer).GetMethod(name, BF).Invoke(Page(), args); }
 	static void Mouse(string name, int x, int y) { Call(name, new MouseEventArgs(MouseButtons.Left, 1, x, y, 0)); }
 
 	[Fact]
