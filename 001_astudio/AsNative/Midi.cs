@@ -48,7 +48,7 @@ namespace AsNative
 		MidiOutPort m_portMet;
 		Mix m_mixMet;
 		readonly int[] m_rghMetWave = { -1, -1, -1 };
-		int m_msecMetLatency, m_iMetState = (int)METSTATE_TYPE.STOP;
+		int m_msecMetLatency, m_iMetState = (int)METSTATE_TYPE.STOP, m_cMetStates;
 		short m_iChanMet = 9, m_volMet = 100, m_cTicksLeadin, m_iNoteLeadin = 37, m_iNoteAccent = 76, m_iNoteBeat = 77;
 
 		internal Midi(HostSound hsnd)
@@ -474,18 +474,18 @@ namespace AsNative
 
 		/*---- metronome ----*/
 		// Click iClick (0 lead-in, 1 accent, 2 beat): a short note on the metronome's port, or its wave started
-		// in the mix; told to the handler
+		// in the mix, none at volume 0 (silent when not playing, or after the lead-in); told to the handler
 		void Click(int iClick, double msec)
 		{
 			MidiOutPort port = m_portMet;
 			int iNote = iClick == 0 ? m_iNoteLeadin : iClick == 1 ? m_iNoteAccent : m_iNoteBeat;
-			if (port != null && port.GetOutStart() != 0)
+			if (m_volMet != 0 && port != null && port.GetOutStart() != 0)
 			{
 				long msecDev = port.m_msecPlayBase + (long)Math.Round(msec);
 				port.Send(msecDev, 0x90 | m_iChanMet, iNote, m_volMet);
 				port.Send(msecDev, 0x80 | m_iChanMet, iNote, 0);
 			}
-			else if (port == null && m_mixMet != null)
+			else if (m_volMet != 0 && port == null && m_mixMet != null)
 				m_mixMet.AddEvent(m_rghMetWave[iClick], 0);
 			m_hsnd.Post(h => h.Handle_MetronomeClick());
 		}
@@ -511,11 +511,38 @@ namespace AsNative
 		}
 
 		// Lead-in clicks one beat apart at the tempo of the position, before playing starts; with the last one the
-		// state goes back to the one before, so the beats go on clicking while playing
+		// state goes back to the one before, so the beats go on clicking while playing. START_WAVE while not playing
+		// clicks on every beat after the clock's position at the song's tempo, until the state is set again or
+		// playing starts
 		public int SetMetState(int p0)
 		{
 			int iStateBeats = m_iMetState == (int)METSTATE_TYPE.LEADIN ? (int)METSTATE_TYPE.WAVE : m_iMetState;
+			int cMetStates = Interlocked.Increment(ref m_cMetStates);
 			m_iMetState = p0;
+			if (p0 == (int)METSTATE_TYPE.START_WAVE && Sequence != null && !IsPlaying)
+			{
+				MidiSequence seq = Sequence;
+				int tpq = Math.Max(seq.TimeDivision, 1), ticks = m_hsnd.ClockGetParam(HostSound.WE_CLK_TICKS);
+				int ticksClick = ticks / tpq * tpq + tpq;
+				double msecFrom = m_hsnd.ClockGetParam(HostSound.WE_CLK_MSEC);
+				if (m_portMet != null)
+					m_portMet.m_msecPlayBase = m_portMet.DevMsec;
+				Thread thBeats = new Thread(() =>
+				{
+					Stopwatch sw = Stopwatch.StartNew();
+					for (; ; ticksClick += tpq)
+					{
+						double msec = MsecOfTicks(seq, ticksClick) - msecFrom;
+						while (cMetStates == m_cMetStates && !IsPlaying && sw.Elapsed.TotalMilliseconds < msec)
+							Thread.Sleep(1);
+						if (cMetStates != m_cMetStates || IsPlaying)
+							return;
+						Click(ticksClick % (4 * tpq) == 0 ? 1 : 2, msec);
+					}
+				});
+				thBeats.IsBackground = true;
+				thBeats.Start();
+			}
 			if (p0 == (int)METSTATE_TYPE.LEADIN && Sequence != null)
 			{
 				int tempo = 500000, ticksTempo = 0, cClicks = m_cTicksLeadin + 1;

@@ -661,7 +661,7 @@ namespace astudio
 
 		// Playing the song: the enabled audio tracks are mixed into the mix wave, which the engine's audio
 		// player plays from the song position through the real-time mix, with the metronome's audio clicks
-		// (these to the end of the song).
+		// (these to the end of the song, or while recording until Stop).
 		public static void CaptureStartPlayingTime()
 			{
 			if (!m_fWaveMixValid && SamplesDurationWave() > 0) {
@@ -672,7 +672,8 @@ namespace astudio
 				m_fWaveMixValid = true;
 				}
 			int iSample = PosMgr.GetPosSample(), cUnits = 127 + Met.VolumeUnits(), hEvent, iWave;
-			int cSamples = Math.Max(m_fWaveMixValid ? CSamplesInWave(m_waveMix) : 0, (cUnits > 127) ? SeqMgr.SamplesOfMsec(SeqMgr.MsecDuration()) : 0) - iSample;
+			int cSamples = Math.Max(m_fWaveMixValid ? CSamplesInWave(m_waveMix) : 0, (cUnits <= 127) ? 0
+					: RecPlay.IsRecordingMoreThanVu() ? 0x7FFFFFFE : SeqMgr.SamplesOfMsec(SeqMgr.MsecDuration())) - iSample;
 			if (cSamples <= 0)
 				return;
 			AsNative.Mix pmix = PMix();
