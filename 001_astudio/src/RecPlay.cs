@@ -598,8 +598,8 @@ public sealed partial class RecPlay {
       // audio still playing.
       m_flagsPlaying &= ~flagsDone;
       // Only 64 left means nothing audible remains. The sound-card mix is given 500 ms to drain
-      // before wave out closes. While recording, the metronome's audio clicks (64) go on.
-      if(m_flagsPlaying == 64 && !IsRecordingMoreThanVu()) {
+      // before wave out closes.
+      if(m_flagsPlaying == 64) {
          if(WaveConv.IsRecSndCardMixActive())
             PageMgr.WaitWithEvents(500);
          Wvm.WaveCloseOut();
