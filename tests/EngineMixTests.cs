@@ -228,3 +228,48 @@ public class SoundModuleRunTests : IDisposable
 		PerformerTests.RunClick();
 	}
 }
+
+// The Metronome page's Audio tab while recording: the clicks go on into the audio out until Stop.
+[Collection("Program")]
+public class RecordAudioMetronomeTests : IDisposable
+{
+	readonly string m_dir = Path.Combine(Path.GetTempPath(), "recmet" + Guid.NewGuid().ToString("N"));
+
+	public RecordAudioMetronomeTests() { Directory.CreateDirectory(m_dir); }
+	public void Dispose()
+	{
+		if (RecPlay.IsPlayingOrRecording())
+			RecPlay.StopButton();
+		Environment.SetEnvironmentVariable("AUDIOOUT_WAV", null);
+		Directory.Delete(m_dir, true);
+	}
+
+	// Rec into a new, empty song (its MIDI track active) for 1.3 s: clicks at 0, 500 and 1000 ms
+	[Fact]
+	public void RecordingAnEmptySongClicksOnEachBeatUntilStop()
+	{
+		SeqMgr.SetSeqModifiedTo(false);
+		SeqMgr.FileNew();
+		TabControl tabs = (TabControl)typeof(PlaybackTests).GetMethod("StartMetronomeOnAudioTab", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+		string strWav = Path.Combine(m_dir, "out.wav");
+		Environment.SetEnvironmentVariable("AUDIOOUT_WAV", strWav);
+		g.Core.TapeBtnClick(Core.TAPEBTN_RECORD);
+		Environment.SetEnvironmentVariable("AUDIOOUT_WAV", null);	// the metronome's idle mix, opened again at Stop
+		for (var sw = System.Diagnostics.Stopwatch.StartNew(); sw.ElapsedMilliseconds < 1300; Thread.Sleep(10))
+			Application.DoEvents();		// the song's MIDI ends at once
+		g.Core.TapeBtnClick(Core.TAPEBTN_STOP);
+		tabs.SelectedIndex = 0;
+		Met.Stop();
+		Wave wave = new Wave { Path = strWav };
+		Assert.Equal(0, wave.Load());
+		int cb = wave.BytesPerFrame, rate = wave.SamplesPerSecond, iLoud = -rate;
+		var rgms = new System.Collections.Generic.List<int>();
+		for (int i = 0; i < wave.CbData / cb; i++)
+			if (Math.Abs(wave.Sample(i * cb)) > 0.1) {
+				if (i - iLoud > rate / 10)
+					rgms.Add((i * 1000 / rate + 50) / 100 * 100);		// to the nearest 100 ms
+				iLoud = i;
+			}
+		Assert.Equal(new[] { 0, 500, 1000 }, rgms.Take(3));
+	}
+}
