@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using AsBase;
 using AsNative;
@@ -187,6 +188,35 @@ public class PlaybackTests : IDisposable
 		tabs.SelectedIndex = 1;
 		Met.Start();
 		return tabs;
+	}
+
+	// Metronome page, On while stopped: the metronome's MIDI out clicks on each beat at the song's tempo, none with
+	// "Silent when not playing or recording" ticked
+	[Fact]
+	public void MetronomeOnWhileStoppedClicksOnEachBeat()
+	{
+		SeqMgr.FileOpenSong(WriteSong());
+		SynthMgr.SetMidiHandlerDefault();	// as after File > Open: the synth's port is started
+		PosMgr.SetPosTicks(0);
+		PageMgr.ShowPageForce(4);
+		Form met = Application.OpenForms.Cast<Form>().First(f => f is Met);
+		Action<string> click = str => typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic)
+			.Invoke(met.Controls.Find(str, true)[0], new object[] { EventArgs.Empty });
+		Func<List<string[]>> clicksAfterWait = () => {
+			var sw = System.Diagnostics.Stopwatch.StartNew();
+			WaitWhile(() => sw.ElapsedMilliseconds < 1200);
+			return LogLines().Where(rgs => rgs[2].StartsWith("99")).ToList();
+		};
+		click("CheckOn");
+		List<string[]> rg = clicksAfterWait();
+		click("CheckSilentWhenNoPlayRec");
+		int cSilent = clicksAfterWait().Count - rg.Count;
+		click("CheckSilentWhenNoPlayRec");
+		click("CheckOn");
+		// beats at 500 and 1000 ms (120 bpm), the next at 2000 (60 bpm from 1000)
+		Assert.Equal(new[] { "993E60", "993E60" }, rg.Select(rgs => rgs[2]));
+		Assert.Equal(500, long.Parse(rg[1][0]) - long.Parse(rg[0][0]));
+		Assert.Equal(0, cSilent);
 	}
 
 	// View > Audio Lab with the audio metronome on: the lab opens (it recursed until the stack overflowed) and its Play plays its wave
