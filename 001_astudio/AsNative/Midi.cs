@@ -522,9 +522,9 @@ namespace AsNative
 			if (p0 == (int)METSTATE_TYPE.START_WAVE && Sequence != null && !IsPlaying)
 			{
 				MidiSequence seq = Sequence;
-				int tpq = Math.Max(seq.TimeDivision, 1), ticks = m_hsnd.ClockGetParam(HostSound.WE_CLK_TICKS);
-				int ticksClick = ticks / tpq * tpq + tpq;
+				int tpq = Math.Max(seq.TimeDivision, 1);
 				double msecFrom = m_hsnd.ClockGetParam(HostSound.WE_CLK_MSEC);
+				int ticksClick = TicksOfMsec(seq, msecFrom + 1) / tpq * tpq + tpq;	// the clock's whole msec can fall before its beat
 				if (m_portMet != null)
 					m_portMet.m_msecPlayBase = m_portMet.DevMsec;
 				Thread thBeats = new Thread(() =>
