@@ -133,6 +133,22 @@ public class MidiPagesTests : IDisposable
 		SynthMgr.MidiMacroSetEvent(1, -1, -1);
 	}
 
+	// Rec into the new, empty song with the metronome on (MIDI tab): the song's MIDI ends at once, the beats click on until Stop
+	[Fact]
+	public void RecordingPastTheSongsEndKeepsClicking()
+	{
+		PageMgr.ShowPageForce(4);			// View > Metronome + Tempo Settings, the MIDI tab
+		((TabControl)Application.OpenForms.OfType<Met>().First().Controls.Find("tabCtrl", true)[0]).SelectedIndex = 0;
+		Met.Start();
+		g.Core.TapeBtnClick(Core.TAPEBTN_RECORD);
+		Assert.True(RecPlay.IsRecordingMidi());
+		for (var sw = System.Diagnostics.Stopwatch.StartNew(); sw.ElapsedMilliseconds < 1700; System.Threading.Thread.Sleep(10))
+			Application.DoEvents();
+		Met.Stop();
+		g.Core.TapeBtnClick(Core.TAPEBTN_STOP);
+		Assert.InRange(Log().Split('\n').Count(str => str.EndsWith(" 993E60")), 2, 3);	// beats at 500, 1000, 1500 ms
+	}
+
 	// Track > Create > Rhythm Track (Grid/Loop editor) makes a track that plays: its synth's drum channel, not "(none)".
 	[Fact]
 	public void GridRhythmTrackGetsItsSynthsDrums()
