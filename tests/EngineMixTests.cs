@@ -250,7 +250,7 @@ public class RecordAudioMetronomeTests : IDisposable
 	{
 		SeqMgr.SetSeqModifiedTo(false);
 		SeqMgr.FileNew();
-		TabControl tabs = (TabControl)typeof(PlaybackTests).GetMethod("StartMetronomeOnAudioTab", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+		TabControl tabs = PlaybackTests.StartMetronomeOnAudioTab();
 		string strWav = Path.Combine(m_dir, "out.wav");
 		Environment.SetEnvironmentVariable("AUDIOOUT_WAV", strWav);
 		g.Core.TapeBtnClick(Core.TAPEBTN_RECORD);

@@ -178,7 +178,7 @@ public class PlaybackTests : IDisposable
 	}
 
 	// Metronome page, Advanced >>, the Audio tab, metronome on: its idle audio mix holds the audio out
-	static TabControl StartMetronomeOnAudioTab()
+	internal static TabControl StartMetronomeOnAudioTab()
 	{
 		PageMgr.ShowPageForce(4);
 		Form met = Application.OpenForms.Cast<Form>().First(f => f is Met);
@@ -223,7 +223,7 @@ public class PlaybackTests : IDisposable
 	[Fact]
 	public void AudioLabPlaysBesideTheAudioMetronome()
 	{
-		TabControl tabs = StartMetronomeOnAudioTab();
+		StartMetronomeOnAudioTab();
 		Assert.True(Rtas.IsOpenToWaveOut());
 		g.MDI.ViewMenu_AudioLab.PerformClick();
 		Form lab = Application.OpenForms.Cast<Form>().First(f => f is WaveLab);
@@ -233,7 +233,8 @@ public class PlaybackTests : IDisposable
 		Environment.SetEnvironmentVariable("AUDIOOUT_WAV", null);
 		WaitWhile(() => !Rtas.IsOpenToWaveOut());	// the lab's wave has ended, the idle mix is back
 		lab.Close();
-		tabs.SelectedIndex = 0;
+		PageMgr.ShowPageForce(4);	// the lab took the page's place: back to the MIDI tab on the page again
+		((TabControl)Application.OpenForms.OfType<Met>().First().Controls.Find("tabCtrl", true)[0]).SelectedIndex = 0;
 		Met.Stop();
 		Wave wave = new Wave { Path = strWav };
 		Assert.Equal(0, wave.Load());
