@@ -415,6 +415,43 @@ public class AudioTests : IDisposable
 		Assert.Equal(rgs.Take(iStart).Concat(rgsIn.Skip(iStart).Take(iEnd - iStart)).Concat(rgs.Skip(iEnd)), rgsOut);
 	}
 
+	// Metronome page, Advanced >>, Audio tab, on while stopped: its idle mix clicks on each beat after the position at
+	// the song's tempo (120 bpm: 500, 1000 ms), and no more once "Silent when not playing or recording" is ticked
+	[Fact]
+	public void AudioMetronomeClicksWhileStoppedUntilSilent()
+	{
+		Assert.True(SeqMgr.InsertTrack(1));		// a MIDI track, active: the page's tempo box shows the song's tempo
+		PosMgr.SetPosTicks(0);
+		PageMgr.ShowPageForce(4);
+		Form met = Application.OpenForms.Cast<Form>().First(f => f is Met);
+		TabControl tabs = (TabControl)met.Controls.Find("tabCtrl", true)[0];
+		if (!tabs.Visible)
+			((Button)met.Controls.Find("CmdAdvanced", true)[0]).PerformClick();
+		tabs.SelectedIndex = 1;
+		Action<string> click = name => typeof(Control).GetMethod("OnClick", BF).Invoke(met.Controls.Find(name, true)[0], new object[] { EventArgs.Empty });
+		string pathOut = Path.Combine(m_dir, "idle.wav");
+		Environment.SetEnvironmentVariable("AUDIOOUT_WAV", pathOut);
+		click("CheckOn");
+		Environment.SetEnvironmentVariable("AUDIOOUT_WAV", null);
+		System.Threading.Thread.Sleep(1250);
+		click("CheckSilentWhenNoPlayRec");
+		System.Threading.Thread.Sleep(1250);
+		tabs.SelectedIndex = 0;		// back to the MIDI tab while on: the idle audio mix closes
+		click("CheckOn");
+		click("CheckSilentWhenNoPlayRec");
+		short[] rgs = ReadWav(pathOut);
+		int cChannels = Wvm.WaveOutChannels(), rate = Wvm.SamplesPerSec(), iLoud = -rate;
+		var rgmsec = new System.Collections.Generic.List<int>();
+		for (int i = 0; i < rgs.Length / cChannels; i++)
+			if (Math.Abs(rgs[i * cChannels]) > 3000) {
+				if (i - iLoud > rate / 10)
+					rgmsec.Add(i * 1000 / rate);
+				iLoud = i;
+			}
+		Assert.Equal(2, rgmsec.Count);
+		Assert.All(Enumerable.Range(0, 2), k => Assert.InRange(rgmsec[k] - 500 * (k + 1), -20, 30));
+	}
+
 	[Fact]
 	public void RecordingGoesIntoTheArmedTrack()
 	{
