@@ -219,6 +219,17 @@ public class PlaybackTests : IDisposable
 		Assert.Equal(0, cSilent);
 	}
 
+	// Audio tab, metronome off: its idle audio out closes (it stayed open, reopened later without the click waves, so on again was silent)
+	[Fact]
+	public void AudioMetronomeOffGivesBackTheAudioOut()
+	{
+		TabControl tabs = StartMetronomeOnAudioTab();
+		Met.Stop();
+		bool fOpen = Rtas.IsOpenToWaveOut();
+		tabs.SelectedIndex = 0;
+		Assert.False(fOpen);
+	}
+
 	// View > Audio Lab with the audio metronome on: the lab opens (it recursed until the stack overflowed) and its Play plays its wave
 	[Fact]
 	public void AudioLabPlaysBesideTheAudioMetronome()
@@ -231,7 +242,7 @@ public class PlaybackTests : IDisposable
 		Environment.SetEnvironmentVariable("AUDIOOUT_WAV", strWav);
 		((Button)lab.Controls.Find("CmdPlay", true)[0]).PerformClick();
 		Environment.SetEnvironmentVariable("AUDIOOUT_WAV", null);
-		WaitWhile(() => !Rtas.IsOpenToWaveOut());	// the lab's wave has ended, the idle mix is back
+		WaitWhile(() => WOut.IsOpen());	// the lab's wave has ended
 		lab.Close();
 		PageMgr.ShowPageForce(4);	// the lab took the page's place: back to the MIDI tab on the page again
 		((TabControl)Application.OpenForms.OfType<Met>().First().Controls.Find("tabCtrl", true)[0]).SelectedIndex = 0;

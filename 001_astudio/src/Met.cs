@@ -1326,6 +1326,8 @@ namespace astudio
 				if (iPort == -1) {
 					m_flags = m_flags &~ 4096;
 				}
+			} else {
+				Rtas.ClosePortForMet();
 			}
 		}
 
