@@ -377,4 +377,26 @@ public class ViewsTests
 		System.IO.Directory.Delete(strDirNew, true);
 		Assert.True(fEnabled);
 	}
+
+	// File > Open (its first recent song) of a 90 bpm song: the Metronome page's tempo box shows 90, and ticking a box
+	// there keeps the song's tempo (the box held the tempo shown before the open and wrote it into the song).
+	[Fact]
+	public void MetronomePageKeepsTheOpenedSongsTempo()
+	{
+		string strPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "astudio_90bpm_" + Guid.NewGuid().ToString("N") + ".mid");
+		System.IO.File.WriteAllBytes(strPath, new byte[] { 0x4D, 0x54, 0x68, 0x64, 0, 0, 0, 6, 0, 0, 0, 1, 1, 0xE0, 0x4D, 0x54, 0x72, 0x6B,
+			0, 0, 0, 20, 0, 0xFF, 0x51, 3, 0x0A, 0x2C, 0x2B, 0, 0x90, 60, 100, 0x83, 0x60, 0x80, 60, 0, 0, 0xFF, 0x2F, 0 });
+		SeqMgr.SetSeqModifiedTo(false);		// no save prompt
+		MDI.RecentFileListAdd(strPath);
+		MDI.m_rgRecentFileMenuItems[0].PerformClick();
+		PageMgr.ShowPageForce(4);
+		Form met = Application.OpenForms.Cast<Form>().First(f => f is Met);
+		Assert.Equal("90", met.Controls.Find("TextTempo", true)[0].Text);
+		for (int i = 0; i < 2; i++)		// ticked and cleared again
+			typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+				.Invoke(met.Controls.Find("CheckSilentWhenNoPlayRec", true)[0], new object[] { EventArgs.Empty });
+		Assert.Equal(666667, SeqMgr.TempoUsecPerQnote());
+		SeqMgr.FileNewMenu();
+		System.IO.File.Delete(strPath);
+	}
 }

@@ -83,6 +83,8 @@ namespace astudio
 			LoadLyricsFont();
 			SampleMgr.LoadSongSamples();
 			DXUtil.EffLoadSong();
+			// the first visible track is active, as RestoreOriginalSequence leaves a song (the position updates reach the views only then)
+			g.Core.SetTrackActive( g_fHideTrack1 + 1 );
 			PosMgr.FileContentChanged();
 			g.Seq.Modified = ( SByte )0;
 			m_fLoadSongOnStack = false;
