@@ -422,22 +422,17 @@ public class AudioTests : IDisposable
 	{
 		Assert.True(SeqMgr.InsertTrack(1));		// a MIDI track, active: the page's tempo box shows the song's tempo
 		PosMgr.SetPosTicks(0);
-		PageMgr.ShowPageForce(4);
-		Form met = Application.OpenForms.Cast<Form>().First(f => f is Met);
-		TabControl tabs = (TabControl)met.Controls.Find("tabCtrl", true)[0];
-		if (!tabs.Visible)
-			((Button)met.Controls.Find("CmdAdvanced", true)[0]).PerformClick();
-		tabs.SelectedIndex = 1;
-		Action<string> click = name => typeof(Control).GetMethod("OnClick", BF).Invoke(met.Controls.Find(name, true)[0], new object[] { EventArgs.Empty });
 		string pathOut = Path.Combine(m_dir, "idle.wav");
 		Environment.SetEnvironmentVariable("AUDIOOUT_WAV", pathOut);
-		click("CheckOn");
+		TabControl tabs = PlaybackTests.StartMetronomeOnAudioTab();
 		Environment.SetEnvironmentVariable("AUDIOOUT_WAV", null);
+		Form met = Application.OpenForms.Cast<Form>().First(f => f is Met);
+		Action<string> click = name => typeof(Control).GetMethod("OnClick", BF).Invoke(met.Controls.Find(name, true)[0], new object[] { EventArgs.Empty });
 		System.Threading.Thread.Sleep(1250);
 		click("CheckSilentWhenNoPlayRec");
 		System.Threading.Thread.Sleep(1250);
 		tabs.SelectedIndex = 0;		// back to the MIDI tab while on: the idle audio mix closes
-		click("CheckOn");
+		Met.Stop();
 		click("CheckSilentWhenNoPlayRec");
 		short[] rgs = ReadWav(pathOut);
 		int cChannels = Wvm.WaveOutChannels(), rate = Wvm.SamplesPerSec(), iLoud = -rate;
