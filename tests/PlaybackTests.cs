@@ -219,6 +219,28 @@ public class PlaybackTests : IDisposable
 		Assert.Equal(0, cSilent);
 	}
 
+	// Play with the metronome clicking while stopped: a stopped click not yet told when Play starts is no lead-in click
+	// (the lead-in counted it, and the song started a beat early or never); the song starts after the 2-beat lead-in
+	[Fact]
+	public void PlayAfterClicksWhileStoppedWaitsForTheWholeLeadIn()
+	{
+		SeqMgr.FileOpenSong(WriteSong());
+		SynthMgr.SetMidiHandlerDefault();
+		PosMgr.SetPosTicks(0);
+		Met.Start();
+		System.Threading.Thread.Sleep(600);		// the click at 500 ms waits to be told
+		Timer timer = new Timer { Interval = 2500 };
+		timer.Tick += (o, e) => { timer.Stop(); g.Core.TapeBtnClick(Core.TAPEBTN_STOP); };
+		timer.Start();
+		g.Core.TapeBtnClick(Core.TAPEBTN_PLAY);
+		timer.Stop();
+		WaitWhile(() => RecPlay.IsPlaying());
+		Met.Stop();
+		List<string[]> rg = LogLines();
+		Func<string, long> msecOf = str => long.Parse(rg.First(rgs => rgs[2] == str)[0]);
+		Assert.InRange(msecOf("903C64") - msecOf("992A60"), 990, 1020);
+	}
+
 	// Audio tab, metronome off: its idle audio out closes (it stayed open, reopened later without the click waves, so on again was silent)
 	[Fact]
 	public void AudioMetronomeOffGivesBackTheAudioOut()

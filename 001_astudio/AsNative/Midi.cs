@@ -402,7 +402,7 @@ namespace AsNative
 				}
 				if (msec == msecClick)
 				{
-					Click(ticksClick % (4 * tpq) == 0 ? 1 : 2, msec);
+					Click(ticksClick % (4 * tpq) == 0 ? 1 : 2, msec, m_cMetStates);
 					ticksClick += tpq;
 					continue;
 				}
@@ -474,8 +474,9 @@ namespace AsNative
 
 		/*---- metronome ----*/
 		// Click iClick (0 lead-in, 1 accent, 2 beat): a short note on the metronome's port, or its wave started
-		// in the mix, none at volume 0 (silent when not playing, or after the lead-in); told to the handler
-		void Click(int iClick, double msec)
+		// in the mix, none at volume 0 (silent when not playing, or after the lead-in); told to the handler unless the
+		// state was set again since cMetStates (Met.Sync counts the lead-in's clicks as they are told)
+		void Click(int iClick, double msec, int cMetStates)
 		{
 			MidiOutPort port = m_portMet;
 			int iNote = iClick == 0 ? m_iNoteLeadin : iClick == 1 ? m_iNoteAccent : m_iNoteBeat;
@@ -487,7 +488,7 @@ namespace AsNative
 			}
 			else if (m_volMet != 0 && port == null && m_mixMet != null)
 				m_mixMet.AddEvent(m_rghMetWave[iClick], 0);
-			m_hsnd.Post(h => h.Handle_MetronomeClick());
+			m_hsnd.Post(h => { if (cMetStates == m_cMetStates) h.Handle_MetronomeClick(); });
 		}
 
 		// p0 null: clicks are audio, the waves of SetMetWave started in mix p1; p2 latency in msec
@@ -537,7 +538,7 @@ namespace AsNative
 							Thread.Sleep(1);
 						if (cMetStates != m_cMetStates || IsPlaying)
 							return;
-						Click(ticksClick % (4 * tpq) == 0 ? 1 : 2, msec);
+						Click(ticksClick % (4 * tpq) == 0 ? 1 : 2, msec, cMetStates);
 					}
 				});
 				thBeats.IsBackground = true;
@@ -559,7 +560,7 @@ namespace AsNative
 							Thread.Sleep(1);
 						if (i == cClicks - 1)
 							Interlocked.CompareExchange(ref m_iMetState, iStateBeats, (int)METSTATE_TYPE.LEADIN);
-						Click(0, msec);
+						Click(0, msec, cMetStates);
 					}
 				});
 				th.IsBackground = true;
