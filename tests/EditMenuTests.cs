@@ -64,15 +64,7 @@ public class EditMenuTests
 		int[] rg = ViewsTests.NoteOns(g.Tracks[iTrack]);
 		Sel sel = new Sel();
 		sel.SetTicks(0, SeqMgr.TicksPerQNote());
-		EventHandler idle = null;
-		idle = (s, e) => {
-			Form f = Application.OpenForms.OfType<DlgInsDelTime>().FirstOrDefault(x => x.Visible);
-			if (f == null)
-				return;
-			Application.Idle -= idle;
-			((Button)f.Controls.Find("CmdOK", true)[0]).PerformClick();
-		};
-		Application.Idle += idle;
+		TrackJobTests.Answer<DlgInsDelTime>(f => ((Button)f.Controls.Find("CmdOK", true)[0]).PerformClick());
 		TrkUtil.EditTrackInsDelTimeMenu(6, sel);
 		Assert.NotEqual(rg, ViewsTests.NoteOns(g.Tracks[iTrack]));
 		Undo.UndoDispatch();

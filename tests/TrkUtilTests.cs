@@ -328,7 +328,7 @@ public class TrackJobTests
 	}
 
 	// answers the next modal form of type T on the message loop
-	static void Answer<T>(Action<T> fn) where T : Form
+	internal static void Answer<T>(Action<T> fn) where T : Form
 	{
 		EventHandler idle = null;
 		idle = (s, e) => {
