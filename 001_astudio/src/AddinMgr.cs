@@ -398,6 +398,7 @@ namespace astudio {
               continue;
 
             strVerLatest = null;
+            strSetupPrefix = null;
 
             bool fGetAddinRegInfo = GetAddinRegInfo(
                 strTitle,
@@ -425,7 +426,7 @@ namespace astudio {
             // Addins installed by a combined package point to the package installer. The URL is
             // listed only once, and later members get an empty URL so no duplicate download
             // occurs.
-            if (strSetupPrefix.ToLower() == "works") {
+            if (string.Compare(strSetupPrefix, "works", true) == 0) {
               if (urlDownload != strWorks) {
                 // Later, if the package as a whole needs installing, just the first filename will appear.
                 if (fDownloadedWorks) {
@@ -438,7 +439,7 @@ namespace astudio {
             }
 
             string strCPack1 = AsK.G_STR_WWW_EXE_DOWNLOAD_FOLDER + "cpack1.exe";
-            if (strSetupPrefix.ToLower() == "cpack1") {
+            if (string.Compare(strSetupPrefix, "cpack1", true) == 0) {
               if (urlDownload != strCPack1) {
                   // Later, if the package as a whole needs installing, just the first filename will appear.
                   if (fDownloadedCpack1) {
@@ -648,10 +649,11 @@ namespace astudio {
             (m_rgAddins[iAddin].inst != null)) {
           m_rgAddins[iAddin].inst.DispatchMenu(iTag & 0xffff);
         }
-        // This is not reset when DispatchMenu throws. The catch only reports the exception.
-        MDI.InModalDialog = false;
       } catch (System.Exception e) {
         ErrMgr.ShowExceptionUlc(8215, e, "tag=" + System.Convert.ToString(iTag));
+      } finally {
+        // Reset even when DispatchMenu throws. The catch only reports the exception.
+        MDI.InModalDialog = false;
       }
     }
 
@@ -1391,9 +1393,11 @@ namespace astudio {
         StrUtl.SplitString3(strVer, ref verNeeded, ref verSupports, ref verBuilt);
 
         string strSetupName = addinName;
-        // Throws on null. The success path of GetAddinRegInfo normally sets it, but an empty value
+        // The success path of GetAddinRegInfo normally sets it, but an empty value
         // in the registry leaves it null.
-        strSetupPrefixSav = strSetupPrefixSav.ToLower();
+        if (strSetupPrefixSav != null) {
+          strSetupPrefixSav = strSetupPrefixSav.ToLower();
+        }
         if (strSetupPrefixSav == (string)"works") {
           strSetupName = "Anvil Studio Works";
         }
@@ -1469,6 +1473,7 @@ namespace astudio {
 
             flagsAnd = m_rgAddins[iAddin].flags | AddinMgr.ADDIN_REGFLAG_LoadErr;
             m_rgAddins[iAddin].flags = flagsAnd;
+            fLoaded = false;
           }
 
           // Synths go to SynthMgr, and Tool addins are loaded but get no IAddin instance. Only
