@@ -113,9 +113,9 @@ namespace astudio
 			durSamples = m_durSamples;
 			if (m_iEchoTime > 0 && m_iEchoRepeatCount > 0 &&
 				durSamples > 0) {
-				durSamples +=
-					Wvm.SamplesPerSec() * Wvm.WaveOutBitsPerSample() *
-					m_iEchoTime * m_iEchoRepeatCount / 32000;
+				durSamples += (int)(
+					(long)Wvm.SamplesPerSec() * Wvm.WaveOutBitsPerSample() *
+					m_iEchoTime * m_iEchoRepeatCount / 32000);
 			}
 			return durSamples;
 		}
