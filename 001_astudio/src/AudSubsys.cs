@@ -262,7 +262,8 @@ namespace astudio
 
                         WOut.SetPlayWave(Wvm.g_PlayDirShow);
                         LogUtil1.LogEntryCoded(56, -1);
-                        hr = Wvm.g_PlayDirShow.DXInitPrimary(-1);
+                        if (0 == hr)
+                            hr = Wvm.g_PlayDirShow.DXInitPrimary(-1);
                         if (ErrMgr.MsgIfHresult(hr))
                         {
                             Wvm.g_PlayDirShow = null;
@@ -557,6 +558,7 @@ namespace astudio
             catch (System.Exception ex)
             {
                 rsexc = ex;
+                m_stateReset &= ~(DEVSTATE_OnStack | DEVSTATE_CalledRecursively);
                 ErrMgr.ShowExceptionUlc(51673, rsexc);
             }
         }
