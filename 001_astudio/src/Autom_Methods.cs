@@ -619,7 +619,7 @@ namespace astudio
                           pcntlValue . Height = m_widthSlider ;
                           // Style 1 is a square slider centered in the row; other styles span the
                           // full row height.
-                          pcntlValue . Top = ( pictControl . Bottom - 26 ) / 2 ;
+                          pcntlValue . Top = pictControl . Top + ( pictControl . Height - pcntlValue . Height ) / 2 ;
                           }
                       else
                           {
