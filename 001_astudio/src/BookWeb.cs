@@ -182,7 +182,7 @@ namespace astudio
 			{
 				// A URL that contains the last accepted URL, such as the same page with a
 				// fragment, passes through without being recorded again.
-				if (string.IsNullOrEmpty(strUrl) || strUrl.IndexOf(m_strUrlPrev) < 0)
+				if (string.IsNullOrEmpty(strUrl) || string.IsNullOrEmpty(m_strUrlPrev) || strUrl.IndexOf(m_strUrlPrev) < 0)
 				{
 					if (StrUtl.Right(strUrl, 11) == "astudio.htm"
 						|| strUrl == AsK.G_STR_Upgrade3
