@@ -133,10 +133,8 @@ namespace astudio
                 // *** Get the interval between the base note + this voice
                 i2 = (iChord >> 28) & 7;
                 k = ChordUtil.ChordVoiceInterval(i1, i2, iVoice);    // returns an INTERVAL
-                // Only voice 0 returns -1 on a negative interval; other voices add the negative
-                // value as it is.
-                if (iVoice <= 0
-                    && (k < 0))  // error check
+                // A negative interval means the chord has no such voice, so -1 is returned.
+                if (k < 0)  // error check
                     return -1;
             }
 
@@ -312,7 +310,7 @@ namespace astudio
                 int j = NoteOfChord(i);
                 if (j < 0)
                     break;
-                if (j == iNote)
+                if (j - j / AsK.MOD_12 * AsK.MOD_12 == iNote)
                     return true;
             }
 
