@@ -654,7 +654,7 @@ namespace astudio {
 			if ( !m_fIgnoreEvents ) {
 				m_fIgnoreEvents = true;
 				// Widens the low/high range so it always contains the picked note.
-				if ( m_iNoteMin > iNote ) {
+				if ( f && m_iNoteMin > iNote ) {
 					m_iNoteMin = iNote;
 					UiCtrl.SetListIndexOfItemData(ComboNoteMin, iNote);
 				}
