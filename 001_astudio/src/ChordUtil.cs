@@ -110,8 +110,8 @@ namespace astudio
       static public int   CI_m9 = 3;
       static public int   CI_m6a9 = 4;
       static public int   CI_HighestWith5Notes = 4;
-      static public int   CI_7_V = 5;
-      static public int   CI_7_IV = 6;
+      static public int   CI_7_V = 6;
+      static public int   CI_7_IV = 5;
       static public int   CI_6_V = 7;
       static public int   CI_m7 = 8;
       static public int   CI_m6 = 9;
@@ -472,8 +472,8 @@ namespace astudio
          int[]  rgiVol   = new int[10];
 
          cbNotes = 0;
-         // Collection starts at voice 1, so voice 0 is left out of what is played.
-         int iNote = chord.NoteOfChord(1);
+         // Collection starts at voice 0, the bass note.
+         int iNote = chord.NoteOfChord(0);
 
          if (iNote >= 0)
          {
@@ -490,7 +490,7 @@ namespace astudio
                rgiVol[cbNotes] = iVolT;
 
                cbNotes = cbNotes + 1;
-               iNote = chord.NoteOfChord(cbNotes + 1);
+               iNote = chord.NoteOfChord(cbNotes);
             } while (iNote >= 0);
          }
 
