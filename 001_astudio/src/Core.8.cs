@@ -683,7 +683,7 @@ namespace astudio
 									}
 									// Maps the knob position to 0..127; example: width 100 and
 									// dial 20 give range 80, so position 40 gives 63.
-									m_iVal127TrackingFader = iVolNew * 127 / (value - m_widthFaderDial);
+									m_iVal127TrackingFader = (value > m_widthFaderDial) ? iVolNew * 127 / (value - m_widthFaderDial) : 0;
 									Graphics graphics = MixrPict.CreateGraphics();
 									DrawMixrFader(graphics, m_iRowTrackingFader, m_iColTrackingFader, m_iVal127TrackingFader, true);
 		
