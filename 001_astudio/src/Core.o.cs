@@ -728,11 +728,9 @@ namespace astudio
             {
                 left = m_xLeftVolFaderCol;
                 width = m_rgColMixr[7].width;
-                // The volume branch reads xLeftPanDialPrevPaint, not xLeftVolDialPrevPaint, as its
-                // previous dial position, while the store further down writes the volume position
-                // to xLeftVolDialPrevPaint; changing either side changes when the volume dial is
-                // skipped or partly erased.
-                xLeftValPrev = m_rgMixrRowAttr[iRowMixr].xLeftPanDialPrevPaint;
+                // The volume branch reads xLeftVolDialPrevPaint as its previous dial position,
+                // the same field the store further down writes the volume position to.
+                xLeftValPrev = m_rgMixrRowAttr[iRowMixr].xLeftVolDialPrevPaint;
             }
             else if (iColMixr == 8)
             {
