@@ -784,11 +784,13 @@ FuncExit:
 					(127 - (int)(s * -128)) * 0x101 |
 						unchecked((int)0xff000000)), 1.0F);
 				canvas.DrawLine(color, x1, y, x, y);
+				color.Dispose();
 
 				color = new System.Drawing.Pen(System.Drawing.Color.FromArgb(
 					(63 - (int)((1.0 - s) * -128)) * 0x10101 |
 						unchecked((int)0xff000000)), 1.0F);
 				canvas.DrawLine(color, x, y, x2, y);
+				color.Dispose();
 
 				++y;
 			}
