@@ -1023,6 +1023,9 @@ namespace astudio
                   for (int iTrack = iTrackFirst; iTrack <= iTrackLast; iTrack++) {
                      if (TrkUtil.TrackKind(iTrack) == 2 || LoopMgr.DoesTrackHaveLoops(iTrack))
                         continue;
+                     shift       = 0;
+                     shiftAtBeat = 0;
+                     iBeat       = 0;
 
                      AsNative.MidiEvent ev = TrkUtil.TrackFirstEvent(iTrack);
                      if ((object)ev == null || m_rgTicksMod[0] <= m_ticksPosStartTempoMod) {
