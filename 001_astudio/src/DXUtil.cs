@@ -1023,6 +1023,7 @@ namespace astudio
             {
                 int num2 = m_rgEff[i].iTrack;
                 TrkUtil.TrackIndexUpdate(flags, iTrack, iTrackNew, ref num2);
+                m_rgEff[i].iTrack = num2;
             }
         }
 
@@ -1038,7 +1039,10 @@ namespace astudio
                     {
                         Rtas.CloseTrack();
                     }
-                    EffRemoveFromGraph(i);
+                    if (EffRemoveFromGraph(i))
+                    {
+                        i--;
+                    }
                 }
             }
         }
