@@ -123,9 +123,8 @@ namespace astudio
             MDI.CenterWindowInMDI(this);
             m_fIgnoreEvents = false;
 
-            // Closing with the title-bar X leaves this false, so that path counts as OK and copies
-            // the current fields.
-            m_fCancel = false;
+            // Only OK clears this, so closing with the title-bar X counts as Cancel.
+            m_fCancel = true;
             ShowDialog();
 
             if (!m_fCancel)
@@ -151,6 +150,7 @@ namespace astudio
 
         private void OK_Click(object sender, EventArgs e)
         {
+            m_fCancel = false;
             m_strName = RiffNameCombo.Text;
             // -1 means no existing riff was picked, so the typed name becomes a new riff.
             m_hriffReplace = -1;
@@ -273,6 +273,7 @@ namespace astudio
             {
                 SetCtrlListIndex(RiffNameCombo, 0);
                 MDI.CenterWindowInMDI(this);
+                m_fCancel = true;
                 ShowDialog();
 
                 // hriff is written only when OK was used and an item was selected.
@@ -296,6 +297,7 @@ namespace astudio
 
         private void OK_Click(object sender, EventArgs e)
         {
+            m_fCancel = false;
             m_hriff = ItemDataOfSelectedIndex(RiffNameCombo);
             Close();
         }
