@@ -159,8 +159,11 @@ namespace astudio
 		public void ShowDlg()
 		{
 			this.m_imgLogoAstudio = ImgUtil.ImageRsrcOfStr("Logo");
-			// The VST logo load has no handler, so a missing file ends ShowDlg with an exception.
-			this.m_imgLogoVst = Image.FromFile(ShellUtil.AppPathNoDebug() + "vstLogo.jpg");
+			// The VST logo is optional; a missing or unreadable file leaves it null.
+			try {
+				this.m_imgLogoVst = Image.FromFile(ShellUtil.AppPathNoDebug() + "vstLogo.jpg");
+			}
+			catch (Exception){}
 			this.m_heightLogos = 240;
 			this.m_heightText = MDI.ScaleY(107);
 			if ((null != AddinMgr.g_handlerPmix) || (null != AddinMgr.g_handlerMAudio2)) {
