@@ -180,7 +180,7 @@ public class DlgAssignSoundToKey : Form
 
 	public bool ShowDlg (ref int KeyCode, ref int iShiftAltCtrl)
 	{
-		m_fCancel = false;
+		m_fCancel = true;
 		// Cleared first so a caption from an earlier showing is not displayed before UpdateCaption
 		// runs.
 		LabelKeyCode.Text = "";
@@ -216,6 +216,7 @@ public class DlgAssignSoundToKey : Form
 
 	private void OK_Click (object sender, EventArgs e)
 	{
+		m_fCancel = false;
 		this.Close ();
 	} // OK_Click
 
