@@ -339,6 +339,7 @@ namespace astudio {
 			this.CheckRewind.Size = size26;
 			this.CheckRewind.TabIndex = 1;
 			this.CheckRewind.Text = "Rewind the song to the beginning before recording";
+			this.CheckRewind.Click += new System.EventHandler(this.CheckRewind_Click);
 			// CheckErase
 			System.Drawing.Point point27 = new System.Drawing.Point(6, 19);
 			this.CheckErase.Location = point27;
@@ -347,6 +348,7 @@ namespace astudio {
 			this.CheckErase.Size = size27;
 			this.CheckErase.TabIndex = 0;
 			this.CheckErase.Text = "Erase the track before recording";
+			this.CheckErase.Click += new System.EventHandler(this.CheckErase_Click);
 			// LabelActionName
 			System.Drawing.Point point28 = new System.Drawing.Point(8, 316);
 			this.LabelActionName.Location = point28;
