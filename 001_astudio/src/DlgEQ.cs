@@ -168,6 +168,7 @@ namespace astudio
             // Remote values 0..127 are scaled to the trackbar range 0..162. For example, 127 gives
             // 162 and 64 gives 81 after integer division.
             m_rgTrackBar[iParam].Value = (int)(iVal * 162.0) / 127;
+            m_rgBand[iParam].y = (short) (EQ_MAX - m_rgTrackBar[iParam].Value);
             // Setting Value from code does not raise Scroll, so the display and automation are
             // refreshed here.
             SliderScroll(false);
