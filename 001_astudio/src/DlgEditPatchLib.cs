@@ -944,10 +944,8 @@ namespace astudio
 				if (result == DialogResult.Cancel)
 					e.Cancel = true;
 				else if (result == DialogResult.Yes) {
-					e.Cancel = false;
-				    // This runs the same path as the Save and Close button, so a failed save still
-				    // leaves the close to continue.
-				    CmdSaveAndClose_Click(null, null);
+				    // A failed or cancelled save keeps the form open so the edits are not lost.
+				    e.Cancel = !SavePatchlib();
 				}
 				}
 			base.OnFormClosing(e);
@@ -1438,7 +1436,7 @@ namespace astudio
 			CmdFillWithGenMidi.Enabled = f;
 			f = fInLayout && ListControllers.Items.Count > 0;
 			CmdDeleteController.Enabled = f;
-			CmdEditController.Enabled = fInLayout;
+			CmdEditController.Enabled = fInLayout && m_csetCur != null;
 			// Note-set buttons are locked only while a single note is being edited.
 			f = m_iLayoutCur != LAYOUT_EditNoteName;
 			CmdAddNote.Enabled = f;
