@@ -611,6 +611,8 @@ namespace astudio
 					// The search for the note-off starts at the note-on's own tick in the source
 					// track, which is the original track index even after the note-on was deleted.
 					m_ev = TrkUtil.TrackFirstEventAtOrAfter(iTrkMove, j);
+					if (m_ev != null)
+						m_evkind= m_ev.GetKind(out i);
 					if (m_ev != null && m_evkind != 0xFFFF)
 						{
 						do
@@ -679,6 +681,10 @@ namespace astudio
 						TrkUtil.TrackAlignMeasures(iTrkMove);
 						fSomethingChanged= true;
 						}
+					}
+				else if (m_ticksOfEvent != m_ev.GetTicks(out i) && m_ticksOfEvent < 0)
+					{
+					ErrMgr.MsgWarning(281);
 					}
 				else if (m_ticksOfEvent != m_ev.GetTicks(out i))
 					{
@@ -768,7 +774,7 @@ namespace astudio
 							fSomethingChanged= true;
 							}
 						
-						if (m_chan != m_ev.GetChan(out i) && m_chan != -1)
+						if (m_chan != m_ev.GetChan(out i) && m_chan >= 0)
 							{
 							if (!fSomethingChanged)
 								{
@@ -806,7 +812,7 @@ namespace astudio
 		private void Chan_TextChanged(object sender, EventArgs e)
 			{
 			// A valid channel is stored 0-based. An entry outside 1..16 yields a negative value,
-			// which the OK handler skips as -1.
+			// which the OK handler skips.
 			if ((m_chan= (int)(UiPrompt.NumberOfString(Chan.Text, 1, 16) - 1)) < 0)
 				{
 				ErrMgr.MsgWarning(245);
