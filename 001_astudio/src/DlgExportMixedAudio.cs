@@ -472,13 +472,12 @@ namespace astudio
 				textBox=this.TextTmp_1;
 			}
 			textBox.Text=Convert.ToString(iValNew);
-			// MixSrc is not exclusive with the branches below, so a MixSrc flag also sets source 3
-			// or 2, depending on which slider changed.
+			// MixSrc is exclusive with the branches below, so a MixSrc flag sets only source 1.
 			if ((this.m_flagsShow & SHOWEXP.MixSrc & 3840) != 0)
 			{
 				MxlineUtil.SetVolOfMixerInputSource(1, PageMgr.Vol127OfVolUser(iValNew));
 			}
-			if ((this.m_flagsShow & SHOWEXP.MixLineIn & 3840) != 0)
+			else if ((this.m_flagsShow & SHOWEXP.MixLineIn & 3840) != 0)
 			{
 				MxlineUtil.SetVolOfMixerInputSource(5, PageMgr.Vol127OfVolUser(iValNew));
 			}
