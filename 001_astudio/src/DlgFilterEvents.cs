@@ -452,6 +452,7 @@ namespace astudio
       private int m_iVerse;
       private bool m_fModifiedLyrics;
       private bool m_fModifiedFont;
+      private bool m_fSavedLyrics;
       private bool m_fIgnoreEvents;
 private char m_charSeparator ;
 
@@ -631,10 +632,11 @@ private char m_charSeparator ;
 	      VerseCombo.SelectedIndex = 0;
 	      m_fModifiedFont = false;
 	      m_fModifiedLyrics = false;
+	      m_fSavedLyrics = false;
 	      MDI.SetTopLeftWithinMDI(this);
 	      ShowDialog();
 
-	      return (m_fModifiedLyrics || m_fModifiedFont);
+	      return (m_fModifiedLyrics || m_fModifiedFont || m_fSavedLyrics);
       }
 
       private void AfterConstructed()
@@ -676,6 +678,7 @@ private char m_charSeparator ;
       {
 	bool fIncomplete=false;
 	TrkUtil.SaveVerseToTrack(m_trk, m_iVerse, m_charSeparator, Msg.Text, ref fIncomplete);
+	m_fSavedLyrics = true ;
 
 	m_fModifiedLyrics = false ;
 
