@@ -317,9 +317,8 @@ namespace astudio
 			CheckMidiTracks.Checked = fMIDIAvailable;
 			CheckAudioTracks.Checked = fAudioAvailable;
 			
-			// This reads m_ticksStart before it is loaded from sel a few lines below, so it sees
-			// the value left from an earlier call, or zero the first time.
-			m_ticksPerMeasure = TrkUtil.TrackTicksPerMeasure(iTrack, m_ticksStart);
+			// Measure length is taken at the selection start read from sel.
+			m_ticksPerMeasure = TrkUtil.TrackTicksPerMeasure(iTrack, sel.TicksStart());
 			m_ticksPerQuarterNote = SeqMgr.TicksPerQNote();
 			// Integer halving, e.g. 480 ticks per quarter gives 240, and 1 gives 0, which the unit
 			// guess below checks for.
@@ -618,6 +617,11 @@ namespace astudio
 						return;
 					}
 					duration = (int) UiPrompt.ValidNumber(TextDur.Text, 0, 2147483647.0);
+				}
+				if (UiPrompt.ValidNumber(TextStart.Text, 0, 2147483647.0) < 0)
+				{
+					AsBase.UiCtrl.SetCtrlFocus(TextStart);
+					return;
 				}
 				ccStart = (int) UiPrompt.ValidNumber(TextStart.Text, 0, 2147483647.0);
 				
