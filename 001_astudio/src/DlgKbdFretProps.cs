@@ -144,6 +144,8 @@ namespace astudio
             
             this.m_iNoteLow = iNoteLow;
             this.m_iNoteHigh = iNoteHigh;
+            this.m_iNoteQ = iNoteQ;
+            this.m_iNoteZ = iNoteZ;
             
             MDI.InModalDialog = true;
             this.ShowDialog();
@@ -369,13 +371,13 @@ namespace astudio
             
             iNotePrev = this.m_iNotePrev;
             // If a tuner note is still sounding, it is stopped and played again under the new
-            // program, so the change can be heard right away. These events go to port 0 and
-            // channel 0, not to the port and channel that CmdTune_Click chose.
+            // program, so the change can be heard right away. These events go to the port and
+            // channel that CmdTune_Click chose.
             if (0 != iNotePrev)
             {
-                SynthMgr.MidiOutEvent(0, 0x8000, 0, iNotePrev, 0, 0);
-                SynthMgr.MidiOutEvent(0, 0xC000, 0, this.m_iProgramCur, 0, 0);
-                SynthMgr.MidiOutEvent(0, 0x9000, 0, this.m_iNotePrev, 127, 0);
+                SynthMgr.MidiOutEvent(this.m_iPort, 0x8000, this.m_iChan, iNotePrev, 0, 0);
+                SynthMgr.MidiOutEvent(this.m_iPort, 0xC000, this.m_iChan, this.m_iProgramCur, 0, 0);
+                SynthMgr.MidiOutEvent(this.m_iPort, 0x9000, this.m_iChan, this.m_iNotePrev, 127, 0);
             }
         }
         
@@ -460,10 +462,10 @@ namespace astudio
         {
             // Turn off the note that was previously played
             int iNotePrev = this.m_iNotePrev;
-            // This sends note-off on channel 0, while CmdTune_Click played the note on m_iChan.
+            // This sends note-off on m_iChan, the channel CmdTune_Click played the note on.
             if (iNotePrev > 0)
             {
-                SynthMgr.MidiOutEvent(this.m_iPort, 0x8000, 0, iNotePrev, 0, 0);
+                SynthMgr.MidiOutEvent(this.m_iPort, 0x8000, this.m_iChan, iNotePrev, 0, 0);
                 this.m_iNotePrev = 0;
             }
             
