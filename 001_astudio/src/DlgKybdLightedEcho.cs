@@ -141,8 +141,10 @@ namespace astudio
             if (!this.m_fIgnoreEvents) {
                 // The chosen port is passed by its display text, not its index. The channel index
                 // is stored minus one, so "none" is saved as -1 and channel 1 as 0.
-                string szPort = this.MidiPortOut.Items[this.MidiPortOut.SelectedIndex].ToString();
-                SynthMgr.SetEchoMidiOutPort(ref szPort);
+                if (this.MidiPortOut.SelectedIndex >= 0) {
+                    string szPort = this.MidiPortOut.Items[this.MidiPortOut.SelectedIndex].ToString();
+                    SynthMgr.SetEchoMidiOutPort(ref szPort);
+                }
                 SynthMgr.SetEchoChan(this.ComboMidiChan.SelectedIndex - 1);
             }
             this.Close();
