@@ -235,11 +235,14 @@ namespace astudio
 		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 		protected override bool ProcessDialogKey( System.Windows.Forms.Keys keyData)
 		{
-			// Shift+Enter inserts a line break at the caret, even when flag 64 is clear and plain
-			// Enter would accept. The caret then moves past the two inserted characters.
+			// Shift+Enter inserts a line break at the caret, except when the text is editable and
+			// plain Enter would accept. The caret then moves past the two inserted characters.
 			if( (keyData & Keys.KeyCode) == Keys.Return &&
 				(keyData & Keys.Modifiers) == Keys.Shift)
 			{
+				// single-line editable text keeps no line breaks, so the key is ignored
+				if( (m_flags & (8 | 64)) == 8)
+					return true;
 				int iSelectionStart = TextMsg.SelectionStart;
 				string strText = TextMsg.Text;
 				TextMsg.Text = StrUtl.Left(strText, iSelectionStart) + "\r\n" + StrUtl.Skip(strText, iSelectionStart);
