@@ -229,7 +229,7 @@ public class DlgPaste : Form
 			Option_PasteInsert.Checked = true;
 
 		MDI.CenterWindowInMDI (this);
-		m_fCancel = false;
+		m_fCancel = true;
 		this.ShowDialog ();
 
 		if (! m_fCancel)
@@ -258,6 +258,7 @@ public class DlgPaste : Form
 			m_flags |= 1 << 3;
 		if (Option_PasteInsert.Checked)
 			m_flags |= 1 << 7;
+		m_fCancel = false;
 		this.Close ();
 	} // OK_Click
 } // class DlgPaste
