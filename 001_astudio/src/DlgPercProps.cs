@@ -169,7 +169,7 @@ namespace astudio
         private PercMap m_percMap;
         private int     m_iTrack;
         /// <summary>
-        /// Stays false unless Cancel is clicked; closing the window any other way counts as OK.
+        /// Stays true unless OK is accepted; closing the window any other way counts as Cancel.
         /// </summary>
         private bool    m_fCancel;
         /// <summary>
@@ -284,7 +284,7 @@ namespace astudio
         {
             // fill add combo from synth midi instruments not in use on this track
 
-            m_fCancel = false;
+            m_fCancel = true;
             m_percMap = percMap;
             m_iTrack = iTrack;
 
@@ -368,6 +368,7 @@ namespace astudio
                     m_iNoteMidi = iNewTrackProgram;
             }
 
+            m_fCancel = false;
             Close();
         }
     }
