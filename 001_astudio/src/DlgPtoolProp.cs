@@ -421,6 +421,11 @@ namespace astudio
                                                 );
                 }
             }
+            else
+            {
+                m_rgMinOrKind[m_cProps] = 0;
+                m_rgMax[m_cProps] = 0;
+            }
 
             m_cProps = m_cProps + 1;
         }
