@@ -956,6 +956,9 @@ namespace astudio
 
         private void textScale_TextChanged(object sender, EventArgs e)
         {
+            if (m_fIgnoreEvents)
+                return;
+
             int iScaleNum = (int)UiPrompt.NumberOfString(textScaleNum.Text, 1.0, 30000.0, false);
             int iScaleDenom = (int)UiPrompt.NumberOfString(textScaleDenom.Text, 1.0, 30000.0, false);
             if (iScaleNum > 0 && iScaleDenom > 0)
