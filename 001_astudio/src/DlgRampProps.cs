@@ -104,7 +104,7 @@ namespace astudio
 			this.ScrollZoom.Cursor = System.Windows.Forms.Cursors.Arrow;
 			this.ScrollZoom.Location = new System.Drawing.Point(307, 72);
 			this.ScrollZoom.Minimum = 0;
-			this.ScrollZoom.Maximum = 32767;
+			this.ScrollZoom.Maximum = 32;
 			this.ScrollZoom.LargeChange = 1;
 			this.ScrollZoom.Name = "ScrollZoom";
 			this.ScrollZoom.Size = new System.Drawing.Size(17, 276);
@@ -329,8 +329,8 @@ namespace astudio
 			
 			if ( m_iSoundCtrl == -3 ) {   // pitch bend
 				// Integer division makes the pitch-bend view narrow as the zoom bar rises: zoom 0
-				// gives -100/33 = -3, zoom 32 gives -100/1 = -100. Zoom values above 32 divide by
-				// zero or by a negative number.
+				// gives -100/33 = -3, zoom 32 gives -100/1 = -100. The zoom bar stops at 32, so the
+				// divisor stays positive.
 				int iRadius = - 100 / (33 - m_iZoom);
 				m_yminZoom = iRadius;
 				m_ymaxZoom = - iRadius;
