@@ -251,7 +251,7 @@ using AsBase;
 		this.CbCurrent.Size = new System.Drawing.Size(147, 21);
 		this.CbCurrent.TabIndex = 13;
 		this.ToolTip1.SetToolTip(this.CbCurrent, "Select sample to edit");
-		this.CbCurrent.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+		this.CbCurrent.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDown;
 		this.CbCurrent.SelectedIndexChanged += new System.EventHandler(this.CbCurrent_SelectedIndexChanged);
 		this.CbCurrent.TextChanged += new System.EventHandler(this.CbCurrent_TextChanged);
 		//
@@ -1103,6 +1103,11 @@ using AsBase;
 
 	private void EchoRepeatCountSlider_ValueChanged(object sender, System.EventArgs e)
 		{
+		if (m_fIgnoreEvents)
+			{
+			return ;
+			}
+
 		// Both sliders set delay time and repeat count together, so moving either one stores the
 		// pair.
 		m_sampleCur.SetDelay(EchoTimeSlider.Value, EchoRepeatCountSlider.Value);
@@ -1111,6 +1116,11 @@ using AsBase;
 
 	private void EchoTimeSlider_ValueChanged(object sender, System.EventArgs e)
 		{
+		if (m_fIgnoreEvents)
+			{
+			return ;
+			}
+
 		m_sampleCur.SetDelay(EchoTimeSlider.Value, EchoRepeatCountSlider.Value);
 		EnableButtons();
 		}
