@@ -169,10 +169,10 @@ public class DlgSearch : System.Windows.Forms.Form
         UpdateFields();
 
         MDI.SetTopLeftWithinMDI(this);
-        // Zero is returned if the form closes without Close, Show or a double-click setting a
-        // result.
+        // -1 is returned if the form closes without Show or a double-click setting a result.
         m_iResult = 0;
-        ShowDialog();
+        if (ShowDialog() != DialogResult.OK)
+            m_iResult = -1;
 
         return m_iResult;
     }
@@ -239,6 +239,7 @@ public class DlgSearch : System.Windows.Forms.Form
     {
         // May be -1 if nothing is selected, which the caller cannot tell from Close.
         m_iResult = ListFound.SelectedIndex;
+        DialogResult = DialogResult.OK;
         Close();
     }
 
@@ -255,6 +256,7 @@ public class DlgSearch : System.Windows.Forms.Form
     private void ListFound_DoubleClick(System.Object sender, System.EventArgs e)
     {
         m_iResult = ListFound.SelectedIndex;
+        DialogResult = DialogResult.OK;
         Close();
     }
 
