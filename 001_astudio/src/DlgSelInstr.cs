@@ -515,7 +515,7 @@ namespace astudio
             // While the dialog is modal, RewireUtil can reach it to call PanelAppStateChange. It
             // is unregistered right after ShowDialog returns so no callback reaches a closed form.
             RewireUtil.RegisterDlgSelInstr(this);
-            m_fCancel = false;
+            m_fCancel = true;
 
             ShowDialog();
 
@@ -1103,6 +1103,7 @@ namespace astudio
         //
         private void CmdOK_Click(object sender, System.EventArgs e)
         {
+            m_fCancel = false;
             m_iBankProg = BankProgCur();
 
             int  iTabSelected = TsMidiOut.SelectedIndex;
