@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
@@ -55,6 +56,7 @@ namespace astudio
       int m_iChan;
       int m_cChannels;
       int[] m_rgSampRef;
+      List<int> m_rgSampUnload = new List<int>();
       AsSample m_sampleCur;
       bool m_fPlaying;
       int m_iSampleCur;
@@ -510,7 +512,8 @@ namespace astudio
          {
          m_fPlaying = false;
          m_fIgnoreEvents = false;
-         m_rgSampRef = rgSampRef;
+         m_rgSampRef = (rgSampRef != null) ? (int[])rgSampRef.Clone() : null;
+         m_rgSampUnload.Clear();
          m_iSynth = iSynth;
          m_iBankProg = iBankProg;
          m_iChan = iChan;
@@ -544,6 +547,9 @@ namespace astudio
             cNotes = m_cNotes;
             // This array may have been resized, or set to null if the MIDI tab was active.
             rgSampRef = m_rgSampRef;
+            foreach (int iSampleUnload in m_rgSampUnload)
+               SampleMgr.UnloadSample(iSampleUnload);
+            m_rgSampUnload.Clear();
             }
          return !m_fCancel;
          }
@@ -652,8 +658,8 @@ namespace astudio
          else
             iNoteOld = m_rgSampRef.Length;
          iNote = iNoteOld;
-         // When the range shrinks, samples held by the dropped entries are unloaded before the
-         // array is cut.
+         // When the range shrinks, samples held by the dropped entries are queued for unloading on
+         // OK before the array is cut.
          if (iNoteOld > m_cNotes)
             {
             // free any samples that went out of scope.
@@ -662,7 +668,7 @@ namespace astudio
                --iNote;
                iSample = m_rgSampRef[iNote];
                if (iSample != -1)
-                  SampleMgr.UnloadSample(iSample);
+                  m_rgSampUnload.Add(iSample);
                }
             while (iNote > m_cNotes);
             }
