@@ -14,7 +14,7 @@ namespace astudio
         /// </summary>
         bool m_fIgnoreEvents;
         /// <summary>
-        /// Set only by Cancel. ShowDlg uses it to decide whether to write results back.
+        /// Cleared only by OK. ShowDlg uses it to decide whether to write results back.
         /// </summary>
         bool m_fCmdCancel;
         /// <summary>
@@ -336,10 +336,10 @@ namespace astudio
             EnableStartEndFields ();
 
             m_fIgnoreEvents = false;
-            m_fCmdCancel = false;
+            m_fCmdCancel = true;
 
             // ShowDialog blocks until one of the buttons closes the form; the caller's values are
-            // written back only when Cancel was not pressed.
+            // written back only when OK was pressed.
             ShowDialog ();
 
             if (!m_fCmdCancel)
@@ -494,6 +494,7 @@ namespace astudio
                     }
                 }
 
+                m_fCmdCancel = false;
                 Close ();
             }
         }
