@@ -1054,7 +1054,7 @@ namespace astudio
                     iPos++;
                     if (iPos >= this.PatchList.Items.Count)
                     {
-                        iPos = 1;
+                        iPos = (index == 0) ? 0 : 1;
                     }
                 }
                 if (!fFound)
