@@ -545,9 +545,12 @@ namespace astudio
 				ref m_flagsStartEndRecPlayLoop,m_msecDurActiveTrack);
 
 			// The start and end dialog may change the global time units. Checking the matching
-			// radio button keeps this dialog in step, provided that button's Click handler runs.
+			// radio button and running its Click handler keeps this dialog in step.
 			if (m_iTimeUnits != SeqMgr.TimeUnits())
+			{
 				m_rgFormatOption[SeqMgr.TimeUnits()].Checked = true;
+				FormatOption_Click(SeqMgr.TimeUnits());
+			}
 		}
 
 
