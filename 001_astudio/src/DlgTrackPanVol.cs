@@ -380,20 +380,22 @@ namespace astudio
                 }
                 else
                 {
-                    // 60 is the neutral point. Each slider step shows 5%, so 72 reads "60%
-                    // lounder" and 48 reads "60% quieter".
+                    // 60 is the neutral point. Above it each slider step shows 5%, so 72 reads "60%
+                    // lounder". Below it the caption shows the reduction of the applied gain, so 48
+                    // reads "37% quieter".
                     nPercent -= 60;
                     if (nPercent == 0)
                         strCaption = "no change";
                     else
                     {
                         strCaption = "lounder";
+                        int nShown = nPercent * 5;
                         if (nPercent < 0)
                         {
                             strCaption = "quieter";
-                            nPercent = -nPercent;
+                            nShown = -nPercent * 100 / (20 - nPercent);
                         }
-                        strCaption = Convert.ToString(nPercent * 5) + "% " + strCaption;
+                        strCaption = Convert.ToString(nShown) + "% " + strCaption;
                     }
                 }
             }
