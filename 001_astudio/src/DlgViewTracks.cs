@@ -631,6 +631,10 @@ namespace astudio
                                 break;
                             }
                             array[j] = array[j + 1];
+                            if (!this.m_fAudio)
+                            {
+                                this.m_rgComboStaffStyle[j].SelectedIndex = this.m_rgComboStaffStyle[j + 1].SelectedIndex;
+                            }
                             j++;
                         }
                         while (j < this.m_cViewMax - 1);
