@@ -1302,11 +1302,13 @@ namespace astudio
 				int iNote = NoteOfXY(e.X, e.Y);
 				if (iNote >= 0) {
 					// Releasing on a different note from the one pressed is passed to TrkCompose
-					// as a pitch bend, and no plain note-off is sent here.
+					// as a pitch bend when it is shown; otherwise the pressed note gets a note-off.
 					if (iNote != m_iNoteOnDown && m_iNoteOnDown != -1) {
 						if (TrkCompose.IsEditFormVisible()) {
 							TrkCompose.Active().HandleNoteOffWithPitchBend(m_iNoteOnDown, ref iNote);
 						}
+						else
+							SynthMgr.HandleMidiEvent(0x8000, 0, m_iNoteOnDown, 0);
 					}
 					else 
 						SynthMgr.HandleMidiEvent(0x8000, 0, iNote, 0);
