@@ -760,8 +760,9 @@ namespace astudio
 
             // update all loop references
             for (int i = 0; i < m_cLoops; i++) {
-                // Free entries are skipped, since they have no track to resolve.
-                if (m_rgLoop[i].iTrackSave != -1) {
+                // Free entries are skipped, since they have no track to resolve. Entries without
+                // their own loop track share the main track, which is updated below.
+                if (m_rgLoop[i].iTrackSave != -1 && m_rgLoop[i].iTrackLoop >= 1) {
                     GetTrkSeq(i, ref seq, ref trk);
                     SampleDeletedInTrack(trk, iSample);
                 }
@@ -1318,9 +1319,9 @@ namespace astudio
 				// header info
 				string strTrackName = TrkUtil.GetTrackAttr1(trkSrc, (int)TRKATTR.AS1_NAME);
 				// Header layout: 0, size high 7 bits, size low 7 bits, loop flag, tag, name
-				// length, then the name. Example: a 194-character name gives header size 200,
-				// stored as bytes 1 and 72.
-				int cbHeader = strTrackName.Length + 6;
+				// length, then the name. Names are limited to 127 characters. Example: a
+				// 10-character name gives header size 16, stored as bytes 0 and 16.
+				int cbHeader = Math.Min(strTrackName.Length, 127) + 6;
 				byte [] rgRet = new byte[cbCopied + cbHeader-1 + 1];
 
 				// header: 0, header size high, header size low, loop flag, tag, counted name
