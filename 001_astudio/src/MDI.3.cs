@@ -993,6 +993,8 @@ namespace astudio
                         LogUtil1.LogEntryCoded(EventLogId.sMdiStack, MsgIdx.msgMdiDlOpn
                             , ((Control)m_rgForms[i]).Name);
                         fSucceeded = false;
+                        m_rgFormsPrev = null;
+                        m_fFinishingAddingMdiChildForms = false;
                         Profile.FuncExit(Profile.iDoneAddingForms, fSucceeded);
                         return fSucceeded;
                     }
@@ -1016,6 +1018,8 @@ namespace astudio
                 // main window visible, restoring its state and the second show pass) are skipped.
                 if (g.State() >= ASState.StateActive)
                 {
+                    m_rgFormsPrev = null;
+                    m_fFinishingAddingMdiChildForms = false;
                     Profile.FuncExit(Profile.iDoneAddingForms, fSucceeded);
                     return fSucceeded;
                 }
