@@ -1703,9 +1703,9 @@ public partial class Mxline : IAddins.IAsEditForm
 
 					if (iChk == iCheck)
 						{
-						// cChecks counts only the mux checks seen so far, so this relies on mux
-						// checks being laid out in the same order as m_mpMuxToSrc entries.
-						iVal = m_mpMuxToSrc[cChecks];
+						// The mux value for the clicked check's source is looked up from
+						// m_mpMuxToSrc.
+						iVal = MxlineUtil.MpSrcToMux(m_mpMuxToSrc, iSrcMixer);
 						UiCtrl.SetCheckBox(m_rgMixCheck[iChk], true);
 						}
 					else
