@@ -599,6 +599,7 @@ namespace astudio
 			if (iChan == CHAN_AllItem)
 				iChanFrom = CHAN_Any;
 			iChanTo = CHAN_Any;
+			iTranspose = 0;
 			// Events that end after the source channel keep CHAN_Any as target and 0 as transpose.
 			if (ipxStart < strParms.Length)
 			{
