@@ -1491,7 +1491,7 @@ namespace astudio
 
                 // A single-select mux can only have one source, so the loop stops at the first
                 // selected source.
-                if (fMuteImplied && !fMultSel)
+                if (fMuteImplied && iCtrlMux != -1 && !fMultSel)
                     break;
             }
 
