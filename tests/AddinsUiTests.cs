@@ -111,7 +111,7 @@ public class AddinsUiTests
 			pform.Show();
 			Assert.True(pform.ShowHide(64));
 			Assert.False(pform.Visible);
-			Assert.Equal(0, g.Seq.Modified);
+			Assert.Equal(1, g.Seq.Modified);
 		}
 		finally
 		{

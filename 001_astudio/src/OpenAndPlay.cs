@@ -101,10 +101,6 @@ namespace astudio
         //===========================================================================
         public override bool ShowHide(int flags)
         {
-            // Runs on every call, before the flags are tested, so both show and hide clear the
-            // modified flag.
-            SeqMgr.SetSeqModifiedTo(false);
-
             // Both flags may be set together. The window is then shown and immediately hidden.
             if ((flags & SHOWHIDE_SHOW) != 0)
             {
