@@ -978,7 +978,7 @@ namespace astudio {
 			
 			this.ClrPictGraphFg.Location = new System.Drawing.Point(248, 283);
 			this.ClrPictGraphFg.Name = "ClrPictGraphFg";
-			this.ClrPictGraphFg.Size = new System.Drawing.Size(100, 50);
+			this.ClrPictGraphFg.Size = new System.Drawing.Size(14, 14);
 			this.ClrPictGraphFg.TabIndex = 67;
 			this.ClrPictGraphFg.TabStop = false;
 			
@@ -994,7 +994,7 @@ namespace astudio {
 			
 			this.ClrPictGraphBg.Location = new System.Drawing.Point(248, 307);
 			this.ClrPictGraphBg.Name = "ClrPictGraphBg";
-			this.ClrPictGraphBg.Size = new System.Drawing.Size(100, 50);
+			this.ClrPictGraphBg.Size = new System.Drawing.Size(14, 14);
 			this.ClrPictGraphBg.TabIndex = 68;
 			this.ClrPictGraphBg.TabStop = false;
 			
@@ -1010,7 +1010,7 @@ namespace astudio {
 			
 			this.ClrPictGraphText.Location = new System.Drawing.Point(248, 331);
 			this.ClrPictGraphText.Name = "ClrPictGraphText";
-			this.ClrPictGraphText.Size = new System.Drawing.Size(100, 50);
+			this.ClrPictGraphText.Size = new System.Drawing.Size(14, 14);
 			this.ClrPictGraphText.TabIndex = 84;
 			this.ClrPictGraphText.TabStop = false;
 			
