@@ -2371,6 +2371,9 @@ namespace astudio
 
         public static void ShowPageForce(int iPage)
         {
+            // With no active page (an HTML page is shown), "current page" means the Mixer.
+            if (iPage == NULL_Page && m_iPageActive == NULL_Page)
+                iPage = PAGE_Mixer;
             if (!CanShowPage(iPage))
             {
                 // When a page is refused after startup, or while the main window is visible, the
