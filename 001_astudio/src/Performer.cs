@@ -1277,8 +1277,8 @@ namespace astudio
 				do
 				{
 					m_wsRun.rgWid[iWidCur].instTool.StateChange(0, -1);
-					m_wsRun.rgWid[iWid].cLinks = 0;
-					m_wsRun.rgWid[iWid].iLinkFirst = sbyte.MinValue;
+					m_wsRun.rgWid[iWidCur].cLinks = 0;
+					m_wsRun.rgWid[iWidCur].iLinkFirst = sbyte.MinValue;
 				} while (iWidCur != iWid && NextPtool(ref iWidCur));
 			}
 
