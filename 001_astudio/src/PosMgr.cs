@@ -503,12 +503,12 @@ namespace astudio
 			Profile.FuncEnter(Profile.func_SetActiveTime_INDEX,
 				m_cDelayUpdatePos, m_cDelayUpdatePos1);
 
-			// Counter 1 blocks all updates. The plain counter blocks only updates that force the
-			// view to the top, so ordinary position moves still reach the views while updates are
+			// Counter 1 blocks all updates. The plain counter blocks only updates that do not
+			// force the view to the top, so ordinary position moves are buffered while updates are
 			// delayed.
 			if (m_cDelayUpdatePos1 == 0)
 			if (m_cDelayUpdatePos == 0
-				|| !fForceTop
+				|| fForceTop
 				)
 			{
 				// Marks the update as in progress so that SetPosTicksFlags, SetPosEvent and
