@@ -304,9 +304,10 @@ namespace astudio
 
             cEvents = EventOfTicks(ticksPerMeasure * cMeasures + ticksStartLoopback) -
                 iEvent1st;
-            if (((cEvents+1) >= CEVENT_MAX) || (m_cLoops >= m_ubRgLoops))
+            if (((m_cEvents+cEvents) >= CEVENT_MAX) || (m_cLoops >= m_ubRgLoops))
             {
                 ErrMgr.MsgWarning(392); // "cannot upgrade to new loop format"
+                return false;
             }
 
             CopyEvents(m_cEvents, iEvent1st, cEvents, ticksStartLoopback);
@@ -329,7 +330,7 @@ namespace astudio
         private void CopyEvents(int iEventDst, int iEventSrc, int cEvents,
             int ticksSubtract)
         {
-            if (m_cEvents + cEvents >= CEVENT_MAX)
+            if (iEventDst + cEvents >= CEVENT_MAX)
             {
                 ErrMgr.DebugAssertFalseUlc(1412); // "copying events will overflow array"
                 return;
@@ -413,11 +414,11 @@ namespace astudio
                 if (foo > ticksDur) ticksDur = foo;
             }
 
-            if ((iLoop != -1) && (m_rgLoops[iLoop].ticksDur == -1))
-                m_rgLoops[iLoop].ticksDur = ticksDur;
-
             int tpm = m_iTicksPerMeasure;
             ticksDur = ((ticksDur + tpm - 1) / tpm) * tpm;
+
+            if ((iLoop != -1) && (m_rgLoops[iLoop].ticksDur == -1))
+                m_rgLoops[iLoop].ticksDur = ticksDur;
             if (iLoop == -1) m_ticksDur = ticksDur;
             return ticksDur;
         }
