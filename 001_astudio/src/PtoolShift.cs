@@ -185,7 +185,10 @@ namespace astudio
 
 				// Volume below 128 sets a fixed velocity; at 128 and above it is an offset around
 				// 192. 200 with an input of 100 gives 108, 192 leaves it as is.
-				if( iP1Temp < 128 )  
+				// A note-on with zero velocity is a note-off and keeps its zero.
+				if( MidiEvent.MIDIT_NOTEON == evkind && iParm2 == 0 )
+					iParm2 = 0;
+				else if( iP1Temp < 128 )  
 					iParm2 = iP1Temp;
 				else
 					iParm2 = iP1Temp + iParm2 - 192;
