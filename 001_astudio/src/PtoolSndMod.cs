@@ -46,9 +46,9 @@ namespace astudio
             // bank, 6 lowest note, 7 note count. In sample mode, 8 and 9 are zero and indexes from
             // 10 hold one entry per note. LoadProg depends on this exact order.
             rgValues[0] = 1;    // file format subchunk version
-            // With channel -1 and a specific synth, the synth is saved as the default-synth token
-            // instead of by name, so loading picks whatever synth is default at that time.
-            if (m_iChan == -1 && m_iSynth != -1) {
+            // A default-synth module (a synth with bank/program -1) is saved as the default-synth
+            // token instead of by name, so loading picks whatever synth is default at that time.
+            if (m_iBankProg == -1 && m_iSynth != -1) {
                 rgValues[1] = AsBase.StrUtl.Quote(SZ_DefaultSynth);
             } else {
                 rgValues[1] = AsBase.StrUtl.Quote(SynthMgr.GetSynthName(m_iSynth));
@@ -82,7 +82,7 @@ namespace astudio
                     if ((cValues+10) > rgValues.Length) {
                         Array.Resize(ref rgValues, cValues + 10);
                     }
-                    int sr = m_rgSampRef[iNote];
+                    int sr = (iNote < m_rgSampRef.Length) ? m_rgSampRef[iNote] : -1;
                     if (sr == -1) {
                         // represent no-sample by this token
                         rgValues[cValues] = AsBase.StrUtl.Quote(PageMgr.g_szNone);
