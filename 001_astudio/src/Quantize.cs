@@ -520,9 +520,9 @@ namespace astudio {
             // ticks into the measure gives (60 + 130) % 120 - 60 = 10. A start before the measure
             // gives a negative modulo.
             ticksShift = (((ticksHalfGrid + ticksFromMeasure) % this.m_ticksGrid) - ticksHalfGrid);
-            if ((nlen >= 7))
+            if ((nlen >= 7) || fDot)
             {
-                if ((nlen < 14))
+                if (fDot)
                 {
                     ticksHalfDot = this.m_ticksDotQuant2;
                     ticksShiftDot = (((ticksHalfDot + ticksFromMeasure) % this.m_ticksDotQuant) - ticksHalfDot);
