@@ -158,10 +158,10 @@ namespace astudio
                 if (!fForce)
                 {
                     int iX;
-                    // A count of zero makes this refuse the close and show the "still active"
-                    // prompt, and any nonzero count allows it.
+                    // A nonzero count makes this refuse the close and show the "still active"
+                    // prompt, and a count of zero allows it.
                     int cSlavesActive = m_pRewire.PropInt(-1, (int)ASRW.PropCActiveApps, out iX);
-                    if (0 == cSlavesActive)
+                    if (0 != cSlavesActive)
                     {
                         ShowMsgCantCloseYet();
                         return false;
@@ -299,9 +299,9 @@ namespace astudio
                     if (cSamplesCurr != cSamples)
                     {
                         int cSlavesActive = m_pRewire.PropInt(-1, (int)ASRW.PropCActiveApps, out hr);
-                        // Same zero-count refusal as Term. Returning false leaves the buffer size
+                        // Same active-client refusal as Term. Returning false leaves the buffer size
                         // unchanged.
-                        if (0 == cSlavesActive)
+                        if (0 != cSlavesActive)
                         {
                             ShowMsgCantCloseYet();
                             return false;
@@ -472,11 +472,10 @@ namespace astudio
                     int iVol = TrkUtil.TrackVol(iTrack);
                     iEncodePanVol = Wvm.EncodePanVol(TrkUtil.TrackPan(iTrack), iVol, 127);
                     // EncodePanVol returns two 15-bit levels, left in the low half and right in
-                    // the high half. The divisor (32769/512 - 1) works out to 63 in integer math,
-                    // so 32767 becomes 520, which is above 127 and would overflow the 8-bit field
-                    // when packed.
-                    vol127Left = ((iEncodePanVol >> 0) & 0x7fff) / ((32768 + 1) / 512 - 1);
-                    vol127Right = ((iEncodePanVol >> 16) & 0x7fff) / ((32768 + 1) / 512 - 1);
+                    // the high half. The divisor (32768/128) works out to 256 in integer math,
+                    // so 32767 becomes 127, which fits the 8-bit field when packed.
+                    vol127Left = ((iEncodePanVol >> 0) & 0x7fff) / (32768 / 128);
+                    vol127Right = ((iEncodePanVol >> 16) & 0x7fff) / (32768 / 128);
                 }
                 else
                 {
@@ -1026,9 +1025,9 @@ namespace astudio
                             }
                             else if (byteTrackKind == 3)
                             {
-                                // Audio channels are enabled only for ASIO or DirectShow output.
+                                // Audio channels are enabled only for ASIO or wave-out output.
                                 if ((null != Wvm.g_PlayAsio)
-                                    || (null != Wvm.g_PlayDirShow)
+                                    || (null != Wvm.g_PlayWaveOut)
                                     )
                                 {
                                     iChanAudio = GetTrackRewireDevAudioChan(cTrack);
@@ -1288,8 +1287,7 @@ namespace astudio
         }
         /// <summary>
         /// Returns the first primary input found across 8 groups, packed with the device. The group
-        /// property is read with the bare group index, not with the device, so iDev only affects
-        /// the packed result.
+        /// property is read with the group index packed with the device.
         /// </summary>
         public static int DefaultAudioChanOfDev(int iDevBus)
         {
@@ -1300,7 +1298,7 @@ namespace astudio
                 for (iGroup = 0; iGroup < 8; iGroup++)
                 {
                     int iX;
-                    bitsChanAudio = m_pRewire.PropInt(iGroup, (int)ASRW.PropGroupInputsIdPrimary, out iX);
+                    bitsChanAudio = m_pRewire.PropInt(iGroup * (1 << 16) + iDev, (int)ASRW.PropGroupInputsIdPrimary, out iX);
                     if (0 != bitsChanAudio)
                     {
                         for (auChanGroup = 0x1, ibitChanAudio = 0; ;)
@@ -1316,7 +1314,7 @@ namespace astudio
                 } // for (iGroup = 0; iGroup < 8; iGroup++)
                 return -1;
             LFoundOneChan:
-                return 65536 * ibitChanAudio + iDev;
+                return 65536 * (iGroup * 32 + ibitChanAudio) + iDev;
             }
             return -1;
         }
@@ -1424,11 +1422,11 @@ namespace astudio
         }
         /// <summary>
         /// Example: 480 ticks per quarter note and a span of 30720 gives 480*30720/15360 = 960. The
-        /// product can overflow int for long spans.
+        /// product is computed in long so long spans do not overflow.
         /// </summary>
         public static int TicksDurSlaveApp()
         {
-            return SeqMgr.TicksPerQNote() * m_ppq15360DurSlaveApp / 15360;
+            return (int)((long)SeqMgr.TicksPerQNote() * m_ppq15360DurSlaveApp / 15360);
         }
         public static int DevBusOfMidiBusChanCtrl(int iDev, int iMidiBus, int iMidiChan, int iCtrl)
         {
