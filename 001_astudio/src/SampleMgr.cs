@@ -103,7 +103,7 @@ namespace astudio
         {
             if (Wvm.g_rgWave != null)
             {
-                for (int i = Wvm.g_iwaveSample0; i < Wvm.g_cWaveSample; i++)
+                for (int i = 0; i < Wvm.g_cWaveSample; i++)
                 {
                     if (Wvm.g_rgWave[Wvm.g_iwaveSample0 + i].CbData != 0 && Wvm.g_rgWave[Wvm.g_iwaveSample0 + i].SamplesPerSecond != iQualityNew)
                     {
@@ -131,7 +131,7 @@ namespace astudio
 
         public static void SetSampleWaveDevIdIn(int iDev)
         {
-            for (int i = Wvm.g_iwaveSample0; i < Wvm.g_cWaveSample; i++)
+            for (int i = 0; i < Wvm.g_cWaveSample; i++)
             {
                 Wvm.g_rgWave[Wvm.g_iwaveSample0 + i].SetDevIdIn((short)iDev);
             }
