@@ -119,6 +119,7 @@ namespace astudio
 		static int PLIST_LEVELS = 10;
 		static string[] m_rgPlistFullpath;
 		static int[] m_rgPlistSeek;
+		static int m_plistLinesRead; // lines read so far from the current playlist
 
 		static int m_iTicksPerQNote; // time division: midi ticks per quarter note
 
@@ -3073,7 +3074,10 @@ namespace astudio
 					if ( m_stmPlayList.EndOfStream )
 						fEnd = true;
 					else
+						{
 						strLine = m_stmPlayList.ReadLine();
+						++m_plistLinesRead;
+						}
 					}
 				catch (System.Exception ex)
 					{
@@ -3132,6 +3136,7 @@ namespace astudio
 							PageMgr.Dispose(m_stmPlayList);
 							m_stmPlayList = null;
 							m_stmPlayList = new StreamReader(strPath);
+							m_plistLinesRead = 0;
 							}
 						catch (System.Exception ex1)
 							{
@@ -3201,9 +3206,9 @@ namespace astudio
 				// save the position in the enclosing playlist
 				if (m_plistLevelCur > 0)
 					{
-					// The parent's stream position is saved under its level before the child is
-					// opened. PlaylistEnd seeks back to it.
-					posSeek = (int)m_stmPlayList.BaseStream.Position;
+					// The count of lines read from the parent is saved under its level before
+					// the child is opened. PlaylistEnd skips that many lines to get back there.
+					posSeek = m_plistLinesRead;
 					m_rgPlistSeek[m_plistLevelCur] = posSeek;
 					m_stmPlayList.Close();
 					PageMgr.Dispose(m_stmPlayList);
@@ -3214,6 +3219,7 @@ namespace astudio
 				m_rgPlistFullpath[m_plistLevelCur] = m_plistFullpath;
 				BaseFileUtil.SplitPath(m_plistFullpath, ref m_plistDir, ref strName, ref strExt);
 				m_stmPlayList = new StreamReader(m_plistFullpath);
+				m_plistLinesRead = 0;
 
 				PlaylistStartNextSong();
 				}
@@ -3987,7 +3993,7 @@ namespace astudio
 				FileNewMenu();
 				m_plistFullpath = "";
 				// Playlist levels form a stack. Closing one reopens the parent, if there is one,
-				// at its saved stream position.
+				// just after the lines it had already read.
 				m_plistLevelCur = m_plistLevelCur - 1;
 				if ( m_plistLevelCur > 0 )
 					{
@@ -3995,7 +4001,10 @@ namespace astudio
 					m_plistFullpath = m_rgPlistFullpath[m_plistLevelCur];
 					BaseFileUtil.SplitPath( m_plistFullpath, ref m_plistDir, ref strName, ref strExt );
 					m_stmPlayList = new StreamReader( m_plistFullpath );
-					m_stmPlayList.BaseStream.Position = m_rgPlistSeek[m_plistLevelCur];
+					m_plistLinesRead = 0;
+					while ( m_plistLinesRead < m_rgPlistSeek[m_plistLevelCur] &&
+						m_stmPlayList.ReadLine() != null )
+						++m_plistLinesRead;
 					}
 				}
 			catch ( System.Exception ex )
