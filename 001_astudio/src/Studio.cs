@@ -1116,10 +1116,9 @@ namespace astudio {
                 s = s.Substring(15);
             string strPath = ShellUtil.GetMyMusicPath() + "\\" + s;
             path = strPath;
-            // The default extension is added only when the built path has no dot anywhere;
-            // StripBadFileChars removed dots from the name, so a dot can come only from the music
-            // folder path.
-            if (strPath.IndexOf('.') < 0)
+            // The default extension is added only when the file name has no dot;
+            // StripBadFileChars removed dots from the name, so the extension is always added.
+            if (s.IndexOf('.') < 0)
                 path += ".mlb";
             // Returning false means the user cancelled the prompt; path has already been
             // overwritten by then.
