@@ -920,7 +920,7 @@ public static int IClassOfProgId(string progId)
 	for (iClass=0; iClass<m_cSynthClasses; iClass++)
       { if (m_rgSynthClass[iClass].progId == progId
           || m_rgSynthClass[iClass].progId == AsK.STR_PROGID_GENMIDI && progId==AsK.G_STR_GENMIDI
-          || progId==AsK.STR_PROGID_SFONT)
+          || m_rgSynthClass[iClass].progId == AsK.STR_PROGID_SFONT && progId==AsK.STR_PROGID_SFONT)
     {
         return iClass;
     }
