@@ -527,12 +527,13 @@ namespace astudio
             int transpose;
             ISynth synth;
             bool fRestart;
+            bool fRestarted = false;
 
             bool isModified = SeqMgr.IsSeqModified();
 
             // Events are read from the first one each pass. A channel map event without the
-            // snapshot flag ends the pass and starts it again, so the loop runs until a pass
-            // reaches the end without meeting one.
+            // snapshot flag ends the first pass and starts it again once; the second pass
+            // reads to the end.
             do
             {
                 fRestart = false;
@@ -646,10 +647,11 @@ namespace astudio
                         chanSubtype = chanSubtype + 2;
                     } while (chanSubtype < 67 + 16 * 2);
 
-                    if ((evChanMap.State & (int)EventState.flSnapshot) == 0)
+                    if (!fRestarted && (evChanMap.State & (int)EventState.flSnapshot) == 0)
                     {
                         // start over from the first channel map event
                         fRestart = true;
+                        fRestarted = true;
                         break;
                     }
                 }
