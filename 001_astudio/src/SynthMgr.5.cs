@@ -380,11 +380,12 @@ namespace astudio
 					}
 				}
 
-			// Moves the pivot to position i only when the name at i sorts after it; otherwise i
-			// already holds a name not greater than the pivot.
+			// Moves the pivot to position i; when the name at i is not greater than the pivot,
+			// i is first advanced past it so that name stays in the left part.
 			L_Partitioned:
+				if( sprincipal.CompareTo( rgName[ rgi[ i ] ] ) >= 0 )
+					i++;
 				n = rgi[ i ];
-				if( sprincipal.CompareTo( rgName[ n ] ) < 0 )
 				{
 					rgi[ i ] = rgi[ r ];
 					rgi[ r ] = n;
