@@ -211,9 +211,12 @@ namespace astudio
             {
                 int iChan = value + 1;
                 bool fChanged = this.m_rgbGlobals[IGLOB_DrumChan] != iChan;
-                // Modified is assigned rather than set only on change, so writing the same value
-                // clears a pending modified flag.
-                base.Modified = fChanged;
+                // Modified is set only on change, so writing the same value keeps a pending
+                // modified flag.
+                if (fChanged)
+                {
+                    base.Modified = true;
+                }
                 this.m_rgbGlobals[IGLOB_DrumChan] = (byte)iChan;
             }
         }
