@@ -19,6 +19,7 @@ namespace astudio
 		/// </summary>
 		protected int m_iDevBusChan;
 		protected bool m_fSingleChannel;
+		private short m_cPatch;
 
 		//
 		// *** ISynth Interface ***
@@ -57,6 +58,7 @@ namespace astudio
 				return false;//failure
 
 			m_lib.BankActive = unchecked((short)0);
+			m_cPatch = 0;
 			if (m_fSingleChannel) {
 				int nChan = RewireUtil.MidiChanOfDevBusChan(m_iDevBusChan);
 				if (!AddProgramForRewireChan(nChan, piRewire))
@@ -133,10 +135,9 @@ namespace astudio
 					m_lib.PatchNew(strDescrip, unchecked((short)AsK.TRP_Same), out hr);
 					//use same file
 					{
-						short iPatch = unchecked((short)iChanMidi);
-						// Every program is bound to bank 0 program 0, so each added channel
-						// rebinds that same slot.
-						m_lib.SetBankProgToPatch(0, 0, iPatch);
+						short iPatch = m_cPatch++;
+						// Each added patch is bound to bank 0 at the program matching its index.
+						m_lib.SetBankProgToPatch(0, iPatch, iPatch);
 					}
 				}
 			}
