@@ -417,6 +417,7 @@ namespace astudio
     				// selected.
     				m_fIgnoreEvents = true;
     				MidiChanIn.Items.Clear();
+    				MidiChanOut.Items.Clear();
     				for (i = 1; i<= 16; i++)
     				{
     					AsBase.UiCtrl.CtrlAddItem(MidiChanIn, Convert.ToString(i));
