@@ -463,15 +463,18 @@ namespace astudio
 			// Delete all events at tick zero (comments) from the current track
 			if( m_iTrack > 0 && m_iTrack <= g.Tracks.Count() )
 			{
-				// Every text event on the track is deleted, not only those at tick zero, by
-				// repeatedly taking the first one until none is left.
-				if ( (EvComment = TrkUtil.TrackFirstEventOf( m_iTrack, MidiEvent.MIDIT_TEXTEVENT )) != null )
+				// Text events at tick zero are deleted by repeatedly taking the first one until
+				// none is left there.
+				int iParm;
+				if ( (EvComment = TrkUtil.TrackFirstEventOf( m_iTrack, MidiEvent.MIDIT_TEXTEVENT )) != null
+					&& EvComment.GetKind( out iParm ) == MidiEvent.MIDIT_TEXTEVENT && EvComment.GetTicks( out iParm ) == 0 )
 				{
 					do
 					{
 						TrkUtil.EventDelete( EvComment );
 						EvComment = TrkUtil.TrackFirstEventOf( m_iTrack, MidiEvent.MIDIT_TEXTEVENT );
-					} while ( EvComment != null );
+					} while ( EvComment != null && EvComment.GetKind( out iParm ) == MidiEvent.MIDIT_TEXTEVENT
+						&& EvComment.GetTicks( out iParm ) == 0 );
 				}
 
 				    bszComment = Comments.Text;
