@@ -2205,6 +2205,7 @@ private void CheckDuplet_Click(object sender, EventArgs e)
 {
     if(UiCtrl.TestCheckBox(CheckDuplet))
     {
+        UiCtrl.SetCheckBox(CheckTriplet, false);
         UiCtrl.SetCheckBox(CheckQuintuplet, false);
         UiCtrl.SetCheckBox(CheckSeptuplet, false);
         ClearCheckDotted();
