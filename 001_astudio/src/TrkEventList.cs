@@ -184,13 +184,18 @@ namespace astudio {
             }
 
             // When a small delta rounds to no movement, the value is forced one step in the
-            // wheel's direction so each notch still scrolls. The step is not clamped again, so at
-            // Minimum or Maximum it can go out of range.
+            // wheel's direction so each notch still scrolls. The step is kept within Minimum and
+            // Maximum.
             if (tmp == PosScroll.Value) {
                 if (f > 0) {
-                    tmp++;
-                } else {
                     tmp--;
+                } else {
+                    tmp++;
+                }
+                if (tmp < PosScroll.Minimum) {
+                    tmp = PosScroll.Minimum;
+                } else if (tmp > PosScroll.Maximum) {
+                    tmp = PosScroll.Maximum;
                 }
             }
             PosScroll.Value = tmp;
@@ -265,11 +270,6 @@ namespace astudio {
                                 canvas.DrawString(strEvSym, this.Font, threadBrush, 2, iLineY);
 
                                 iLineY = m_cPixelsPerLine + iLineY;
-                                // A meta event ends the painted list, so no rows are drawn below
-                                // it.
-                                if(isMetaEvent) {
-                                    break;
-                                }
                                 // If advancing fails, the error is reported and painting stops,
                                 // leaving ev null.
                                 if(ErrMgr.MsgIfHresult(ev.AdvanceToNextEvent())) {
