@@ -1491,6 +1491,10 @@ public partial class TrkRoll : IAsEditForm
 			SetActiveView(null);
 		}
 
+		if (m_iViewActive > irgView) {
+			--m_iViewActive;
+		}
+
 		for (i = irgView; i < m_cView - 1; ++i)
 			m_rgView[i] = m_rgView[i+1];
 		--m_cView;
