@@ -962,6 +962,7 @@ namespace astudio
 				{
 					this.SetViewTrack(num, -1);
 					result = true;
+					continue;
 				}
 				else if (!result)
 				{
@@ -1110,6 +1111,8 @@ namespace astudio
 						Brush brush = new SolidBrush(this.BackColor);
 						graphics.FillRectangle(brush, 45, 13, 16, 20);
 						ImgUtil.ImageDraw(graphics, iImg, 45, 13);
+						brush.Dispose();
+						graphics.Dispose();
 					}
 				}
 			}
@@ -1230,6 +1233,7 @@ namespace astudio
 			}
 			TrkStaff.m_xBallPrev = x;
 			TrkStaff.m_yBallPrev = num;
+			graphics.Dispose();
 		}
 
 		public void SetGrid(int nlen)
@@ -1563,6 +1567,11 @@ namespace astudio
 						{
 							this.m_rgView[i] = null;
 							this.m_rgyHeight[i] = 0;
+							for (int j = i + 1; j < 8; j++)
+							{
+								this.m_rgView[j] = null;
+								this.m_rgyHeight[j] = 0;
+							}
 							break;
 						}
 					}
