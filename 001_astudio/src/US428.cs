@@ -425,13 +425,13 @@ namespace astudio
 						}
 
 						// Holding Set stores the locator at the current position, and without it
-						// the position jumps to the locator. Either way this acts on both press
-						// and release.
-						if (m_fSetBtn)
+						// the position jumps to the locator. Either way this acts only on a
+						// press.
+						if (iParm2 != 0 && m_fSetBtn)
 						{
 							g.Core.InsertCue(strCueName);
 						}
-						else
+						else if (iParm2 != 0)
 						{
 							g.Core.SetPosOfCue(strCueName);
 						}
