@@ -629,7 +629,7 @@ namespace astudio
                 {
                     right = this.m_leftGraph - 3;
                 }
-                canvas.FillRectangle(Autom.BrushBackColor, this.m_rcFrame.Left, this.m_rcFrame.Top + 1, (this.m_leftGraph - 2), (this.m_topCtrlBox + this.m_rcFrame.Top) - 2);
+                canvas.FillRectangle(Autom.BrushBackColor, this.m_rcFrame.Left, this.m_rcFrame.Top + 1, (this.m_leftGraph - 2), this.m_topCtrlBox - 2);
                 int y = 7;
                 if (this.m_fMixerAutomation)
                 {
