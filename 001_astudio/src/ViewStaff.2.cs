@@ -281,7 +281,7 @@ namespace astudio
 							!NoteProps.IsEditFormVisible()) {
 							int fIgnore = 0;
 							m_pdlgModelessStartTime.ModelessStartTimeHide(true, ref fIgnore);
-							ShowNoteProperties(m_inaModelessStartTime);
+							ShowNoteProperties(inaActive);
 							g.Core.FileContentChanged();
 						} else {
 							m_pdlgModelessStartTime.ModelessStartTimeHide(false, ref ticksNew);
