@@ -195,7 +195,7 @@ namespace astudio
                 TrkUtil.TrackTimeSig1(m_trk, ticksScanLastMeasureBar,
                     ref m_tsNumeratorLastDrawn, ref m_tsDenominatorLastDrawn, 
                     ref ticksPerMeasureDummy, ref ticksScanLastMeasureBar, 
-                    ref bDummy, ref m_fCommonOrCutTime);                
+                    ref bDummy, ref m_fCommonOrCutTimeLastDrawn);                
             }
             if(m_quant == null)
                 m_quant = new Quantize();
@@ -371,7 +371,7 @@ namespace astudio
                     {
                         if((kind == 0xff01) || (kind == 0xff05))
                         {
-                            string lyric = TrkUtil.LyricOfEvent(m_evScan);
+                            string lyric = TrkUtil.LyricOfEvent(evStateScan);
                             // Some devices send LF; some send CR for a line feed.
                             if(lyric.Length == 1 &&
                                 (lyric == AsBase.StrUtl.Str(13) ||
