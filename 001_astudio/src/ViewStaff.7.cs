@@ -821,7 +821,7 @@ namespace astudio {
                                          strSum2 = strSum2 + "\r\n";
                                     }
                                     strSum2 = strSum2 + strLine + strLyr;
-                                    if (!(fMore1))
+                                    if (!(fMore1) && !(fMore2))
                                     {
                                         break;
                                     }
