@@ -1174,7 +1174,7 @@ namespace astudio
 
                 if (iSynth != ISynthSelected())
                 {
-                    SynthList.SelectedIndex = iSynth;
+                    UiCtrl.SetListIndexOfItemData(SynthList, iSynth);
                 }
             }
         }
