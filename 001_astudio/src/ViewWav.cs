@@ -325,7 +325,7 @@ namespace astudio
 					// Change in wave length made by the pitch change; negative when the wave got
 					// shorter.
 					csamplesDelSgn = csamplesInWaveNew - csamplesInWavePrev;
-					csamplesDel = csamplesDelSgn + sample1st;
+					csamplesDel = sample1st;
 
 					// When the wave shrank, the edit point for the controller shift moves back by
 					// that amount, but never below zero.
