@@ -182,7 +182,7 @@ namespace astudio
 		public static void SetVolAudioOut(int iVol127)
 		{
 			// Playback is paused around the change and resumed at the end only if this call paused
-			// it; the early returns below leave it paused.
+			// it; the early returns below resume it the same way.
 			bool _temp_structOnly = RecPlay.DynPause(true);
 
 			// SPECIAL CASE: -1 is used as flag to substitute current config. when needed
@@ -200,11 +200,13 @@ namespace astudio
 			// skipped when an ASIO player is active.
 			if (!MxlineUtil.SetVolAudioOut(iVolToUse)) {
 				if (m_piPlayWave == null || Wvm.g_PlayAsio != null) {
+					if (_temp_structOnly) RecPlay.DynPause(false);
 					return;
 				}
 				if (Wvm.WaveOutDeviceCount() > 0) {
 					bool fOpenLocalForGetDefault = !(IsOpen() || Wvm.g_PlayCore != null);
 					if (fOpenLocalForGetDefault && !Open(768)) {
+						if (_temp_structOnly) RecPlay.DynPause(false);
 						return;
 					}
 					// Inverse of the read mapping: 0 gives -32768 and 127 gives about 32766, so
