@@ -353,8 +353,11 @@ namespace astudio {
 						ErrMgr.DebugAssertFalseUlc(1141);
 						// Inside a RIFF file an unknown chunk tag does not end the scan, and this
 						// path never counts toward cUnknownTags.
-						if (fTagRiff)
+						if (fTagRiff) {
+							cbChunk = br.ReadInt32();
+							br.BaseStream.Seek(((long) (uint) cbChunk + 1) & ~1L, SeekOrigin.Current);
 							continue;
+							}
 						if (iTag == 1974609456) { // ASF (.WMA) file
 							iFormat = -2;
 							break;
@@ -534,12 +537,12 @@ namespace astudio {
 					// Only three bytes of the rate are read, which matches what EncodePcmWfxFormat
 					// writes; 44100 is stored as 0x44, 0xAC, 0x00.
 					cSamplesPerSecond = (rgbWfxFormat[6] * 256 + rgbWfxFormat[5]) * 256 + rgbWfxFormat[4];
-					// For WAVE_FORMAT_EXTENSIBLE, byte 18 is the valid-bits field, and byte 22 is
+					// For WAVE_FORMAT_EXTENSIBLE, byte 18 is the valid-bits field, and byte 24 is
 					// the first byte of the sub-format GUID, which is used here as the real format
 					// tag.
 					if ((iFormat == WAVE_FORMAT_EXTENSIBLE) && rgbWfxFormat.Length>=38){
 						cBitsPerSample = rgbWfxFormat[18];
-						iFormat = rgbWfxFormat[22];
+						iFormat = rgbWfxFormat[24];
 						}
 					}
 				}
