@@ -12,7 +12,8 @@ namespace astudio
             {
                 try
                 {
-                    KillFileErr(szPath);
+                    if (KillFileErr(szPath) != 0)
+                        throw new IOException(szPath);
                 }
                 catch (Exception ex)
                 {
