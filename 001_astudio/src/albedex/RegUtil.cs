@@ -64,6 +64,17 @@ namespace astudio {
 			return strResult;
 		} // RegGetPropValueString
 
+		// Read the default value of a subkey; empty if the subkey or value is missing
+		private static string RegGetSubkeyDefaultString(RegistryKey regkey, string strSubkey) {
+			string strResult = "";
+			RegistryKey regkeySub = regkey.OpenSubKey(strSubkey, false);
+			if (regkeySub != null) {
+				strResult = RegGetPropValueString(regkeySub, "");
+				regkeySub.Close();
+			}
+			return strResult;
+		} // RegGetSubkeyDefaultString
+
 		// Caller must verify string isn't too large
 		public static int RegGetPropValueLong(RegistryKey regkey, string strPropName, int lDefaultValue) {
 			string strResult;
@@ -160,27 +171,27 @@ namespace astudio {
 				name = progId;
 				// The CurVer default value redirects a version-independent ProgID to the current
 				// versioned one, for example "X.Y" to "X.Y.3".
-				xstr = RegGetPropValueString(Registry.ClassesRoot, progId + @"\CurVer");
+				xstr = RegGetSubkeyDefaultString(Registry.ClassesRoot, progId + @"\CurVer");
 				if (!String.IsNullOrEmpty(xstr))
 					name = xstr;
 
 				// Next get the CLSID subkey and value for the object.
 				PathReg = name + @"\CLSID";
-				xstr = RegGetPropValueString(Registry.ClassesRoot, PathReg);
+				xstr = RegGetSubkeyDefaultString(Registry.ClassesRoot, PathReg);
 				if (String.IsNullOrEmpty(xstr)) {
 					strErrMsg += @"Registry has no entry for " + PathReg;
 				}
 				else {
 					// Next, find the path under \HKCR\CLSID\<clsid>\InprocServer32:
 					PathReg = @"CLSID\" + xstr + @"\InprocServer32";
-					string strPath = RegGetPropValueString(Registry.ClassesRoot, PathReg);
+					string strPath = RegGetSubkeyDefaultString(Registry.ClassesRoot, PathReg);
 					strDllPath = strPath;
 					if (String.IsNullOrEmpty(strPath)) {
 						PathReg = @"CLSID\" + xstr + @"\LocalServer32";
 						// Out-of-process servers register under LocalServer32 instead. That path
 						// may carry command-line arguments, which would make the file-exists check
 						// fail.
-						strDllPath = RegGetPropValueString(Registry.ClassesRoot, PathReg);
+						strDllPath = RegGetSubkeyDefaultString(Registry.ClassesRoot, PathReg);
 					}
 					if (String.IsNullOrEmpty(strDllPath))
 						strErrMsg += @"Registry has no entry for " + PathReg;
@@ -244,7 +255,7 @@ namespace astudio {
 				string szKey = @"SOFTWARE\DalleRix\";
 				regkey = Registry.LocalMachine.OpenSubKey( szKey, true );
 				if( regkey != null ) {
-					regkey.SetValue( "Path", strPath );
+					regkey.SetValue( "Path12", strPath );
 					regkey.Close();
 				}
 			}
@@ -259,8 +270,7 @@ namespace astudio {
 				string szKey = @"SOFTWARE\DalleRix\";
 				regkey = Registry.LocalMachine.OpenSubKey(szKey, false);
 				if (regkey != null) {
-					// SetMyAppDir writes "Path" but this reads "Path12", so the two do not
-					// round-trip.
+					// SetMyAppDir writes "Path12" and this reads the same value.
 					strResult = RegGetPropValueString(regkey, "Path12");
 					regkey.Close();
 				}
@@ -279,6 +289,10 @@ namespace astudio {
 				// flag is still set, so the answer is cached either way.
 				if (!FileVer.IsWinVistaOrLater()) {
 					string szSubkey = @"software\classes\" + AsK.G_STR_APP_KEY_LM;
+					RegistryKey regkeyOld = RegOpenOrCreateKey(Registry.LocalMachine, szSubkey, false, false);
+					bool fExisted = (regkeyOld != null);
+					if (regkeyOld != null)
+						regkeyOld.Close();
 					RegistryKey regkeyAs = RegOpenOrCreateKey(Registry.LocalMachine, 
 						szSubkey, true, true);
 					if (regkeyAs != null) {
@@ -286,7 +300,8 @@ namespace astudio {
 						regkeyAs.Close();
 						// Delete the subkey used for the write-access test
 						try {
-							Registry.LocalMachine.DeleteSubKey(szSubkey);
+							if (!fExisted)
+								Registry.LocalMachine.DeleteSubKey(szSubkey);
 						}
 						catch (Exception) {
 						}
