@@ -55,16 +55,16 @@ namespace astudio {
 		private static string StringRsrcReplace(string str, string arg, string replace) {
 			int i;
 			string resultString = str; // Copy initially
-			// Text is replaced from the start of the string on each pass. If the replacement
-			// contains arg, the loop never ends. An empty arg matches at 0 every time, so it also
-			// loops forever.
+			// Each pass searches on from the end of the text just inserted, so a replacement that
+			// contains arg is not searched again. An empty arg matches at every search position,
+			// so it loops forever.
 			i = str.IndexOf(arg);
 			if (i >= 0) {
 				// Loop until all instances of arg are replace
 				do {
 					resultString = resultString.Substring(0, i) + replace +
 						resultString.Substring(arg.Length + i);
-					i = resultString.IndexOf(arg);
+					i = resultString.IndexOf(arg, i + (replace ?? "").Length);
 				}
 				while (i >= 0);
 			}
