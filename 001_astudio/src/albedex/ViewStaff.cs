@@ -48,10 +48,11 @@ namespace astudio
         {
             int iTrackDst = 0;
             int iStaffLow = iNoteLow;
-            int iStaffHigh = 0;
+            int iStaffHigh = iNoteHigh;
             if (ticksSelEnd == -1)
             {
                 iStaffLow = -1;
+                iStaffHigh = -1;
             }
             DlgMoveTrk dlg = new DlgMoveTrk();
             if (dlg.ShowDlg(ref iTrackDst, ref iStaffLow, ref iStaffHigh))
@@ -775,7 +776,7 @@ namespace astudio
         {
             int ticksRemain = 0;
             bool fDotted = false;
-            if (this.m_nlenGrid == 0)
+            if (this.m_nlenGrid >= 0)
             {
                 do
                 {
