@@ -243,9 +243,9 @@ public sealed class ClipUtl {
 		else {
 			if (m_seqClipboard.Tracks.Count()>1) {
 				int iTrack;
-				for (iTrack=SeqMgr.g_fHideTrack1+1; iTrack<=g.Tracks.Count(); ++iTrack) {
+				for (iTrack=SeqMgr.g_fHideTrack1+1; iTrack<=m_seqClipboard.Tracks.Count(); ++iTrack) {
 					int hr;
-					if ((hr=g.Tracks[iTrack].FirstEvent(out ev))==0 && ev.GetKind(out fkind)!=65535)
+					if ((hr=m_seqClipboard.Tracks[iTrack].FirstEvent(out ev))==0 && ev.GetKind(out fkind)!=65535)
 						return true;	// Found it
 				}
 			}
