@@ -576,7 +576,7 @@ public partial class Core : IAsEditForm, IAsNativeEventHandler
 				// Any negative item data is normalised to -1, which is treated as no channel.
 				if(Chan < 0)
 					Chan = -1;
-				Undo.CaptureUndoTrack(m_iTrackActive, "Track Channel");
+				Undo.CaptureUndoTrack(iTrackParm, "Track Channel");
 				TrkUtil.SetTrackChan(iTrackParm, Chan);
 
                 // Check for dupe channels, and then set the same bank and prog
