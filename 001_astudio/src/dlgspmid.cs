@@ -102,9 +102,9 @@ namespace astudio
 			}
 
 			UiCtrl.SetCheckBox(CheckDynPolyphony, RegUtilAs.TestRegBit(85));
-			// fFound is 1 when no GM or DLS sysex event is found, so the box is checked only when
-			// the song lacks one.
-			byte fFound = (byte)((null == SPMidi.FindGmOrDlsSysex()) ? 1 : 0);
+			// fFound is 1 when a GM or DLS sysex event is found, so the box is checked only when
+			// the song already has one.
+			byte fFound = (byte)((null != SPMidi.FindGmOrDlsSysex()) ? 1 : 0);
 			UiCtrl.SetCheckBox(CheckGmSysex, fFound == System.Convert.ToByte(true));
 			m_fIgnoreEvents = false;
 			#endregion
