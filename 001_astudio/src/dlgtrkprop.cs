@@ -216,9 +216,6 @@ namespace astudio
                     num = SeqMgr.g_fHideTrack1 + 1;
                     num2 = g.Tracks.Count();
                 }
-                // Read before the loop, because the loop may toggle this same track's swing and a
-                // later read would flip the comparison.
-                bool flag2 = TrkUtil.DoesTrackSwing(iTrack);
                 bool flag3 = !UiCtrl.TestCheckBox(this.checkEnableTriplets);
                 bool flag4 = !UiCtrl.TestCheckBox(this.checkEnableQuintuplets);
                 bool flag5 = !UiCtrl.TestCheckBox(this.checkEnableSeptuplets);
@@ -234,8 +231,8 @@ namespace astudio
                         if (TrkUtil.IsTrkKindMidi(TrkUtil.TrackKind(iTrack)))
                         {
                             // Swing is applied as a toggle on each track whenever the box differs
-                            // from the first track's original setting.
-                            if (UiCtrl.TestCheckBox(this.checkSwing) != flag2)
+                            // from that track's current setting.
+                            if (UiCtrl.TestCheckBox(this.checkSwing) != TrkUtil.DoesTrackSwing(iTrack))
                             {
                                 TrkUtil.ToggleSwingSetting(iTrack);
                             }
