@@ -925,6 +925,7 @@ namespace astudio
                 {
                     int ii = 1;
                     do{
+                        HideView(ii);
                         m_rgiTrack[ii] = TRACK_NONE;
                     } while(++ii < MAX_TRACKS);
                 }
@@ -1412,7 +1413,7 @@ namespace astudio
         public void DoChangeVolume(int iMult, int iDiv)
         {
             int iViewFocus = m_iViewFocus;
-            if (m_rgView[iViewFocus] != null)
+            if (iViewFocus >= 0 && m_rgView[iViewFocus] != null)
                 m_rgView[iViewFocus].DoChangeVolume(iMult, iDiv);
         }
 
@@ -2277,7 +2278,7 @@ namespace astudio
                 else  if ( ! RecPlay.IsPlaying() )
                 {
                     int iViewFocus = m_iViewFocus;
-                    if (m_rgView[iViewFocus] != null
+                    if (iViewFocus >= 0 && m_rgView[iViewFocus] != null
                         && m_rgView[iViewFocus].StartPlaying())
                     {
                         m_fPlaying = true;
