@@ -591,7 +591,8 @@ namespace astudio
 
 		private void NoteAttrMenuBuildAndDispatch(int ina, [MarshalAs(UnmanagedType.U1)] bool fLyricsOnly, Point ptDisplayMenu)
 		{
-			NoteAttrMenuBuild(ina, fLyricsOnly);
+			if (!NoteAttrMenuBuild(ina, fLyricsOnly))
+				return;
 
 			if (MDI.NonMdiChildVisible())
 				MDI.InModalDialog = true;
