@@ -879,7 +879,7 @@ namespace astudio
                 m_lSamplePos = PosMgr.ClkPosSamples();
                 {
                     int iViewFocus = m_iViewFocus;
-                    if (m_rgView[iViewFocus] != null)
+                    if (iViewFocus >= 0 && m_rgView[iViewFocus] != null)
                         m_rgView[iViewFocus].ShowMyCursor(true, false);
                 }
             }
@@ -1315,14 +1315,14 @@ namespace astudio
             iSample1st = 0;
             cSamples = 0;
             int iViewFocus = m_iViewFocus;
-            if (m_rgView[iViewFocus] != null)
+            if (iViewFocus >= 0 && m_rgView[iViewFocus] != null)
                 return m_rgView[iViewFocus].SelectionCur(ref iSample1st, ref cSamples);
             return false;
         }
         public int CursorPos()
         {
             int iViewFocus = m_iViewFocus;
-            if (m_rgView[iViewFocus] != null)
+            if (iViewFocus >= 0 && m_rgView[iViewFocus] != null)
                 return m_rgView[iViewFocus].CursorPos();
             return 0;
         }
@@ -1361,14 +1361,14 @@ namespace astudio
         public void DispatchEdit(int iMenuItem)
         {
             int iViewFocus = m_iViewFocus;
-            if (m_rgView[iViewFocus] != null)
+            if (iViewFocus >= 0 && m_rgView[iViewFocus] != null)
                 m_rgView[iViewFocus].DispatchEdit(iMenuItem);
         }
 
         public void WaveContextMenuHandler(int iMenuItem)
         {
             int iViewFocus = m_iViewFocus;
-            if (m_rgView[iViewFocus] != null)
+            if (iViewFocus >= 0 && m_rgView[iViewFocus] != null)
                 m_rgView[iViewFocus].WaveContextMenuHandler(iMenuItem);
             else
                 ErrMgr.DebugAssertFalseUlc(2287);
@@ -1385,7 +1385,7 @@ namespace astudio
         public void EditSplitIntoWavFiles()
         {
             int iViewFocus = m_iViewFocus;
-            if (m_rgView[iViewFocus] != null)
+            if (iViewFocus >= 0 && m_rgView[iViewFocus] != null)
                 m_rgView[iViewFocus].EditSplitIntoWavFiles();
         }
 
@@ -1406,7 +1406,7 @@ namespace astudio
         public void GetSelectedBytes(ref int ob, ref int cbSel)
         {
             int iViewFocus = m_iViewFocus;
-            if (m_rgView[iViewFocus] != null)
+            if (iViewFocus >= 0 && m_rgView[iViewFocus] != null)
                 m_rgView[iViewFocus].GetSelectedBytes(ref ob, ref cbSel);
         }
 
