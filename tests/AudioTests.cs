@@ -470,4 +470,52 @@ public class AudioTests : IDisposable
 		Assert.True(rgsRec.Length > rgs.Length);
 		Assert.Equal(rgs, new ArraySegment<short>(rgsRec, 0, rgs.Length));
 	}
+
+	// File > Import Audio: a .wav with a chunk of its own (here a 6-byte "junk") before its data is read like any other.
+	[Fact]
+	public void WavWithAnExtraChunkImports()
+	{
+		short[] rgs = Tone(3000, 40, 9000);
+		string path = WriteWav("plain.wav", rgs);
+		byte[] rgb = File.ReadAllBytes(path);
+		var ms = new MemoryStream();
+		using (var bw = new BinaryWriter(ms)) {
+			bw.Write(rgb, 0, 4); bw.Write(BitConverter.ToInt32(rgb, 4) + 14); bw.Write(rgb, 8, 28);
+			bw.Write(0x6b6e756a); bw.Write(6); bw.Write(new byte[6]);
+			bw.Write(rgb, 36, rgb.Length - 36);
+		}
+		File.WriteAllBytes(path, ms.ToArray());
+		Assert.True(SeqMgr.InsertTrack(TrackKind.Audio));
+		int iTrack = Core.TrackActive();
+		bool fChanged = false, fImported = false;
+		Assert.Equal("", WithDialogs(() => fImported = WaveConv.WaveImportNewPathToTrack(iTrack, path, true, false, ref fChanged)));
+		Assert.True(fImported);
+		string pathOut = Path.Combine(m_dir, "out.wav");
+		Assert.True(WaveConv.ExportWaveInFormat(Wvm.GetWaveOfTrack(iTrack), pathOut, null, false));
+		Assert.Equal(rgs, ReadWav(pathOut));
+	}
+
+	// Audio editor shown while a MIDI track is the active one: no view has the focus; its Play button does nothing, and
+	// Record starts and stops as usual.
+	[Fact]
+	public void AudioEditorWithAMidiTrackActivePlaysNothingAndRecords()
+	{
+		AudioTrackOf(Tone(4410, 50, 6000), "a.wav");
+		TrkWave trkwave = (TrkWave)PageMgr.FormOf(14);
+		trkwave.ShowHide(ShowHideFlags.hide);		// another page was shown
+		Assert.True(SeqMgr.InsertTrack(1));
+		g.Core.SetTrackActive(g.Tracks.Count());
+		trkwave.ShowHide(2);
+		try {
+			Assert.Equal(-1, Field<int>(trkwave, "m_iViewFocus"));
+			Field<Button>(trkwave, "PlayBtn").PerformClick();
+			Assert.False(Field<bool>(trkwave, "m_fPlaying"));
+			PosMgr.SetPosTicks(0);
+			g.Core.TapeBtnClick(Core.TAPEBTN_RECORD);
+			Assert.True(RecPlay.IsRecording());
+			g.Core.TapeBtnClick(Core.TAPEBTN_STOP);
+		}
+		finally { trkwave.ShowHide(64); }
+		Assert.False(RecPlay.IsRecording());
+	}
 }
