@@ -383,10 +383,10 @@ namespace astudio
                     }
                     if(kind == 0xff7f)
                     {
-                        MidiEvent ev0 = m_evScan;
+                        MidiEvent ev0 = evStateScan;
                         if(ev0 != null && ev0.SeqSpecificKind() == 22)
                         {
-                            string lyric = m_evScan.GetStringParam(out int _).Substring(3);                            
+                            string lyric = evStateScan.GetStringParam(out int _).Substring(3);                            
                             AddLyric(false, lyric, evStateScan.GetTicks(out int _));
                         }
                     }
