@@ -222,4 +222,18 @@ public class OwnClassesTests
 		Assert.Null(SPMidi.FindSpMidiMipEvent());
 		SeqMgr.SetSeqModifiedTo(false);
 	}
+
+	// Keyboard drum palette, New drum: closing its properties window with the close box adds no drum.
+	[Fact]
+	public void DrumPropertiesClosedByCloseBoxAddsNoDrum()
+	{
+		SeqMgr.InsertTrack(SeqMgr.InsertAtEndOfList);
+		int iTrack = g.Tracks.Count();
+		PercMap percMap = new PercMap();
+		percMap.LoadFromTrack(iTrack);
+		int cDrums = percMap.DrumCount();
+		TrackJobTests.Answer<DlgPercProps>(dlg => dlg.Close());
+		Assert.False(new DlgPercProps().ShowDlg(-1, percMap, iTrack));
+		Assert.Equal(cDrums, percMap.DrumCount());
+	}
 }

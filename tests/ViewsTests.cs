@@ -399,4 +399,33 @@ public class ViewsTests
 		SeqMgr.FileNewMenu();
 		System.IO.File.Delete(strPath);
 	}
+
+	// A seventh chord on degree V of C major is the dominant seventh G B D F, whose seventh is in the key.
+	[Fact]
+	public void SeventhChordOnFifthDegreeIsDominant()
+	{
+		TwoNoteTrack();
+		Chord chord = new Chord();
+		chord.FromInt((4 << 28) | (4 << 25) | (7 << 20) | (2 << 16) | 0x1111);	// degree V, octave 4, key C, 7th, tones 0-3
+		int[] rgNote = Enumerable.Range(0, 4).Select(i => chord.NoteOfChord(i)).ToArray();
+		Assert.Equal(new[] { 55, 59, 62, 65 }, rgNote);
+	}
+
+	// Composer showing two staves, the second for a track the song no longer holds (as after deleting it):
+	// the track list change clears that staff and the first keeps its track.
+	[Fact]
+	public void ComposerKeepsFirstStaffWhenSecondTrackGoes()
+	{
+		int iTrack = TwoNoteTrack();
+		TrkStaff form = TrkStaff.CreateEditForm();
+		int[] rgiTrackOrLoop = (int[])typeof(TrkStaff).GetField("m_rgiTrackOrLoop", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+		rgiTrackOrLoop[0] = iTrack;
+		rgiTrackOrLoop[1] = iTrack + 1;		// the track the song no longer holds
+		for (int i = 2; i < 8; i++)
+			rgiTrackOrLoop[i] = -1;
+		form.TrackListChanged();
+		Assert.Equal(iTrack, rgiTrackOrLoop[0]);
+		Assert.Equal(-1, rgiTrackOrLoop[1]);
+		form.Dispose();
+	}
 }
