@@ -258,4 +258,40 @@ public class SynthLibTests
 			SeqMgr.SetSeqModifiedTo(false);
 		}
 	}
+
+	// A patch list shown alphabetically (the synth dialog's Alphabetically box): the General MIDI names come out in order.
+	[Fact]
+	public void ProgramListSortedAlphabeticallyIsInOrder()
+	{
+		var lb = new ListBox();
+		SynthMgr.FillProgList(lb, 0, -1, 4, 0);
+		string[] rgName = lb.Items.Cast<object>().Select(o => o.ToString()).ToArray();
+		Assert.Equal(128, rgName.Length);
+		Assert.Equal(rgName.OrderBy(str => str, StringComparer.CurrentCulture), rgName);
+	}
+
+	// The instrument dialog closed with its window's close box, not OK: a track with no program is given none.
+	[Fact]
+	public void InstrumentDialogClosedByTheWindowChangesNothing()
+	{
+		SeqMgr.SetSeqModifiedTo(false);
+		MDI.DoMenu(g.MENU_FILE, 0);			// New Song: one MIDI track
+		int iTrack = SeqMgr.g_fHideTrack1 + 1;
+		TrkUtil.SetSynthBankProg(iTrack, TrkUtil.TrackSynth(iTrack), -1);
+		int iBankProg = TrkUtil.TrackBankProg(iTrack, false);
+		var timer = new Timer { Interval = 200 };
+		timer.Tick += (s, e) => { foreach (DlgSelInstr f in Application.OpenForms.OfType<DlgSelInstr>().ToList()) f.Close(); };
+		timer.Start();
+		try
+		{
+			SynthMgr.PromptTrackSynthBankProg(iTrack, -1, -1);
+			Assert.Equal(-1, iBankProg);
+			Assert.Equal(iBankProg, TrkUtil.TrackBankProg(iTrack, false));
+		}
+		finally
+		{
+			timer.Dispose();
+			SeqMgr.SetSeqModifiedTo(false);
+		}
+	}
 }
