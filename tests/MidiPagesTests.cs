@@ -185,4 +185,28 @@ public class MidiPagesTests : IDisposable
 		PageMgr.ShowMixer();
 		Assert.Equal(6, ws.cWids);
 	}
+
+	// View > Ring tone (SP-MIDI): Analyze, then Apply with the GM sysex box as the dialog shows it, keeps the song's GM sysex.
+	[Fact]
+	public void SpMidiApplyKeepsTheSongsGmSysex()
+	{
+		SPMidi.InsertGmOrDlsSysex(false);
+		var timer = new Timer { Interval = 200 };
+		timer.Tick += (s, e) => {
+			foreach (DlgSpMid dlg in Application.OpenForms.OfType<DlgSpMid>().Where(f => f.Visible).ToList())
+			{
+				timer.Stop();
+				((Button)Field(dlg, "CmdAnalyze")).PerformClick();
+				((Button)Field(dlg, "CmdApply")).PerformClick();
+			}
+		};
+		timer.Start();
+		try {
+			MDI.DoMenu(g.MENU_VIEW, g.VIEW_SpLog);
+		} finally {
+			timer.Dispose();
+		}
+		Assert.NotNull(SPMidi.FindGmOrDlsSysex());
+		SeqMgr.SetSeqModifiedTo(false);
+	}
 }
