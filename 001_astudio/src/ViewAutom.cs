@@ -1114,7 +1114,7 @@ namespace astudio
             top = this.m_rcFrame.Top + this.m_topDrawTools;
             if (this.m_iParam == -1)
             {
-                canvas.FillRectangle(Autom.BrushButtonFace, left, top, left + 0x11, top + 0x11);
+                canvas.FillRectangle(Autom.BrushButtonFace, left, top, 0x11 + 1, 0x11 + 1);
             }
             else
             {
