@@ -70,4 +70,14 @@ public class EditMenuTests
 		Undo.UndoDispatch();
 		Assert.Equal(rg, ViewsTests.NoteOns(g.Tracks[iTrack]));
 	}
+
+	// Paste Special's options closed with the window's close box paste nothing and keep the flags passed in.
+	[Fact]
+	public void PasteOptionsClosedByTheCloseBoxCancel()
+	{
+		int ff = 0x0F;
+		TrackJobTests.Answer<DlgPaste>(f => f.Close());
+		Assert.False(new DlgPaste().ShowDlg(ref ff));
+		Assert.Equal(0x0F, ff);
+	}
 }

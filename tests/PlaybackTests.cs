@@ -307,4 +307,21 @@ public class PlaybackTests : IDisposable
 		g.Core.TapeBtnClick(Core.TAPEBTN_PLAY);
 		Assert.True(RecPlay.IsPlayingMidi());	// once stopped, the song plays again
 	}
+
+	// A playlist that names another playlist goes on with its own next line once the other ends.
+	[Fact]
+	public void NestedPlaylistReturnsToTheNextLineOfItsParent()
+	{
+		string strParent = Path.Combine(m_dir, "parent.ply");
+		File.WriteAllText(strParent, "child.ply\r\nPAUSE\r\n");
+		File.WriteAllText(Path.Combine(m_dir, "child.ply"), "PAUSE\r\n");
+		SeqMgr.SetSeqModifiedTo(false);
+		SeqMgr.PlaylistOpen(strParent);		// into the child, paused at its PAUSE
+		Assert.NotEqual("", SeqMgr.PlaylistStatus());
+		SeqMgr.PlaylistStartNextSong();		// the child ends; the parent's PAUSE is next
+		string strStatus = SeqMgr.PlaylistStatus();
+		if (strStatus != "")
+			SeqMgr.PlaylistEndAll();
+		Assert.Equal("Playlist is paused until you press Play", strStatus);
+	}
 }

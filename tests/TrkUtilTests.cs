@@ -468,6 +468,24 @@ public class TrackJobTests
 		PageMgr.ShowMixer();
 		Assert.EndsWith("version " + MDI.AppVersion1(), str);
 	}
+
+	// Leaving the Comments box rewrites the tick-zero comments; a text event later in the track stays.
+	[Fact]
+	public void CommentsRewriteKeepsLaterTextEvents()
+	{
+		int iTrack = Song(1);
+		TrkUtil.InsertMetaEvent(iTrack, 0, MidiEvent.MIDIT_TEXTEVENT, "old");
+		TrkUtil.InsertMetaEvent(iTrack, 960, MidiEvent.MIDIT_TEXTEVENT, "verse 2");
+		using (var comm = new TrkComm())
+		{
+			comm.SetTrackOrLoop(iTrack);
+			Field<TextBox>(comm, "Comments").Text = "new";
+			comm.GetType().GetMethod("Comments_LostFocus", BF).Invoke(comm, new object[] { null, EventArgs.Empty });
+		}
+		MidiEvent ev = TrkUtil.TrackFirstEventOf(iTrack, MidiEvent.MIDIT_TEXTEVENT, 1);
+		Assert.NotNull(ev);
+		Assert.Equal("verse 2", TrkUtil.EvStringParm(ev));
+	}
 }
 
 // Save, reopen and merge songs through SeqMgr as the File menu does.
