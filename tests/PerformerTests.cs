@@ -161,4 +161,33 @@ public class PerformerTests : IDisposable
 		finally { Application.Idle -= idle; SampleMgr.UnloadSamples(); }
 		Assert.Equal("Play", strCaption);
 	}
+
+	// A note-on with velocity 0 (a note-off) through a Shift tool with a fixed volume stays a note-off.
+	[Fact]
+	public void ShiftToolKeepsTheZeroVelocityOfANoteOff()
+	{
+		((Performer)Page()).DoFilePerfMenu(MNI.FilePerformNewSource);		// keyboard linked to the sound module
+		int iShift = (int)Call("AddRunPtool", 2, 200, 100);
+		var ws = (PtoolSet)typeof(Performer).GetField("m_wsRun", BF).GetValue(null);
+		object tool = ws.rgWid[iShift].instTool;
+		typeof(PtoolShift).GetField("m_iVol", BF).SetValue(tool, 100);		// fixed velocity 100
+		typeof(PtoolShift).GetField("m_iTranspose", BF).SetValue(tool, 12);	// its notes told apart by the octave
+		Array rgLink = (Array)typeof(Performer).GetField("m_rgLink", BF).GetValue(null);
+		object link = rgLink.GetValue(0);		// keyboard to sound module: its plugs are used for the new links
+		int iSnd = (short)link.GetType().GetField("iWidDst").GetValue(link);
+		int iSrc = -(sbyte)link.GetType().GetField("iConnSrc").GetValue(link), iDst = (sbyte)link.GetType().GetField("iConnDst").GetValue(link);
+		Call("AddLink", 0, iShift, iSrc, iDst);
+		Call("AddLink", iShift, iSnd, iSrc, iDst);
+		string strLog = Path.Combine(m_dir, "off.log");
+		Environment.SetEnvironmentVariable("MIDIOUT_LOG", strLog);
+		RunClick();
+		Performer.HandleMidiEvent(0, EV.NOTE_ON, 60, 100);
+		Performer.HandleMidiEvent(0, EV.NOTE_ON, 60, 0);
+		for (int i = 0; i < 20 && !(File.Exists(strLog) && File.ReadAllText(strLog).Contains("903C00")); i++)
+			System.Threading.Thread.Sleep(100);
+		RunClick();
+		string strOut = File.ReadAllText(strLog);
+		Assert.Contains("904864", strOut);
+		Assert.Contains("904800", strOut);
+	}
 }
