@@ -57,6 +57,16 @@ public class ResourceTests
 		Assert.Equal("x did not close normally last time.\r\nReset all settings to their defaults?", RsrcUtl.StringRsrc1(456, "x"));
 		Assert.Equal("Error 7. Please report it to a@b.", RsrcUtl.StringRsrc2(413, "7", "a@b"));
 	}
+
+	// A value that itself holds the token it replaces is put in once; the search goes on after it.
+	[Fact]
+	public void ArgumentHoldingTheTokenIsSubstitutedOnce()
+	{
+		RsrcUtl.Init(Strings());
+		var task = System.Threading.Tasks.Task.Run(() => RsrcUtl.StringRsrc1(456, "50%1"));
+		Assert.True(task.Wait(5000));
+		Assert.Equal("50%1 did not close normally last time.\r\nReset all settings to their defaults?", task.Result);
+	}
 }
 
 /*---- Boxes that read their own resources and data files ----*/
