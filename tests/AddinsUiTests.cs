@@ -143,6 +143,25 @@ public class MenuPagesTests
 		Assert.True(g.MDI.ViewMenu_Composer.Checked);
 	}
 
+	// Help > MIDI Terminology leaves no page active (an HTML page); a setting change that reshows
+	// the current page (as a new keyboard height does) then brings the Mixer back.
+	[Fact]
+	public void CurrentPageReshownAfterHelpPageShowsMixer()
+	{
+		MDI.DoMenu(g.MENU_VIEW, 0);			// Mixer
+		MDI.DoMenu(g.MENU_HELP, 5);			// MIDI Terminology
+		try
+		{
+			Assert.Equal(PageMgr.NULL_Page, PageMgr.PageActive());
+			PageMgr.ReshowCurPage();
+			Assert.Equal(PageMgr.PAGE_Mixer, PageMgr.PageActive());
+		}
+		finally
+		{
+			MDI.DoMenu(g.MENU_VIEW, 0);
+		}
+	}
+
 	// The mouse in the mixer's cell of row iRow (0 is the header) and column iCol, found through
 	// Core's own hit test; MixerPress presses and releases it there through the grid's handlers.
 	static MouseEventArgs MixerCell(int iRow, int iCol, MouseButtons button)
