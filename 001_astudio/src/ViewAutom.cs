@@ -629,7 +629,7 @@ namespace astudio
                 {
                     right = this.m_leftGraph - 3;
                 }
-                canvas.FillRectangle(Autom.BrushBackColor, this.m_rcFrame.Left, this.m_rcFrame.Top + 1, (this.m_leftGraph - 2), (this.m_topCtrlBox + this.m_rcFrame.Top) - 2);
+                canvas.FillRectangle(Autom.BrushBackColor, this.m_rcFrame.Left, this.m_rcFrame.Top + 1, (this.m_leftGraph - 2), this.m_topCtrlBox - 2);
                 int y = 7;
                 if (this.m_fMixerAutomation)
                 {
@@ -1114,7 +1114,7 @@ namespace astudio
             top = this.m_rcFrame.Top + this.m_topDrawTools;
             if (this.m_iParam == -1)
             {
-                canvas.FillRectangle(Autom.BrushButtonFace, left, top, left + 0x11, top + 0x11);
+                canvas.FillRectangle(Autom.BrushButtonFace, left, top, 0x11 + 1, 0x11 + 1);
             }
             else
             {
