@@ -130,7 +130,7 @@ public class AsBaseTests
 [Collection("Program")]
 public class OptionsBitsTests
 {
-	// box, the bit the program reads for it (Core_Ui1, Profile.ReadCmdLine, ViewStaff), whether the box shows the bit's opposite
+	// box, the bit the program reads for it (Core.LoadSettings, Profile.ReadCmdLine, ViewStaff), whether the box shows the bit's opposite
 	[Theory]
 	[InlineData("CheckReloadSongOnStartup", 180, true)]
 	[InlineData("CheckCreateLogFile", 166, false)]
