@@ -220,7 +220,7 @@ public class PlaybackTests : IDisposable
 	}
 
 	// Play with the metronome clicking while stopped: a stopped click not yet told when Play starts is no lead-in click
-	// (the lead-in counted it, and the song started a beat early or never); the song starts after the 2-beat lead-in
+	// (counted, it would start the song a beat early or never); the song starts after the 2-beat lead-in
 	[Fact]
 	public void PlayAfterClicksWhileStoppedWaitsForTheWholeLeadIn()
 	{

@@ -294,7 +294,7 @@ public class ViewsTests
 		Assert.Equal(2 * tq, TrkUtil.NoteDuration(TrkUtil.TrackFirstEventOf1(g.Tracks[iTrack], 0x9000)));
 	}
 
-	// View > Mixer Automation lays the automation page out under the mixer (its resize used to resize
+	// View > Mixer Automation lays the automation page out under the mixer (its resize does not resize
 	// it again without end).
 	[Fact]
 	public void ViewMixerAutomationShowsPage()
