@@ -104,7 +104,7 @@ namespace AsBase
 			}
 			else if (ctrl is NumericUpDown) {
 				NumericUpDown ud = (NumericUpDown)ctrl;
-				ud.Value = Math.Max(ud.Minimum, Math.Min(ud.Maximum, (decimal)i));
+				ud.Value = Math.Max(ud.Minimum, Math.Min(ud.Maximum, i));
 			}
 			else if (ctrl is asUiCtrls.Slider)
 				((asUiCtrls.Slider)ctrl).Value = i;

@@ -268,7 +268,7 @@ namespace AsNative
 				m_ticksPlayEnd = int.MaxValue;
 			List<PlayEv> rg = new List<PlayEv>();
 			Dictionary<int, MidiOutPort> dictPort = new Dictionary<int, MidiOutPort>();
-			ISequence seq = (ISequence)Sequence;
+			ISequence seq = Sequence;
 			int ticks = 0, kind = 0, dw = 0;
 			short iTrack = 0;
 			seq.Rewind();

@@ -288,7 +288,7 @@ namespace astudio
                if (!rg.Contains(e))
                   rg.Add(e);
             }
-            if ((object)AddinMgr.g_handlerPmix != null) {
+            if (AddinMgr.g_handlerPmix != null) {
                int iEnum = 0, iTrackWfx = 0, iEffpWfx = 0, iParamWfx = 0;
                while (AddinMgr.g_handlerPmix.NextWfx(ref iEnum, ref iTrackWfx, ref iEffpWfx, ref iParamWfx)) {
                   CtrlParmEntry e;
@@ -316,7 +316,7 @@ namespace astudio
    //---------------------------------------------------------------------------------------------
       public static unsafe void EffConnectChainForVsti(int iTrack) {
          AsNative.IVstEffect pvst = SynthMgr.VstOfPort(TrkUtil.TrackPort(iTrack));
-         if ((object)pvst == null)
+         if (pvst == null)
             return;
          AutomationUtil.ResetAutoStream(pvst);
 
@@ -343,7 +343,7 @@ namespace astudio
          if (cSamples == 0)
             return;
          // Edits still in the automation view are written first; it reads the track again later.
-         if ((object)Autom.Active() != null)
+         if (Autom.Active() != null)
             Autom.Active().InsertDelete(iTrack, lSampleStart, cSamples);
 
          int lSampleEnd = lSampleStart + Math.Abs(cSamples);
@@ -380,7 +380,7 @@ namespace astudio
 
          // Audio automation streams (value, length in samples): the segment at the insert point
          // grows, and the deleted stretch is cut out of the segments it overlaps.
-         if ((object)AddinMgr.g_handlerPmix != null) {
+         if (AddinMgr.g_handlerPmix != null) {
             List<int> rgWfx = new List<int>();
             int iEnum = 0, iTrackWfx = 0, iEffpWfx = 0, iParamWfx = 0;
             while (AddinMgr.g_handlerPmix.NextWfx(ref iEnum, ref iTrackWfx, ref iEffpWfx, ref iParamWfx)) {

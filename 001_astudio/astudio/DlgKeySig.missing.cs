@@ -13,7 +13,7 @@ namespace astudio
 		public void ComboMode_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
 			int iRoot = Math.Max(0, ComboRootNote.SelectedIndex);
-			ChordUtil.FillRootNamesOfMode(ComboRootNote, Math.Max(0, (int)UiCtrl.ItemDataOfSelectedIndex(ComboMode)));
+			ChordUtil.FillRootNamesOfMode(ComboRootNote, Math.Max(0, UiCtrl.ItemDataOfSelectedIndex(ComboMode)));
 			UiCtrl.SetCtrlListIndex(ComboRootNote, iRoot);
 		}
 

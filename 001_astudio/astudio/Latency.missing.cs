@@ -56,7 +56,7 @@ namespace astudio
 				{
 					short[] rgiBuf = new short[Wvm.SamplesPerSec() * m_cChanAudio];	// one second
 					FillBufWithTestSignal(rgiBuf);
-					IntPtr hMem = (IntPtr)InteropUtil.HandleOfRgs(rgiBuf, rgiBuf.Length);
+					IntPtr hMem = InteropUtil.HandleOfRgs(rgiBuf, rgiBuf.Length);
 					int cbWrote, iSec;
 					for (iSec = 0; iSec < m_secDurAnalyze; iSec++)
 						wave.Write((int)hMem, 0, out cbWrote);	// one second after the other

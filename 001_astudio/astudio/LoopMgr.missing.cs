@@ -36,7 +36,7 @@ namespace astudio
 				TrkUtil.SetEndOfRest1(trkLoop, ticksEnd - ticksStart, true);
 			}
 			TrkUtil.InsertMetaEvent1(trkSrc, ticksStart, (int) MetaKind.META_TrackerKind,
-				(string)TrkUtil.SeqSpecific((int) TRKMETASTATE.PMSG_TrackLoop)
+				TrkUtil.SeqSpecific((int) TRKMETASTATE.PMSG_TrackLoop)
 				+ StrUtl.Str3fff(ILoopSave(iLoopNew))
 				+ StrUtl.Str3fff(repeat)
 				+ StrUtl.StrOfLong(msecBetweenStarts));

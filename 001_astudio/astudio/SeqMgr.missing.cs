@@ -44,7 +44,7 @@ namespace astudio
 			m_songDirLoaded = "";
 			m_songFilenameLoaded = "";
 			m_songExtLoaded = "";
-			g.Seq.Modified = ( SByte )0;
+			g.Seq.Modified = 0;
 			g.Core.FileChanged();
 			return true;
 			} // FileNew
@@ -86,7 +86,7 @@ namespace astudio
 			// the first visible track is active, as RestoreOriginalSequence leaves a song (the position updates reach the views only then)
 			g.Core.SetTrackActive( g_fHideTrack1 + 1 );
 			PosMgr.FileContentChanged();
-			g.Seq.Modified = ( SByte )0;
+			g.Seq.Modified = 0;
 			m_fLoadSongOnStack = false;
 			return 0;
 			} // LoadSong

@@ -35,7 +35,7 @@ namespace astudio
 		// MidiOutPortType.flags bits beside PRTFLG and MidiDeviceFlags: opened for MIDI in echo; programs synced,
 		// the bit ResyncPort clears so that SyncPortChanProgs sends them again
 		public const int fMidiOutInput = 32;
-		public const short fMidiOutSynced = (short)MidiDeviceFlags.kfPortJustSynced;
+		public const short fMidiOutSynced = MidiDeviceFlags.kfPortJustSynced;
 		// synth flags: 1 software synth, 2 flag 1 computed, 4 no echo of the active track's notes
 		public const int fSynthEchoNotify = 4;
 		public const int LOGSYN_MacroRemote = 29;

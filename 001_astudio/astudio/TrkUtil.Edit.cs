@@ -366,7 +366,7 @@ namespace astudio
 			List<RawEv> rgDst = RawEvents(trkDst);
 			if ((flags & MT_Replace) != 0 && rgCopy.Count > 0)
 			{
-				long ticksEnd = ticksLast == int.MaxValue ? rgCopy[rgCopy.Count - 1].ticks + 1L : (long)ticksDest + ((long)ticksLast - ticksFirst);
+				long ticksEnd = ticksLast == int.MaxValue ? rgCopy[rgCopy.Count - 1].ticks + 1L : ticksDest + ((long)ticksLast - ticksFirst);
 				rgDst = rgDst.FindAll(ev => MergeClass(ev.body) != MT_Notes || (ev.body[0] & 0xF0) != 0x90 || ev.ticks < ticksDest || ev.ticks >= ticksEnd || ev.body[1] < iNoteLow || ev.body[1] > iNoteHigh);
 				rgDst = DropUnmatchedOffs(rgDst);
 			}
@@ -575,7 +575,7 @@ namespace astudio
 		public static void TrackScaleTime(object lockSeq, ITrack trk, int ticksFrom, int ticksTo)
 		{
 			if (ticksFrom > 0 && ticksFrom != ticksTo)
-				TrackScaleTime((MidiSequence)null, trk, (double)ticksTo / ticksFrom, 0, 0);
+				TrackScaleTime(null, trk, (double)ticksTo / ticksFrom, 0, 0);
 		}
 
 		// times after ticksStart and before ticksEnd are scaled by ratio about ticksStart, those from ticksEnd

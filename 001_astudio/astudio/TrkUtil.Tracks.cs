@@ -616,7 +616,7 @@ namespace astudio
 				else if (mpEnded == mpIn)
 					continue;
 				else if (!fIn)
-					rg.Add(new RawEv { ticks = (int)(ev.ticks - ticksDel), body = ev.body });
+					rg.Add(new RawEv { ticks = ev.ticks - ticksDel, body = ev.body });
 				else if (StaysAtStart(ev.body) || mpEnded == mpBefore || MergeClass(ev.body) == MT_Ctrl || (ev.body[0] & 0xF0) == 0xC0)
 					rg.Add(new RawEv { ticks = ticks, body = ev.body });
 			}
@@ -876,7 +876,7 @@ namespace astudio
 			if (fStretch)
 			{
 				Undo.CaptureUndoTrack(iTrack, "Stretch / Compress time");
-				TrackScaleTime((MidiSequence)null, g.Tracks[iTrack], scale, 0, ticksStart, ticksEnd);
+				TrackScaleTime(null, g.Tracks[iTrack], scale, 0, ticksStart, ticksEnd);
 				SeqMgr.SetSeqModified();
 				PosMgr.FileContentChanged();
 				return;

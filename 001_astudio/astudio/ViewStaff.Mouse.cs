@@ -152,7 +152,7 @@ namespace astudio
 			if (m_pformTrkStaff == null || m_trk == null) {
 				return;
 			}
-			bool fShift = (iShiftAltCtrl & (int)KMASK.Shift) != 0;
+			bool fShift = (iShiftAltCtrl & KMASK.Shift) != 0;
 			int ticksFrom = (fShift && m_ticksSelEnd != -1) ? m_ticksSelEnd : m_ticksSelStart;
 			int ticks;
 			int ina;

@@ -214,7 +214,6 @@ namespace astudio
 				return false;
 			rgd = ConvertSamples(rgd, wave.Channels, wave.SamplesPerSecond, cChannels, wave.SamplesPerSecond);
 			wave.Channels = cChannels;
-			((AsNative.iWave) wave).Channels = cChannels;
 			return RewriteWave(wave, rgd);
 			}
 	}

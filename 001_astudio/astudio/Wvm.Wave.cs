@@ -656,7 +656,7 @@ namespace astudio
 					|| ErrMgr.MsgIfHresult(SetMixPanVol(pmix, iWave, iPan, iVol))
 					|| ErrMgr.MsgIfHresult(pmix.AddEvent(hEvent, 0)))
 				return false;
-			return WaveSend((AsNative.ISrcWave) pmix, 0, (wave != null) ? CSamplesInWave(wave) : 0);
+			return WaveSend(pmix, 0, (wave != null) ? CSamplesInWave(wave) : 0);
 			}
 
 		// Playing the song: the enabled audio tracks are mixed into the mix wave, which the engine's audio
@@ -682,7 +682,7 @@ namespace astudio
 			if (m_fWaveMixValid)
 				pmix.AddWave2((AsNative.ISrcWave) (object) m_waveMix, cUnits * 63, 0, out hEvent, out iWave, 0);
 			Met.PrepareToMixAudio(pmix, cUnits);
-			WaveSend((AsNative.ISrcWave) pmix, iSample, cSamples);
+			WaveSend(pmix, iSample, cSamples);
 			}
 	}
 }

@@ -182,7 +182,7 @@ namespace astudio
 			pmix.SetFormat(WaveOutChannels(), m_cSamplesPerSec, WaveOutBitsPerSample(), 0);
 			if (!SampleMgr.SetDynMixing(pmix, iVol))
 				return false;
-			return WaveSend((AsNative.ISrcWave) pmix, 0, -1) && !ErrMgr.MsgIfHresult(WOut.SetPause(false));
+			return WaveSend(pmix, 0, -1) && !ErrMgr.MsgIfHresult(WOut.SetPause(false));
 			}
 
 		public static void DynMixSample(int iSample)	{ SampleMgr.DynMixSample(PMix(), iSample); }
