@@ -28,10 +28,10 @@ namespace astudio
 			GetTrkSeq(iLoopNew, ref seqDummy, ref trkLoop);
 			TrkUtil.SetTrackAttr1(trkLoop, 0, strName);
 
-			// move all but tempo/meta events (0x8000 move)
+			// move all but tempo/meta events
 			int cMoved = 0;
 			TrkUtil.MergeTrack1(trkSrc, trkLoop, ticksStart, ticksEnd, 0, 0, 127, 0,
-				TrkUtil.MERGETRACK_CopyAll & ~0x10 | 0x8000, ref cMoved);
+				TrkUtil.MERGETRACK_CopyAll & ~TrkUtil.MT_Meta | TrkUtil.MT_Move, ref cMoved);
 			if(ticksEnd != int.MaxValue) {
 				TrkUtil.SetEndOfRest1(trkLoop, ticksEnd - ticksStart, true);
 			}

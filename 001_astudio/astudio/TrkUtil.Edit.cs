@@ -265,8 +265,8 @@ namespace astudio
 
 		/*---- merging: the kinds of events taken ----*/
 
-		const int MT_Ctrl = 1, MT_Other = 2, MT_Text = 4, MT_SeqSpec = 8, MT_Meta = 16, MT_Notes = 32;
-		const int MT_Insert = 128, MT_Special = 256, MT_Move = 0x8000, MT_Replace = 0x20000;	// 0x10000 is RecPlay's with recorded program changes
+		internal const int MT_Ctrl = 1, MT_Other = 2, MT_Text = 4, MT_SeqSpec = 8, MT_Meta = 16, MT_Notes = 32;
+		internal const int MT_Insert = 128, MT_Special = 256, MT_Move = 0x8000, MT_Replace = 0x20000;	// 0x10000 is RecPlay's with recorded program changes
 		const int MT_LoopBacks = 0x400, MT_KeepModified = 0x800, MT_RenderLoops = 0x2000;
 
 		public static int MERGETRACK_CopyAll = MT_Ctrl | MT_Other | MT_Text | MT_SeqSpec | MT_Meta | MT_Notes;
