@@ -265,8 +265,8 @@ namespace astudio
 
 		/*---- merging: the kinds of events taken ----*/
 
-		const int MT_Ctrl = 1, MT_Other = 2, MT_Text = 4, MT_SeqSpec = 8, MT_Meta = 16, MT_Notes = 32;
-		const int MT_Insert = 128, MT_Special = 256, MT_Move = 0x8000, MT_Replace = 0x20000;	// 0x10000 is RecPlay's with recorded program changes
+		internal const int MT_Ctrl = 1, MT_Other = 2, MT_Text = 4, MT_SeqSpec = 8, MT_Meta = 16, MT_Notes = 32;
+		internal const int MT_Insert = 128, MT_Special = 256, MT_Move = 0x8000, MT_Replace = 0x20000;	// 0x10000 is RecPlay's with recorded program changes
 		const int MT_LoopBacks = 0x400, MT_KeepModified = 0x800, MT_RenderLoops = 0x2000;
 
 		public static int MERGETRACK_CopyAll = MT_Ctrl | MT_Other | MT_Text | MT_SeqSpec | MT_Meta | MT_Notes;
@@ -366,7 +366,7 @@ namespace astudio
 			List<RawEv> rgDst = RawEvents(trkDst);
 			if ((flags & MT_Replace) != 0 && rgCopy.Count > 0)
 			{
-				long ticksEnd = ticksLast == int.MaxValue ? rgCopy[rgCopy.Count - 1].ticks + 1L : (long)ticksDest + ((long)ticksLast - ticksFirst);
+				long ticksEnd = ticksLast == int.MaxValue ? rgCopy[rgCopy.Count - 1].ticks + 1L : ticksDest + ((long)ticksLast - ticksFirst);
 				rgDst = rgDst.FindAll(ev => MergeClass(ev.body) != MT_Notes || (ev.body[0] & 0xF0) != 0x90 || ev.ticks < ticksDest || ev.ticks >= ticksEnd || ev.body[1] < iNoteLow || ev.body[1] > iNoteHigh);
 				rgDst = DropUnmatchedOffs(rgDst);
 			}
@@ -575,7 +575,7 @@ namespace astudio
 		public static void TrackScaleTime(object lockSeq, ITrack trk, int ticksFrom, int ticksTo)
 		{
 			if (ticksFrom > 0 && ticksFrom != ticksTo)
-				TrackScaleTime((MidiSequence)null, trk, (double)ticksTo / ticksFrom, 0, 0);
+				TrackScaleTime(null, trk, (double)ticksTo / ticksFrom, 0, 0);
 		}
 
 		// times after ticksStart and before ticksEnd are scaled by ratio about ticksStart, those from ticksEnd
