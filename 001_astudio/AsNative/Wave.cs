@@ -21,23 +21,23 @@ namespace AsNative
 			c = Math.Max(0, Math.Min(c, CFrames - iFirst));
 		}
 
-		// multiplies by p3/p4; when the result would clip and p5 is 0, nothing changes and 1
-		// is returned so that the caller can ask; p5 = 1 applies it, clipping
-		public int ChangeAmplitude(int p0, int p1, int p2, short p3, short p4, int p5, out int p6)
+		// multiplies by iMult/iDiv; when the result would clip and fForce is 0, nothing changes and 1
+		// is returned so that the caller can ask; fForce = 1 applies it, clipping
+		public int ChangeAmplitude(int mask, int iSample1st, int cSamples, short iMult, short iDiv, int fForce, out int hr)
 		{
-			p6 = 0;
-			if (p4 == 0)
+			hr = 0;
+			if (iDiv == 0)
 			{
-				p6 = E_FAIL;
+				hr = E_FAIL;
 				return 0;
 			}
-			Range(ref p1, ref p2);
-			double f = (double)p3 / p4;
-			for (int pass = p5 != 0 ? 1 : 0; pass < 2; pass++)
-				for (int i = p1; i < p1 + p2; i++)
+			Range(ref iSample1st, ref cSamples);
+			double f = (double)iMult / iDiv;
+			for (int pass = fForce != 0 ? 1 : 0; pass < 2; pass++)
+				for (int i = iSample1st; i < iSample1st + cSamples; i++)
 					for (int ch = 0; ch < Channels; ch++)
 					{
-						if (!FChan(p0, ch))
+						if (!FChan(mask, ch))
 							continue;
 						int ob = i * BytesPerFrame + ch * CbSample;
 						double v = Sample(ob) * f;
@@ -49,30 +49,30 @@ namespace AsNative
 			return 0;
 		}
 
-		// lowers the pitch by p3/p4 (DlgFilter: 13/24 is 11 half steps up): the range is resampled to p2 * p3 / p4 frames
-		public int ChangePitch(int p0, int p1, int p2, short p3, short p4, int p5)
+		// lowers the pitch by iNumerator/iDenominator (DlgFilter: 13/24 is 11 half steps up): the range is resampled to cSamples * iNumerator / iDenominator frames
+		public int ChangePitch(int mask, int iSample1st, int cSamples, short iNumerator, short iDenominator, int flags)
 		{
-			if (p3 <= 0 || p4 <= 0)
+			if (iNumerator <= 0 || iDenominator <= 0)
 				return E_FAIL;
-			Range(ref p1, ref p2);
-			int cNew = (int)((long)p2 * p3 / p4), cbFrame = BytesPerFrame;
+			Range(ref iSample1st, ref cSamples);
+			int cNew = (int)((long)cSamples * iNumerator / iDenominator), cbFrame = BytesPerFrame;
 			byte[] rgbNew = new byte[cNew * cbFrame];
 			byte[] rgbOld = m_rgb;
 			for (int i = 0; i < cNew; i++)
 			{
-				double x = (double)i * p4 / p3;
-				int i0 = Math.Min(p2 - 1, (int)x);
-				int i1 = Math.Min(p2 - 1, i0 + 1);
+				double x = (double)i * iDenominator / iNumerator;
+				int i0 = Math.Min(cSamples - 1, (int)x);
+				int i1 = Math.Min(cSamples - 1, i0 + 1);
 				for (int ch = 0; ch < Channels; ch++)
 				{
-					int ob0 = (p1 + i0) * cbFrame + ch * CbSample, ob1 = (p1 + i1) * cbFrame + ch * CbSample;
-					double v = FChan(p0, ch) ? Sample(ob0) + (Sample(ob1) - Sample(ob0)) * (x - i0) : Sample(Math.Min(ob0, (p1 + i) * cbFrame + ch * CbSample));
+					int ob0 = (iSample1st + i0) * cbFrame + ch * CbSample, ob1 = (iSample1st + i1) * cbFrame + ch * CbSample;
+					double v = FChan(mask, ch) ? Sample(ob0) + (Sample(ob1) - Sample(ob0)) * (x - i0) : Sample(Math.Min(ob0, (iSample1st + i) * cbFrame + ch * CbSample));
 					m_rgb = rgbNew;
 					SetSample(i * cbFrame + ch * CbSample, v);
 					m_rgb = rgbOld;
 				}
 			}
-			int cbOld = CbData, obFirst = p1 * cbFrame, cbRange = p2 * cbFrame;
+			int cbOld = CbData, obFirst = iSample1st * cbFrame, cbRange = cSamples * cbFrame;
 			byte[] rgb = new byte[cbOld - cbRange + rgbNew.Length];
 			Array.Copy(m_rgb, 0, rgb, 0, obFirst);
 			Array.Copy(rgbNew, 0, rgb, obFirst, rgbNew.Length);
@@ -82,18 +82,18 @@ namespace AsNative
 			return 0;
 		}
 
-		// copies p1 bytes from offset p0 to the wave clipboard (0 bytes empties it)
-		public int ClipCopy(int p0, int p1)
+		// copies cb bytes from offset ob to the wave clipboard (0 bytes empties it)
+		public int ClipCopy(int ob, int cb)
 		{
-			if (p1 <= 0)
+			if (cb <= 0)
 			{
 				s_rgbClip = null;
 				return 0;
 			}
-			if (p0 < 0 || p0 + p1 > CbData)
+			if (ob < 0 || ob + cb > CbData)
 				return E_FAIL;
-			s_rgbClip = new byte[p1];
-			Array.Copy(m_rgb, p0, s_rgbClip, 0, p1);
+			s_rgbClip = new byte[cb];
+			Array.Copy(m_rgb, ob, s_rgbClip, 0, cb);
 			s_bitsClip = BitsPerSample;
 			s_chanClip = Channels;
 			s_rateClip = SamplesPerSecond;
@@ -103,12 +103,12 @@ namespace AsNative
 		// the clipboard at the position; flags & 1 inserts it there, flags & 6 mixes it into the
 		// samples there, else it replaces them; nothing is written past the end of the data; a
 		// wave with a file saves it
-		public int ClipPaste(int p0)
+		public int ClipPaste(int flags)
 		{
 			if (s_rgbClip == null)
 				return 1;
 			int ob = m_iSamplePos * BytesPerFrame;
-			if ((p0 & 1) != 0 && ob <= CbData)
+			if ((flags & 1) != 0 && ob <= CbData)
 			{
 				int cbOld = CbData, cbIns = s_rgbClip.Length - s_rgbClip.Length % BytesPerFrame;
 				CbData = cbOld + cbIns;
@@ -120,41 +120,41 @@ namespace AsNative
 				m_rgb = s_rgbClip;
 				double v = Sample(i);
 				m_rgb = rgbData;
-				SetSample(ob + i, (p0 & 6) != 0 ? Sample(ob + i) + v : v);
+				SetSample(ob + i, (flags & 6) != 0 ? Sample(ob + i) + v : v);
 			}
 			return string.IsNullOrEmpty(Path) ? 0 : Save();
 		}
 
 		public void Close() { IsOpen = false; }
 
-		// p0 DecodeWfx.GetReceiveString: the format's name; DecodeWfx.GetSamplingRateBits: its rate,
-		// bits and channels; p1: handle of a WAVEFORMATEX
-		public string DecodeWfxFormat(object p0, int p1, out int p2)
+		// decodeWfx DecodeWfx.GetReceiveString: the format's name; DecodeWfx.GetSamplingRateBits: its rate,
+		// bits and channels; hWfx: handle of a WAVEFORMATEX
+		public string DecodeWfxFormat(object decodeWfx, int hWfx, out int iYesNoError)
 		{
-			byte[] wfx = AsBase.InteropUtil.RgbOfHandle(new IntPtr(p1), 16);
+			byte[] wfx = AsBase.InteropUtil.RgbOfHandle(new IntPtr(hWfx), 16);
 			short tag = BitConverter.ToInt16(wfx, 0), cChan = BitConverter.ToInt16(wfx, 2), cBits = BitConverter.ToInt16(wfx, 14);
 			int rate = BitConverter.ToInt32(wfx, 4);
 			bool fPcm = tag == (short)WaveFormatValues.WFORMAT_TAG_PCM;
-			p2 = fPcm ? DecodeWfx.Yes : DecodeWfx.Yes + 1;
-			if (!Equals(p0, DecodeWfx.GetSamplingRateBits))
+			iYesNoError = fPcm ? DecodeWfx.Yes : DecodeWfx.Yes + 1;
+			if (!Equals(decodeWfx, DecodeWfx.GetSamplingRateBits))
 				return fPcm ? "PCM" : tag == (short)WaveFormatValues.WFORMAT_TAG_PCMFLOAT ? "IEEE Float" : "Format " + tag;
 			return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.000} kHz, {1} Bit, {2}",
 				rate / 1000.0, cBits, cChan == 1 ? "Mono" : cChan == 2 ? "Stereo" : cChan + " Channels");
 		}
 
-		public int DevPropOutStr(int p0, int p1, out string p2) { p2 = ""; return 0; }
+		public int DevPropOutStr(int iDev, int iProp, out string strName) { strName = ""; return 0; }
 
-		// filters p2 frames from p1 with a Hamming-windowed sinc: the band from p3 to p4 (fractions of the rate;
-		// p4 0: open end) stays and the rest is cut by p5 dB; p3 above p4 cuts the band from p4 to p3 instead.
-		// p6 is the caller's length figure (0.58 / cutoff at the best quality, less at a lower one): 16 * p6 + 1
+		// filters cSamples frames from iSample1st with a Hamming-windowed sinc: the band from hzCutoffLow to hzCutoffHigh (fractions of the rate;
+		// hzCutoffHigh 0: open end) stays and the rest is cut by dB decibels; hzCutoffLow above hzCutoffHigh cuts the band from hzCutoffHigh to hzCutoffLow instead.
+		// cSampleQualityMax is the caller's length figure (0.58 / cutoff at the best quality, less at a lower one): 16 * cSampleQualityMax + 1
 		// taps, whose transition (3.3 / taps) lies on the cut side of each cutoff, within an octave of it at the
-		// best quality; the taps have unit gain in the band. p6 0 takes the average out, -1 normalizes to full scale.
-		public int Filter1(int p0, int p1, int p2, double p3, double p4, double p5, short p6)
+		// best quality; the taps have unit gain in the band. cSampleQualityMax 0 takes the average out, -1 normalizes to full scale.
+		public int Filter1(int mask, int iSample1st, int cSamples, double hzCutoffLow, double hzCutoffHigh, double dB, short cSampleQualityMax)
 		{
-			Range(ref p1, ref p2);
-			int n = 8 * Math.Max(6, (int)p6);
-			bool fStop = p4 > 0 && p3 > p4;
-			double fLo = fStop ? p4 : p3, fHi = fStop ? p3 : p4 > 0 ? p4 : 0.5;
+			Range(ref iSample1st, ref cSamples);
+			int n = 8 * Math.Max(6, (int)cSampleQualityMax);
+			bool fStop = hzCutoffHigh > 0 && hzCutoffLow > hzCutoffHigh;
+			double fLo = fStop ? hzCutoffHigh : hzCutoffLow, fHi = fStop ? hzCutoffLow : hzCutoffHigh > 0 ? hzCutoffHigh : 0.5;
 			double w = fStop ? -Math.Min(1.65 / (2 * n + 1), (fHi - fLo) / 4) : 1.65 / (2 * n + 1);
 			fLo = fLo > 0 ? Math.Max(0, fLo - w) : 0;
 			fHi = fHi < 0.5 ? Math.Min(0.5, fHi + w) : 0.5;
@@ -168,15 +168,15 @@ namespace AsNative
 			}
 			for (int k = 0; k <= 2 * n; k++)
 				h[k] /= gain;
-			double cut = 1 - Math.Pow(10, -p5 / 20), peak = 0;
+			double cut = 1 - Math.Pow(10, -dB / 20), peak = 0;
 			double[][] rgx = new double[Channels][];
 			for (int ch = 0; ch < Channels; ch++)
 			{
-				if (!FChan(p0, ch))
+				if (!FChan(mask, ch))
 					continue;
-				rgx[ch] = new double[p2];
-				for (int i = 0; i < p2; i++)
-					peak = Math.Max(peak, Math.Abs(rgx[ch][i] = Sample((p1 + i) * BytesPerFrame + ch * CbSample)));
+				rgx[ch] = new double[cSamples];
+				for (int i = 0; i < cSamples; i++)
+					peak = Math.Max(peak, Math.Abs(rgx[ch][i] = Sample((iSample1st + i) * BytesPerFrame + ch * CbSample)));
 			}
 			for (int ch = 0; ch < Channels; ch++)
 			{
@@ -185,37 +185,37 @@ namespace AsNative
 					continue;
 				double mean = 0;
 				foreach (double v in x)
-					mean += v / p2;
-				for (int i = 0; i < p2; i++)
+					mean += v / cSamples;
+				for (int i = 0; i < cSamples; i++)
 				{
 					double band = 0;
-					for (int k = Math.Max(-n, i - p2 + 1); k <= Math.Min(n, i) && p6 > 0; k++)
+					for (int k = Math.Max(-n, i - cSamples + 1); k <= Math.Min(n, i) && cSampleQualityMax > 0; k++)
 						band += h[k + n] * x[i - k];
-					double y = p6 == 0 ? x[i] - mean : p6 < 0 ? (peak > 0 ? x[i] / peak : 0) : fStop ? x[i] - cut * band : x[i] - cut * (x[i] - band);
-					SetSample((p1 + i) * BytesPerFrame + ch * CbSample, y);
+					double y = cSampleQualityMax == 0 ? x[i] - mean : cSampleQualityMax < 0 ? (peak > 0 ? x[i] / peak : 0) : fStop ? x[i] - cut * band : x[i] - cut * (x[i] - band);
+					SetSample((iSample1st + i) * BytesPerFrame + ch * CbSample, y);
 				}
 			}
 			return 0;
 		}
 
 		// no mixer lines here
-		public int MixerDevid(short p0, short p1, out short p2) { p2 = -1; return E_FAIL; }
-		public new AsNative.MixLine MixerSet(short p0) { return null; }
+		public int MixerDevid(short fOut, short iDevMidi, out short iMixerDevid) { iMixerDevid = -1; return E_FAIL; }
+		public new AsNative.MixLine MixerSet(short iDevMixer) { return null; }
 
-		// p3 points of p2 frames from p1, each a signed byte pair (min, max) of the channels in p0
-		public System.IntPtr ReadSummary1(int p0, int p1, int p2, int p3, ref double p4, out int p5, out int p6)
+		// cPoints points of cSamples frames from iSample1st, each a signed byte pair (min, max) of the channels in mask
+		public System.IntPtr ReadSummary1(int mask, int iSample1st, int cSamples, int cPoints, ref double yScale, out int cPointsValidData, out int hr)
 		{
-			Range(ref p1, ref p2);
-			p6 = 0;
-			p5 = Math.Max(0, Math.Min(p3, p2));
-			byte[] rgb = new byte[p5 * 2];
-			for (int pt = 0; pt < p5; pt++)
+			Range(ref iSample1st, ref cSamples);
+			hr = 0;
+			cPointsValidData = Math.Max(0, Math.Min(cPoints, cSamples));
+			byte[] rgb = new byte[cPointsValidData * 2];
+			for (int pt = 0; pt < cPointsValidData; pt++)
 			{
 				double min = 0, max = 0;
-				int iEnd = p1 + (int)((long)(pt + 1) * p2 / p5);
-				for (int i = p1 + (int)((long)pt * p2 / p5); i < iEnd; i++)
+				int iEnd = iSample1st + (int)((long)(pt + 1) * cSamples / cPointsValidData);
+				for (int i = iSample1st + (int)((long)pt * cSamples / cPointsValidData); i < iEnd; i++)
 					for (int ch = 0; ch < Channels; ch++)
-						if (FChan(p0, ch))
+						if (FChan(mask, ch))
 						{
 							double v = Sample(i * BytesPerFrame + ch * CbSample);
 							min = Math.Min(min, v);
@@ -227,13 +227,13 @@ namespace AsNative
 			return AsBase.InteropUtil.HandleOfRgb(rgb);
 		}
 
-		// reverses the order of p1 frames from p0
-		public void Reverse(int p0, int p1)
+		// reverses the order of cSamples frames from iSample1st
+		public void Reverse(int iSample1st, int cSamples)
 		{
-			Range(ref p0, ref p1);
+			Range(ref iSample1st, ref cSamples);
 			int cb = BytesPerFrame;
 			byte[] rgbT = new byte[cb];
-			for (int i = p0, j = p0 + p1 - 1; i < j; i++, j--)
+			for (int i = iSample1st, j = iSample1st + cSamples - 1; i < j; i++, j--)
 			{
 				Array.Copy(m_rgb, i * cb, rgbT, 0, cb);
 				Array.Copy(m_rgb, j * cb, m_rgb, i * cb, cb);
@@ -241,31 +241,31 @@ namespace AsNative
 			}
 		}
 
-		public int SetAsioProvider(AsNative.PlayAsio p0) { return 0; }
+		public int SetAsioProvider(AsNative.PlayAsio pPlayAsio) { return 0; }
 
-		public int SetCbData(int p0)
+		public int SetCbData(int cb)
 		{
-			if (p0 < 0)
+			if (cb < 0)
 				return E_FAIL;
-			CbData = p0;
+			CbData = cb;
 			return 0;
 		}
 
-		// p0: the frame ClipPaste and Write write at
-		public int SetPosition(int p0)
+		// iSamplePos: the frame ClipPaste and Write write at
+		public int SetPosition(int iSamplePos)
 		{
-			if (p0 < 0)
+			if (iSamplePos < 0)
 				return E_FAIL;
-			m_iSamplePos = p0;
+			m_iSamplePos = iSamplePos;
 			return 0;
 		}
 
 		// channels, samples per second, bits per sample
-		public int SetFormat(short p0, int p1, short p2, int p3)
+		public int SetFormat(short cChannels, int nSamplesPerSec, short cBitsPerSample, int flags)
 		{
-			Channels = p0;
-			SamplesPerSecond = p1;
-			BitsPerSample = p2;
+			Channels = cChannels;
+			SamplesPerSecond = nSamplesPerSec;
+			BitsPerSample = cBitsPerSample;
 			return 0;
 		}
 	}

@@ -138,20 +138,20 @@ namespace AsNative
 			}
 		}
 
-		// converts the samples to p0 bits
-		public void SetBitsPerSample(short p0)
+		// converts the samples to cBitsPerSample bits
+		public void SetBitsPerSample(short cBitsPerSample)
 		{
-			if (p0 == BitsPerSample)
+			if (cBitsPerSample == BitsPerSample)
 				return;
 			int cbSampleOld = BitsPerSample / 8, cSamples = m_cb / Math.Max(1, cbSampleOld);
 			double[] rg = new double[cSamples];
 			for (int i = 0; i < cSamples; i++)
 				rg[i] = Sample(i * cbSampleOld);
-			BitsPerSample = p0;
-			m_rgb = new byte[cSamples * (p0 / 8)];
+			BitsPerSample = cBitsPerSample;
+			m_rgb = new byte[cSamples * (cBitsPerSample / 8)];
 			m_cb = m_rgb.Length;
 			for (int i = 0; i < cSamples; i++)
-				SetSample(i * (p0 / 8), rg[i]);
+				SetSample(i * (cBitsPerSample / 8), rg[i]);
 		}
 
 		/*---- clipboard shared by all waves ----*/
@@ -159,50 +159,50 @@ namespace AsNative
 		internal static short s_bitsClip, s_chanClip;
 		internal static int s_rateClip;
 
-		public int ClipAttrs(ref short p0, ref short p1, ref int p2, ref int p3)
+		public int ClipAttrs(ref short cBitsPerSample, ref short cChannels, ref int nSamplesPerSec, ref int cb)
 		{
 			if (s_rgbClip == null)
 				return 1;
-			p0 = s_bitsClip; p1 = s_chanClip; p2 = s_rateClip; p3 = s_rgbClip.Length;
+			cBitsPerSample = s_bitsClip; cChannels = s_chanClip; nSamplesPerSec = s_rateClip; cb = s_rgbClip.Length;
 			return 0;
 		}
 
 		/*---- devices: none here ----*/
 		public int GetDevIdIn() { return m_devIdIn; }
-		public int SetDevIdIn(short p0) { m_devIdIn = p0; return 0; }
-		public void SetClockMaster(int p0) { }
-		public AsNative.IMixLine MixerSet(short p0) { return null; }
+		public int SetDevIdIn(short iDevIn) { m_devIdIn = iDevIn; return 0; }
+		public void SetClockMaster(int fMaster) { }
+		public AsNative.IMixLine MixerSet(short iDevMixer) { return null; }
 
-		// the system's audio format chooser is not here: answers as if it were cancelled (p3 = 1)
-		public System.IntPtr DialogSelectWfxFormat(int p0, int p1, out int p2, out int p3)
+		// the system's audio format chooser is not here: answers as if it were cancelled (hr = 1)
+		public System.IntPtr DialogSelectWfxFormat(int hWnd, int hWfx, out int cbWfx, out int hr)
 		{
-			p2 = 0;
-			p3 = 1;
+			cbWfx = 0;
+			hr = 1;
 			return IntPtr.Zero;
 		}
 
-		// S_OK for PCM to PCM conversions only; p0, p1: handles of the two WAVEFORMATEX
-		public int IsConversionPossible(int p0, int p1)
+		// S_OK for PCM to PCM conversions only; hWfxSrc, hWfxDst: handles of the two WAVEFORMATEX
+		public int IsConversionPossible(int hWfxSrc, int hWfxDst)
 		{
-			short tag0 = BitConverter.ToInt16(AsBase.InteropUtil.RgbOfHandle(new IntPtr(p0), 2), 0);
-			short tag1 = BitConverter.ToInt16(AsBase.InteropUtil.RgbOfHandle(new IntPtr(p1), 2), 0);
+			short tag0 = BitConverter.ToInt16(AsBase.InteropUtil.RgbOfHandle(new IntPtr(hWfxSrc), 2), 0);
+			short tag1 = BitConverter.ToInt16(AsBase.InteropUtil.RgbOfHandle(new IntPtr(hWfxDst), 2), 0);
 			return tag0 == (short)WaveFormatValues.WFORMAT_TAG_PCM && tag1 == (short)WaveFormatValues.WFORMAT_TAG_PCM ? 0 : E_FAIL;
 		}
 
-		// copies the block of handle p0 into the samples p1 bytes past the position, growing them as
-		// needed, and moves the position past it; p2: bytes written
-		public int Write(int p0, int p1, out int p2)
+		// copies the block of handle hMem into the samples ob bytes past the position, growing them as
+		// needed, and moves the position past it; cbWrote: bytes written
+		public int Write(int hMem, int ob, out int cbWrote)
 		{
-			byte[] rgb = AsBase.InteropUtil.RgbOfHandle(new IntPtr(p0), -1);
-			p2 = 0;
-			p1 += m_iSamplePos * BytesPerFrame;
-			if (p1 < 0)
+			byte[] rgb = AsBase.InteropUtil.RgbOfHandle(new IntPtr(hMem), -1);
+			cbWrote = 0;
+			ob += m_iSamplePos * BytesPerFrame;
+			if (ob < 0)
 				return E_FAIL;
-			if (p1 + rgb.Length > m_cb)
-				CbData = p1 + rgb.Length;
-			Buffer.BlockCopy(rgb, 0, m_rgb, p1, rgb.Length);
-			p2 = rgb.Length;
-			m_iSamplePos = (p1 + rgb.Length) / BytesPerFrame;
+			if (ob + rgb.Length > m_cb)
+				CbData = ob + rgb.Length;
+			Buffer.BlockCopy(rgb, 0, m_rgb, ob, rgb.Length);
+			cbWrote = rgb.Length;
+			m_iSamplePos = (ob + rgb.Length) / BytesPerFrame;
 			return 0;
 		}
 	}
