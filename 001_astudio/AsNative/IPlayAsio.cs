@@ -10,8 +10,8 @@ namespace AsNative
 	public interface IPlayAsio : IPlayWave
 	{
 		int GetClockSourceCur();
-		int GetClockSourceName(int p0, ref string p1);
-		int GetDriverDescription(int p0, ref string p1);
-		void MonitorInput(int p0, int p1);
+		int GetClockSourceName(int iClock, ref string szClock);
+		int GetDriverDescription(int iDriverAsio, ref string strDesc);
+		void MonitorInput(int iDev, int lVol);
 	}
 }

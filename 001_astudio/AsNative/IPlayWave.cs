@@ -10,20 +10,20 @@ namespace AsNative
 	public interface IPlayWave
 	{
 		void Close();
-		int CreateEff(int p0, out AsNative.IEff p1);
+		int CreateEff(int iNative, out AsNative.IEff peff);
 		int GetDevIdOut();
-		int GetVolumeOut(out short p0, out short p1);
+		int GetVolumeOut(out short iLeft, out short iRight);
 		int IsOpen { get; set; }
 		sbyte Pause { get; set; }
 		int Position { get; set; }
-		int PropInt(int p0, out int p1);
-		int Send(int p0, int p1);
-		int SetBitsPerSample(short p0);
-		int SetDevIdOut(short p0);
-		int SetPause(int p0);
-		void SetPropInt(int p0, int p1);
-		int SetSrcWave(AsNative.ISrcWave p0);
-		int SetVolumeOut(short p0, short p1);
-		int VUMeterPlay(int p0);
+		int PropInt(int iProp, out int hr);
+		int Send(int iSample1st, int cSamples);
+		int SetBitsPerSample(short cBitsPerSample);
+		int SetDevIdOut(short iDev);
+		int SetPause(int fPause);
+		void SetPropInt(int iProp, int iVal);
+		int SetSrcWave(AsNative.ISrcWave pSrcWave);
+		int SetVolumeOut(short iLeft, short iRight);
+		int VUMeterPlay(int iPos);
 	}
 }

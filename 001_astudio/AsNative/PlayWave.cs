@@ -34,26 +34,26 @@ namespace AsNative
 
 		public int GetDevIdOut() { return m_idevOut; }
 
-		public int SetDevIdOut(short p0)
+		public int SetDevIdOut(short iDev)
 		{
-			if (p0 < 0 || p0 >= AudioOutDev.Count)
+			if (iDev < 0 || iDev >= AudioOutDev.Count)
 				return Midi.E_BADDEVICEID;
-			m_idevOut = p0;
+			m_idevOut = iDev;
 			return 0;
 		}
 
-		public int SetBitsPerSample(short p0)
+		public int SetBitsPerSample(short cBitsPerSample)
 		{
-			m_cBitsPerSample = p0;
+			m_cBitsPerSample = cBitsPerSample;
 			return 0;
 		}
 
 		// The wave's samples and format: those in memory, else read from its file
-		public int SetSrcWave(AsNative.ISrcWave p0)
+		public int SetSrcWave(AsNative.ISrcWave pSrcWave)
 		{
 			Close();
 			m_rgbData = null;
-			m_mix = p0 as Mix;
+			m_mix = pSrcWave as Mix;
 			if (m_mix != null)
 			{
 				m_cChannels = m_mix.Channels;
@@ -61,7 +61,7 @@ namespace AsNative
 				m_cBitsPerSample = m_mix.BitsPerSample;
 				return 0;
 			}
-			iWave wave = p0 as iWave;
+			iWave wave = pSrcWave as iWave;
 			if (wave != null && wave.CbData > 0)
 			{
 				m_cChannels = wave.Channels;
@@ -95,16 +95,16 @@ namespace AsNative
 			return m_rgbData == null ? Midi.E_FILEFORMAT : 0;
 		}
 
-		// Readies p1 samples from sample p0 (-1: to the end) on the opened device, paused
-		public int Send(int p0, int p1)
+		// Readies cSamples samples from sample iSample1st (-1: to the end) on the opened device, paused
+		public int Send(int iSample1st, int cSamples)
 		{
 			if (m_rgbData == null && m_mix == null)
 				return Midi.E_FILEFORMAT;
 			if (m_mix != null)
 				m_cbFrame = m_cChannels * m_cBitsPerSample / 8;
 			int cFrames = m_mix != null ? int.MaxValue : m_rgbData.Length / m_cbFrame;
-			m_iSample1st = Math.Max(0, Math.Min(p0, cFrames));
-			m_cSamples = p1 < 0 ? cFrames - m_iSample1st : Math.Min(p1, cFrames - m_iSample1st);
+			m_iSample1st = Math.Max(0, Math.Min(iSample1st, cFrames));
+			m_cSamples = cSamples < 0 ? cFrames - m_iSample1st : Math.Min(cSamples, cFrames - m_iSample1st);
 			m_cPlayed = 0;
 			if (m_dev == null)
 				m_dev = new AudioOutDev(m_cChannels, m_iSamplesPerSec, m_cBitsPerSample);
@@ -113,9 +113,9 @@ namespace AsNative
 			return 0;
 		}
 
-		public int SetPause(int p0)
+		public int SetPause(int fPause)
 		{
-			if (p0 != 0 || IsOpen == 0)
+			if (fPause != 0 || IsOpen == 0)
 			{
 				StopThread();
 				Pause = 1;
@@ -180,46 +180,46 @@ namespace AsNative
 		}
 
 		// The built-in effects, 0 reverb and 1 EQ (stand-ins: NativeEff); no DirectX effects here
-		public int CreateEff(int p0, out AsNative.IEff p1)
+		public int CreateEff(int iNative, out AsNative.IEff peff)
 		{
-			p1 = (p0 == 0 || p0 == 1) ? new NativeEff(p0) : null;
-			return p1 != null ? 0 : Midi.E_NOTSUPPORTED;
+			peff = (iNative == 0 || iNative == 1) ? new NativeEff(iNative) : null;
+			return peff != null ? 0 : Midi.E_NOTSUPPORTED;
 		}
 
-		public int GetVolumeOut(out short p0, out short p1)
+		public int GetVolumeOut(out short iLeft, out short iRight)
 		{
-			p0 = m_volL;
-			p1 = m_volR;
+			iLeft = m_volL;
+			iRight = m_volR;
 			return 0;
 		}
 
-		public int SetVolumeOut(short p0, short p1)
+		public int SetVolumeOut(short iLeft, short iRight)
 		{
-			m_volL = p0;
-			m_volR = p1;
+			m_volL = iLeft;
+			m_volR = iRight;
 			return 0;
 		}
 
-		// Property 10 the device's master volume (0..127), p1 0 when the device has one
-		public int PropInt(int p0, out int p1)
+		// Property 10 the device's master volume (0..127), hr 0 when the device has one
+		public int PropInt(int iProp, out int hr)
 		{
-			p1 = p0 == 10 ? 0 : 1;
-			return p0 == 10 ? m_iVol127 : 0;
+			hr = iProp == 10 ? 0 : 1;
+			return iProp == 10 ? m_iVol127 : 0;
 		}
 
-		public void SetPropInt(int p0, int p1)
+		public void SetPropInt(int iProp, int iVal)
 		{
-			if (p0 == 10)
-				m_iVol127 = p1;
+			if (iProp == 10)
+				m_iVol127 = iVal;
 		}
 
-		// The peak of the first channel (0..32767) over 10 msec from sample p0
-		public int VUMeterPlay(int p0)
+		// The peak of the first channel (0..32767) over 10 msec from sample iPos
+		public int VUMeterPlay(int iPos)
 		{
 			int iPeak = 0;
 			if (m_rgbData == null || m_cBitsPerSample != 16)
 				return 0;
-			for (int i = Math.Max(p0, 0); i < p0 + m_iSamplesPerSec / 100 && (i + 1) * m_cbFrame <= m_rgbData.Length; i++)
+			for (int i = Math.Max(iPos, 0); i < iPos + m_iSamplesPerSec / 100 && (i + 1) * m_cbFrame <= m_rgbData.Length; i++)
 				iPeak = Math.Max(iPeak, Math.Abs((int)BitConverter.ToInt16(m_rgbData, i * m_cbFrame)));
 			return Math.Min(iPeak, 32767);
 		}
