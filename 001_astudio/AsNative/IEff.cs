@@ -9,11 +9,11 @@ namespace AsNative
 {
 	public interface IEff : AsNative.ISrcWave
 	{
-		int AutoStream(int p0, int p1);
-		int LoadProps(int p0);
-		System.IntPtr SaveProps(out int p0, out int p1);
-		void SetParam(int p0, float p1);
-		int SetSrcWave(AsNative.ISrcWave p0);
+		int AutoStream(int iParam, int hStream);
+		int LoadProps(int hProps);
+		System.IntPtr SaveProps(out int cb, out int hr);
+		void SetParam(int iParam, float value);
+		int SetSrcWave(AsNative.ISrcWave pSrcWave);
 		int Tag { get; set; }
 	}
 }

@@ -9,6 +9,6 @@ namespace AsNative
 {
 	public interface IMix
 	{
-		int VUMeterPlay(int p0, int p1);
+		int VUMeterPlay(int iSrc, int iPos);
 	}
 }

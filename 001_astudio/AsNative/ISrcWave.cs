@@ -5,6 +5,6 @@ namespace AsNative
 	public interface ISrcWave
 	{
 		// channels, samples per second, bits per sample
-		int SetFormat(short p0, int p1, short p2, int p3);
+		int SetFormat(short cChannels, int nSamplesPerSec, short cBitsPerSample, int flags);
 	}
 }

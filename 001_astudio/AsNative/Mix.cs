@@ -28,52 +28,52 @@ namespace AsNative
 		}
 
 		// channels, samples per second, bits per sample
-		public int SetFormat(short p0, int p1, short p2, int p3)
+		public int SetFormat(short cChannels, int nSamplesPerSec, short cBitsPerSample, int flags)
 		{
-			if (p0 < 1 || p1 <= 0)
+			if (cChannels < 1 || nSamplesPerSec <= 0)
 				return iWave.E_FAIL;
-			Channels = p0;
-			SamplesPerSec = p1;
-			BitsPerSample = p2;
+			Channels = cChannels;
+			SamplesPerSec = nSamplesPerSec;
+			BitsPerSample = cBitsPerSample;
 			return 0;
 		}
 
-		// Adds source p0 playing from the start of the mix; p1 is the mix's volume units times 63, which a
-		// source's volume (0..127) is a share of. p3: its event handle (AddEvent), p4: its index (SetPanVol, VUMeterPlay)
-		public int AddWave2(AsNative.ISrcWave p0, int p1, int p2, out int p3, out int p4, int p5)
+		// Adds source pSrcWave playing from the start of the mix; cVolUnits is the mix's volume units times 63, which a
+		// source's volume (0..127) is a share of. hEvent: its event handle (AddEvent), iSrc: its index (SetPanVol, VUMeterPlay)
+		public int AddWave2(AsNative.ISrcWave pSrcWave, int cVolUnits, int flags, out int hEvent, out int iSrc, int reserved)
 		{
 			lock (m_rgSrc)
 			{
-				p3 = p4 = m_rgSrc.Count;
-				if (p0 == null)
+				hEvent = iSrc = m_rgSrc.Count;
+				if (pSrcWave == null)
 					return iWave.E_FAIL;
-				m_rgSrc.Add(new Src { src = p0, cUnits = Math.Max(1, p1) });
+				m_rgSrc.Add(new Src { src = pSrcWave, cUnits = Math.Max(1, cVolUnits) });
 			}
 			return 0;
 		}
 
-		// Starts the source of event p0 (again) from its first sample at mix sample p1, at once when that
+		// Starts the source of event hEvent (again) from its first sample at mix sample iSampleStart, at once when that
 		// has passed; int.MaxValue holds it until its next event
-		public int AddEvent(int p0, int p1)
+		public int AddEvent(int hEvent, int iSampleStart)
 		{
 			lock (m_rgSrc)
 			{
-				if (p0 < 0 || p0 >= m_rgSrc.Count)
+				if (hEvent < 0 || hEvent >= m_rgSrc.Count)
 					return iWave.E_FAIL;
-				m_rgSrc[p0].iStart = p1 == int.MaxValue ? long.MaxValue : Math.Max(p1, m_iPos);
+				m_rgSrc[hEvent].iStart = iSampleStart == int.MaxValue ? long.MaxValue : Math.Max(iSampleStart, m_iPos);
 			}
 			return 0;
 		}
 
-		// Source p0's pan (0 left, 64 center, 127 right) and volume (0..127)
-		public int SetPanVol(int p0, int p1, int p2)
+		// Source iSrc's pan (0 left, 64 center, 127 right) and volume (0..127)
+		public int SetPanVol(int iSrc, int iPan, int iVol)
 		{
 			lock (m_rgSrc)
 			{
-				if (p0 < 0 || p0 >= m_rgSrc.Count)
+				if (iSrc < 0 || iSrc >= m_rgSrc.Count)
 					return iWave.E_FAIL;
-				m_rgSrc[p0].iPan = Math.Max(0, Math.Min(127, p1));
-				m_rgSrc[p0].iVol = Math.Max(0, Math.Min(127, p2));
+				m_rgSrc[iSrc].iPan = Math.Max(0, Math.Min(127, iPan));
+				m_rgSrc[iSrc].iVol = Math.Max(0, Math.Min(127, iVol));
 			}
 			return 0;
 		}
@@ -119,38 +119,38 @@ namespace AsNative
 			return wave.Sample(ob + Math.Min(ch, wave.Channels - 1) * cbSample);
 		}
 
-		// The player reads p1 frames from mix sample p0 in p2 bits per sample
-		internal byte[] Read(int p0, int p1, short p2)
+		// The player reads cSamples frames from mix sample iSample1st in cBitsPerSample bits per sample
+		internal byte[] Read(int iSample1st, int cSamples, short cBitsPerSample)
 		{
-			iWave waveOut = new iWave { Channels = Channels, SamplesPerSecond = SamplesPerSec, BitsPerSample = p2 };
-			waveOut.CbData = p1 * waveOut.BytesPerFrame;
+			iWave waveOut = new iWave { Channels = Channels, SamplesPerSecond = SamplesPerSec, BitsPerSample = cBitsPerSample };
+			waveOut.CbData = cSamples * waveOut.BytesPerFrame;
 			int cbSample = waveOut.BytesPerFrame / Channels;
 			lock (m_rgSrc)
 			{
-				for (int i = 0; i < p1; i++)
+				for (int i = 0; i < cSamples; i++)
 					for (int ch = 0; ch < Channels; ch++)
 					{
 						double v = 0;
 						foreach (Src s in m_rgSrc)
-							v += Sample(s, p0 + i, ch);
+							v += Sample(s, iSample1st + i, ch);
 						waveOut.SetSample(i * waveOut.BytesPerFrame + ch * cbSample, v);
 					}
-				m_iPos = p0 + p1;
+				m_iPos = iSample1st + cSamples;
 			}
 			return waveOut.Data;
 		}
 
-		// The peak (0..32767) of source p0 over 10 msec from mix sample p1
-		public int VUMeterPlay(int p0, int p1)
+		// The peak (0..32767) of source iSrc over 10 msec from mix sample iPos
+		public int VUMeterPlay(int iSrc, int iPos)
 		{
 			double peak = 0;
 			lock (m_rgSrc)
 			{
-				if (p0 < 0 || p0 >= m_rgSrc.Count)
+				if (iSrc < 0 || iSrc >= m_rgSrc.Count)
 					return 0;
-				for (int i = Math.Max(0, p1); i < p1 + SamplesPerSec / 100; i++)
+				for (int i = Math.Max(0, iPos); i < iPos + SamplesPerSec / 100; i++)
 					for (int ch = 0; ch < Channels; ch++)
-						peak = Math.Max(peak, Math.Abs(Sample(m_rgSrc[p0], i, ch)));
+						peak = Math.Max(peak, Math.Abs(Sample(m_rgSrc[iSrc], i, ch)));
 			}
 			return (int)Math.Min(32767, peak * 32767);
 		}
