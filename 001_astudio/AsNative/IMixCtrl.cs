@@ -10,12 +10,12 @@ namespace AsNative
 	public interface IMixCtrl
 	{
 		int ControlType { get; set; }
-		int GetIntValue(int p0, out int p1);
-		int GetStrValue(short p0, out string p1);
+		int GetIntValue(int iChan, out int iValue);
+		int GetStrValue(short iChan, out string strValue);
 		int Max { get; set; }
 		int Min { get; set; }
 		string Name { get; set; }
 		string NameShort { get; set; }
-		int SetIntValue(int p0, int p1);
+		int SetIntValue(int iChan, int iValue);
 	}
 }

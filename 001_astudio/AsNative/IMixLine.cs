@@ -13,8 +13,8 @@ namespace AsNative
 		int ComponentType { get; set; }
 		int Connections { get; set; }
 		int Controls { get; set; }
-		AsNative.IMixCtrl GetCtrl(short p0, out int p1);
+		AsNative.IMixCtrl GetCtrl(short iCtrl, out int hr);
 		string Name { get; set; }
-		AsNative.IMixLine Source(short p0, out int p1);
+		AsNative.IMixLine Source(short iSrc, out int hr);
 	}
 }

@@ -9,11 +9,11 @@ namespace AsNative
 {
 	public interface IPlayDirShow : IPlayWave
 	{
-		int Connect(AsNative.DXFilter p0, short p1, AsNative.DXFilter p2, short p3);
-		int Disconnect(AsNative.DXFilter p0, short p1);
-		AsNative.DXFilter DXFilter(short p0, int p1, out int p2);
-		AsNative.DXFilter DXFilterOfSrcWave(AsNative.ISrcWave p0, out int p1);
-		int DXInitPrimary(int p0);
+		int Connect(AsNative.DXFilter dxfiltOrig, short iPinOrig, AsNative.DXFilter dxfiltNew, short iPinNew);
+		int Disconnect(AsNative.DXFilter dxfilt, short iPin);
+		AsNative.DXFilter DXFilter(short iFilter, int flags, out int hr);
+		AsNative.DXFilter DXFilterOfSrcWave(AsNative.ISrcWave pSrcWave, out int hr);
+		int DXInitPrimary(int fInit);
 		int DXState { get; set; }
 	}
 }
