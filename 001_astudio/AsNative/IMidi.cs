@@ -10,11 +10,11 @@ namespace AsNative
 	public interface IMidi
 	{
 		public const int AS_INPUT_INACTIVE = 0x100;	// status off, MIDI in ports closed too
-		void DevPropInStr(short p0, int p1, out string p2);
-		int DevPropOutInt(short p0, int p1, out int p2);
-		int DevPropOutStr(short p0, int p1, out string p2);
+		void DevPropInStr(short idevIn, int iProp, out string str);
+		int DevPropOutInt(short idevOut, int iProp, out int iVal);
+		int DevPropOutStr(short idevOut, int iProp, out string str);
 		int LedStatus { get; set; }
 		int MsecSlaveTimeCodeOffset { get; set; }
-		void SetFlags(int p0);
+		void SetFlags(int flags);
 	}
 }

@@ -71,89 +71,89 @@ namespace AsNative
 		/*---- devices ----*/
 		// Out device -1 is the MIDI mapper, 0 the stand-in port; properties as in MIDIOUTCAPS:
 		// 1 manufacturer, 2 product, 3 driver version, 4 technology, 5 voices, 6 notes, 7 channel mask, 8 support
-		public int DevPropOutInt(short p0, short p1, out int p2)
+		public int DevPropOutInt(short idevOut, short iProp, out int iVal)
 		{
-			p2 = 0;
-			if (p0 < -1 || p0 >= MidiOutDev.Count)
+			iVal = 0;
+			if (idevOut < -1 || idevOut >= MidiOutDev.Count)
 				return E_BADDEVICEID;
-			switch (p1)
+			switch (iProp)
 			{
-				case 3: p2 = 0x100; break;
-				case 4: p2 = p0 == -1 ? midiDeviceTechnology.kkMidiDevOut_MAPPER : 1 /* MOD_MIDIPORT */; break;
-				case 7: p2 = 0xFFFF; break;
+				case 3: iVal = 0x100; break;
+				case 4: iVal = idevOut == -1 ? midiDeviceTechnology.kkMidiDevOut_MAPPER : 1 /* MOD_MIDIPORT */; break;
+				case 7: iVal = 0xFFFF; break;
 			}
 			return 0;
 		}
 
-		public int DevPropOutStr(short p0, short p1, out string p2)
+		public int DevPropOutStr(short idevOut, short iProp, out string str)
 		{
-			p2 = null;
-			if (p0 < -1 || p0 >= MidiOutDev.Count)
+			str = null;
+			if (idevOut < -1 || idevOut >= MidiOutDev.Count)
 				return E_BADDEVICEID;
-			p2 = p0 == -1 ? "MIDI Mapper" : MidiOutDev.Name;
+			str = idevOut == -1 ? "MIDI Mapper" : MidiOutDev.Name;
 			return 0;
 		}
 
 		// In properties as in MIDIINCAPS: 1 manufacturer, 2 product, 3 driver version, 8 support; 10 source of a routing
-		public int DevPropInInt(short p0, short p1, out int p2)
+		public int DevPropInInt(short idevIn, short iProp, out int iVal)
 		{
-			p2 = 0;
-			if (p0 < 0 || p0 >= MidiInDev.Count)
+			iVal = 0;
+			if (idevIn < 0 || idevIn >= MidiInDev.Count)
 				return E_BADDEVICEID;
-			if (p1 >= 4 && p1 <= 7)
+			if (iProp >= 4 && iProp <= 7)
 				return E_NOTSUPPORTED;
-			if (p1 == 3)
-				p2 = 0x100;
-			else if (p1 == DEVPROP_IsRouteSource)
+			if (iProp == 3)
+				iVal = 0x100;
+			else if (iProp == DEVPROP_IsRouteSource)
 				lock (m_rgRoute)
-					p2 = m_rgRoute.Exists(r => r.portIn.DevIdIn == p0) ? 1 : 0;
+					iVal = m_rgRoute.Exists(r => r.portIn.DevIdIn == idevIn) ? 1 : 0;
 			return 0;
 		}
 
-		public int DevPropInStr(short p0, short p1, out string p2)
+		public int DevPropInStr(short idevIn, short iProp, out string str)
 		{
-			p2 = null;
-			if (p0 < 0 || p0 >= MidiInDev.Count)
+			str = null;
+			if (idevIn < 0 || idevIn >= MidiInDev.Count)
 				return E_BADDEVICEID;
-			p2 = MidiInDev.Name;
+			str = MidiInDev.Name;
 			return 0;
 		}
 
-		void IMidi.DevPropInStr(short p0, int p1, out string p2) { DevPropInStr(p0, (short)p1, out p2); }
-		int IMidi.DevPropOutInt(short p0, int p1, out int p2) { return DevPropOutInt(p0, (short)p1, out p2); }
-		int IMidi.DevPropOutStr(short p0, int p1, out string p2) { return DevPropOutStr(p0, (short)p1, out p2); }
+		void IMidi.DevPropInStr(short idevIn, int iProp, out string str) { DevPropInStr(idevIn, (short)iProp, out str); }
+		int IMidi.DevPropOutInt(short idevOut, int iProp, out int iVal) { return DevPropOutInt(idevOut, (short)iProp, out iVal); }
+		int IMidi.DevPropOutStr(short idevOut, int iProp, out string str) { return DevPropOutStr(idevOut, (short)iProp, out str); }
 
-		public AsNative.MidiInPort GetMidiInPort(out int p0)
+		public AsNative.MidiInPort GetMidiInPort(out int hr)
 		{
 			MidiInPort port = new MidiInPort(this);
 			m_rgPortIn.Add(port);
-			p0 = 0;
+			hr = 0;
 			return port;
 		}
 
-		public AsNative.MidiOutPort GetMidiOutPortForDev(short p0, out int p1)
+		public AsNative.MidiOutPort GetMidiOutPortForDev(short idevOut, out int hr)
 		{
-			MidiOutPort port = new MidiOutPort(this, p0);
+			MidiOutPort port = new MidiOutPort(this, idevOut);
 			m_rgPortOut.Add(port);
-			p1 = 0;
+			hr = 0;
 			return port;
 		}
 
 		// No ReWire host and no VST instruments here
-		public AsNative.MidiOutPort GetMidiOutPortForRewire(int p0, out int p1) { p1 = E_NOTSUPPORTED; return null; }
-		public AsNative.MidiOutPort GetMidiOutPortForVSTi(AsNative.VstEffect p0, out int p1) { p1 = E_NOTSUPPORTED; return null; }
+		public AsNative.MidiOutPort GetMidiOutPortForRewire(int iRewireDevBus, out int hr) { hr = E_NOTSUPPORTED; return null; }
+		public AsNative.MidiOutPort GetMidiOutPortForVSTi(AsNative.VstEffect pvst, out int hr) { hr = E_NOTSUPPORTED; return null; }
 
-		public void SetFlags(int p0) { m_flags = p0; }
-		public void SetSyncMode(short p0) { m_iSyncMode = p0; }
+		public void SetFlags(int flags) { m_flags = flags; }
+		public void SetSyncMode(short iSyncMode) { m_iSyncMode = iSyncMode; }
 
 		/*---- routing ----*/
-		// p1 mask (1 on, 8 transpose down, 1024 controllers, 2048 notes p2..p3), p5 transpose << 16 | chan to << 8 | chan from (16 any)
-		public int AddRouting(AsNative.MidiInPort p0, int p1, int p2, int p3, AsNative.MidiOutPort p4, int p5)
+		// mask (1 on, 8 transpose down, 1024 controllers, 2048 notes iParm1..iParm2), parms transpose << 16 | chan to << 8 | chan from (16 any)
+		public int AddRouting(AsNative.MidiInPort portIn, int mask, int iParm1, int iParm2, AsNative.MidiOutPort portOut, int parms)
 		{
-			if (p0 == null)
+			if (portIn == null)
 				return E_BADDEVICEID;
 			lock (m_rgRoute)
-				m_rgRoute.Add(new Route { portIn = p0, mask = p1, p1 = p2, p2 = p3, portOut = p4, parms = p5 });
+				m_rgRoute.Add(new Route { portIn = portIn, mask = mask, p1 = iParm1, p2 = iParm2, portOut = portOut, parms = parms });
 			return 0;
 		}
 
@@ -166,7 +166,7 @@ namespace AsNative
 		// Sends what matches a routing of the port on; returns whether a routing took it
 		bool RouteEvent(MidiInPort portIn, int dw)
 		{
-			int status = dw & 0xFF, p1 = dw >> 8 & 0x7F, p2 = dw >> 16 & 0x7F;
+			int status = dw & 0xFF, iParm1 = dw >> 8 & 0x7F, iParm2 = dw >> 16 & 0x7F;
 			if (status < 0x80 || status >= 0xF0)
 				return false;
 			bool fRouted = false;
@@ -178,19 +178,19 @@ namespace AsNative
 						continue;
 					int cmd = status & 0xF0, iChanFrom = r.parms & 0xFF, iChanTo = r.parms >> 8 & 0xFF, iTranspose = r.parms >> 16 & 0xFF;
 					bool fNote = cmd == 0x80 || cmd == 0x90 || cmd == 0xA0;
-					if ((r.mask & 3072) == 2048 && (!fNote || p1 < r.p1 || p1 > r.p2))
+					if ((r.mask & 3072) == 2048 && (!fNote || iParm1 < r.p1 || iParm1 > r.p2))
 						continue;
 					if ((r.mask & 3072) == 1024 && cmd != 0xB0)
 						continue;
 					if (iChanFrom != 16 && (status & 15) != iChanFrom)
 						continue;
-					int q1 = p1;
+					int q1 = iParm1;
 					if (fNote)
-						q1 = Math.Max(0, Math.Min(127, p1 + ((r.mask & 8) != 0 ? -iTranspose : iTranspose)));
+						q1 = Math.Max(0, Math.Min(127, iParm1 + ((r.mask & 8) != 0 ? -iTranspose : iTranspose)));
 					int statusOut = cmd | (iChanTo != 16 ? iChanTo : status & 15);
 					foreach (MidiOutPort port in r.portOut != null ? new List<MidiOutPort> { r.portOut } : m_rgPortOut)
 						if (port.GetOutStart() != 0)
-							port.Send(port.DevMsec, statusOut, q1, p2);
+							port.Send(port.DevMsec, statusOut, q1, iParm2);
 					fRouted = true;
 				}
 			}
@@ -222,10 +222,10 @@ namespace AsNative
 		public int GetStatus() { return m_iStatus; }
 
 		// The low byte is the state: 0 off, 1 stopped, 2 paused, 3 prerolling, 4 prerolled, 5 playing
-		public int SetStatus(int p0)
+		public int SetStatus(int iStateWithFlags)
 		{
-			int iState = p0 & ST_MASK;
-			if (p0 == IMidi.AS_INPUT_INACTIVE)
+			int iState = iStateWithFlags & ST_MASK;
+			if (iStateWithFlags == IMidi.AS_INPUT_INACTIVE)
 				foreach (MidiInPort port in m_rgPortIn)
 					port.SetInStart(0);
 			if (iState < ST_PREROLLING)
@@ -491,23 +491,23 @@ namespace AsNative
 			m_hsnd.Post(h => { if (cMetStates == m_cMetStates) h.Handle_MetronomeClick(); });
 		}
 
-		// p0 null: clicks are audio, the waves of SetMetWave started in mix p1; p2 latency in msec
-		public int SetMetDevice(AsNative.MidiOutPort p0, AsNative.Mix p1, int p2)
+		// portOut null: clicks are audio, the waves of SetMetWave started in mix pmix; msecLatency latency in msec
+		public int SetMetDevice(AsNative.MidiOutPort portOut, AsNative.Mix pmix, int msecLatency)
 		{
-			m_portMet = p0;
-			m_mixMet = p1;
-			m_msecMetLatency = p2;
+			m_portMet = portOut;
+			m_mixMet = pmix;
+			m_msecMetLatency = msecLatency;
 			return 0;
 		}
 
-		public int SetMetParms(short p0, short p1, short p2, short p3, short p4, short p5)
+		public int SetMetParms(short iChan, short iVol, short cTicksLeadin, short iNoteLeadin, short iNoteAccent, short iNoteBeat)
 		{
-			m_iChanMet = p0;
-			m_volMet = p1;
-			m_cTicksLeadin = p2;
-			m_iNoteLeadin = p3;
-			m_iNoteAccent = p4;
-			m_iNoteBeat = p5;
+			m_iChanMet = iChan;
+			m_volMet = iVol;
+			m_cTicksLeadin = cTicksLeadin;
+			m_iNoteLeadin = iNoteLeadin;
+			m_iNoteAccent = iNoteAccent;
+			m_iNoteBeat = iNoteBeat;
 			return 0;
 		}
 
@@ -515,12 +515,12 @@ namespace AsNative
 		// state goes back to the one before, so the beats go on clicking while playing. START_WAVE while not playing
 		// clicks on every beat after the clock's position at the song's tempo, until the state is set again or
 		// playing starts
-		public int SetMetState(int p0)
+		public int SetMetState(int iState)
 		{
 			int iStateBeats = m_iMetState == (int)METSTATE_TYPE.LEADIN ? (int)METSTATE_TYPE.WAVE : m_iMetState;
 			int cMetStates = Interlocked.Increment(ref m_cMetStates);
-			m_iMetState = p0;
-			if (p0 == (int)METSTATE_TYPE.START_WAVE && Sequence != null && !IsPlaying)
+			m_iMetState = iState;
+			if (iState == (int)METSTATE_TYPE.START_WAVE && Sequence != null && !IsPlaying)
 			{
 				MidiSequence seq = Sequence;
 				int tpq = Math.Max(seq.TimeDivision, 1);
@@ -544,7 +544,7 @@ namespace AsNative
 				thBeats.IsBackground = true;
 				thBeats.Start();
 			}
-			if (p0 == (int)METSTATE_TYPE.LEADIN && Sequence != null)
+			if (iState == (int)METSTATE_TYPE.LEADIN && Sequence != null)
 			{
 				int tempo = 500000, ticksTempo = 0, cClicks = m_cTicksLeadin + 1;
 				Sequence.FindTempoAt(m_hsnd.ClockGetParam(HostSound.WE_CLK_TICKS), ref tempo, ref ticksTempo);
@@ -569,12 +569,12 @@ namespace AsNative
 			return 0;
 		}
 
-		// Click p0's wave is the mix's event handle p1
-		public int SetMetWave(int p0, int p1)
+		// Click iClick's wave is the mix's event handle hWave
+		public int SetMetWave(int iClick, int hWave)
 		{
-			if (p0 < 0 || p0 >= m_rghMetWave.Length)
+			if (iClick < 0 || iClick >= m_rghMetWave.Length)
 				return iWave.E_FAIL;
-			m_rghMetWave[p0] = p1;
+			m_rghMetWave[iClick] = hWave;
 			return 0;
 		}
 
