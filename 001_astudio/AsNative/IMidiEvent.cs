@@ -9,19 +9,19 @@ namespace AsNative
 {
 	public interface IMidiEvent
 	{
-		int Clone(out AsNative.MidiEvent p0);
-		int GetIndex(out int p0);
-		int GetKind(out int p0);
-		int GetP1(out int p0);
-		int GetP2(out int p0);
-		string GetStringParam(out int p0);
-		int GetTicks(out int p0);
-		int GetTicksBefore(out int p0);
-		AsNative.ITrack GetTrack(out int p0);
+		int Clone(out AsNative.MidiEvent evClone);
+		int GetIndex(out int hr);
+		int GetKind(out int hr);
+		int GetP1(out int hr);
+		int GetP2(out int hr);
+		string GetStringParam(out int hr);
+		int GetTicks(out int hr);
+		int GetTicksBefore(out int hr);
+		AsNative.ITrack GetTrack(out int hr);
 		int SeqSpecificKind();
-		int SetTicksBefore(int p0);
+		int SetTicksBefore(int ticksBefore);
 		int State { get; }
-		int TicksNoteDown(short p0);
+		int TicksNoteDown(short iNote);
 		int TrackOffset { get; }
 	}
 }

@@ -47,12 +47,12 @@ namespace AsNative
 
 		public int TrackOffset { get { return m_off; } }
 
-		// moves to the next event of kind p0; S_FALSE at the end of the track
-		public int AdvanceToNext(int p0)
+		// moves to the next event of kind evkind; S_FALSE at the end of the track
+		public int AdvanceToNext(int evkind)
 		{
 			int hr, k;
 			while ((hr = AdvanceToNextEvent()) == 0)
-				if (GetKind(out k) == p0)
+				if (GetKind(out k) == evkind)
 					return 0;
 			return hr;
 		}
@@ -78,13 +78,13 @@ namespace AsNative
 			return 0;
 		}
 
-		public int Clone(out AsNative.MidiEvent p0)
+		public int Clone(out AsNative.MidiEvent evClone)
 		{
-			p0 = new MidiEvent(m_trk, m_off, m_ticks, m_index);
+			evClone = new MidiEvent(m_trk, m_off, m_ticks, m_index);
 			return 0;
 		}
 
-		public void Clone1(out AsNative.MidiEvent p0, int p1) { Clone(out p0); }
+		public void Clone1(out AsNative.MidiEvent evClone, int flags) { Clone(out evClone); }
 
 		// removes the event; this then refers to the event that followed, which keeps its time
 		public int DeleteEvent()
@@ -108,17 +108,17 @@ namespace AsNative
 			return 0;
 		}
 
-		public int GetChan(out int p0)
+		public int GetChan(out int hr)
 		{
 			Trk.Parsed p;
-			p0 = Parse(out p);
-			return p0 == 0 && p.status < 0xF0 ? p.status & 0xF : -1;
+			hr = Parse(out p);
+			return hr == 0 && p.status < 0xF0 ? p.status & 0xF : -1;
 		}
 
 		// ticks from this note on to its note off (0 when there is none)
-		public int GetDuration(out int p0)
+		public int GetDuration(out int hr)
 		{
-			p0 = 0;
+			hr = 0;
 			MidiEvent evOff = MatchingNoteOff();
 			return evOff == null ? 0 : evOff.m_ticks - m_ticks;
 		}
@@ -138,37 +138,37 @@ namespace AsNative
 			return null;
 		}
 
-		public int GetIndex(out int p0) { p0 = 0; return m_index; }
+		public int GetIndex(out int hr) { hr = 0; return m_index; }
 
-		public int GetKind(out int p0)
+		public int GetKind(out int hr)
 		{
 			Trk.Parsed p;
-			p0 = 0;
+			hr = 0;
 			if (m_off >= m_trk.ByteCount)
 				return Trk.KIND_END;
-			p0 = Parse(out p);
-			if (p0 != 0)
+			hr = Parse(out p);
+			if (hr != 0)
 				return Trk.KIND_END;
 			// a controller's kind carries its number (0xB007 volume), its value is P2
 			return Trk.KindOf(p) == 0xB000 ? 0xB000 | p.p1 : Trk.KindOf(p);
 		}
 
-		public int GetP1(out int p0) { Trk.Parsed p; p0 = Parse(out p); return p.p1; }
-		public int GetP2(out int p0) { Trk.Parsed p; p0 = Parse(out p); return p.p2; }
+		public int GetP1(out int hr) { Trk.Parsed p; hr = Parse(out p); return p.p1; }
+		public int GetP2(out int hr) { Trk.Parsed p; hr = Parse(out p); return p.p2; }
 
 		// the data of a meta or sysex event, one char per byte
-		public string GetStringParam(out int p0)
+		public string GetStringParam(out int hr)
 		{
 			Trk.Parsed p;
-			p0 = Parse(out p);
-			if (p0 != 0 || p.status < 0xF0)
+			hr = Parse(out p);
+			if (hr != 0 || p.status < 0xF0)
 				return "";
 			return s_enc.GetString(m_trk.m_rgb, p.dataOff, p.dataLen);
 		}
 
-		public int GetTicks(out int p0) { p0 = 0; return m_ticks; }
-		public int GetTicksBefore(out int p0) { p0 = 0; return Delta(); }
-		public AsNative.ITrack GetTrack(out int p0) { p0 = 0; return m_trk; }
+		public int GetTicks(out int hr) { hr = 0; return m_ticks; }
+		public int GetTicksBefore(out int hr) { hr = 0; return Delta(); }
+		public AsNative.ITrack GetTrack(out int hr) { hr = 0; return m_trk; }
 
 		// kind byte of a sequencer-specific (FF 7F) event, after its 05 0F id (the 3 byte
 		// prefix TrkUtil.SeqSpecific writes; callers read their data from offset 3); -1 for other events
@@ -180,19 +180,19 @@ namespace AsNative
 			return m_trk.m_rgb[p.dataOff + 2];
 		}
 
-		public int SetChan(short p0)
+		public int SetChan(short iChan)
 		{
 			Trk.Parsed p;
 			int hr = Parse(out p);
 			if (hr != 0 || p.status >= 0xF0)
 				return hr != 0 ? hr : Trk.E_FAIL;
-			m_trk.m_rgb[p.dataOff - 1] = (byte)((p.status & 0xF0) | (p0 & 0xF));
+			m_trk.m_rgb[p.dataOff - 1] = (byte)((p.status & 0xF0) | (iChan & 0xF));
 			m_trk.Version++;
 			return 0;
 		}
 
-		public void SetP1(out int p0, short p1) { p0 = SetData(0, p1); }
-		public void SetP2(out int p0, short p1) { p0 = SetData(1, p1); }
+		public void SetP1(out int hr, short iParm1) { hr = SetData(0, iParm1); }
+		public void SetP2(out int hr, short iParm2) { hr = SetData(1, iParm2); }
 
 		int SetData(int i, int v)
 		{
@@ -206,18 +206,18 @@ namespace AsNative
 		}
 
 		// the event and all after it move with the new delta
-		public int SetTicksBefore(int p0)
+		public int SetTicksBefore(int ticksBefore)
 		{
-			if (m_off >= m_trk.ByteCount || p0 < 0)
+			if (m_off >= m_trk.ByteCount || ticksBefore < 0)
 				return Trk.E_FAIL;
 			int d = Delta();
-			m_trk.SetDelta(m_off, p0);
-			m_ticks += p0 - d;
+			m_trk.SetDelta(m_off, ticksBefore);
+			m_ticks += ticksBefore - d;
 			return 0;
 		}
 
-		// ticks of the note on of note p0 still held at this event, -1 when it is not down
-		public int TicksNoteDown(short p0)
+		// ticks of the note on of note iNote still held at this event, -1 when it is not down
+		public int TicksNoteDown(short iNote)
 		{
 			int ticksDown = -1;
 			Trk.Parsed p;
@@ -225,7 +225,7 @@ namespace AsNative
 			for (int off = 0; off <= m_off && off < m_trk.ByteCount && m_trk.Parse(off, 2, out p) == 0; off += p.len)
 			{
 				t += p.delta;
-				if (p.p1 != p0 || p.status >= 0xA0)
+				if (p.p1 != iNote || p.status >= 0xA0)
 					continue;
 				if ((p.status & 0xF0) == 0x90 && p.p2 > 0)
 					ticksDown = ticksDown < 0 ? t : ticksDown;
