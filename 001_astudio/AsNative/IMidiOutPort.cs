@@ -12,7 +12,7 @@ namespace AsNative
 		int Flags { get; set; }
 		int GetDevIdOut();
 		int GetOutStart();
-		void OutEvent(short p0, int p1, int p2);
-		void SetDevIdOut(int p0);
+		void OutEvent(short status, int iParm1, int iParm2);
+		void SetDevIdOut(int idevOut);
 	}
 }

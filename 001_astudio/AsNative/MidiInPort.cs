@@ -23,19 +23,19 @@ namespace AsNative
 		internal int DevIdIn { get { return m_idevIn; } }
 		public int GetInStart() { return m_dev != null ? 1 : 0; }
 
-		public int SetDevIdIn(short p0)
+		public int SetDevIdIn(short idevIn)
 		{
-			if (p0 < 0 || p0 >= MidiInDev.Count)
+			if (idevIn < 0 || idevIn >= MidiInDev.Count)
 				return Midi.E_BADDEVICEID;
 			bool fStarted = m_dev != null;
 			SetInStart(0);
-			m_idevIn = p0;
+			m_idevIn = idevIn;
 			return fStarted ? SetInStart(1) : 0;
 		}
 
-		public int SetInStart(sbyte p0)
+		public int SetInStart(sbyte fStart)
 		{
-			if (p0 != 0)
+			if (fStart != 0)
 			{
 				if (m_dev != null)
 					return 0;
@@ -54,9 +54,9 @@ namespace AsNative
 		}
 
 		// No system exclusive arrives from the stand-in device: buffers are queued (count returned), none fills
-		public int SysexInAddBufs(short p0) { return p0; }
+		public int SysexInAddBufs(short cBufs) { return cBufs; }
 		public int SysexInByteCount() { return 0; }
-		public int SysexInBytes(short p0, out int p1, out int p2) { p1 = 0; p2 = 0; return 0; }
+		public int SysexInBytes(short cb, out int cbRead, out int hr) { cbRead = 0; hr = 0; return 0; }
 		public void SysexInFreeBuf() { }
 		public int SysexInGet() { return Midi.S_NO_SYSEX; }
 	}

@@ -29,69 +29,69 @@ namespace AsNative
 		public int Flags { get; set; }
 		public int GetDevIdOut() { return m_idevOut; }
 		public int GetOutStart() { return m_dev != null ? 1 : 0; }
-		// No SoundFont card here, so no SoundFont patch library; p0 is the accessory id its file is saved with
-		public AsNative.PatchLib GetPatchlibUtil(string p0, int p1, object p2) { return new AsNative.PatchLib(p0); }
+		// No SoundFont card here, so no SoundFont patch library; strId is the accessory id its file is saved with
+		public AsNative.PatchLib GetPatchlibUtil(string strId, int lParam, object varParam) { return new AsNative.PatchLib(strId); }
 
 		// 0 the port's version: from 4 on it times events itself (OutEventLater), as a preview's note-off needs
 		// (SynthMgr.PlayNote1); the others are its device's (Midi.DevPropOutInt)
-		public int GetPropInt(int p0)
+		public int GetPropInt(int iProp)
 		{
 			int iVal;
-			if (p0 == 0)
+			if (iProp == 0)
 				return 4;
-			m_midi.DevPropOutInt((short)m_idevOut, (short)p0, out iVal);
+			m_midi.DevPropOutInt((short)m_idevOut, (short)iProp, out iVal);
 			return iVal;
 		}
 
 		public int GetSysexOutStart() { return m_fSysexStarted ? 1 : 0; }
 
-		public int GetVolumeOut(out short p0, out short p1)
+		public int GetVolumeOut(out short volL, out short volR)
 		{
-			p0 = m_volL;
-			p1 = m_volR;
+			volL = m_volL;
+			volR = m_volR;
 			return m_volL < 0 ? Midi.E_NOTSUPPORTED : 0;
 		}
 
-		// A short message now: p0 status, p1 and p2 data bytes
-		public void OutEvent(short p0, int p1, int p2)
+		// A short message now: status, iParm1 and iParm2 data bytes
+		public void OutEvent(short status, int iParm1, int iParm2)
 		{
 			if (m_dev != null)
-				Send(m_dev.Msec, p0, p1, p2);
+				Send(m_dev.Msec, status, iParm1, iParm2);
 		}
 
-		// A short message p0 msec from now; status -1 only keeps the port busy for that time
-		public int OutEventLater(int p0, short p1, short p2, short p3)
+		// A short message msecDelay msec from now; status -1 only keeps the port busy for that time
+		public int OutEventLater(int msecDelay, short status, short iParm1, short iParm2)
 		{
 			if (m_dev == null)
 				return Midi.E_PORT_NOT_STARTED;
-			if (p1 != -1)
-				Send(m_dev.Msec + Math.Max(p0, 0), p1, p2, p3);
+			if (status != -1)
+				Send(m_dev.Msec + Math.Max(msecDelay, 0), status, iParm1, iParm2);
 			return 0;
 		}
 
-		internal void Send(long msec, int status, int p1, int p2)
+		internal void Send(long msec, int status, int iParm1, int iParm2)
 		{
 			int cb = status == 0xF2 ? 3 : status == 0xF1 || status == 0xF3 ? 2 : status >= 0xF0 ? 1 : ((status & 0xF0) == 0xC0 || (status & 0xF0) == 0xD0) ? 2 : 3;
 			if (m_dev != null)
-				m_dev.Send(msec, new byte[] { (byte)status, (byte)p1, (byte)p2 }, cb);
+				m_dev.Send(msec, new byte[] { (byte)status, (byte)iParm1, (byte)iParm2 }, cb);
 		}
 
 		internal long DevMsec { get { return m_dev != null ? m_dev.Msec : 0; } }
 
-		public void SetDevIdOut(short p0)
+		public void SetDevIdOut(short idevOut)
 		{
 			bool fStarted = m_dev != null;
 			SetOutStart(0);
-			m_idevOut = p0;
+			m_idevOut = idevOut;
 			if (fStarted)
 				SetOutStart(1);
 		}
-		void IMidiOutPort.SetDevIdOut(int p0) { SetDevIdOut((short)p0); }
+		void IMidiOutPort.SetDevIdOut(int idevOut) { SetDevIdOut((short)idevOut); }
 
 		// Opens (1) or closes (0) the device; closing sends all notes off first
-		public int SetOutStart(sbyte p0)
+		public int SetOutStart(sbyte fStart)
 		{
-			if (p0 != 0)
+			if (fStart != 0)
 			{
 				if (m_dev == null)
 				{
@@ -118,24 +118,24 @@ namespace AsNative
 			}
 		}
 
-		public int SetSysexOutStart(sbyte p0)
+		public int SetSysexOutStart(sbyte fStart)
 		{
-			m_fSysexStarted = p0 != 0;
+			m_fSysexStarted = fStart != 0;
 			return m_dev == null && m_fSysexStarted ? Midi.E_PORT_NOT_STARTED : 0;
 		}
 
-		public int SetVolumeOut(short p0, short p1)
+		public int SetVolumeOut(short volL, short volR)
 		{
-			m_volL = p0;
-			m_volR = p1;
+			m_volL = volL;
+			m_volR = volR;
 			return 0;
 		}
 
-		public void SysexOutByte(short p0)
+		public void SysexOutByte(short b)
 		{
 			if (m_cbSysex == m_rgbSysex.Length)
 				Array.Resize(ref m_rgbSysex, m_cbSysex + 64);
-			m_rgbSysex[m_cbSysex++] = (byte)p0;
+			m_rgbSysex[m_cbSysex++] = (byte)b;
 		}
 
 		public void SysexOutInit() { m_cbSysex = 0; }
