@@ -4,7 +4,7 @@ namespace AsNative
 {
 	public interface ITracks
 	{
-		void AddAt(int p0, out int p1);
+		void AddAt(int iTrack, out int hr);
 		int Count();
 		track this[int i] { get; }
 	}

@@ -32,7 +32,7 @@ namespace AsNative
 		int ISequence.Modified { get { return Modified; } set { Modified = (sbyte)value; } }
 		void ISequence.Load() { Load(); }
 		void ISequence.Save() { Save(); }
-		void ISequence.SetTempoAt(int p0, int p1) { SetTempoAt(p0, p1); }
+		void ISequence.SetTempoAt(int ticks, int tempo) { SetTempoAt(ticks, tempo); }
 
 		int Ver()
 		{
@@ -229,17 +229,17 @@ namespace AsNative
 			return rg;
 		}
 
-		// the tempo at p0 and the tick it starts at; S_FALSE when the song has no tempo event
-		public int FindTempoAt(int p0, ref int p1, ref int p2)
+		// the tempo at ticks and the tick it starts at; S_FALSE when the song has no tempo event
+		public int FindTempoAt(int ticks, ref int tempo, ref int ticksTempo)
 		{
 			List<int[]> rg = TempoMap();
-			p1 = usecDefault;
-			p2 = 0;
+			tempo = usecDefault;
+			ticksTempo = 0;
 			foreach (int[] t in rg)
-				if (t[0] <= p0)
+				if (t[0] <= ticks)
 				{
-					p1 = t[1];
-					p2 = t[0];
+					tempo = t[1];
+					ticksTempo = t[0];
 				}
 			return rg.Count > 0 ? 0 : 1;
 		}
@@ -249,33 +249,33 @@ namespace AsNative
 			return new byte[] { (byte)(usec >> 16), (byte)(usec >> 8), (byte)usec };
 		}
 
-		// changes the tempo event at p0 or adds one there (to track 1)
-		public int SetTempoAt(int p0, int p1)
+		// changes the tempo event at ticks or adds one there (to track 1)
+		public int SetTempoAt(int ticks, int tempo)
 		{
-			if (p1 <= 0 || m_tracks.Count() < 1)
+			if (tempo <= 0 || m_tracks.Count() < 1)
 				return Trk.E_FAIL;
 			for (int i = 1; i <= m_tracks.Count(); i++)
 			{
 				MidiEvent ev;
 				int hr, k;
 				m_tracks[i].FirstEvent(out ev);
-				for (; (k = ev.GetKind(out hr)) != Trk.KIND_END && ev.GetTicks(out hr) <= p0; ev.AdvanceToNextEvent())
-					if (k == Trk.KIND_TEMPO && ev.GetTicks(out hr) == p0)
+				for (; (k = ev.GetKind(out hr)) != Trk.KIND_END && ev.GetTicks(out hr) <= ticks; ev.AdvanceToNextEvent())
+					if (k == Trk.KIND_TEMPO && ev.GetTicks(out hr) == ticks)
 					{
 						ev.DeleteEvent();
 						MidiEvent evNew;
-						m_tracks[i].InsertAt(null, p0, Trk.KIND_TEMPO, 0, 0, TempoBytes(p1), out evNew);
+						m_tracks[i].InsertAt(null, ticks, Trk.KIND_TEMPO, 0, 0, TempoBytes(tempo), out evNew);
 						return 0;
 					}
 			}
 			MidiEvent evIns;
-			return m_tracks[1].InsertAt(null, p0, Trk.KIND_TEMPO, 0, 0, TempoBytes(p1), out evIns);
+			return m_tracks[1].InsertAt(null, ticks, Trk.KIND_TEMPO, 0, 0, TempoBytes(tempo), out evIns);
 		}
 
 		// removes every tempo event and puts one at tick 0 of track 1
-		public int SetConstantTempo(int p0)
+		public int SetConstantTempo(int tempo)
 		{
-			if (p0 <= 0 || m_tracks.Count() < 1)
+			if (tempo <= 0 || m_tracks.Count() < 1)
 				return Trk.E_FAIL;
 			for (int i = 1; i <= m_tracks.Count(); i++)
 			{
@@ -291,31 +291,31 @@ namespace AsNative
 				}
 			}
 			MidiEvent evIns;
-			return m_tracks[1].InsertAt(null, 0, Trk.KIND_TEMPO, 0, 0, TempoBytes(p0), out evIns);
+			return m_tracks[1].InsertAt(null, 0, Trk.KIND_TEMPO, 0, 0, TempoBytes(tempo), out evIns);
 		}
 
-		// msec of tick p0; p1 (ticks left unmapped) is always 0 since the map covers every tick
-		public int MillisecsOfTicks1(int p0, ref int p1, out double p2)
+		// msec of tick ticksGoal; ticksLeft (ticks left unmapped) is always 0 since the map covers every tick
+		public int MillisecsOfTicks1(int ticksGoal, ref int ticksLeft, out double msec)
 		{
 			double usec = 0;
 			int ticks = 0, tempo = usecDefault;
 			foreach (int[] t in TempoMap())
 			{
-				if (t[0] >= p0)
+				if (t[0] >= ticksGoal)
 					break;
 				usec += (double)(t[0] - ticks) * tempo / TimeDivision;
 				ticks = t[0];
 				tempo = t[1];
 			}
-			usec += (double)(p0 - ticks) * tempo / TimeDivision;
-			p1 = 0;
-			p2 = usec / 1000.0;
+			usec += (double)(ticksGoal - ticks) * tempo / TimeDivision;
+			ticksLeft = 0;
+			msec = usec / 1000.0;
 			return 0;
 		}
 
-		public int TicksOfMillisecs(int p0, ref int p1, out int p2)
+		public int TicksOfMillisecs(int msec, ref int ticksLeft, out int ticksAt)
 		{
-			double usec = 0, usecGoal = p0 * 1000.0;
+			double usec = 0, usecGoal = msec * 1000.0;
 			int ticks = 0, tempo = usecDefault;
 			foreach (int[] t in TempoMap())
 			{
@@ -326,21 +326,21 @@ namespace AsNative
 				ticks = t[0];
 				tempo = t[1];
 			}
-			p1 = 0;
-			p2 = ticks + (int)((usecGoal - usec) * TimeDivision / tempo);
+			ticksLeft = 0;
+			ticksAt = ticks + (int)((usecGoal - usec) * TimeDivision / tempo);
 			return 0;
 		}
 
 		// ticks of the last event of any track
-		public void Duration(int p0, out int p1)
+		public void Duration(int fIncludeDisabledTracks, out int ticksDur)
 		{
-			p1 = 0;
+			ticksDur = 0;
 			for (int i = 1; i <= m_tracks.Count(); i++)
 			{
 				MidiEvent ev;
 				int hr;
 				if (m_tracks[i].LastEvent(out ev) == 0)
-					p1 = Math.Max(p1, ev.GetTicks(out hr));
+					ticksDur = Math.Max(ticksDur, ev.GetTicks(out hr));
 			}
 		}
 
@@ -362,7 +362,7 @@ namespace AsNative
 			return (m_flags & ~3) | (cTimeSig <= 1 ? 1 : 0) | (TempoMap().Count <= 1 ? 2 : 0);
 		}
 
-		public void SetSongFlags(int p0) { m_flags = p0; }
+		public void SetSongFlags(int flags) { m_flags = flags; }
 
 		/*---- playing order ----*/
 		public void Rewind()
@@ -372,9 +372,9 @@ namespace AsNative
 				m_tracks[i].FirstEvent(out m_rgevNext[i]);
 		}
 
-		// the next event of all tracks in time order: p0 ticks, p1 kind, p2 the message
-		// (status | p1 << 8 | p2 << 16), p3 the track; S_FALSE and kind 0xFFFF at the end
-		public int GetNextEvent1(ref int p0, ref int p1, ref int p2, ref short p3)
+		// the next event of all tracks in time order: ticks, evkind the kind, dw the message
+		// (status | p1 << 8 | p2 << 16), iTrack the track; S_FALSE and kind 0xFFFF at the end
+		public int GetNextEvent1(ref int ticks, ref int evkind, ref int dw, ref short iTrack)
 		{
 			if (m_rgevNext == null)
 				Rewind();
@@ -390,16 +390,16 @@ namespace AsNative
 			}
 			if (iBest < 0)
 			{
-				p1 = Trk.KIND_END;
+				evkind = Trk.KIND_END;
 				return 1;
 			}
 			MidiEvent evBest = m_rgevNext[iBest];
 			int kind = evBest.GetKind(out hr);
 			int chan = evBest.GetChan(out hr);
-			p0 = tBest;
-			p1 = kind;
-			p2 = kind < 0xF000 ? ((kind >> 8) | chan) | (evBest.GetP1(out hr) << 8) | (evBest.GetP2(out hr) << 16) : 0;
-			p3 = (short)iBest;
+			ticks = tBest;
+			evkind = kind;
+			dw = kind < 0xF000 ? ((kind >> 8) | chan) | (evBest.GetP1(out hr) << 8) | (evBest.GetP2(out hr) << 16) : 0;
+			iTrack = (short)iBest;
 			evBest.AdvanceToNextEvent();
 			return 0;
 		}

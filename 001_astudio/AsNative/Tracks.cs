@@ -18,25 +18,25 @@ namespace AsNative
 		public static short KIND_AUDIO { get { return KIND_AUDIO_; } }
 		public static int TRACK_NONE { get { return -1; } }
 
-		// a new empty track at index p0; the tracks from there on move up by one
-		public void AddAt(int p0, out int p1)
+		// a new empty track at index iTrack; the tracks from there on move up by one
+		public void AddAt(int iTrack, out int hr)
 		{
-			p1 = 0;
-			if (p0 == -1)
-				p0 = m_rg.Count + 1;	// -1 appends
-			if (p0 < 1 || p0 > m_rg.Count + 1)
+			hr = 0;
+			if (iTrack == -1)
+				iTrack = m_rg.Count + 1;	// -1 appends
+			if (iTrack < 1 || iTrack > m_rg.Count + 1)
 			{
-				p1 = unchecked((int)0x80070057);	// E_INVALIDARG
+				hr = unchecked((int)0x80070057);	// E_INVALIDARG
 				return;
 			}
-			m_rg.Insert(p0 - 1, new track());
+			m_rg.Insert(iTrack - 1, new track());
 			Renumber();
 		}
 
-		public void Remove(int p0)
+		public void Remove(int iTrack)
 		{
-			if (p0 >= 1 && p0 <= m_rg.Count)
-				m_rg.RemoveAt(p0 - 1);
+			if (iTrack >= 1 && iTrack <= m_rg.Count)
+				m_rg.RemoveAt(iTrack - 1);
 			Renumber();
 		}
 
