@@ -191,7 +191,7 @@ namespace AsBase
 			return rgb.Count - (o - off);
 		}
 
-		internal static List<byte> EventBytes(int delta, int kind, int p1, int p2, byte[] rgbData)
+		internal static List<byte> EventBytes(int delta, int kind, int iParm1, int iParm2, byte[] rgbData)
 		{
 			List<byte> rgb = new List<byte>();
 			PutVarLen(rgb, delta);
@@ -211,20 +211,20 @@ namespace AsBase
 			else
 			{
 				rgb.Add((byte)(0x80 | (kind >> 8)));
-				rgb.Add((byte)(p1 & 0x7f));
+				rgb.Add((byte)(iParm1 & 0x7f));
 				if ((kind & 0xE000) != 0xC000)
-					rgb.Add((byte)(p2 & 0x7f));
+					rgb.Add((byte)(iParm2 & 0x7f));
 			}
 			return rgb;
 		}
 
-		internal void Append(int delta, int kind, int p1, int p2, byte[] rgbData)
+		internal void Append(int delta, int kind, int iParm1, int iParm2, byte[] rgbData)
 		{
-			Replace(m_cb, 0, EventBytes(delta, kind, p1, p2, rgbData));
+			Replace(m_cb, 0, EventBytes(delta, kind, iParm1, iParm2, rgbData));
 		}
 
 		// inserts after the events at or before ticks, starting the walk at evFrom (or the start)
-		public int InsertAt(AsNative.MidiEvent evFrom, int ticks, int kind, int p1, int p2, byte[] rgbData, out AsNative.MidiEvent evNew)
+		public int InsertAt(AsNative.MidiEvent evFrom, int ticks, int kind, int iParm1, int iParm2, byte[] rgbData, out AsNative.MidiEvent evNew)
 		{
 			int off = 0, t = 0, i = 0;
 			if (evFrom != null && evFrom.Trk == this && evFrom.Ticks <= ticks)
@@ -238,28 +238,28 @@ namespace AsBase
 			}
 			if (off < m_cb && Parse(off, 2, out p) == S_OK)
 				SetDelta(off, t + p.delta - ticks);
-			Replace(off, 0, EventBytes(ticks - t, kind, p1, p2, rgbData));
+			Replace(off, 0, EventBytes(ticks - t, kind, iParm1, iParm2, rgbData));
 			evNew = new AsNative.MidiEvent(this, off, ticks, i);
 			return S_OK;
 		}
 
 		/*---- ITrack ----*/
-		public void CompareTimeSig(AsNative.ITrack p0, out int p1, out int p2, out int p3)
+		public void CompareTimeSig(AsNative.ITrack trkOther, out int ticks, out int timeSig1, out int timeSig2)
 		{
-			// p1: -2 when this track has no time signature (the other becomes the reference),
-			// -1 when they agree, else the tick of the first difference; p2/p3: the two signatures
-			List<int[]> rg1 = TimeSigs(), rg2 = ((Trk)p0).TimeSigs();
-			p1 = -1; p2 = p3 = 0;
-			if (rg1.Count == 0 && rg2.Count > 0) { p1 = -2; return; }
+			// ticks: -2 when this track has no time signature (the other becomes the reference),
+			// -1 when they agree, else the tick of the first difference; timeSig1/timeSig2: the two signatures
+			List<int[]> rg1 = TimeSigs(), rg2 = ((Trk)trkOther).TimeSigs();
+			ticks = -1; timeSig1 = timeSig2 = 0;
+			if (rg1.Count == 0 && rg2.Count > 0) { ticks = -2; return; }
 			if (rg2.Count == 0) return;
 			for (int i = 0; i < Math.Max(rg1.Count, rg2.Count); i++)
 			{
 				int[] a = i < rg1.Count ? rg1[i] : null, b = i < rg2.Count ? rg2[i] : null;
 				if (a == null || b == null || a[0] != b[0] || a[1] != b[1])
 				{
-					p1 = a == null ? b[0] : (b == null ? a[0] : Math.Min(a[0], b[0]));
-					p2 = a == null ? 0 : a[1];
-					p3 = b == null ? 0 : b[1];
+					ticks = a == null ? b[0] : (b == null ? a[0] : Math.Min(a[0], b[0]));
+					timeSig1 = a == null ? 0 : a[1];
+					timeSig2 = b == null ? 0 : b[1];
 					return;
 				}
 			}
@@ -279,11 +279,11 @@ namespace AsBase
 			return rg;
 		}
 
-		public int DeleteBytes(int p0, int p1)
+		public int DeleteBytes(int off, int cb)
 		{
-			if (p0 < 0 || p1 < 0 || p0 + p1 > m_cb)
+			if (off < 0 || cb < 0 || off + cb > m_cb)
 				return E_FAIL;
-			Replace(p0, p1, null);
+			Replace(off, cb, null);
 			return S_OK;
 		}
 
@@ -293,11 +293,11 @@ namespace AsBase
 			Version++;
 		}
 
-		// the event of index p0 (0 = first); p1 is the parse mode
-		public int Event(int p0, int p1, out AsNative.MidiEvent p2)
+		// the event of index iEvent (0 = first); mode is the parse mode
+		public int Event(int iEvent, int mode, out AsNative.MidiEvent ev)
 		{
-			p2 = null;
-			if (p0 < 0)
+			ev = null;
+			if (iEvent < 0)
 				return E_FAIL;
 			int off = 0, t = 0;
 			Parsed p;
@@ -305,18 +305,18 @@ namespace AsBase
 			{
 				if (off >= m_cb)
 				{
-					p2 = new AsNative.MidiEvent(this, off, t, i);
-					return i == p0 ? S_OK : S_FALSE;
+					ev = new AsNative.MidiEvent(this, off, t, i);
+					return i == iEvent ? S_OK : S_FALSE;
 				}
-				int hr = Parse(off, p1, out p);
+				int hr = Parse(off, mode, out p);
 				if (hr != S_OK)
 				{
-					if (i == p0) { p2 = new AsNative.MidiEvent(this, off, t, i); }
+					if (i == iEvent) { ev = new AsNative.MidiEvent(this, off, t, i); }
 					return hr;
 				}
-				if (i == p0)
+				if (i == iEvent)
 				{
-					p2 = new AsNative.MidiEvent(this, off, t + p.delta, i);
+					ev = new AsNative.MidiEvent(this, off, t + p.delta, i);
 					return S_OK;
 				}
 				t += p.delta;
@@ -324,75 +324,75 @@ namespace AsBase
 			}
 		}
 
-		public int EventAtOffset(int p0, out AsNative.MidiEvent p1)
+		public int EventAtOffset(int offset, out AsNative.MidiEvent ev)
 		{
-			p1 = null;
+			ev = null;
 			int off = 0, t = 0, i = 0;
 			Parsed p;
-			while (off < p0 && off < m_cb && Parse(off, 2, out p) == S_OK)
+			while (off < offset && off < m_cb && Parse(off, 2, out p) == S_OK)
 			{
 				t += p.delta; off += p.len; i++;
 			}
-			if (off != p0)
+			if (off != offset)
 				return E_FAIL;
 			if (off < m_cb && Parse(off, 2, out p) == S_OK)
 				t += p.delta;
-			p1 = new AsNative.MidiEvent(this, off, t, i);
+			ev = new AsNative.MidiEvent(this, off, t, i);
 			return S_OK;
 		}
 
-		public int FirstEvent(out AsNative.MidiEvent p0) { return Event(0, 0, out p0); }
-		public int FirstEvent1(int p0, out AsNative.MidiEvent p1) { return Event(0, p0, out p1); }
+		public int FirstEvent(out AsNative.MidiEvent ev) { return Event(0, 0, out ev); }
+		public int FirstEvent1(int mode, out AsNative.MidiEvent ev) { return Event(0, mode, out ev); }
 
-		// first event of kind p0 (p1: AT_FIND); at the end of the track when there is none
-		public int FirstEventOf(int p0, int p1, out AsNative.MidiEvent p2)
+		// first event of the given kind (at: AT_FIND); at the end of the track when there is none
+		public int FirstEventOf(int kind, int at, out AsNative.MidiEvent ev)
 		{
-			int hr = FirstEvent(out p2);
+			int hr = FirstEvent(out ev);
 			if (hr < 0)
 				return hr;
 			int k;
-			while (p2.GetKind(out k) != p0 && p2.GetKind(out k) != KIND_END)
-				p2.AdvanceToNextEvent();
+			while (ev.GetKind(out k) != kind && ev.GetKind(out k) != KIND_END)
+				ev.AdvanceToNextEvent();
 			return S_OK;
 		}
 
-		public System.IntPtr GetBytes(int p0, int p1, out int p2)
+		public System.IntPtr GetBytes(int off, int cb, out int cbRead)
 		{
-			p2 = Math.Max(0, Math.Min(p1, m_cb - p0));
-			return InteropUtil.HandleOfRgb(m_rgb, p0, p2);
+			cbRead = Math.Max(0, Math.Min(cb, m_cb - off));
+			return InteropUtil.HandleOfRgb(m_rgb, off, cbRead);
 		}
 
-		// copies p3 bytes from handle p0 into the track at offset p1 (the caller sized ByteCount)
-		public int PutBytes1(int p0, int p1, int p2, int p3)
+		// copies cb bytes from handle h into the track at offset off (the caller sized ByteCount)
+		public int PutBytes1(int h, int off, int reserved, int cb)
 		{
-			if (p1 < 0 || p3 < 0)
+			if (off < 0 || cb < 0)
 				return E_FAIL;
-			Reserve(p1 + p3);
-			Buffer.BlockCopy(InteropUtil.RgbOfHandle(new IntPtr(p0), p3), 0, m_rgb, p1, p3);
-			m_cb = Math.Max(m_cb, p1 + p3);
+			Reserve(off + cb);
+			Buffer.BlockCopy(InteropUtil.RgbOfHandle(new IntPtr(h), cb), 0, m_rgb, off, cb);
+			m_cb = Math.Max(m_cb, off + cb);
 			Version++;
 			return S_OK;
 		}
 
-		// p0 gives no channel; the channel is in bits 8-11 of kind p2; p5: offset of the new event
-		public void InsertEvent(int p0, int p1, int p2, short p3, short p4, out int p5)
+		// evkindUse gives no channel; the channel is in bits 8-11 of evkind; offNew: offset of the new event
+		public void InsertEvent(int evkindUse, int ticks, int evkind, short iParm1, short iParm2, out int offNew)
 		{
 			AsNative.MidiEvent ev;
-			InsertAt(null, p1, p2, p3, p4, null, out ev);
-			p5 = ev.TrackOffset;
+			InsertAt(null, ticks, evkind, iParm1, iParm2, null, out ev);
+			offNew = ev.TrackOffset;
 		}
 
-		// p1: ticks of an earlier insert where the search may start; p6: offset of the new event
-		public void InsertEventBefore(object p0, int p1, int p2, int p3, short p4, short p5, ref int p6)
+		// ticksPrev: ticks of an earlier insert where the search may start; offNew: offset of the new event
+		public void InsertEventBefore(object evFrom, int ticksPrev, int ticks, int evkind, short iParm1, short iParm2, ref int offNew)
 		{
 			AsNative.MidiEvent ev;
-			InsertAt(p0 as AsNative.MidiEvent, p2, p3, p4, p5, null, out ev);
-			p6 = ev.TrackOffset;
+			InsertAt(evFrom as AsNative.MidiEvent, ticks, evkind, iParm1, iParm2, null, out ev);
+			offNew = ev.TrackOffset;
 		}
 
-		public int LastEvent(out AsNative.MidiEvent p0)
+		public int LastEvent(out AsNative.MidiEvent ev)
 		{
-			p0 = null;
+			ev = null;
 			int off = 0, t = 0, i = 0, offLast = -1, tLast = 0;
 			Parsed p;
 			while (off < m_cb && Parse(off, 2, out p) == S_OK)
@@ -401,12 +401,12 @@ namespace AsBase
 			}
 			if (offLast < 0)
 				return S_FALSE;
-			p0 = new AsNative.MidiEvent(this, offLast, tLast, i - 1);
+			ev = new AsNative.MidiEvent(this, offLast, tLast, i - 1);
 			return S_OK;
 		}
 
 		// moves the events of each further channel into a new track after the last one
-		public int SplitTrack(AsNative.Tracks p0)
+		public int SplitTrack(AsNative.Tracks tracks)
 		{
 			int chanFirst = -1;
 			Dictionary<int, Trk> mpChanTrk = new Dictionary<int, Trk>();
@@ -430,8 +430,8 @@ namespace AsBase
 				if (!mpChanTrk.ContainsKey(chan))
 				{
 					int hr;
-					p0.AddAt(p0.Count() + 1, out hr);
-					mpChanTrk[chan] = p0[p0.Count()];
+					tracks.AddAt(tracks.Count() + 1, out hr);
+					mpChanTrk[chan] = tracks[tracks.Count()];
 					mpChanTicks[chan] = 0;
 				}
 				byte[] rgb = new byte[p.len];
@@ -445,14 +445,14 @@ namespace AsBase
 			return S_OK;
 		}
 
-		public void Transpose(short p0)
+		public void Transpose(short cSteps)
 		{
 			Parsed p;
 			for (int off = 0; off < m_cb && Parse(off, 2, out p) == S_OK; off += p.len)
 			{
 				int k = KindOf(p);
 				if (k == 0x8000 || k == 0x9000 || k == 0xA000)
-					m_rgb[p.dataOff] = (byte)Math.Max(0, Math.Min(127, p.p1 + p0));
+					m_rgb[p.dataOff] = (byte)Math.Max(0, Math.Min(127, p.p1 + cSteps));
 			}
 			Version++;
 		}

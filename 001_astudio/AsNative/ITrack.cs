@@ -11,25 +11,25 @@ namespace AsNative
 	{
 		int ByteCount { get; set; }
 		int Chan { get; }
-		void CompareTimeSig(AsNative.ITrack p0, out int p1, out int p2, out int p3);
-		int DeleteBytes(int p0, int p1);
+		void CompareTimeSig(AsNative.ITrack trkOther, out int ticks, out int timeSig1, out int timeSig2);
+		int DeleteBytes(int off, int cb);
 		void EraseTrack();
-		int Event(int p0, int p1, out AsNative.MidiEvent p2);
-		int EventAtOffset(int p0, out AsNative.MidiEvent p1);
+		int Event(int iEvent, int mode, out AsNative.MidiEvent ev);
+		int EventAtOffset(int offset, out AsNative.MidiEvent ev);
 		int EventCount { get; }
-		int FirstEvent(out AsNative.MidiEvent p0);
-		int FirstEvent1(int p0, out AsNative.MidiEvent p1);
-		int FirstEventOf(int p0, int p1, out AsNative.MidiEvent p2);
+		int FirstEvent(out AsNative.MidiEvent ev);
+		int FirstEvent1(int mode, out AsNative.MidiEvent ev);
+		int FirstEventOf(int kind, int at, out AsNative.MidiEvent ev);
 		int Flags { get; set; }
-		System.IntPtr GetBytes(int p0, int p1, out int p2);
+		System.IntPtr GetBytes(int off, int cb, out int cbRead);
 		int Index { get; set; }
-		void InsertEvent(int p0, int p1, int p2, short p3, short p4, out int p5);
-		void InsertEventBefore(object p0, int p1, int p2, int p3, short p4, short p5, ref int p6);
-		int LastEvent(out AsNative.MidiEvent p0);
+		void InsertEvent(int evkindUse, int ticks, int evkind, short iParm1, short iParm2, out int offNew);
+		void InsertEventBefore(object evFrom, int ticksPrev, int ticks, int evkind, short iParm1, short iParm2, ref int offNew);
+		int LastEvent(out AsNative.MidiEvent ev);
 		AsNative.PatchLib PatchLib { get; set; }
-		int PutBytes1(int p0, int p1, int p2, int p3);
-		int SplitTrack(AsNative.Tracks p0);
-		void Transpose(short p0);
+		int PutBytes1(int h, int off, int reserved, int cb);
+		int SplitTrack(AsNative.Tracks tracks);
+		void Transpose(short cSteps);
 		int Version { get; set; }
 		int VoiceCount { get; }
 	}
