@@ -67,13 +67,13 @@ namespace AsNative
 			}
 		}
 
-		public void SetEventHandler(AsNative.IAsNativeEventHandler p0)
+		public void SetEventHandler(AsNative.IAsNativeEventHandler handler)
 		{
-			m_handler = p0;
+			m_handler = handler;
 			if (m_timer != null)
 				m_timer.Dispose();
 			m_timer = null;
-			if (p0 != null)
+			if (handler != null)
 				m_timer = new System.Threading.Timer(s => TimerTick(), null, msecTimer, msecTimer);
 		}
 
@@ -83,16 +83,16 @@ namespace AsNative
 				Post(h => { m_fTimerQueued = 0; h.Handle_Timer(); });
 		}
 
-		public void CreateMidi(out AsNative.Midi p0)
+		public void CreateMidi(out AsNative.Midi midi)
 		{
 			if (m_midi == null)
 				m_midi = new Midi(this);
-			p0 = m_midi;
+			midi = m_midi;
 		}
 
-		public int CreateSequence(out AsNative.MidiSequence p0)
+		public int CreateSequence(out AsNative.MidiSequence seq)
 		{
-			p0 = new MidiSequence();
+			seq = new MidiSequence();
 			return 0;
 		}
 
@@ -136,10 +136,10 @@ namespace AsNative
 
 		MidiSequence Seq { get { return m_midi != null ? m_midi.Sequence : null; } }
 
-		public int ClockGetParam(int p0)
+		public int ClockGetParam(int iParam)
 		{
 			int iVal;
-			switch (p0)
+			switch (iParam)
 			{
 				case WE_CLK_MSEC:
 					return (int)MsecClock();
@@ -155,29 +155,29 @@ namespace AsNative
 						Seq.FindTempoAt(ClockGetParam(WE_CLK_TICKS), ref tempo, ref ticksTempo);
 					return tempo;
 			}
-			m_dictClk.TryGetValue(p0, out iVal);
+			m_dictClk.TryGetValue(iParam, out iVal);
 			return iVal;
 		}
 
-		public void ClockSetParam(int p0, int p1)
+		public void ClockSetParam(int iParam, int iVal)
 		{
-			if (p0 == WE_CLK_SET_SAMPLE)
+			if (iParam == WE_CLK_SET_SAMPLE)
 			{
-				SetMsecClock(p1 * 1000.0 / m_iSamplesPerSec);
+				SetMsecClock(iVal * 1000.0 / m_iSamplesPerSec);
 				return;
 			}
-			m_dictClk[p0] = p1;
-			if (p0 == CLK_TRANSPORT)
+			m_dictClk[iParam] = iVal;
+			if (iParam == CLK_TRANSPORT)
 				UpdateClockRun();
-			else if (p0 == WE_CLK_REC_START && p1 != 0 && m_midi != null)
+			else if (iParam == WE_CLK_REC_START && iVal != 0 && m_midi != null)
 				m_midi.RestartMidiIn();
 		}
 
 		/*---- properties ----*/
-		public int GetPropInt(int p0)
+		public int GetPropInt(int iProp)
 		{
 			int iVal;
-			switch (p0)
+			switch (iProp)
 			{
 				case IHostSound.CKB_MEM_AVAIL:
 					return KbMemInfo("MemAvailable:");
@@ -186,7 +186,7 @@ namespace AsNative
 				case 12:	// device counts: MIDI out, MIDI in, audio out, audio in
 					return MidiOutDev.Count | MidiInDev.Count << 4 | 1 << 8 | 1 << 12;
 			}
-			m_dictProp.TryGetValue(p0, out iVal);
+			m_dictProp.TryGetValue(iProp, out iVal);
 			return iVal;
 		}
 
@@ -199,32 +199,32 @@ namespace AsNative
 			return 0;
 		}
 
-		public int SetPropInt(int p0, int p1)
+		public int SetPropInt(int iProp, int iVal)
 		{
-			m_dictProp[p0] = p1;
+			m_dictProp[iProp] = iVal;
 			return 0;
 		}
 
-		public int get_BufsAlloc(int p0) { return 0; }
-		public int get_BufsMax(int p0) { return m_rgBufsMax[p0]; }
-		public void set_BufsMax(int p0, int p1) { m_rgBufsMax[p0] = p1; }
+		public int get_BufsAlloc(int iKind) { return 0; }
+		public int get_BufsMax(int iKind) { return m_rgBufsMax[iKind]; }
+		public void set_BufsMax(int iKind, int cBufs) { m_rgBufsMax[iKind] = cBufs; }
 
-		public string StrOfHresult(int p0)
+		public string StrOfHresult(int hr)
 		{
-			switch (p0)
+			switch (hr)
 			{
 				case Midi.E_BADDEVICEID: return "The MIDI device is not available.";
 				case Midi.E_NOTSUPPORTED: return "Not supported by the device.";
 				case Midi.E_FILEFORMAT: return "There is no song to play.";
 			}
-			return "Error 0x" + p0.ToString("X8");
+			return "Error 0x" + hr.ToString("X8");
 		}
 
 		// No background (audio) work runs here, so no error comes from it
-		public int BackgroundErr(out int p0, out int p1)
+		public int BackgroundErr(out int hr, out int iTrack)
 		{
-			p0 = 0;
-			p1 = -1;
+			hr = 0;
+			iTrack = -1;
 			return 0;
 		}
 
@@ -232,21 +232,21 @@ namespace AsNative
 		public int EventFlags() { return Interlocked.Exchange(ref m_evf, 0); }
 
 		// The engine keeps no log of its own
-		public System.IntPtr LogBuf(out int p0)
+		public System.IntPtr LogBuf(out int cb)
 		{
-			p0 = 0;
+			cb = 0;
 			return IntPtr.Zero;
 		}
 
-		// Copies p4:p5 bytes (high 30-bit part, low part) from p0 at p2:p3 into p1 at p6:p7
-		public int CopyFileRange(string p0, string p1, int p2, int p3, int p4, int p5, int p6, int p7)
+		// Copies cbHi:cbLo bytes (high 30-bit part, low part) from pathSrc at offSrcHi:offSrcLo into pathDst at offDstHi:offDstLo
+		public int CopyFileRange(string pathSrc, string pathDst, int offSrcHi, int offSrcLo, int cbHi, int cbLo, int offDstHi, int offDstLo)
 		{
-			long cb = ((long)p4 << 30) | (uint)p5;
-			using (FileStream fsSrc = File.OpenRead(p0))
-			using (FileStream fsDst = File.OpenWrite(p1))
+			long cb = ((long)cbHi << 30) | (uint)cbLo;
+			using (FileStream fsSrc = File.OpenRead(pathSrc))
+			using (FileStream fsDst = File.OpenWrite(pathDst))
 			{
-				fsSrc.Position = ((long)p2 << 30) | (uint)p3;
-				fsDst.Position = ((long)p6 << 30) | (uint)p7;
+				fsSrc.Position = ((long)offSrcHi << 30) | (uint)offSrcLo;
+				fsDst.Position = ((long)offDstHi << 30) | (uint)offDstLo;
 				byte[] rgb = new byte[65536];
 				while (cb > 0)
 				{
@@ -260,40 +260,40 @@ namespace AsNative
 			return 0;
 		}
 
-		public void SetRewire(AsNative.IAsRewire p0) { m_rewire = p0; }
+		public void SetRewire(AsNative.IAsRewire pRewire) { m_rewire = pRewire; }
 
 		/*---- audio players ----*/
-		public void CreateMix(out AsNative.Mix p0) { p0 = new Mix(); }
+		public void CreateMix(out AsNative.Mix pmix) { pmix = new Mix(); }
 		// No ASIO driver and no DirectShow here
-		public int CreatePlayAsio(out AsNative.PlayAsio p0) { p0 = null; return Midi.E_NOTSUPPORTED; }
+		public int CreatePlayAsio(out AsNative.PlayAsio pPlayAsio) { pPlayAsio = null; return Midi.E_NOTSUPPORTED; }
 
-		public int CreatePlayDirShow(out AsNative.IPlayDirShow p0) { p0 = null; return Midi.E_NOTSUPPORTED; }
+		public int CreatePlayDirShow(out AsNative.IPlayDirShow pPlayDirShow) { pPlayDirShow = null; return Midi.E_NOTSUPPORTED; }
 		// Both open the one audio output
-		public int CreatePlayWaveOut(out AsNative.IPlayWave p0)
+		public int CreatePlayWaveOut(out AsNative.IPlayWave pPlayWave)
 		{
-			p0 = new PlayWave(this);
+			pPlayWave = new PlayWave(this);
 			return 0;
 		}
 
-		public int CreatePlayCoreAudio(out AsNative.IPlayWave p0) { return CreatePlayWaveOut(out p0); }
+		public int CreatePlayCoreAudio(out AsNative.IPlayWave pPlayWave) { return CreatePlayWaveOut(out pPlayWave); }
 
 		/*---- audio in ----*/
 		readonly Dictionary<iWave, Thread> m_dictRec = new Dictionary<iWave, Thread>();
 
 		// Records from the wave's input device (SetDevIdIn) in the wave's format: what the device hears from now on
 		// is appended to the wave's samples as it arrives (under lock of the wave), until WaveInStop
-		public int WaveInStart(AsNative.iWave p0)
+		public int WaveInStart(AsNative.iWave wave)
 		{
-			if (p0.GetDevIdIn() < 0 || p0.GetDevIdIn() >= AudioInDev.Count)
+			if (wave.GetDevIdIn() < 0 || wave.GetDevIdIn() >= AudioInDev.Count)
 				return Midi.E_BADDEVICEID;
 			lock (m_dictRec)
 			{
-				if (m_dictRec.ContainsKey(p0))
+				if (m_dictRec.ContainsKey(wave))
 					return 0;
 				AudioInDev dev = new AudioInDev();
-				Thread th = new Thread(() => Record(p0, dev));
+				Thread th = new Thread(() => Record(wave, dev));
 				th.IsBackground = true;
-				m_dictRec[p0] = th;
+				m_dictRec[wave] = th;
 				th.Start();
 			}
 			return 0;
@@ -318,14 +318,14 @@ namespace AsNative
 			}
 		}
 
-		public int WaveInStop(AsNative.iWave p0)
+		public int WaveInStop(AsNative.iWave wave)
 		{
 			Thread th;
 			lock (m_dictRec)
 			{
-				if (!m_dictRec.TryGetValue(p0, out th))
+				if (!m_dictRec.TryGetValue(wave, out th))
 					return 0;
-				m_dictRec.Remove(p0);
+				m_dictRec.Remove(wave);
 			}
 			th.Join();
 			return 0;
