@@ -9,13 +9,13 @@ namespace AsNative
 {
 	public interface IAsRewire
 	{
-		AsNative.ISrcWave GetSrcWave(int p0, out int p1);
-		int PropInt(int p0, object p1, out int p2);
-		string PropStr(int p0, object p1, out int p2);
+		AsNative.ISrcWave GetSrcWave(int iDevBusAudio, out int hr);
+		int PropInt(int iDev, object iProp, out int hr);
+		string PropStr(int iDev, object iProp, out int hr);
 		void PulseDrivers();
-		int SetPropInt(int p0, int p1, int p2);
-		int SetState(short p0);
-		int SetStateAtLeast(short p0);
-		int SetStateAtMost(short p0);
+		int SetPropInt(int iDev, int iProp, int iVal);
+		int SetState(short iState);
+		int SetStateAtLeast(short iState);
+		int SetStateAtMost(short iState);
 	}
 }

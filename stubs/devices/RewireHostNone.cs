@@ -8,13 +8,13 @@ namespace AsNative
 	{
 		const int E_NO_REWIRE = unchecked((int)0x8004100E);
 
-		public ISrcWave GetSrcWave(int p0, out int p1) { p1 = E_NO_REWIRE; return null; }
-		public int PropInt(int p0, object p1, out int p2) { p2 = E_NO_REWIRE; return 0; }
-		public string PropStr(int p0, object p1, out int p2) { p2 = E_NO_REWIRE; return ""; }
+		public ISrcWave GetSrcWave(int iDevBusAudio, out int hr) { hr = E_NO_REWIRE; return null; }
+		public int PropInt(int iDev, object iProp, out int hr) { hr = E_NO_REWIRE; return 0; }
+		public string PropStr(int iDev, object iProp, out int hr) { hr = E_NO_REWIRE; return ""; }
 		public void PulseDrivers() { }
-		public int SetPropInt(int p0, int p1, int p2) { return E_NO_REWIRE; }
-		public int SetState(short p0) { return E_NO_REWIRE; }
-		public int SetStateAtLeast(short p0) { return E_NO_REWIRE; }
-		public int SetStateAtMost(short p0) { return E_NO_REWIRE; }
+		public int SetPropInt(int iDev, int iProp, int iVal) { return E_NO_REWIRE; }
+		public int SetState(short iState) { return E_NO_REWIRE; }
+		public int SetStateAtLeast(short iState) { return E_NO_REWIRE; }
+		public int SetStateAtMost(short iState) { return E_NO_REWIRE; }
 	}
 }
