@@ -6,10 +6,10 @@ namespace AsBase
 	public interface IPatchLib
 	{
 		int BankCount { get; }
-		int BankNew(string p0, out int p1);
-		string GetBankName(short p0, out int p1);
-		int GetBankProgToPatch(short p0, short p1, out int p2);
-		int SetBankName(short p0, string p1);
-		int SetBankProgToPatch(short p0, short p1, short p2);
+		int BankNew(string strName, out int hr);
+		string GetBankName(short iBank, out int hr);
+		int GetBankProgToPatch(short iBank, short iProg, out int hr);
+		int SetBankName(short iBank, string strName);
+		int SetBankProgToPatch(short iBank, short iProg, short iPatch);
 	}
 }

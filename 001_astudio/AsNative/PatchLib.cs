@@ -49,148 +49,148 @@ namespace AsNative
 			return AsBase.InteropUtil.RgbOfHandle(new IntPtr(h), cb);
 		}
 
-		public short BankNew(string p0, out int p1)
+		public short BankNew(string strName, out int hr)
 		{
-			Bank bank = new Bank { strName = p0, rgb = new byte[m_cbBank] };
+			Bank bank = new Bank { strName = strName, rgb = new byte[m_cbBank] };
 			for (int i = 0; i < 128; i++)
 				bank.rgPatch[i] = -1;
 			m_rgBank.Add(bank);
 			Modified = 1;
-			p1 = 0;
+			hr = 0;
 			return (short)(m_rgBank.Count - 1);
 		}
 
-		public int PatchNew(string p0, int p1, out int p2)
+		public int PatchNew(string strName, int iFamily, out int hr)
 		{
-			m_rgPatch.Add(new Patch { strName = p0, family = p1, rgb = new byte[m_cbPatch] });
+			m_rgPatch.Add(new Patch { strName = strName, family = iFamily, rgb = new byte[m_cbPatch] });
 			Modified = 1;
-			p2 = 0;
+			hr = 0;
 			return m_rgPatch.Count - 1;
 		}
 
-		int AsBase.IPatchLib.BankNew(string p0, out int p1) { return BankNew(p0, out p1); }
-		int AsBase.IPatchLib.SetBankProgToPatch(short p0, short p1, short p2) { return SetBankProgToPatch(p0, p1, p2); }
+		int AsBase.IPatchLib.BankNew(string strName, out int hr) { return BankNew(strName, out hr); }
+		int AsBase.IPatchLib.SetBankProgToPatch(short iBank, short iProg, short iPatch) { return SetBankProgToPatch(iBank, iProg, iPatch); }
 
-		int AsBase.IPatchLib.SetBankName(short p0, string p1)
+		int AsBase.IPatchLib.SetBankName(short iBank, string strName)
 		{
-			if (!FBank(p0)) return E_INVALIDARG;
-			m_rgBank[p0].strName = p1 ?? "";
+			if (!FBank(iBank)) return E_INVALIDARG;
+			m_rgBank[iBank].strName = strName ?? "";
 			Modified = 1;
 			return 0;
 		}
 
-		public System.IntPtr GetBankData(short p0, out int p1, out int p2)
+		public System.IntPtr GetBankData(short iBank, out int cb, out int hr)
 		{
-			IntPtr h = Handle(FBank(p0) ? m_rgBank[p0].rgb : null, out p1, out p2);
-			if (!FBank(p0)) p2 = E_INVALIDARG;
+			IntPtr h = Handle(FBank(iBank) ? m_rgBank[iBank].rgb : null, out cb, out hr);
+			if (!FBank(iBank)) hr = E_INVALIDARG;
 			return h;
 		}
 
-		public string GetBankName(short p0, out int p1)
+		public string GetBankName(short iBank, out int hr)
 		{
-			p1 = FBank(p0) ? 0 : E_INVALIDARG;
-			return FBank(p0) ? m_rgBank[p0].strName : "";
+			hr = FBank(iBank) ? 0 : E_INVALIDARG;
+			return FBank(iBank) ? m_rgBank[iBank].strName : "";
 		}
 
-		// the patch of program p1 in bank p0, -1 when none
-		public int GetBankProgToPatch(short p0, short p1, out int p2)
+		// the patch of program iProg in bank iBank, -1 when none
+		public int GetBankProgToPatch(short iBank, short iProg, out int hr)
 		{
-			p2 = FBank(p0) && p1 >= 0 && p1 < 128 ? 0 : E_INVALIDARG;
-			return p2 == 0 ? m_rgBank[p0].rgPatch[p1] : -1;
+			hr = FBank(iBank) && iProg >= 0 && iProg < 128 ? 0 : E_INVALIDARG;
+			return hr == 0 ? m_rgBank[iBank].rgPatch[iProg] : -1;
 		}
 
-		public System.IntPtr GetPatchData(short p0, out int p1, out int p2)
+		public System.IntPtr GetPatchData(short iPatch, out int cb, out int hr)
 		{
-			IntPtr h = Handle(FPatch(p0) ? m_rgPatch[p0].rgb : null, out p1, out p2);
-			if (!FPatch(p0)) p2 = E_INVALIDARG;
+			IntPtr h = Handle(FPatch(iPatch) ? m_rgPatch[iPatch].rgb : null, out cb, out hr);
+			if (!FPatch(iPatch)) hr = E_INVALIDARG;
 			return h;
 		}
 
-		public string GetPatchDescription(short p0, out int p1)
+		public string GetPatchDescription(short iPatch, out int hr)
 		{
-			p1 = FPatch(p0) ? 0 : E_INVALIDARG;
-			return FPatch(p0) ? m_rgPatch[p0].strDesc : "";
+			hr = FPatch(iPatch) ? 0 : E_INVALIDARG;
+			return FPatch(iPatch) ? m_rgPatch[iPatch].strDesc : "";
 		}
 
-		public int GetPatchFamily(short p0, out int p1)
+		public int GetPatchFamily(short iPatch, out int hr)
 		{
-			p1 = FPatch(p0) ? 0 : E_INVALIDARG;
-			return FPatch(p0) ? m_rgPatch[p0].family : -1;
+			hr = FPatch(iPatch) ? 0 : E_INVALIDARG;
+			return FPatch(iPatch) ? m_rgPatch[iPatch].family : -1;
 		}
 
-		public string GetPatchName(short p0, out int p1)
+		public string GetPatchName(short iPatch, out int hr)
 		{
-			p1 = FPatch(p0) ? 0 : E_INVALIDARG;
-			return FPatch(p0) ? m_rgPatch[p0].strName : "";
+			hr = FPatch(iPatch) ? 0 : E_INVALIDARG;
+			return FPatch(iPatch) ? m_rgPatch[iPatch].strName : "";
 		}
 
-		public System.IntPtr GetSynthGlobalState(out int p0, out int p1)
+		public System.IntPtr GetSynthGlobalState(out int cb, out int hr)
 		{
-			return Handle(m_rgbGlobal, out p0, out p1);
+			return Handle(m_rgbGlobal, out cb, out hr);
 		}
 
-		public int SetBankData(short p0, int p1)
+		public int SetBankData(short iBank, int hgBank)
 		{
-			if (!FBank(p0)) return E_INVALIDARG;
-			m_rgBank[p0].rgb = Bytes(p1, -1);
+			if (!FBank(iBank)) return E_INVALIDARG;
+			m_rgBank[iBank].rgb = Bytes(hgBank, -1);
 			Modified = 1;
 			return 0;
 		}
 
-		public int SetBankProgToPatch(int p0, int p1, short p2)
+		public int SetBankProgToPatch(int iBank, int iProg, short iPatch)
 		{
-			if (!FBank(p0) || p1 < 0 || p1 >= 128) return E_INVALIDARG;
-			m_rgBank[p0].rgPatch[p1] = p2;
+			if (!FBank(iBank) || iProg < 0 || iProg >= 128) return E_INVALIDARG;
+			m_rgBank[iBank].rgPatch[iProg] = iPatch;
 			Modified = 1;
 			return 0;
 		}
 
-		public int SetPatchData(short p0, int p1)
+		public int SetPatchData(short iPatch, int hgPatch)
 		{
-			if (!FPatch(p0)) return E_INVALIDARG;
-			m_rgPatch[p0].rgb = Bytes(p1, -1);
+			if (!FPatch(iPatch)) return E_INVALIDARG;
+			m_rgPatch[iPatch].rgb = Bytes(hgPatch, -1);
 			Modified = 1;
 			return 0;
 		}
 
-		public int SetPatchDescription(short p0, string p1)
+		public int SetPatchDescription(short iPatch, string strDesc)
 		{
-			if (!FPatch(p0)) return E_INVALIDARG;
-			m_rgPatch[p0].strDesc = p1 ?? "";
+			if (!FPatch(iPatch)) return E_INVALIDARG;
+			m_rgPatch[iPatch].strDesc = strDesc ?? "";
 			Modified = 1;
 			return 0;
 		}
 
-		public int SetPatchFamily(short p0, short p1)
+		public int SetPatchFamily(short iPatch, short iFamily)
 		{
-			if (!FPatch(p0)) return E_INVALIDARG;
-			m_rgPatch[p0].family = p1;
+			if (!FPatch(iPatch)) return E_INVALIDARG;
+			m_rgPatch[iPatch].family = iFamily;
 			Modified = 1;
 			return 0;
 		}
 
-		public int SetPatchName(short p0, string p1)
+		public int SetPatchName(short iPatch, string strName)
 		{
-			if (!FPatch(p0)) return E_INVALIDARG;
-			m_rgPatch[p0].strName = p1 ?? "";
+			if (!FPatch(iPatch)) return E_INVALIDARG;
+			m_rgPatch[iPatch].strName = strName ?? "";
 			Modified = 1;
 			return 0;
 		}
 
-		public int SetSynthGlobalState(int p0)
+		public int SetSynthGlobalState(int hGlob)
 		{
-			m_rgbGlobal = Bytes(p0, -1);
+			m_rgbGlobal = Bytes(hGlob, -1);
 			Modified = 1;
 			return 0;
 		}
 
 		/*---- file ----*/
-		// p1: the synth's name, kept in the file
-		public int Load(string p0, string p1)
+		// strSynthName: the synth's name, kept in the file
+		public int Load(string strPath, string strSynthName)
 		{
 			try
 			{
-				using (BinaryReader r = new BinaryReader(File.OpenRead(p0)))
+				using (BinaryReader r = new BinaryReader(File.OpenRead(strPath)))
 				{
 					if (AsBase.StrUtl.StrOfRgb(r.ReadBytes(12)) != TAG)
 						return -2147217388;	// CS_E_INVALID_FORMAT
@@ -223,14 +223,14 @@ namespace AsNative
 			return 0;
 		}
 
-		public int Save(string p0, string p1)
+		public int Save(string strPath, string strSynthName)
 		{
 			try
 			{
-				using (BinaryWriter w = new BinaryWriter(File.Create(p0)))
+				using (BinaryWriter w = new BinaryWriter(File.Create(strPath)))
 				{
 					w.Write(AsBase.StrUtl.RgbOfStr(TAG)); w.Write((short)0);
-					w.Write(AsBase.StrUtl.RgbOfStr((p1 ?? "").PadRight(15).Substring(0, 15))); w.Write(new byte[6]);
+					w.Write(AsBase.StrUtl.RgbOfStr((strSynthName ?? "").PadRight(15).Substring(0, 15))); w.Write(new byte[6]);
 					w.Write(AsBase.StrUtl.RgbOfStr((m_strId ?? "").PadRight(40).Substring(0, 40)));
 					w.Write(m_cbBank); w.Write(m_cbPatch);
 					w.Write(MsecLatency); w.Write(Transpose); w.Write(BankActive);
