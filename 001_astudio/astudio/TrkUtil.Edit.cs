@@ -324,7 +324,7 @@ namespace astudio
 		// notes only between iNoteLow and iNoteHigh, each note with its note-off. cMerged gets the count.
 		// Loop-back events (PMSG_TrackLoop) go with MT_LoopBacks, and with MT_RenderLoops each renders its
 		// loop there through LoopMgr; MT_KeepModified leaves the song's modified state to the caller.
-		public static void MergeTrack1(ITrack trkSrc, ITrack trkDst, int ticksFirst, int ticksLast, int ticksDest, int iNoteLow, int iNoteHigh, int p7, int flags, ref int cMerged)
+		public static void MergeTrack1(ITrack trkSrc, ITrack trkDst, int ticksFirst, int ticksLast, int ticksDest, int iNoteLow, int iNoteHigh, int reserved, int flags, ref int cMerged)
 		{
 			if (trkSrc == null || trkDst == null)
 				return;

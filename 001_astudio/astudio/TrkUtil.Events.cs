@@ -162,7 +162,7 @@ namespace astudio
 		{
 			return TrackFirstNoteOnAtOrAfter(g.Tracks[iTrack], ticks, fAllowVol0, false);
 		}
-		public static MidiEvent TrackFirstNoteOnAtOrAfter(object trk, int ticks, bool fAllowVol0, bool p3)
+		public static MidiEvent TrackFirstNoteOnAtOrAfter(object trk, int ticks, bool fAllowVol0, bool fReserved)
 		{
 			ITrack t = trk is int ? g.Tracks[(int)trk] : (ITrack)trk;
 			MidiEvent ev = TrackFirstEventOf1(t, 0x9000, ticks);
@@ -622,7 +622,7 @@ namespace astudio
 			ErrMgr.MsgIfHresult(InsertBody(trk, 0, MetaBody(KIND_SEQSPEC, rgbAll), true));
 		}
 
-		public static void LoadRgbObjFromTrack(MidiEvent ev, int kind, ref byte[] rgb, bool p3)
+		public static void LoadRgbObjFromTrack(MidiEvent ev, int kind, ref byte[] rgb, bool fReserved)
 		{
 			byte[] rgbEv = RgbParmOfEvent(ev);
 			rgb = new byte[Math.Max(0, rgbEv.Length - 3)];

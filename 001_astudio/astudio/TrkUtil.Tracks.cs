@@ -364,7 +364,7 @@ namespace astudio
 		public static object TrackPanUser(int iTrack) { return TrackPan(iTrack) - 64; }
 		public static bool SetTrackVol(int iTrack, int iVol) { return SetTrackVolOrPan1(iTrack, PROP_Vol, iVol); }
 		public static bool SetTrackPan(int iTrack, int iPan) { return SetTrackVolOrPan1(iTrack, PROP_Pan, iPan); }
-		public static void SetTrackVolOrPan(int iTrack, int iCtrl, int val, bool p3) { SetTrackVolOrPan1(iTrack, iCtrl == 10 ? PROP_Pan : PROP_Vol, val); }
+		public static void SetTrackVolOrPan(int iTrack, int iCtrl, int val, bool fReserved) { SetTrackVolOrPan1(iTrack, iCtrl == 10 ? PROP_Pan : PROP_Vol, val); }
 
 		static bool SetTrackVolOrPan1(int iTrack, int iProp, int val)
 		{
