@@ -9,22 +9,22 @@ namespace AsNative
 {
 	public interface IVstEffect
 	{
-		int AutoStream(int p0, int p1);
-		int CanDo(string p0);
-		int FilterInfoInt(int p0, int p1, out int p2);
-		float FilterInfoR4(int p0, int p1, out int p2);
-		string FilterInfoStr(int p0, int p1, out int p2);
+		int AutoStream(int iParam, int pAutomationStream);
+		int CanDo(string strCanDo);
+		int FilterInfoInt(int iParm, int iParm1, out int hr);
+		float FilterInfoR4(int iParm, int iParm1, out int hr);
+		string FilterInfoStr(int iParm, int iParm1, out int hr);
 		void InitVsti();
-		int LoadProps(int p0);
-		int LoadSaveBankProg(string p0, int p1);
+		int LoadProps(int hProps);
+		int LoadSaveBankProg(string strPath, int flags);
 		int MsecLatency { get; set; }
 		string Name { get; set; }
-		System.IntPtr SaveProps(out int p0, out int p1);
-		void SetDuration(int p0);
-		void SetFilterInfoInt(int p0, int p1, int p2);
-		void SetFilterInfoR4(int p0, int p1, float p2);
-		void SetMidiOutPort(AsNative.MidiOutPort p0);
-		void ShowPropPage1(int p0, int p1, int p2, string p3);
+		System.IntPtr SaveProps(out int cb, out int hr);
+		void SetDuration(int cSamples);
+		void SetFilterInfoInt(int iParm, int iParm1, int lValue);
+		void SetFilterInfoR4(int iParm, int iParm1, float flValue);
+		void SetMidiOutPort(AsNative.MidiOutPort port);
+		void ShowPropPage1(int hwndOwner, int xLeft, int yTop, string strCaption);
 		int Tag { get; set; }
 	}
 }
