@@ -9,12 +9,12 @@ namespace IAddins
 {
 	public interface IAddin
 	{
-		bool CanHidePage(int p0, int p1);
-		bool CanShowPage(int p0, int p1);
-		void DispatchMenu(int p0);
-		bool Init(IAddins.IStudio p0);
+		bool CanHidePage(int iPageActive, int iPageNext);
+		bool CanShowPage(int iPageActive, int iPageNext);
+		void DispatchMenu(int iTag);
+		bool Init(IAddins.IStudio studio);
 		void RegisterMenusAndPages();
-		void ShowPage(int p0);
+		void ShowPage(int iPage);
 		void Terminate();
 	}
 }

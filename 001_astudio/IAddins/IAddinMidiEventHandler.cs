@@ -9,6 +9,6 @@ namespace IAddins
 {
 	public interface IAddinMidiEventHandler
 	{
-		void HandleMidiEvent(int p0, int p1, int p2, int p3, int p4);
+		void HandleMidiEvent(int msecEvent, int evkind, int iChan, int iParm1, int iParm2);
 	}
 }

@@ -9,21 +9,21 @@ namespace IAddins
 {
 	public interface IProMix
 	{
-		bool DoesWfxDataExist(int p0, int p1, int p2);
-		int GetWfxValAt(int p0, int p1, int p2, int p3);
+		bool DoesWfxDataExist(int iTrack, int iEffp, int iParam);
+		int GetWfxValAt(int iTrack, int iEffp, int iParam, int lSamplePos);
 		bool IsModified();
 		void NewFile();
-		bool NextWfx(ref int p0, ref int p1, ref int p2, ref int p3);
-		int[] ReadCompressedWfxData(int p0, int p1, int p2);
-		void ReadLinearWfxData(int p0, int p1, int p2, int p3, int p4, int p5, ref int[] p6);
-		void RemovedEffect(int p0, int p1);
-		void RemoveTrack(int p0);
-		bool SaveFx(int p0, string p1);
+		bool NextWfx(ref int iEnum, ref int iTrack, ref int iEffp, ref int iParam);
+		int[] ReadCompressedWfxData(int iTrack, int iEffp, int iParam);
+		void ReadLinearWfxData(int iTrack, int iEffp, int iParam, int lSampleStart, int lSampleEnd, int cData, ref int[] rglData);
+		void RemovedEffect(int iTrack, int iEffp);
+		void RemoveTrack(int iTrack);
+		bool SaveFx(int moveFilesOnly, string strPath);
 		void SetModified();
-		void SetToConstant(int p0, int p1, int p2, int p3);
+		void SetToConstant(int iTrack, int iEffp, int iParam, int lValue);
 		dynamic Tracks { get; set; }
 		void UnloadingSong();
-		void WriteCompressedWfxData(int p0, int p1, int p2, int p3, int[] p4);
-		void WriteLinearWfxData(int p0, int p1, int p2, int p3, int p4, int p5, int[] p6);
+		void WriteCompressedWfxData(int iTrack, int iEffp, int iParam, int lSampleStart, int[] rglAutomationStream);
+		void WriteLinearWfxData(int iTrack, int iEffp, int iParam, int lSampleStart, int lSampleEnd, int cData, int[] rglData);
 	}
 }
