@@ -14,15 +14,15 @@ namespace AsBase
 
 		public int Init() { return E_NO_SF_DRIVERS; }
 
-		public int AttrInt(short p0, out int p1)
+		public int AttrInt(short iAttr, out int hr)
 		{
-			p1 = 0;	// no devices
+			hr = 0;	// no devices
 			return 0;
 		}
 
-		public int GetDevice(short p0, out AsBase.Sfdev p1)
+		public int GetDevice(short iDev, out AsBase.Sfdev pdevResult)
 		{
-			p1 = null;
+			pdevResult = null;
 			return E_NO_SF_DRIVERS;
 		}
 	}

@@ -9,9 +9,9 @@ namespace IAddins
 {
 	public interface ISfdev
 	{
-		int AttrInt(short p0, out int p1);
-		string AttrStr(short p0, out int p1);
-		string GetBankAttrStr(short p0, short p1, out int p2);
-		string ProgName(short p0, short p1, out int p2);
+		int AttrInt(short iAttr, out int hr);
+		string AttrStr(short iAttr, out int hr);
+		string GetBankAttrStr(short iBank, short iAttr, out int hr);
+		string ProgName(short iBank, short iProg, out int hr);
 	}
 }

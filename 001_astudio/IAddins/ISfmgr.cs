@@ -9,8 +9,8 @@ namespace IAddins
 {
 	public interface ISfmgr
 	{
-		int AttrInt(short p0, out int p1);
-		int GetDevice(short p0, out AsBase.Sfdev p1);
+		int AttrInt(short iAttr, out int hr);
+		int GetDevice(short iDev, out AsBase.Sfdev pdevResult);
 		int Init();
 	}
 }

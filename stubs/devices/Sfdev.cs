@@ -8,11 +8,11 @@ namespace AsBase
 	{
 		const int E_NO_SF_DRIVERS = Sfmgr.E_NO_SF_DRIVERS;
 
-		public int AttrInt(object p0, out int p1) { p1 = E_NO_SF_DRIVERS; return 0; }
-		public string AttrStr(object p0, out int p1) { p1 = E_NO_SF_DRIVERS; return ""; }
-		public string GetBankAttrStr(int p0, int p1, out int p2) { p2 = E_NO_SF_DRIVERS; return ""; }
-		public int LoadBank(short p0, string p1) { return E_NO_SF_DRIVERS; }
-		public int LoadPreset(int p0, int p1, short p2, short p3, string p4) { return E_NO_SF_DRIVERS; }
-		public string ProgName(short p0, short p1, out int p2) { p2 = E_NO_SF_DRIVERS; return ""; }
+		public int AttrInt(object iAttr, out int hr) { hr = E_NO_SF_DRIVERS; return 0; }
+		public string AttrStr(object iAttr, out int hr) { hr = E_NO_SF_DRIVERS; return ""; }
+		public string GetBankAttrStr(int iBank, int iAttr, out int hr) { hr = E_NO_SF_DRIVERS; return ""; }
+		public int LoadBank(short iBank, string strPath) { return E_NO_SF_DRIVERS; }
+		public int LoadPreset(int iRcp16, int iRel16, short iTc16, short iProg16, string strPath) { return E_NO_SF_DRIVERS; }
+		public string ProgName(short iBank, short iProg, out int hr) { hr = E_NO_SF_DRIVERS; return ""; }
 	}
 }
