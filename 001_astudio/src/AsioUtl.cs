@@ -181,7 +181,7 @@ public sealed class AsioUtl {
 				Wvm.g_rgWave[ubWave].Close();
 				hr = Wvm.g_rgWave[ubWave].SetAsioProvider(pPlayAsioNew);
 			}
-			if (g.State() <= 1) {
+			if (g.State() <= g.GSTATE_Running) {
 				Wvm.CountAudioInOutDevices(fDiffDevice);
 				Wvm.InvalidateWaveMix();
 			}

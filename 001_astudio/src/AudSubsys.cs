@@ -95,7 +95,7 @@ namespace astudio
                 {
                     int iDevIdOut = Wvm.WaveDevIdOut();
                     // revert to waveform if no output device is available
-                    if (iStateNew != 4 && iDevIdOut == -1 && g.State() == 1 && iStateNew >= 1)
+                    if (iStateNew != 4 && iDevIdOut == -1 && g.State() == g.GSTATE_Running && iStateNew >= 1)
                         iStateNew = 1;
 
                     // Needing an accessory for ASIO drops the request to state 1 and retries
@@ -125,7 +125,7 @@ namespace astudio
                     {
                         if (iStateNew == 3 && Wvm.g_PlayDirShow == null)
                             fNeedToQuery = false;
-                        if (g.State() <= 1)
+                        if (g.State() <= g.GSTATE_Running)
                         {
                             szAsioSel = "";
                             RegUtilAs.SetRegSetting(SZ_AsioDriver, szAsioSel);
@@ -352,7 +352,7 @@ namespace astudio
                     // first track.
                     if ((m_iState == 4) != (iStateNew == 4) || fWasCoreAudio != (null != Wvm.g_PlayCore))
                     {
-                        if (g.State() == 1)
+                        if (g.State() == g.GSTATE_Running)
                         {
                             Wvm.CountAudioInOutDevices(true);
                             int iTrk = SeqMgr.g_fHideTrack1 + 1;
@@ -455,7 +455,7 @@ namespace astudio
         /// </summary>
         public static void ResetIfDevCountsChanged([MarshalAs(UnmanagedType.U1)] bool fOpenNewPorts, [MarshalAs(UnmanagedType.U1)] bool fEvenIfNoDevCountChange)
         {
-            if (g.State() != 1)
+            if (g.State() != g.GSTATE_Running)
                 return;
 
             if (fOpenNewPorts)
@@ -605,7 +605,7 @@ namespace astudio
         {
             if (Wvm.g_PlayAsio != null)
                 return Wvm.g_PlayAsio.GetBufSize();
-            else if (g.State() < 1)
+            else if (g.State() < g.GSTATE_Running)
                 return RegUtilAs.GetRegSettingLong(SZ_SampPerBuf, 1024);
             else
                 return g.HSnd.GetPropInt(3);

@@ -560,7 +560,7 @@ namespace astudio
 		private void MixrPict_MouseMove(Object sender, MouseEventArgs e) 
 		{
 			// Re-entry guard: a mouse move raised while this handler runs is ignored.
-			if (g.State() <= 1 && m_MixrPictMouseMove_OnStack == false)
+			if (g.State() <= g.GSTATE_Running && m_MixrPictMouseMove_OnStack == false)
 			{
 				m_MixrPictMouseMove_OnStack = true;
 				int iTrack;
@@ -871,7 +871,7 @@ namespace astudio
 			int pxOld = 0;
 			
 			// Column layout is recomputed only in state 1.
-			if (g.State() == 1)
+			if (g.State() == g.GSTATE_Running)
 			{
 				px = 0;
 				pxOld = m_rgColMixr[(int)MixCols.Notes].width;

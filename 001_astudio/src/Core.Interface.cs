@@ -527,7 +527,7 @@ namespace astudio
             Exception ex = null;
             // Skips the tick when the application state is past 2, and prevents re-entry while a
             // previous tick is still running.
-            if (g.State() > 2 || m_fInTimer)
+            if (g.State() > g.GSTATE_MaybeTerminating || m_fInTimer)
             {
                 return;
             }
@@ -792,7 +792,7 @@ namespace astudio
         protected override void OnLoad(System.EventArgs e)
         {
             m_fLoaded = true;
-            if (g.State() > 1)
+            if (g.State() > g.GSTATE_Running)
             {
                 ErrMgr.DebugAssertFalseUlc(1432);
             }
@@ -853,7 +853,7 @@ namespace astudio
         /// </summary>
         public void Init()
         {
-            if (g.State() > 1)
+            if (g.State() > g.GSTATE_Running)
             {
                 ErrMgr.DebugAssertFalseUlc(1432);
                 return;
@@ -1040,7 +1040,7 @@ namespace astudio
             PageMgr.ShowInitialPage();
             // Each of these checks stops the setup if the previous step moved the application past
             // state 1, such as when it is closing.
-            if (g.State() > 1)
+            if (g.State() > g.GSTATE_Running)
             {
                 return;
             }
@@ -1053,7 +1053,7 @@ namespace astudio
             // Check for updates.
             AddinMgr.PromptAnvilStudioUpgrade(true);
 
-            if (g.State() > 1)
+            if (g.State() > g.GSTATE_Running)
             {
                 return;
             }

@@ -19,7 +19,7 @@ namespace astudio
 			// This runs only when some update bit is pending, the state is 1, updates are not
 			// frozen, and no MDI child add or modal dialog is in progress. Otherwise the mask is
 			// left set for a later call.
-			if (m_maskUpdate1 != 0 && g.State() == 1 && !AreUpdatesFrozen() &&
+			if (m_maskUpdate1 != 0 && g.State() == g.GSTATE_Running && !AreUpdatesFrozen() &&
 					!MDI.IsAddingMdiChildForms() && !MDI.InModalDialog)
 			{
 				Profile.FuncEnter(52, m_maskUpdate1);
@@ -113,7 +113,7 @@ namespace astudio
 
     public void SetTrackActive(int iTrack)
     {
-      if (g.State() <= 1 &&
+      if (g.State() <= g.GSTATE_Running &&
           iTrack <= g.Tracks.Count())
       {
         // The hidden first track cannot be made active. Picking its index moves on to the next
@@ -134,7 +134,7 @@ namespace astudio
 
     public void SetTrackActive1(int iTrack, bool fMultiSelect)
 		{
-			if (g.State() <= 1)
+			if (g.State() <= g.GSTATE_Running)
 			{
 				int nNum = 0, nDen = 0, j;
 				Profile.FuncEnter(22, iTrack);
@@ -398,7 +398,7 @@ namespace astudio
           UpdateCaption();
 				} // if (iTrack <= g.Tracks.Count())
 				Profile.FuncExit(22);
-			} // if (g.State() <= 1)
+			} // if (g.State() <= g.GSTATE_Running)
 		} // Core::SetTrackActive
         #endregion SetTrackActive
 
@@ -676,7 +676,7 @@ namespace astudio
 		 */
 		public void ShowMxlineCtrls(int iViewState, bool fToggle)
 		{
-			if (g.State() == 1)
+			if (g.State() == g.GSTATE_Running)
 			{
 				// Asking again for the view state that is already current turns Mxline off when
 				// toggling.
@@ -828,7 +828,7 @@ namespace astudio
 		#region Autom
 		public void ShowHideComboAutomation()
 		{
-			ComboAutomation.Visible = g.State() == 1 &&
+			ComboAutomation.Visible = g.State() == g.GSTATE_Running &&
 				AddinMgr.g_handlerPmix != null && PageMgr.PageActive() != 8 &&
 				!TrkCompose.IsEditingLoop() &&
 				((m_maskShowFields & 1) != 0);

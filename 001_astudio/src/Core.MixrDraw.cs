@@ -201,7 +201,7 @@ namespace astudio
             int width;
             Profile.FuncEnter(81);
 
-            if (g.State() <= 1
+            if (g.State() <= g.GSTATE_Running
                 && !ErrMgr.FileFormatErr())
             {
                 TrkNotesShowCursor(canvasMixrPict, false);

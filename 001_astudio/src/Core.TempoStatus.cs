@@ -815,7 +815,7 @@ public partial class Core : IAsEditForm, IAsNativeEventHandler
 		int vol;
 
 		// Update Master, Synth, and Audio Out sliders.
-		if(!m_fVolScrollActive && g.State() == 1)
+		if(!m_fVolScrollActive && g.State() == g.GSTATE_Running)
 		{
 			// m_fIgnoreEvents stops slider change handlers from writing these values back to the
 			// device. The sliders are skipped while the user is dragging.

@@ -386,7 +386,7 @@ namespace astudio
       int cx;
       Size size;
 
-      if(g.State() != 1 || MDI.InModalDialog || !Visible)
+      if(g.State() != g.GSTATE_Running || MDI.InModalDialog || !Visible)
         return;
 
       Profile.FuncEnter(Profile.Func.DO_UPDATE_TOOLBAR);
@@ -810,7 +810,7 @@ namespace astudio
       int measureStart;
       int x;
 
-      if(g.State() != 1)
+      if(g.State() != g.GSTATE_Running)
         return;
       if(m_dPixelsPerTickTrkNotes <= 0)
         TrkNotesUpdatePixelTimeScale();  // Just in case

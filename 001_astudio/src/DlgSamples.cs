@@ -562,7 +562,7 @@ using AsBase;
 
 		PageMgr.Dispose(pdlgSamples);
 
-		if (g.State() <= 1)
+		if (g.State() <= g.GSTATE_Running)
 			{
 			Core.FileTrackListChanged();
 			}
@@ -645,7 +645,7 @@ using AsBase;
 				ptrkWave.ShowDlg(WaveCur(), SampleMgr.Sample(m_iSampleCur).Name());
 
 				// Abort this dialog if an error occurred in audio
-				if (g.State() > 1)
+				if (g.State() > g.GSTATE_Running)
 					{
 					break;
 					}

@@ -597,7 +597,7 @@ namespace astudio
 			byte fAdvanced;
 			Color bkgndColor = g.Core.BackColor;
 			this.BackColor = bkgndColor;
-			if (g.State() > 1) {
+			if (g.State() > g.GSTATE_Running) {
 				ErrMgr.DebugAssertFalseUlc(1479);		//Shutdown on startup
 				return;
 			}
@@ -667,7 +667,7 @@ namespace astudio
 
 			// Validation runs only when events are not suppressed and g.State() is 1. In every
 			// other case it reports success without touching any settings.
-			if (this.m_fIgnoreEvents || g.State() != 1) {
+			if (this.m_fIgnoreEvents || g.State() != g.GSTATE_Running) {
 				return true;
 			}
 			// This guards against re-entry: MyDoEvents below can pump events that call back in

@@ -1224,7 +1224,7 @@ namespace astudio
                     {
                         // Reshowing happens only when g.State() is 1; in any other state the
                         // register change is kept and shown later.
-                        if (g.State() == 1)
+                        if (g.State() == g.GSTATE_Running)
                             ShowPageForce(m_iPageActive);
                     }
                 }
@@ -1246,7 +1246,7 @@ namespace astudio
             RegUtilAs.SetRegBitTo(176, !RegUtilAs.TestRegBit(176));
             if (IsMixerVisible() && !RecPlay.IsRecordingMoreThanVu())
             {
-                if (g.State() == 1)
+                if (g.State() == g.GSTATE_Running)
                     ShowPageForce(m_iPageActive);
             }
         }
@@ -2324,7 +2324,7 @@ namespace astudio
         {
             if (IsMixerVisible() && !RecPlay.IsRecordingMoreThanVu())
             {
-                if (g.State() == 1)
+                if (g.State() == g.GSTATE_Running)
                     ShowPageForce(m_iPageActive);
                 return true;
             }
@@ -2334,7 +2334,7 @@ namespace astudio
 
         public static void ReshowCurPage()
         {
-            if (g.State() == 1)
+            if (g.State() == g.GSTATE_Running)
                 ShowPageForce(m_iPageActive);
         }
 
@@ -2378,7 +2378,7 @@ namespace astudio
             {
                 // When a page is refused after startup, or while the main window is visible, the
                 // current page stays. Only during startup does a refusal fall back to the Mixer.
-                if (g.State() > 1 || g.MDI.Visible)
+                if (g.State() > g.GSTATE_Running || g.MDI.Visible)
                     return; // don't change the active page.
 
                 iPage = PAGE_Mixer;
@@ -2443,7 +2443,7 @@ namespace astudio
             m_msecBeginNavigate = 0;
             // Navigation is timed only in state 1, with a url, on a page already shown once, so
             // the first display of a page is not counted as slow.
-            if (g.State() == 1 && !string.IsNullOrEmpty(url) && HasPageBeenShown(m_iPageActive))
+            if (g.State() == g.GSTATE_Running && !string.IsNullOrEmpty(url) && HasPageBeenShown(m_iPageActive))
             {
                 m_msecBeginNavigate = Environment.TickCount;
             }
@@ -2543,7 +2543,7 @@ namespace astudio
             HelpTerm();
             HelpInit();
 
-            if (g.State() == 1)
+            if (g.State() == g.GSTATE_Running)
                 ShowPageForce(m_iPageActive);
             return true;
         }

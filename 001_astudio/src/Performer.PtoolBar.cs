@@ -37,7 +37,7 @@ namespace astudio
 					m_fModal = true;
 
 					m_wsRun.rgWid[m_iWidPopup].instTool.EditProperties();
-					if (g.State() > 1)
+					if (g.State() > g.GSTATE_Running)
 						ErrMgr.DebugAssertFalseUlc(1497);
 					else
 						// OK, see comment about m_fModal being set true further up in this dispatch code.

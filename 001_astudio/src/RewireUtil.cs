@@ -991,7 +991,7 @@ namespace astudio
             string strMsg = null;
             if (null == m_pRewire)
                 return;
-            if (g.State() > 1)
+            if (g.State() > g.GSTATE_Running)
                 return;
             fNeedSetState = false;
             if ((SeqMgr.SeqSummary() & 0x1400) != 0)

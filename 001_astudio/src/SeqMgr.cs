@@ -328,7 +328,7 @@ namespace astudio
 				LoadSongProps();
 				// The UI refresh only happens in low application states. At higher states only the
 				// data is restored.
-				if ( g.State() <= 1 )
+				if ( g.State() <= g.GSTATE_Running )
 					{
 					DXUtil.EffLoadSong();
 					g.Core.SetTrackActive( iTrackActive );
@@ -1830,7 +1830,7 @@ namespace astudio
 			{
 			// Before anything is open there is nothing to save. The sequence is still unloaded,
 			// and the call succeeds.
-			if (g.State() < 1) // nothing opened yet no save needed
+			if (g.State() < g.GSTATE_Running) // nothing opened yet no save needed
 				{
 				if ( g.Seq != null )
 					g.Seq.Unload();
@@ -1952,7 +1952,7 @@ namespace astudio
 					g.Seq.Unload();
 					// At state 3 or higher the sequence is unloaded but the position, loops, audio
 					// and mixer are not reset, and the method returns false.
-					if ( g.State() < 3 )
+					if ( g.State() < g.GSTATE_Terminating )
 						{
 						PosMgr.SetPosTicks0();
 						LoopMgr.LoopsFlush();
@@ -1966,7 +1966,7 @@ namespace astudio
 						m_iEchoTime = 3;
 						m_iEchoRepeatCount = 3;
 						m_iVolMix = 0;
-						if ( g.State() <= 1 )
+						if ( g.State() <= g.GSTATE_Running )
 							g.Core.FileChanged();
 						// The cleared song counts as unmodified, so an immediate QuerySave does
 						// not prompt.
@@ -2248,7 +2248,7 @@ namespace astudio
 			MDI.ThawForms();
 			// && binds tighter than ||, so an active copy page always shows the mixer, even when
 			// no song was loaded.
-			if (songLoaded && g.State() >= 1 && !TrkStaff.IsEditFormVisible() ||
+			if (songLoaded && g.State() >= g.GSTATE_Running && !TrkStaff.IsEditFormVisible() ||
 				CopyMePage.IsActive())
 				Core.ShowMixer();
 			Core.UpdatesThaw();

@@ -20,13 +20,13 @@ public partial class SynthMgr
 	{
 		// Never test while state is above 1, while duplex testing is frozen or while a play core
 		// exists; the caller then gets false without the saved flags being read.
-		if (g.State()>1 || m_fDuplexFreeze || null != Wvm.g_PlayCore)
+		if (g.State()>g.GSTATE_Running || m_fDuplexFreeze || null != Wvm.g_PlayCore)
 		  return false;
 
 		// Without the test-all bit, a plain query (flag 0) before state 1, or any query once
 		// registry bit 28 is set, returns false without testing or showing a popup.
 		if ((flag & 1048576)==0
-		  && (flag==0 && g.State()<1 || RegUtilAs.TestRegBit(28)))
+		  && (flag==0 && g.State()<g.GSTATE_Running || RegUtilAs.TestRegBit(28)))
 		  return false; // suppress popup if this message is disabled
 
 		Profile.FuncEnter(67, flag);

@@ -367,7 +367,7 @@ namespace astudio
 
             // States above 1 mean the application is shutting down, so no status change is
             // attempted.
-            if (g.State() > 1)     //  ignore if application is closing
+            if (g.State() > g.GSTATE_Running)     //  ignore if application is closing
             {
                 return false;
             }

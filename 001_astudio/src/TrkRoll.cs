@@ -841,7 +841,7 @@ public partial class TrkRoll : IAsEditForm
 
 	      // m_fInPaint stops a nested paint from drawing the views a second time while the outer
 	      // paint is still running.
-	      if (!m_fInPaint && !ErrMgr.FileFormatErr() && astudio.g.State() <= 1) {
+	      if (!m_fInPaint && !ErrMgr.FileFormatErr() && astudio.g.State() <= astudio.g.GSTATE_Running) {
 		g.FillRectangle(brushBackground, 0, 0, Width, m_rcViewsVisible.Y);
 		g.FillRectangle(brushBackground, 0, m_rcViewsVisible.Bottom, Width,
 				Height - m_rcViewsVisible.Bottom);
@@ -2176,7 +2176,7 @@ public partial class TrkRoll : IAsEditForm
 
 		// In other program states the view setup below is skipped entirely, leaving no views and
 		// default settings.
-		if (g.State() > 1) {
+		if (g.State() > g.GSTATE_Running) {
 			ErrMgr.DebugAssertFalseUlc(1280);
 			return;
 		}
@@ -2341,7 +2341,7 @@ public partial class TrkRoll : IAsEditForm
 	{
 		int xx;
 
-		if (g.State() <= 1) {
+		if (g.State() <= g.GSTATE_Running) {
 			xx = CmdAddSound.Right + 2;
 
 			// hide when modal
@@ -2812,7 +2812,7 @@ public partial class TrkRoll : IAsEditForm
 	private void CmdAddSound1_Click(object sender, System.EventArgs e)
 	{
 		ShowAddSoundsDialog();
-		if (g.State() <= 1) {
+		if (g.State() <= g.GSTATE_Running) {
 			UiCtrl.SetCtrlFocus(CmdAddSound);
 		}
 	}

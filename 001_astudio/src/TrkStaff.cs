@@ -235,7 +235,7 @@ namespace astudio
 		{
 			base.OnPaint(epaint);
 			// Nothing is painted until the first view exists and g.State() is at most 1.
-			if (g.State() <= 1 && this.m_rgView[0] != null)
+			if (g.State() <= g.GSTATE_Running && this.m_rgView[0] != null)
 			{
 				Graphics graphics = epaint.Graphics;
 				graphics.FillRectangle(g.Core.BrushBackground(), 0, 0, 4, base.Height);
@@ -351,7 +351,7 @@ namespace astudio
 
 		protected override void OnMouseMove(MouseEventArgs e)
 		{
-			if (g.State() <= 1 && this.m_rgView[0] != null)
+			if (g.State() <= g.GSTATE_Running && this.m_rgView[0] != null)
 			{
 				if (this.m_fTrackingResizeMview)
 				{
@@ -645,7 +645,7 @@ namespace astudio
 				num++;
 			}
 			while (num < 8);
-			if (g.State() >= 1)
+			if (g.State() >= g.GSTATE_Running)
 			{
 				if (TrkStaff.Active() != null)
 				{

@@ -155,7 +155,7 @@ namespace astudio
             Exception ex;
             base.OnPaint(epaint);
             do {
-                if (!(g.State() <= 1)) {
+                if (!(g.State() <= g.GSTATE_Running)) {
                     break;
                 }
                 if (this.m_rgView[0] == null) {

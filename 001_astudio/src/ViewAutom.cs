@@ -619,7 +619,7 @@ namespace astudio
             frame = this.m_rcFrame;
             bounds = canvas.VisibleClipBounds;
             // Draws only when the paint area touches this frame and g.State() is 1 or lower.
-            if (bounds.IntersectsWith(frame) && (g.State() <= 1))
+            if (bounds.IntersectsWith(frame) && (g.State() <= g.GSTATE_Running))
             {
                 canvas.DrawLine(Pens.White, this.m_rcFrame.Left, this.m_rcFrame.Top, this.m_rcFrame.Right, this.m_rcFrame.Top);
                 int right = this.m_pformAutom.GetCtrlBtn(0).Right;

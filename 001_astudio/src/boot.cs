@@ -91,7 +91,7 @@ namespace astudio
 				g.MDI.AfterConstructed2();          // Recs,Addins,Sounds,Title,Size from Regpkd
 
 				// Above 1 the message loop is skipped and the method returns "".
-				if (g.State() > 1)
+				if (g.State() > g.GSTATE_Running)
 				{
 					str = "";			// likely an upgrade msg
 				}
