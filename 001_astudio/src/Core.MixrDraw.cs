@@ -946,7 +946,7 @@ namespace astudio
                 0,
                 0,
                 127,
-                TrkUtil.MERGETRACK_DEFAULT_Copy | 32);
+                TrkUtil.MERGETRACK_DEFAULT_Copy | TrkUtil.MT_Notes);
 
             return true;
         }

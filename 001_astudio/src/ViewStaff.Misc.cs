@@ -568,7 +568,7 @@ namespace astudio
 					ticksStart = (int)(this.m_ticksSelStartRawMin);
 				}
 				int dummyResult = 0;
-				TrkUtil.MergeTrack1(this.m_trk, ClipUtl.Seq().Tracks[1], ticksStart, ticksEnd, 0, iLowNote, iHighNote, 0, TrkUtil.MERGETRACK_DEFAULT_Copy | 32, ref dummyResult);
+				TrkUtil.MergeTrack1(this.m_trk, ClipUtl.Seq().Tracks[1], ticksStart, ticksEnd, 0, iLowNote, iHighNote, 0, TrkUtil.MERGETRACK_DEFAULT_Copy | TrkUtil.MT_Notes, ref dummyResult);
 			}
 			return (true);
 		}
