@@ -1440,10 +1440,10 @@ public partial class TrkRoll : IAsEditForm
 			int iTrackSave = -1;
 			int i;
 			for (i = 0; i < iLen; i = i + 4) {
-				iLoopSave = StrUtl.I3fffIn(strViews, i);
-				iTrackSave = StrUtl.I3fffIn(strViews, i + 2);
-				LoopMgr.ILoopMain(iLoopSave);
-				int iLoopToSee = LoopMgr.ILoopLoadITrackSave(iLoopSave, iTrackSave);
+				iTrackSave = StrUtl.I3fffIn(strViews, i);
+				iLoopSave = StrUtl.I3fffIn(strViews, i + 2);
+				LoopMgr.ILoopMain(iTrackSave);
+				int iLoopToSee = LoopMgr.ILoopLoadITrackSave(iTrackSave, iLoopSave);
 				if (iLoopToSee != -1 ) {
 					if (ViewOfILoop(iLoopToSee) == null) {
 						AddView(iLoopToSee);
