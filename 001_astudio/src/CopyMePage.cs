@@ -32,7 +32,7 @@ namespace astudio
 		private const int REG_ADVANCE_A_NOTE_WHEN_AT_LEAST_1_KEY_IS_PRESSED = 201;
 		private const int REG_ADVANCE_A_NOTE_WHEN_THE_RIGHT_KEYS_ARE_PRESSED = 202;
 		private const int REG_DONT_DISPLAY_KYBD_HINTS_WHEN_NOTES_SHOULD_BE_PRESSED = 203;
-		private const int REG_DO_NOT_PLAY_A_NOTE_WHEN_ADVANCING = 204;
+		private const int REG_PLAY_A_NOTE_WHEN_ADVANCING = 204;
 		private const int REG_DONT_MAKE_A_NOTE_BY_PRESSING_KEYS = 205;
 
 		private const int PAGEID_TRACK = 1;
@@ -226,11 +226,10 @@ namespace astudio
 						CheckShowHintsOnKybd,
 						!RegUtilAs.TestRegBit(REG_DONT_DISPLAY_KYBD_HINTS_WHEN_NOTES_SHOULD_BE_PRESSED));
 
-				// Unlike the other two boxes, this one is checked when the bit named "do not play"
-				// is set, and its click handler stores the checked state back unchanged, so both
-				// directions stay consistent.
+				// Unlike the other two boxes, this one is checked when its bit is set, and its click
+				// handler stores the checked state back unchanged, so both directions stay consistent.
 				AsBase.UiCtrl.SetCheckBox(CheckSoundWhenAdv,
-						RegUtilAs.TestRegBit(REG_DO_NOT_PLAY_A_NOTE_WHEN_ADVANCING));
+						RegUtilAs.TestRegBit(REG_PLAY_A_NOTE_WHEN_ADVANCING));
 
 				AsBase.UiCtrl.SetCheckBox(CheckSoundWhenKeysPressed,
 						!RegUtilAs.TestRegBit(REG_DONT_MAKE_A_NOTE_BY_PRESSING_KEYS));
@@ -354,7 +353,7 @@ namespace astudio
 		{
 			if (!m_fIgnoreEvents)
 			{
-				RegUtilAs.SetRegBitTo(REG_DO_NOT_PLAY_A_NOTE_WHEN_ADVANCING,
+				RegUtilAs.SetRegBitTo(REG_PLAY_A_NOTE_WHEN_ADVANCING,
 							AsBase.UiCtrl.TestCheckBox(CheckSoundWhenAdv));
 			}
 		}
