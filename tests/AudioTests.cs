@@ -155,7 +155,7 @@ public class AudioTests : IDisposable
 	}
 
 	// Runs a, closing each message it shows (their texts are returned) and handing any other dialog to fill.
-	static string WithDialogs(Action a, Action<Form> fill = null)
+	internal static string WithDialogs(Action a, Action<Form> fill = null)
 	{
 		string str = "";
 		EventHandler idle = (s, e) => {

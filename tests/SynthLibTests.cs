@@ -294,4 +294,16 @@ public class SynthLibTests
 			SeqMgr.SetSeqModifiedTo(false);
 		}
 	}
+	// The synth's patch form, Find Next from the first row for a name no patch holds: it stops where it began, with a warning.
+	[Fact]
+	public void FindNextWithNoMatchComesBackToTheFirstRow()
+	{
+		Form form = SynthMgr.SynthGetPatchLibForm(0);
+		ListBox lb = (ListBox)form.GetType().GetField("PatchList", BF).GetValue(form);
+		form.GetType().GetField("m_szFind", BF).SetValue(form, "no such patch");
+		lb.SelectedIndex = 0;
+		string strWarning = AudioTests.WithDialogs(() => form.GetType().GetMethod("CmdFindNext_Click", BF, null, Type.EmptyTypes, null).Invoke(form, null));
+		Assert.NotEqual("", strWarning);
+		Assert.Equal(0, lb.SelectedIndex);
+	}
 }
