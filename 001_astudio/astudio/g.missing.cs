@@ -57,7 +57,7 @@ namespace astudio
 
 		public const short TRK_StaffPart = 0;			// TrkUtil.TrackKind: 0 MIDI, 1 samples, 2 wave
 
-		// View menu items: the designer Tag of each item (albedex/MDI.Designer.cs).
+		// View menu items: the designer Tag of each item (src/MDI.Designer.cs).
 		public const int VIEW_VolumeMixer = 0;
 		public const int VIEW_Sheetmusic = 1;			// Mixer Automation (AddinMenu_Click)
 		public const int VIEW_MidiEventList = 2;		// separator

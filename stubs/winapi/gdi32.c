@@ -1,4 +1,4 @@
-/* Stand-in for gdi32.dll on Linux: the calls albedex/UiDraw.CS imports. There is no GDI device
+/* Stand-in for gdi32.dll on Linux: the calls src/UiDraw.CS imports. There is no GDI device
  * context here (Mono's Graphics.GetHdc gives its own handle): each call draws nothing and reports
  * success; the Create/Get/Select calls give a non-zero handle. */
 #include <stdint.h>

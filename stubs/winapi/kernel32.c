@@ -1,4 +1,4 @@
-/* Stand-in for kernel32.dll on Linux: the calls 001_astudio/src imports (albedex/RsrcUtl.cs,
+/* Stand-in for kernel32.dll on Linux: the calls 001_astudio/src imports (RsrcUtl.cs,
  * MDI.cs). There are no Windows modules or resources here: LoadLibraryExW and FindResourceW
  * find nothing (RsrcUtl then keeps a zero handle, IsEmbeddedHtml is false and HtmlFileContent
  * is ""). SetProcessWorkingSetSize has no working set to trim and reports success. */

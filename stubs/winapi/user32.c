@@ -1,4 +1,4 @@
-/* Stand-in for user32.dll on Linux: ShowWindow and ShowCursor as albedex/UiDraw.CS imports them.
+/* Stand-in for user32.dll on Linux: ShowWindow and ShowCursor as src/UiDraw.CS imports them.
  * Windows Forms under Mono shows its own windows and cursor; these change nothing and report
  * success (ShowWindow: the window was visible; ShowCursor: the display count it would have). */
 

@@ -1,5 +1,5 @@
 /* Stand-in for wininet.dll (WinInet) on Linux: the calls that 002_asupgr/src/AsUpgr.cs and
- * 001_astudio/src/albedex/modWinInet.cs import. InternetOpenUrlA does a real HTTP/1.0 GET of
+ * 001_astudio/src/modWinInet.cs import. InternetOpenUrlA does a real HTTP/1.0 GET of
  * http://host[:port]/path over a socket; other schemes, a failed connection or a status other
  * than 2xx give 0. Handles are small ints, as the callers declare them. */
 #include <stdio.h>
