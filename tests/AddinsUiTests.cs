@@ -104,7 +104,7 @@ public class AddinsUiTests
 		IAsEditForm pform = PageMgr.FormOf(23);		// Open and play
 		try
 		{
-			((Control)pform).Bounds = new Rectangle(0, 0, 400, 300);
+			pform.Bounds = new Rectangle(0, 0, 400, 300);
 			pform.Resized();
 			Control lb = pform.Controls["LbFiles"];
 			Assert.Equal(new Size(pform.ClientSize.Width - 15, pform.ClientSize.Height - 50), lb.Size);
@@ -242,7 +242,7 @@ public class MenuPagesTests
 		{
 			MDI.DoMenu(g.MENU_FILE, 2);			// Open and Play
 			Assert.Equal(PageMgr.PAGE_OpenAndPlay, PageMgr.PageActive());
-			ListBox lb = (ListBox)((Control)PageMgr.FormOf(23)).Controls["LbFiles"];
+			ListBox lb = (ListBox)PageMgr.FormOf(23).Controls["LbFiles"];
 			Assert.Equal(1, lb.Items.Count);
 			Assert.Equal("tune", lb.Items[0].ToString());
 		}

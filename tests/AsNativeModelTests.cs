@@ -152,7 +152,7 @@ public class AsNativeModelTests
 		File.Delete(wave.Path);
 		Assert.Equal(2, wave2.Channels);
 		Assert.Equal(22050, wave2.SamplesPerSecond);
-		Assert.Equal(16, (int)wave2.BitsPerSample);
+		Assert.Equal(16, wave2.BitsPerSample);
 		Assert.Equal(400, wave2.CbData);
 		Assert.Equal(wave.Data, wave2.Data);
 	}

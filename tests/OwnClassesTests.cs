@@ -43,7 +43,7 @@ public class OwnClassesTests
 	{
 		SeqMgr.InsertTrack(SeqMgr.InsertAtEndOfList);
 		int iTrack = g.Tracks.Count();
-		ITrack trk = (ITrack)g.Tracks[iTrack];
+		ITrack trk = g.Tracks[iTrack];
 		int cEvBefore = trk.EventCount;
 
 		Undo.CaptureUndoTrack(iTrack, "Insert Note");
