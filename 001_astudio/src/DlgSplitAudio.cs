@@ -507,7 +507,7 @@ namespace astudio
             int maskType = BaseFileUtil.NoDereferenceLinks | BaseFileUtil.OverwritePrompt;
 			// Any result other than Cancel is taken as a chosen path, so strPath is only written
 			// back to the text box then.
-			if( PageMgr.FileOpen1(true, ref strPath, "wav", "Audio WAV|*.wav|All files|*.*",
+			if( PageMgr.FileOpen1(true, ref strPath, PageMgr.SZ_wav, "Audio WAV|*.wav|All files|*.*",
 								  "Give a name to the file where the audio data is to be saved", (BaseFileUtil.HideReadOnly | maskType))
                 != DialogResult.Cancel)
             {
