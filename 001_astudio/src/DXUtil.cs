@@ -103,25 +103,25 @@ namespace astudio
             TrkUtil.DeleteAllSeqSpecificEvents(iTrack, 20);
             // The walk goes from last to first because every save inserts at the start of the
             // track. The events therefore come out in the same order as m_rgEff.
-            int num3 = m_cEff - 1;
-            if (num3 >= 0)
+            int iEfft = m_cEff - 1;
+            if (iEfft >= 0)
             {
 				do 
 				{
-					if (m_rgEff[num3].iTrack == iTrack)
+					if (m_rgEff[iEfft].iTrack == iTrack)
 					{
-						pvst = m_rgEff[num3].PVst();
+						pvst = m_rgEff[iEfft].PVst();
 						// A holder whose VST reports the instrument bit (bit 4 of info 13) and is
 						// not a VSTi FX port is skipped. Every other holder on the track,
 						// including non-VST ones, is written.
 						if (!((pvst != null) && (((VstFilterInfoInt(pvst, 13, 0) >> 4) & 1) != 0) && !IsVstiFX(pvst)))
 						{
-							SaveEffToTrack(num3, iTrack);
+							SaveEffToTrack(iEfft, iTrack);
 						}
 					}
-					num3--;
+					iEfft--;
 				}
-				while (num3 >= 0);
+				while (iEfft >= 0);
 			}
             // Rewriting the events marks the sequence as modified, so the caller can ask for the
             // earlier modified state to be put back.
@@ -133,10 +133,10 @@ namespace astudio
 
         public static void SaveEffToTrack(int iEfft, int iTrack)
         {
-            string str2;
-            string str3;
+            string strFlags;
+            string strTag;
             int num2;
-            int num3;
+            int xEditor;
             byte[] rgbProps;
             string str;
             if (m_rgEff[iEfft] != null)
@@ -166,12 +166,12 @@ namespace astudio
                         // above this loop runs exactly once.
                         for (num2 = (num / 120) * 120; num2 >= 0; num2 -= 120)
                         {
-                            string str4;
+                            string strEv;
                             string strChunk = AsBase.StrUtl.StrOfRgb(rgbProps, num2, (num - num2) + 1);
 							// The next, earlier chunk ends just before this one starts.
 							num = num2 - 1;
-                            str4 = TrkUtil.SeqSpecific((short)20) + strChunk;
-                            TrkUtil.InsertSeqSpecificEventStartOfTrack(iTrack, str4);
+                            strEv = TrkUtil.SeqSpecific((short)20) + strChunk;
+                            TrkUtil.InsertSeqSpecificEventStartOfTrack(iTrack, strEv);
                         }
                     }
                     // The header event is inserted after the property chunks. Because it goes in
@@ -181,21 +181,21 @@ namespace astudio
                     // persistent tag, persist flags. DecodeEffClsidEvent reads the same order
                     // back.
                     str = TrkUtil.SeqSpecific((short)0x13) + AsBase.StrUtl.Str(key.Length) + key;
-                    string str5 = EffName(iEfft);
-                    num3 = m_rgEff[iEfft].EffXEditor();
+                    string strName = EffName(iEfft);
+                    xEditor = m_rgEff[iEfft].EffXEditor();
                     num2 = m_rgEff[iEfft].EffYEditor();
                     // Negative editor positions are stored as 0.
-                    if (num3 < 0)
+                    if (xEditor < 0)
                     {
-                        num3 = 0;
+                        xEditor = 0;
                     }
                     if (num2 < 0)
                     {
                         num2 = 0;
                     }
-                    str3 = AsBase.StrUtl.StrOfLong(m_rgEff[iEfft].IEffpTagPersistent());
-                    str2 = AsBase.StrUtl.StrOfLong(m_rgEff[iEfft].FlagsPersist());
-                    str = str + AsBase.StrUtl.Str(str5.Length) + str5 + AsBase.StrUtl.StrOfLong(num3) + AsBase.StrUtl.StrOfLong(num2) + str3 + str2;
+                    strTag = AsBase.StrUtl.StrOfLong(m_rgEff[iEfft].IEffpTagPersistent());
+                    strFlags = AsBase.StrUtl.StrOfLong(m_rgEff[iEfft].FlagsPersist());
+                    str = str + AsBase.StrUtl.Str(strName.Length) + strName + AsBase.StrUtl.StrOfLong(xEditor) + AsBase.StrUtl.StrOfLong(num2) + strTag + strFlags;
                     TrkUtil.InsertSeqSpecificEventStartOfTrack(iTrack, str);
                 }
             }
@@ -204,7 +204,7 @@ namespace astudio
         public static void EffDeleteFilesLinkedToByTrack(int iTrack)
         {
             string fileName;
-            int num3;
+            int cchPath;
             AsNative.MidiEvent ev = null;
             TrkUtil.NextSeqSpecificEvent(iTrack, ref ev, 0x27);
             if (ev != null)
@@ -214,7 +214,7 @@ namespace astudio
 					fileName = TrkUtil.EvStringParm(ev);
 					AsBase.StrUtl.IffIn(fileName, 3);
 					int length = AsBase.StrUtl.IffIn(fileName, 4);
-					num3 = length;
+					cchPath = length;
 					fileName = AsBase.StrUtl.Mid(fileName, 5, length);
 					// Linked side files are deleted only when they lie inside the song folder.
 					if (IsPathInSongDir(fileName))
@@ -237,12 +237,12 @@ namespace astudio
         public static int EffScanSong()
         {
             int count;
-            int num2 = 0;
+            int fleff = 0;
             for (count = 1; count <= g.Tracks.Count(); count++)
             {
-                num2 |= EffScanTrack(count);
+                fleff |= EffScanTrack(count);
             }
-            return num2;
+            return fleff;
         }
 
         public static int EffScanTrack(int iTrack)
@@ -256,13 +256,13 @@ namespace astudio
                 {
                     do
                     {
-                        string text1 = TrkUtil.EvStringParm(ev);
+                        string strEvParms = TrkUtil.EvStringParm(ev);
                         // A clsid shorter than 8 characters is a native effect (bit 1). Otherwise
                         // a "VST" prefix gives bit 4 and anything else bit 2. These bits match
                         // FLEFF_Native, FLEFF_VST and FLEFF_DX.
-                        if (AsBase.StrUtl.IffIn(text1, 3) >= 8)
+                        if (AsBase.StrUtl.IffIn(strEvParms, 3) >= 8)
                         {
-                            if (AsBase.StrUtl.Mid(text1, 4, 3) == SZ_VST)
+                            if (AsBase.StrUtl.Mid(strEvParms, 4, 3) == SZ_VST)
                             {
                                 num |= 4;
                             }
@@ -330,11 +330,11 @@ namespace astudio
 
         public static int IEfftOfTrack(int iTrack, int Index)
         {
-            int num2 = 0;
+            int cEffOfTrack = 0;
  			for (int i = 0; i < m_cEff; i++)
 			{
 						// Index is zero-based: 0 returns the first effect on the track.
-						if (((m_rgEff[i] != null) && (m_rgEff[i].iTrack == iTrack)) && (++num2 > Index))
+						if (((m_rgEff[i] != null) && (m_rgEff[i].iTrack == iTrack)) && (++cEffOfTrack > Index))
 						{
 							return i;
 						}
@@ -348,11 +348,11 @@ namespace astudio
             {
                 int count;
                 int iTrack = -1;
-                int num3 = m_rgEff[iEfft].iTrack;
+                int iTrackEff = m_rgEff[iEfft].iTrack;
                 // Returns the zero-based position of iEfft among the effects on its own track.
                 for (count = 0; count <= iEfft; count++)
                 {
-                    if (m_rgEff[count].iTrack == num3)
+                    if (m_rgEff[count].iTrack == iTrackEff)
                     {
                         iTrack++;
                     }
@@ -401,25 +401,25 @@ namespace astudio
                 if (eff.Init())
                 {
                     m_cEff++;
-                    int num2 = m_cEff - 1;
+                    int iEfft = m_cEff - 1;
                     // Invariant: every holder without a DirectX filter comes before every holder
                     // with one. A new non-DX holder is bubbled down past the trailing DX holders
                     // to keep that order. The value returned is its final slot.
-                    if ((m_rgEff[num2].Dxfilt() == null) && (num2 > 0))
+                    if ((m_rgEff[iEfft].Dxfilt() == null) && (iEfft > 0))
                     {
-                        int iEfft2 = num2 - 1;
+                        int iEfft2 = iEfft - 1;
                         while (m_rgEff[iEfft2].Dxfilt() != null)
                         {
-                            EffSwap(num2, iEfft2);
-                            num2--;
+                            EffSwap(iEfft, iEfft2);
+                            iEfft--;
                             iEfft2--;
-                            if (num2 <= 0)
+                            if (iEfft <= 0)
                             {
                                 break;
                             }
                         }
                     }
-                    num = num2;
+                    num = iEfft;
                 }
                 else
                 {
@@ -451,16 +451,16 @@ namespace astudio
 
         public static int IEffpUniquePersistentTagWithinSong()
         {
-            int num2;
+            int iEfft;
             int num = 0;
             while (true)
             {
-                num2 = 0;
-                while ((num2 < m_cEff) && (m_rgEff[num2].IEffpTagPersistent() != num))
+                iEfft = 0;
+                while ((iEfft < m_cEff) && (m_rgEff[iEfft].IEffpTagPersistent() != num))
                 {
-                    num2++;
+                    iEfft++;
                 }
-                if (num2 >= m_cEff)
+                if (iEfft >= m_cEff)
                 {
                     return num;
                 }
@@ -606,19 +606,19 @@ namespace astudio
         /// succeeded, otherwise null.</returns>
         public static int EffConnectChain(int flags, int iTrack, AsNative.ISrcWave pSrcWaveParm, ref AsNative.ISrcWave psrcWaveResult)
         {
-            int num3 = 0;
-            int num4 = 0;
-            int num5 = 0;
+            int iEffpWfx = 0;
+            int iTrackWfx = 0;
+            int iParamWfx = 0;
             psrcWaveResult = null;
             int num = 0;
             AsNative.ISrcWave pSrcWave = pSrcWaveParm;
             if (!Wvm.LastOpenWasVuOnly() || RegUtilAs.TestRegBit(102))
             {
                 int state = AudSubsys.State();
-                int num2 = 0;
+                int cOutHolder = 0;
                 bool fAbort = false;
                 // Output is included only when the audio subsystem is in state 3. The DX output
-                // device is then wrapped in a temporary holder at slot m_cEff, and num2 = 1 makes
+                // device is then wrapped in a temporary holder at slot m_cEff, and cOutHolder = 1 makes
                 // the loop below visit it as the last link of the chain.
                 if (((flags & 1) != 0) && (state == 3))
                 {
@@ -652,7 +652,7 @@ namespace astudio
                         m_rgEff[m_cEff] = new CEffHolder();
                         m_rgEff[m_cEff].iTrack = iTrack;
                         m_rgEff[m_cEff].SetDX(m_dxDev);
-                        num2 = 1;
+                        cOutHolder = 1;
                     }
                 }
                 if (!fAbort)
@@ -675,7 +675,7 @@ namespace astudio
                     // Holders are visited in array order, which is the chain order. Non-DX links
                     // come first because of the ordering invariant, so DX filters always follow
                     // them.
-                    for (int i = iFirst; (i < (m_cEff + num2)) && !fAbort; i++)
+                    for (int i = iFirst; (i < (m_cEff + cOutHolder)) && !fAbort; i++)
 					{
 						CEffHolder holder1 = m_rgEff[i];
 						if ((holder1.iTrack == iTrack) && ((!holder1.IsDisabled() && !holder1.IsVsti())))
@@ -703,19 +703,19 @@ namespace astudio
 									int iWfx = 0;
 									// Automation streams from the mixing add-in are attached only
 									// to the effect whose track and persistent tag both match.
-									bool fMore = AddinMgr.g_handlerPmix.NextWfx(ref iWfx, ref num4, ref num3, ref num5);
+									bool fMore = AddinMgr.g_handlerPmix.NextWfx(ref iWfx, ref iTrackWfx, ref iEffpWfx, ref iParamWfx);
 									while (fMore)
 									{
-										if ((num4 == iTrack) && (num3 == iEffpTag))
+										if ((iTrackWfx == iTrack) && (iEffpWfx == iEffpTag))
 										{
-											num = holder1.SetAutoStream(num5, -1000000);
+											num = holder1.SetAutoStream(iParamWfx, -1000000);
 											if (ErrMgr.MsgIfHresult(num))
 											{
 												fAbort = true;
 												break;
 											}
 										}
-										fMore = AddinMgr.g_handlerPmix.NextWfx(ref iWfx, ref num4, ref num3, ref num5);
+										fMore = AddinMgr.g_handlerPmix.NextWfx(ref iWfx, ref iTrackWfx, ref iEffpWfx, ref iParamWfx);
 									}
 								}
 								if (!fAbort)
@@ -729,7 +729,7 @@ namespace astudio
                     {
                         // The temporary output holder is cleared once it is no longer needed, so
                         // slot m_cEff holds no stale holder.
-                        if (num2 == 1)
+                        if (cOutHolder == 1)
                         {
                             m_rgEff[m_cEff] = null;
                         }
@@ -781,11 +781,11 @@ namespace astudio
                     iInputPinOrig = 0;
                 }
                 int iInputPinNew = -1;
-                int num2 = -1;
+                int iOutputPinNew = -1;
                 // Scans pins until both an input and an output are found, a pin call fails, or an
                 // empty pin name ends the list. Names containing INPUT or OUTPUT win; otherwise
                 // pin direction 0 is taken as input and 1 as output.
-                for (int e = 0; ((iInputPinNew == -1) || (num2 == -1)) && hr == 0; e++)
+                for (int e = 0; ((iInputPinNew == -1) || (iOutputPinNew == -1)) && hr == 0; e++)
                 {
                     short pin = (short)e;
 					strPin = pEffDX.Dxfilt().PinInfoStr(pin, 0, out hr);
@@ -798,7 +798,7 @@ namespace astudio
 						break;
 					}
                     strPin = strPin.ToUpper();
-                    int num5 = pEffDX.Dxfilt().PinInfoInt(pin, 1, out hr);
+                    int iPinDir = pEffDX.Dxfilt().PinInfoInt(pin, 1, out hr);
                     if (ErrMgr.MsgIfHresult(hr))
                     {
                         return false;
@@ -809,15 +809,15 @@ namespace astudio
                     }
                     else if (strPin.IndexOf("OUTPUT") >= 0)
                     {
-                        num2 = e;
+                        iOutputPinNew = e;
                     }
-                    else if (num5 == 0)
+                    else if (iPinDir == 0)
                     {
                         iInputPinNew = e;
                     }
-                    else if (num5 == 1)
+                    else if (iPinDir == 1)
                     {
-                        num2 = e;
+                        iOutputPinNew = e;
                     }
                 }
                 if ((flags & 4) != 0)
@@ -862,7 +862,7 @@ namespace astudio
                 }
                 // This filter's output pin becomes the upstream end for the next DX link.
                 origFilter = pEffDX.Dxfilt();
-                iInputPinOrig = num2;
+                iInputPinOrig = iOutputPinNew;
                 return true;
         }
 
@@ -883,7 +883,7 @@ namespace astudio
         {
             int iGraph;
             AsNative.IVstEffect pvstOutside = null;
-            int num2 = -1;
+            int iPortChainEnd = -1;
             // The walk runs from the last effect to the first. A MIDI-filter VSTi passes its
             // output to the port of the instrument that follows it in the chain. The return value
             // is the end of the port chain for the first VSTi met, or -1.
@@ -895,8 +895,8 @@ namespace astudio
                     AsNative.IVstEffect pvst = holder1.PVst();
                     if (pvst != null)
                     {
-                        int num4 = VstFilterInfoInt(pvst, 13, 0) >> 4;
-                        if ((num4 & 1) != 0)
+                        int flagsVst = VstFilterInfoInt(pvst, 13, 0) >> 4;
+                        if ((flagsVst & 1) != 0)
                         {
                             iGraph = SynthMgr.PortOfVst(pvst);
                             if (iGraph != -1)
@@ -918,9 +918,9 @@ namespace astudio
                                 {
                                     iGraph = SynthMgr.PortChainOfPort(iGraph);
                                 }
-                                if (num2 == -1)
+                                if (iPortChainEnd == -1)
                                 {
-                                    num2 = iGraph;
+                                    iPortChainEnd = iGraph;
                                 }
                             }
                         }
@@ -929,9 +929,9 @@ namespace astudio
             }
             if (pvstOutside != null)
             {
-                pvstOutside.SetMidiOutPort(SynthMgr.MidiOutPortOfIndex(num2));
+                pvstOutside.SetMidiOutPort(SynthMgr.MidiOutPortOfIndex(iPortChainEnd));
             }
-            return num2;
+            return iPortChainEnd;
         }
 
         public static void EffLog()
@@ -942,24 +942,24 @@ namespace astudio
                 string strF_MSG;
                 string str3;
                 int num;
-                int num2;
+                int hr;
                 int num3;
-                short num4;
-                string str4;
-                int num8;
-                string str5;
+                short iPin;
+                string strPin;
+                int hrPin;
+                string strClsid;
                 for (int i = 0; i < m_cEff; i++)
                 {
                     CEffHolder eff = m_rgEff[i];
                     if (m_rgEff[i] != null)
                     {
-                        str5 = m_rgEff[i].GetClassID();
+                        strClsid = m_rgEff[i].GetClassID();
                     }
                     else
                     {
-                        str5 = "";
+                        strClsid = "";
                     }
-                    LogUtil1.LogEntryCoded(0xb2, i, eff.Name(), (int)eff.IEffpTagPersistent(), str5);
+                    LogUtil1.LogEntryCoded(0xb2, i, eff.Name(), (int)eff.IEffpTagPersistent(), strClsid);
                     if (eff.PVst() != null)
                     {
                         LogVst(eff.PVst(), false, 4, false);
@@ -967,8 +967,8 @@ namespace astudio
                 }
                 if (m_dxDev != null)
                 {
-                    int num6;
-                    str = m_dxDev.GetClassID(out num6);
+                    int hrDev;
+                    str = m_dxDev.GetClassID(out hrDev);
                     LogUtil1.LogEntryCoded(0xb3, m_dxDev.Name, str);
                 }
                 for (int j = 0; j < m_cEff; j++)
@@ -977,25 +977,25 @@ namespace astudio
                     if (m_rgEff[j].Dxfilt() != null)
                     {
                         dxfilt = m_rgEff[j].Dxfilt();
-                        num3 = dxfilt.FilterInfoInt(2, out num2);
-                        num = dxfilt.FilterInfoInt(1, out num2);
-                        str3 = dxfilt.FilterInfoStr(0, out num2);
+                        num3 = dxfilt.FilterInfoInt(2, out hr);
+                        num = dxfilt.FilterInfoInt(1, out hr);
+                        str3 = dxfilt.FilterInfoStr(0, out hr);
                         LogUtil1.LogEntryCoded(180, j, dxfilt.Name, str3, num, num3);
-                        num4 = 0;
-                        str4 = dxfilt.PinInfoStr(0, 0, out num8);
-                        if ((str4 != null) && (str4.Length != 0))
+                        iPin = 0;
+                        strPin = dxfilt.PinInfoStr(0, 0, out hrPin);
+                        if ((strPin != null) && (strPin.Length != 0))
                         {
-                            num4 = 0;
+                            iPin = 0;
                             while (true)
                             {
-                                dxfilt.PinInfoStr(num4, 3, out num8);
+                                dxfilt.PinInfoStr(iPin, 3, out hrPin);
                                 strF_MSG = "(disconnected)";
                                 str = " < --";
-                                if (dxfilt.PinInfoInt(num4, 1, out num8) == 1)
+                                if (dxfilt.PinInfoInt(iPin, 1, out hrPin) == 1)
                                 {
                                     str = " > --";
                                 }
-                                if (dxfilt.PinInfoInt(num4, 4, out num8) == 0)
+                                if (dxfilt.PinInfoInt(iPin, 4, out hrPin) == 0)
                                 {
                                     str = str + "-->";
                                 }
@@ -1003,10 +1003,10 @@ namespace astudio
                                 {
                                     str = str + "--<";
                                 }
-                                LogUtil1.LogEntryCoded(0xb5, str4, str, strF_MSG, num8);
-                                num4 = (short)(num4 + 1);
-                                str4 = dxfilt.PinInfoStr(num4, 0, out num8);
-                                if ((str4 == null) || (str4.Length == 0))
+                                LogUtil1.LogEntryCoded(0xb5, strPin, str, strF_MSG, hrPin);
+                                iPin = (short)(iPin + 1);
+                                strPin = dxfilt.PinInfoStr(iPin, 0, out hrPin);
+                                if ((strPin == null) || (strPin.Length == 0))
                                 {
                                     break;
                                 }
@@ -1021,9 +1021,9 @@ namespace astudio
         {
             for (int i = 0; i < m_cEff; i++)
             {
-                int num2 = m_rgEff[i].iTrack;
-                TrkUtil.TrackIndexUpdate(flags, iTrack, iTrackNew, ref num2);
-                m_rgEff[i].iTrack = num2;
+                int iTrackEff = m_rgEff[i].iTrack;
+                TrkUtil.TrackIndexUpdate(flags, iTrack, iTrackNew, ref iTrackEff);
+                m_rgEff[i].iTrack = iTrackEff;
             }
         }
 
@@ -1131,8 +1131,8 @@ namespace astudio
             // Link event layout: one field at position 3 (written as 0 by
             // SaveEffPropsToLinkedFile), the path length at 4, then the path from 5.
             int iEff = AsBase.StrUtl.IffIn(strEvParms, 3);
-            int num2 = AsBase.StrUtl.IffIn(strEvParms, 4);
-            strPathFxProps = AsBase.StrUtl.Mid(strEvParms, 5, num2);
+            int cchPath = AsBase.StrUtl.IffIn(strEvParms, 4);
+            strPathFxProps = AsBase.StrUtl.Mid(strEvParms, 5, cchPath);
         }
 
         public static bool SaveEffPropsToLinkedFile(int iTrack, byte[] rgbProps, int iEfft)
@@ -1440,7 +1440,7 @@ namespace astudio
                 int iParm1;
                 int num3;
                 int num4;
-                int num8;
+                int cProg;
                 int num10;
                 int eiLast;
                 int cPrograms = VstFilterInfoInt(pvst, 2, 0);
@@ -1460,12 +1460,12 @@ namespace astudio
                     num10 = 1;
                 }
                 bool fHasPrograms = (num10) != 0;
-                string str2 = "";
+                string strCanDos = "";
                 for (int i = 0; i < strCanDo.Length; i++)
                 {
                     if (pvst.CanDo(strCanDo[i]) == 1)
                     {
-                        str2 = str2 + strCanDo[i] + ",";
+                        strCanDos = strCanDos + strCanDo[i] + ",";
                     }
                 }
                 int iStart = 0;
@@ -1481,15 +1481,15 @@ namespace astudio
                 {
                     eiLast = 12;
                 }
-                int num7 = VstFilterInfoInt(pvst, 40, 0);
+                int iProgCur = VstFilterInfoInt(pvst, 40, 0);
                 num3 = VstFilterInfoInt(pvst, 8, 0);
                 num4 = VstFilterInfoInt(pvst, 9, 0);
-                num8 = VstFilterInfoInt(pvst, 6, 0);
-                int num9 = VstFilterInfoInt(pvst, 7);
-                LogUtil1.LogEntryCoded(0xc2, pvst.Name, str2, num3, num4, num8, num9, cPrograms);
+                cProg = VstFilterInfoInt(pvst, 6, 0);
+                int cParameters = VstFilterInfoInt(pvst, 7);
+                LogUtil1.LogEntryCoded(0xc2, pvst.Name, strCanDos, num3, num4, cProg, cParameters, cPrograms);
                 for (int strParm = iStart; strParm <= eiLast; strParm++)
                 {
-                    string text2;
+                    string strValue;
                     int num;
                     // Parameter ids 16..19, 24..29, 34..39 and 42..44 are skipped. Within a range,
                     // iLast sets the per-id index bound: ids from 20 use info 8, from 30 info 9,
@@ -1515,11 +1515,11 @@ namespace astudio
                         {
                             if (strParm >= 0x29)
                             {
-                                iLast = num8 - 1;
+                                iLast = cProg - 1;
                             }
                             if (strParm >= 0x2d)
                             {
-                                iLast = num9 - 1;
+                                iLast = cParameters - 1;
                             }
                             if ((strParm == 0x34) || (strParm == 0x33))
                             {
@@ -1561,40 +1561,40 @@ namespace astudio
                                     int iParm2 = (num << 0x18) | param;
                                     if ((((((((strParm <= 1) || (strParm == 0x16)) || (strParm == 0x17)) || (strParm == 0x20)) || (strParm == 0x21)) || (strParm == 0x29)) || (strParm == 0x31)) || (strParm == 0x33))
                                     {
-                                        text2 = VstFilterInfoStr(pvst, strParm, iParm2);
+                                        strValue = VstFilterInfoStr(pvst, strParm, iParm2);
                                     }
                                     else if (((strParm >= 0x2e) && (strParm <= 0x30)) || (strParm == 0x35))
                                     {
-                                        text2 = VstFilterInfoStr(pvst, strParm, iParm2);
+                                        strValue = VstFilterInfoStr(pvst, strParm, iParm2);
                                     }
                                     else if (strParm == 0x2d)
                                     {
-                                        text2 = StrVstParm(pvst, param);
+                                        strValue = StrVstParm(pvst, param);
                                     }
                                     else
                                     {
                                         // Ids 41..44 are read per program by switching the current
                                         // program through info 40. The original program saved in
-                                        // num7 is restored after each id.
+                                        // iProgCur is restored after each id.
                                         if ((strParm >= 0x29) && (strParm <= 0x2c))
                                         {
                                             pvst.SetFilterInfoInt(40, 0, i2);
                                         }
-                                        text2 = Convert.ToString(VstFilterInfoInt(pvst, strParm, param));
+                                        strValue = Convert.ToString(VstFilterInfoInt(pvst, strParm, param));
                                     }
-                                    if (((text2 == " - 1") && (strParm >= 0x31)) && (strParm <= 0x37))
+                                    if (((strValue == " - 1") && (strParm >= 0x31)) && (strParm <= 0x37))
                                     {
-                                        text2 = "";
+                                        strValue = "";
                                     }
-                                    if (((text2 != null) && (text2.Length != 0)) && (text2 != "0"))
+                                    if (((strValue != null) && (strValue.Length != 0)) && (strValue != "0"))
                                     {
                                         if ((i2 == 0) && (iProg == 0))
                                         {
-                                            LogUtil1.LogEntryCoded(0xdf, strParm, text2);
+                                            LogUtil1.LogEntryCoded(0xdf, strParm, strValue);
                                         }
                                         else
                                         {
-                                            LogUtil1.LogEntryCoded(0xdf, strParm, text2, i2, iProg);
+                                            LogUtil1.LogEntryCoded(0xdf, strParm, strValue, i2, iProg);
                                         }
                                     }
                                 }
@@ -1602,7 +1602,7 @@ namespace astudio
                         }
                         if ((strParm >= 0x29) && (strParm <= 0x2c))
                         {
-                            pvst.SetFilterInfoInt(40, 0, num7);
+                            pvst.SetFilterInfoInt(40, 0, iProgCur);
                         }
                         // After id 0x30 logging stops unless the plug-in has at least 2 programs
                         // and supports midiProgramNames.
@@ -1651,10 +1651,10 @@ namespace astudio
             // Clsid layout: "VST", the plug-in's unique id, the flags long, then the DLL path.
             // VstFlagsOfClsid and VstDllPathOfClsid read fixed offsets into this layout, so all
             // three must change together.
-            string str2 = SZ_VST + AsBase.StrUtl.StrOfLong1(lVal);
-            str2 = str2 + AsBase.StrUtl.StrOfLong(lVstFlags);
-            str2 = str2 + str;
-            return str2;
+            string strClsid = SZ_VST + AsBase.StrUtl.StrOfLong1(lVal);
+            strClsid = strClsid + AsBase.StrUtl.StrOfLong(lVstFlags);
+            strClsid = strClsid + str;
+            return strClsid;
         }
 
         public static string VstDllPathOfClsid(string strClsid)
@@ -2005,27 +2005,27 @@ namespace astudio
                     pvst = holder.PVst();
                     if (pvst != null)
                     {
-                        int num2 = VstFilterInfoInt(pvst, 13, 0);
-                        LogUtil1.LogEntryCoded(0xdd, i, pvst.Name, num2);
+                        int flagsVst = VstFilterInfoInt(pvst, 13, 0);
+                        LogUtil1.LogEntryCoded(0xdd, i, pvst.Name, flagsVst);
                     }
                 }
             }
             i = 0;
             if (0 < SynthMgr.SynthCount())
             {
-                int num3 = 0;
+                int iLog = 0;
                 do
                 {
                     AsNative.IVstEffect effect2 = SynthMgr.VstOfPort(SynthMgr.PortOfSynth(i));
                     if (effect2 != null)
                     {
-                        int num4 = VstFilterInfoInt(effect2, 13, 0);
-                        LogUtil1.LogEntryCoded(0xdd, num3, effect2.Name, num4);
+                        int flagsVst = VstFilterInfoInt(effect2, 13, 0);
+                        LogUtil1.LogEntryCoded(0xdd, iLog, effect2.Name, flagsVst);
                     }
                     i++;
                     // The synth entries are logged under index 0, -1, -2 and so on, so they stay
                     // apart from the effect indexes logged above.
-                    num3--;
+                    iLog--;
                 }
                 while (i < SynthMgr.SynthCount());
             }
@@ -2045,14 +2045,14 @@ namespace astudio
                     effect1 = holder.PVst();
                     if (effect1 != null)
                     {
-                        int num2 = VstFilterInfoInt(effect1, 13, 0);
+                        int flagsVst = VstFilterInfoInt(effect1, 13, 0);
                         // Any of bits 5..9 of info 13 names the plug-in as the one actively
                         // running.
-                        if ((num2 & 0x3e0) != 0)
+                        if ((flagsVst & 0x3e0) != 0)
                         {
                             strName = effect1.Name;
                         }
-                        strF_MSG = strF_MSG + effect1.Name + " f:" + Convert.ToString(num2, 0x10) + "\r\n";
+                        strF_MSG = strF_MSG + effect1.Name + " f:" + Convert.ToString(flagsVst, 0x10) + "\r\n";
                     }
                 }
                 i++;
@@ -2101,12 +2101,12 @@ namespace astudio
                 bool flag = false;
                 bool fWasModified;
                 AsNative.IVstEffect effect;
-                int num5;
+                int iPortVsti;
                 int iEfft;
                 int wfx;
                 int wfx2;
                 int synth;
-                int num15;
+                int fRemovePort;
                 if (((AsNative.ISequence)g.Seq).Modified != 0)
                 {
                     fWasModified = true;
@@ -2162,14 +2162,14 @@ namespace astudio
                         }
                     }
                 }
-                int num4 = SeqMgr.g_fHideTrack1 + 1;
-                if (num4 <= g.Tracks.Count())
+                int iTrk = SeqMgr.g_fHideTrack1 + 1;
+                if (iTrk <= g.Tracks.Count())
                 {
                     do
                     {
-                        if (TrkUtil.IsTrkKindMidi(TrkUtil.TrackKind(num4)))
+                        if (TrkUtil.IsTrkKindMidi(TrkUtil.TrackKind(iTrk)))
                         {
-                            int portParam = TrkUtil.TrackPort(num4);
+                            int portParam = TrkUtil.TrackPort(iTrk);
                             AsNative.IVstEffect pVstOut = null;
                             if ((portParam >= 0) && (portParam < SynthMgr.PortCount()))
                             {
@@ -2179,7 +2179,7 @@ namespace astudio
                                     pVstOut = null;
                                 }
                             }
-                            wfx = IEfftVstiOfTrack(num4);
+                            wfx = IEfftVstiOfTrack(iTrk);
                             bool fCheckFx = true;
                             synth = -1;
                             // A mismatch arises when the track has a VSTi effect but no FX port,
@@ -2194,22 +2194,22 @@ namespace astudio
                                 }
                                 else
                                 {
-                                    num5 = SynthMgr.PortOfVst(m_rgEff[wfx].PVst());
-                                    if (num5 < 0)
+                                    iPortVsti = SynthMgr.PortOfVst(m_rgEff[wfx].PVst());
+                                    if (iPortVsti < 0)
                                     {
                                         fCheckFx = false;
                                     }
                                     else
                                     {
-                                        synth = SynthMgr.ISynthFirstOfPort(num5);
+                                        synth = SynthMgr.ISynthFirstOfPort(iPortVsti);
                                     }
                                 }
                                 if (fCheckFx && (synth >= 0))
                                 {
-                                    TrkUtil.SetTrackSynthNoUpdate(num4, synth);
+                                    TrkUtil.SetTrackSynthNoUpdate(iTrk, synth);
                                     if (SynthIsVstiFX(synth))
                                     {
-                                        TrkUtil.SetTrackChan(num4, 0);
+                                        TrkUtil.SetTrackChan(iTrk, 0);
                                     }
                                     flag = true;
                                 }
@@ -2218,9 +2218,9 @@ namespace astudio
                             {
                                 fCheckFx = false;
                                 int iSynth = SynthOfiEfftVsti(wfx);
-                                if ((iSynth >= 0) && (TrkUtil.TrackSynth(num4) != iSynth))
+                                if ((iSynth >= 0) && (TrkUtil.TrackSynth(iTrk) != iSynth))
                                 {
-                                    TrkUtil.SetTrackSynthNoUpdate(num4, iSynth);
+                                    TrkUtil.SetTrackSynthNoUpdate(iTrk, iSynth);
                                     flag = true;
                                 }
                             }
@@ -2233,13 +2233,13 @@ namespace astudio
                                 AsNative.IVstEffect pvsti = SynthMgr.VstOfPort(SynthMgr.PortOfSynth(synth));
                                 if ((pvsti != null) && IsVstiFX(pvsti))
                                 {
-                                    SynthMgr.SetPortChanBankProg(portParam, 0, TrkUtil.TrackBankProg(num4, false), false);
+                                    SynthMgr.SetPortChanBankProg(portParam, 0, TrkUtil.TrackBankProg(iTrk, false), false);
                                 }
                             }
                         }
-                        num4++;
+                        iTrk++;
                     }
-                    while (num4 <= g.Tracks.Count());
+                    while (iTrk <= g.Tracks.Count());
                 }
                 wfx = SynthMgr.PortCount() - 1;
                 if (wfx > 30)
@@ -2253,13 +2253,13 @@ namespace astudio
                     {
                         if ((SynthMgr.VstOfPort(synth) != null) && SynthMgr.GetPortFlag(synth, 0x200))
                         {
-                            num15 = 1;
+                            fRemovePort = 1;
                         }
                         else
                         {
-                            num15 = 0;
+                            fRemovePort = 0;
                         }
-                        if (num15 != 0)
+                        if (fRemovePort != 0)
                         {
                                     SynthMgr.RemovePort(synth, true);
                         }
@@ -2288,10 +2288,10 @@ namespace astudio
             int iPort = SynthMgr.PortAdd1(-1, pvst, -1, false);
             if (-1 != iPort)
             {
-                int num2 = SynthMgr.SynthAddInstance(SynthMgr.IClassOfProgId(AsK.STR_PROGID_VSTi), strSynthName, iPort, "");
-                if (num2 != -1)
+                int iSynth = SynthMgr.SynthAddInstance(SynthMgr.IClassOfProgId(AsK.STR_PROGID_VSTi), strSynthName, iPort, "");
+                if (iSynth != -1)
                 {
-                    SynthMgr.SynthOfIndex(num2).MsecLatency = pvst.MsecLatency;
+                    SynthMgr.SynthOfIndex(iSynth).MsecLatency = pvst.MsecLatency;
                 }
             }
             return iPort;
@@ -2417,29 +2417,29 @@ namespace astudio
                 return false;
             }
             iParam = (int)AsBase.Conv.Val(AsBase.StrUtl.Mid(strTag, 0, index));
-            int num2 = strTag.IndexOf(",", index + 1);
+            int index2 = strTag.IndexOf(",", index + 1);
             // The second comma must be at index 3 or later, because both leading fields need at
             // least one character each.
-            if (num2 < 3)
+            if (index2 < 3)
             {
                 return false;
             }
-            if (AsBase.StrUtl.Mid(strTag, num2 + 1, 2) == "__")
+            if (AsBase.StrUtl.Mid(strTag, index2 + 1, 2) == "__")
             {
-                iTrack = (int)AsBase.Conv.Val(AsBase.StrUtl.Mid(strTag, index + 1, (num2 - index) - 1));
+                iTrack = (int)AsBase.Conv.Val(AsBase.StrUtl.Mid(strTag, index + 1, (index2 - index) - 1));
                 iEffp = -1;
                 return true;
             }
-            int num3 = (int)AsBase.Conv.Val(AsBase.StrUtl.Mid(strTag, index + 1, (num2 - index) - 1));
-            string strClsid = strTag.Substring(num2 + 1);
+            int iEffpTag = (int)AsBase.Conv.Val(AsBase.StrUtl.Mid(strTag, index + 1, (index2 - index) - 1));
+            string strClsid = strTag.Substring(index2 + 1);
             for (int i = 0; i < m_cEff; i++)
             {
                                 // The effect must match on both the persistent tag and the clsid,
                                 // so a tag reused by a different effect type is not resolved.
-                                if ((m_rgEff[i].IEffpTagPersistent() == num3) && (m_rgEff[i].GetClassID() == strClsid))
+                                if ((m_rgEff[i].IEffpTagPersistent() == iEffpTag) && (m_rgEff[i].GetClassID() == strClsid))
                 {
                     iTrack = m_rgEff[i].iTrack;
-                    iEffp = num3;
+                    iEffp = iEffpTag;
                     return true;
                 }
             }
@@ -2449,7 +2449,7 @@ namespace astudio
         public static void EditEffectsPopup(int iTrack, Point ptTopLeft)
         {
             int iEfft = 0;
-            int num2 = 0;
+            int cEffOfTrack = 0;
             for (int i = 0; i < m_cEff; i++)
             {
                 if (m_rgEff[i].iTrack == iTrack)
@@ -2457,13 +2457,13 @@ namespace astudio
                     iEfft = i;
                     // The scan stops at the second match. Exactly one effect opens its editor
                     // directly; none or several open the dialog.
-                    if (++num2 > 1)
+                    if (++cEffOfTrack > 1)
                     {
                         break;
                     }
                 }
             }
-            if (num2 == 1)
+            if (cEffOfTrack == 1)
             {
                 CEffHolder holder = m_rgEff[iEfft];
                 if (holder != null)
@@ -2645,11 +2645,11 @@ namespace astudio
 
         public static int VstiSynthCount()
         {
-            int num2;
+            int iSynth;
             int num = 0;
-            for (num2 = 0; num2 < SynthMgr.SynthCount(); num2++)
+            for (iSynth = 0; iSynth < SynthMgr.SynthCount(); iSynth++)
             {
-                if (SynthMgr.VstOfPort(SynthMgr.PortOfSynth(num2)) != null)
+                if (SynthMgr.VstOfPort(SynthMgr.PortOfSynth(iSynth)) != null)
                 {
                     num++;
                 }
@@ -2714,7 +2714,7 @@ namespace astudio
             if (upperBound >= 0)
             {
                 RegistryKey key;
-                int num3;
+                int itemData;
                 for (int i = 0; i <= upperBound; i++)
                 {
                     key = RegUtil.RegOpenOrCreateKey(key2, subKeyNames[i], true, false);
@@ -2734,17 +2734,17 @@ namespace astudio
                                 // Item data -2 marks an instrument and -1 an effect, the same
                                 // values as TAG_VST and TAG_VSTI. PvstOfSelectedListBoxEntry
                                 // checks for -2.
-                                num3 = -2;
+                                itemData = -2;
                             }
                             else
                             {
-                                num3 = -1;
+                                itemData = -1;
                             }
-                            AsBase.UiCtrl.CtrlAddItem(lb, subKeyNames[i], num3);
-                            int num4 = lb.Items.Count - 1;
+                            AsBase.UiCtrl.CtrlAddItem(lb, subKeyNames[i], itemData);
+                            int iItem = lb.Items.Count - 1;
                             if (subKeyNames[i] == strNameDefault)
                             {
-                                iSelect = num4;
+                                iSelect = iItem;
                             }
                         }
                     }
