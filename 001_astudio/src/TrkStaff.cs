@@ -290,15 +290,15 @@ namespace astudio
 							}
 							if (RecPlay.MsecStartRecPlay() >= 0.0 && RecPlay.MsecEndRecPlay() >= 0.0)
 							{
-								int num2 = SeqMgr.TicksOfMsec(RecPlay.MsecStartRecPlay());
-								int num3 = SeqMgr.TicksOfMsec(RecPlay.MsecEndRecPlay());
-								int num4 = this.XvOfTicks(num2);
-								int num5 = this.XvOfTicks(num3);
+								int ticksStart = SeqMgr.TicksOfMsec(RecPlay.MsecStartRecPlay());
+								int ticksEnd = SeqMgr.TicksOfMsec(RecPlay.MsecEndRecPlay());
+								int xvStart = this.XvOfTicks(ticksStart);
+								int xvEnd = this.XvOfTicks(ticksEnd);
 								// The yellow record/play bar is drawn only when its start is on
 								// screen and its end lies strictly to the right of the start.
-								if (num4 >= 0 && num5 > num4)
+								if (xvStart >= 0 && xvEnd > xvStart)
 								{
-									graphics.FillRectangle(Brushes.Yellow, num4, 0, num5 - num4, 3);
+									graphics.FillRectangle(Brushes.Yellow, xvStart, 0, xvEnd - xvStart, 3);
 								}
 							}
 						}
@@ -331,20 +331,20 @@ namespace astudio
 					return;
 				}
 			}
-			int num2 = this.IrgViewOfY(e.Y);
-			if (this.m_rgView[num2] != null)
+			int iView = this.IrgViewOfY(e.Y);
+			if (this.m_rgView[iView] != null)
 			{
 				// The selection must be cleared while m_iViewFocus still names the old view,
 				// because SelectionClear acts on the focused view.
-				if (num2 != this.m_iViewFocus)
+				if (iView != this.m_iViewFocus)
 				{
 					this.SelectionClear();
 				}
 				// Focus goes to the 1x1 placeholder control so that keystrokes reach this form
 				// through KeyPreview.
 				this.CtrlFocusIgnore.Focus();
-				this.m_iViewFocus = num2;
-				this.m_rgView[num2].MouseDown(e);
+				this.m_iViewFocus = iView;
+				this.m_rgView[iView].MouseDown(e);
 			}
 			base.OnMouseDown(e);
 		}
@@ -518,16 +518,16 @@ namespace astudio
 			if (TrkStaff.m_iTrackOrLoopPrev < -1)
 			{
 				int num = LoopMgr.ILoopOfITrackOrLoop(TrkStaff.m_iTrackOrLoopPrev);
-				int num2;
+				int iTrackSave;
 				if (num < LoopMgr.LoopCount())
 				{
-					num2 = LoopMgr.ITrackSaveOfLoop(num);
+					iTrackSave = LoopMgr.ITrackSaveOfLoop(num);
 				}
 				else
 				{
-					num2 = -1;
+					iTrackSave = -1;
 				}
-				if (iTrackOrLoop != num2)
+				if (iTrackOrLoop != iTrackSave)
 				{
 					TrkStaff.m_iTrackOrLoopPrev = -1;
 				}
@@ -703,7 +703,7 @@ namespace astudio
 				// slots 3..7 to 2..6 and empties slot 7.
 				if (num >= 0)
 				{
-					int num2 = num;
+					int iView = num;
 					if (num < 7)
 					{
 						do
@@ -711,13 +711,13 @@ namespace astudio
 							if (TrkStaff.m_pformActive != null)
 							{
 								ViewStaff[] rgView = TrkStaff.m_pformActive.m_rgView;
-								rgView[num2] = rgView[num2 + 1];
+								rgView[iView] = rgView[iView + 1];
 							}
-							int num3 = num2 + 1;
-							TrkStaff.m_rgiTrackOrLoop[num2] = TrkStaff.m_rgiTrackOrLoop[num3];
-							num2 = num3;
+							int iViewNext = iView + 1;
+							TrkStaff.m_rgiTrackOrLoop[iView] = TrkStaff.m_rgiTrackOrLoop[iViewNext];
+							iView = iViewNext;
 						}
-						while (num2 < 7);
+						while (iView < 7);
 					}
 					if (TrkStaff.m_pformActive != null)
 					{
@@ -954,11 +954,11 @@ namespace astudio
 			bool result = false;
 			for (int num = 0; num < 8; num++)
 			{
-				int num2 = this.ITrackOrLoopOfView(num);
+				int iTrackOrLoop = this.ITrackOrLoopOfView(num);
 				// A slot is invalid if it is past the last track or is a positive track of a kind
 				// other than 0. The result is true when any slot was cleared, so the caller relays
 				// the forms.
-				if (num2 > g.Tracks.Count() || num2 > 0 && TrkUtil.TrackKind(num2) != 0)
+				if (iTrackOrLoop > g.Tracks.Count() || iTrackOrLoop > 0 && TrkUtil.TrackKind(iTrackOrLoop) != 0)
 				{
 					this.SetViewTrack(num, -1);
 					result = true;
@@ -970,9 +970,9 @@ namespace astudio
 				}
 				if (num > 0)
 				{
-					int num3 = num - 1;
-					this.m_rgView[num3] = this.m_rgView[num];
-					TrkStaff.m_rgiTrackOrLoop[num3] = TrkStaff.m_rgiTrackOrLoop[num];
+					int iViewPrev = num - 1;
+					this.m_rgView[iViewPrev] = this.m_rgView[num];
+					TrkStaff.m_rgiTrackOrLoop[iViewPrev] = TrkStaff.m_rgiTrackOrLoop[num];
 				}
 			}
 			if (result)
@@ -1539,11 +1539,11 @@ namespace astudio
 				{
 					TrkStaff.m_rgiTrackOrLoop[i] = TrkUtil.ITrackOfKindIndex(this.MviewScroll.Value + i, 0);
 				}
-				int num2 = this.ITrackOrLoopOfView(i);
+				int iTrackOrLoop = this.ITrackOrLoopOfView(i);
 				bool flag = i == 0 || !fHide;
 				// Empty, out-of-range, or non-kind-0 tracks get no view, while loop values (< -1)
 				// always do. With fHide, only slot 0 keeps its view.
-				if ((num2 >= -1 && (num2 == -1 || num2 > g.Tracks.Count() || TrkUtil.TrackKind(num2) != 0)) || !flag)
+				if ((iTrackOrLoop >= -1 && (iTrackOrLoop == -1 || iTrackOrLoop > g.Tracks.Count() || TrkUtil.TrackKind(iTrackOrLoop) != 0)) || !flag)
 				{
 					this.m_rgView[i] = null;
 					this.m_rgyHeight[i] = 0;
@@ -1551,16 +1551,16 @@ namespace astudio
 				else
 				{
 					this.EnsureViewInstance(i);
-					this.m_rgView[i].SetTrackOrLoop(num2);
-					float num3 = 0f;
+					this.m_rgView[i].SetTrackOrLoop(iTrackOrLoop);
+					float yzTopClef = 0f;
 					if (!fHide)
 					{
 						// Views start at x 12. num is the running y offset, and SetView1 returns
-						// the view's height through num4.
+						// the view's height through yzStaffHeight.
 						RectangleF clip = new RectangleF(12f, (float)num, (float)(this.m_x2 - 12), 0f);
-						float num4 = 0f;
-						this.m_rgView[i].SetView1(this, null, TrkStaff.m_zoom, clip, 0, 7, 0f, 50, 0f, ref num3, ref num4);
-						this.m_rgyHeight[i] = (int)num4;
+						float yzStaffHeight = 0f;
+						this.m_rgView[i].SetView1(this, null, TrkStaff.m_zoom, clip, 0, 7, 0f, 50, 0f, ref yzTopClef, ref yzStaffHeight);
+						this.m_rgyHeight[i] = (int)yzStaffHeight;
 						// In scroll mode, a view below the first that would overflow the client
 						// area is dropped, and layout stops there.
 						if (TrkStaff.m_fMviewScrollVisible && i > 0 && this.m_rgyHeight[i] + num > UiCtrl.ClientHeight(this))
@@ -1653,39 +1653,39 @@ namespace astudio
 			{
 				num -= 23f;
 			}
-			int num2 = (int)num;
-			int num3 = this.StaffTimeShared().TicksOfXv(num2);
+			int xv = (int)num;
+			int ticksNext = this.StaffTimeShared().TicksOfXv(xv);
 			if (nlenGrid == 0 && fInterpolate)
 			{
-				int num4 = this.StaffTimeShared().TicksOfXv1(num2);
-				if (num4 <= num3)
+				int ticksPrev = this.StaffTimeShared().TicksOfXv1(xv);
+				if (ticksPrev <= ticksNext)
 				{
-					int num5 = this.StaffTimeShared().XvOfTicks(num4);
-					int num6 = this.StaffTimeShared().XvOfTicks(num3);
+					int xvPrev = this.StaffTimeShared().XvOfTicks(ticksPrev);
+					int xvNext = this.StaffTimeShared().XvOfTicks(ticksNext);
 					int n = Quantize.TicksOfNlen(Quantize.GetRegNlenMinNote());
 					if (this.StaffTimeShared().GetXvMax(ref result))
 					{
 						// More than 200 units past the staff's end, each 15 units (0.0666667 =
 						// 1/15) add one minimum note length. For example, 45 units past the end
 						// add 3 × n ticks.
-						float num7 = result + 200f;
-						if (num >= num7)
+						float xvPastEnd = result + 200f;
+						if (num >= xvPastEnd)
 						{
-							return (int)((num - num7) * 0.06666667f) * n + num3;
+							return (int)((num - xvPastEnd) * 0.06666667f) * n + ticksNext;
 						}
 					}
-					if (num6 > num5 && n > 0)
+					if (xvNext > xvPrev && n > 0)
 					{
 						// Otherwise the position is scaled between the two neighbouring ticks and
 						// snapped down to a multiple of n. For example, with ticks 0..480 at x
 						// 0..100, n 120, and x 50: (480/120 + 1) × 0.5 = 2.5, truncated to 2,
 						// gives 240.
-						float num8 = (num - num5) / (num6 - num5);
-						num3 = (int)(((num3 - num4) / n + 1) * num8) * n + num4;
+						float frac = (num - xvPrev) / (xvNext - xvPrev);
+						ticksNext = (int)(((ticksNext - ticksPrev) / n + 1) * frac) * n + ticksPrev;
 					}
 				}
 			}
-			return num3;
+			return ticksNext;
 		}
 
 		private void AfterConstructed()
@@ -1758,30 +1758,30 @@ namespace astudio
 					}
 					int num = this.StaffTimeShared().XvOfTicks(ticks);
 					int x = this.m_x2;
-					int num2;
+					int xScroll;
 					// Scrolling starts once the cursor passes 120 pixels before the right edge, or
 					// 100 pixels on narrow forms. For example, with m_x2 of 600, it starts past
 					// zoom × x = 480.
 					if (x >= 220)
 					{
-						num2 = x - 120;
+						xScroll = x - 120;
 					}
 					else
 					{
-						num2 = 100;
+						xScroll = 100;
 					}
-					if (TrkStaff.m_zoom * num > num2 || fForceTop)
+					if (TrkStaff.m_zoom * num > xScroll || fForceTop)
 					{
-						int num3 = TrkUtil.TrackMeasureStart(TrkStaff.m_rgiTrackOrLoop[0], this.m_ticksPos);
+						int ticksMeasure = TrkUtil.TrackMeasureStart(TrkStaff.m_rgiTrackOrLoop[0], this.m_ticksPos);
 						// If the view already starts at this measure, the next start becomes the
 						// exact position so the display still moves.
-						if (this.m_posMinVisible == num3)
+						if (this.m_posMinVisible == ticksMeasure)
 						{
 							this.m_posMinVisibleNext = this.m_ticksPos;
 						}
 						else
 						{
-							this.m_posMinVisibleNext = num3;
+							this.m_posMinVisibleNext = ticksMeasure;
 						}
 						PageMgr.InvalidateWinIfVisible(this);
 					}
