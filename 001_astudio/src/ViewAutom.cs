@@ -314,8 +314,8 @@ namespace astudio
             int cx;
             bool fLeftOrRightChanged;
             bool fRangeOfValuesChanged;
-            int num5;
-            int num6;
+            int fLeftOrRightDiffer;
+            int fRangeDiffer;
             Point point;
             Size size;
             Profile.FuncEnter(0x49, this.m_iViewAutom);
@@ -338,13 +338,13 @@ namespace astudio
             }
             if ((left == this.m_leftGraph) && (right == this.m_rightGraph))
             {
-                num5 = 0;
+                fLeftOrRightDiffer = 0;
             }
             else
             {
-                num5 = 1;
+                fLeftOrRightDiffer = 1;
             }
-            if (num5 != 0)
+            if (fLeftOrRightDiffer != 0)
             {
                 fLeftOrRightChanged = true;
             }
@@ -354,13 +354,13 @@ namespace astudio
             }
             if ((this.m_minDataCur == iMinNew) && (this.m_maxDataCur == iMaxNew))
             {
-                num6 = 0;
+                fRangeDiffer = 0;
             }
             else
             {
-                num6 = 1;
+                fRangeDiffer = 1;
             }
-            if (num6 != 0)
+            if (fRangeDiffer != 0)
             {
                 fRangeOfValuesChanged = true;
             }
@@ -395,20 +395,20 @@ namespace astudio
                     max = this.m_maxDataCur;
                     // Only flag bit 2 of the graph is kept across the re-init; the others are
                     // rebuilt.
-                    int num3 = graph.GetFlags() & 2;
+                    int flagsGraph = graph.GetFlags() & 2;
                     // For on/off controls the 0.9 to 1.1 scale with flags 1 and 4 draws two flat
                     // levels instead of a 0 to 1 slope.
                     if (this.m_maxDataAbsolute == 1)
                     {
                         min = 0.9f;
                         max = 1.1f;
-                        num3 |= 5;
+                        flagsGraph |= 5;
                     }
                     graph.Init(pb, this.m_cData, min, max);
-                    this.m_graph.SetFlags(num3);
+                    this.m_graph.SetFlags(flagsGraph);
                     Color regColor = RegUtilAs1.GetRegColor(6);
-                    Color color2 = RegUtilAs1.GetRegColor(5);
-                    this.m_graph.SetColors(color2, regColor);
+                    Color colorFg = RegUtilAs1.GetRegColor(5);
+                    this.m_graph.SetColors(colorFg, regColor);
                     fForceRedraw = true;
                 }
                 this.SetFlags(this.m_flags);
@@ -435,7 +435,7 @@ namespace astudio
             {
                 int param;
                 int iTrack;
-                int num3;
+                int iChan;
                 // Clear the current control first, which writes pending edits back to the old
                 // track, before the track fields are switched.
                 this.SetSoundCtrl(-1, -1, -1, false);
@@ -485,9 +485,9 @@ namespace astudio
                         else
                         {
                             iTrack = this.m_iTrackSave;
-                            num3 = TrkUtil.TrackChan(iTrack);
-                            this.m_iChan = num3;
-                            if (num3 == -1)
+                            iChan = TrkUtil.TrackChan(iTrack);
+                            this.m_iChan = iChan;
+                            if (iChan == -1)
                             {
                                 this.m_iChan = 0;
                             }
@@ -537,7 +537,7 @@ namespace astudio
         /// </summary>
         public void SetFlags(int flags)
         {
-            int num2;
+            int flagsGraph;
             this.m_flags = flags;
             if ((flags & 1) != 0)
             {
@@ -545,18 +545,18 @@ namespace astudio
                 this.m_topCtrlBox = 40;
                 this.m_topDrawTools = 0x41;
             }
-            num2 = 0;
+            flagsGraph = 0;
             if (this.m_graph != null)
             {
                 if ((flags & 2) != 0)
                 {
-                    num2 = num2 | 2;
+                    flagsGraph = flagsGraph | 2;
                 }
                 if (this.m_maxDataAbsolute == 1)
                 {
-                    num2 = num2 | 4;
+                    flagsGraph = flagsGraph | 4;
                 }
-                this.m_graph.SetFlags(num2);
+                this.m_graph.SetFlags(flagsGraph);
             }
             this.SetCtrlBtnExtent();
             return;
@@ -655,13 +655,13 @@ namespace astudio
                             TextAt(canvas, 6, 7, str, false);
                             y = 0x12;
                         }
-                        string str2 = this.m_nameCtrl;
-                        if (str2 == "ChannelVolume")
+                        string strCtrl = this.m_nameCtrl;
+                        if (strCtrl == "ChannelVolume")
                         {
-                            str2 = "Volume";
+                            strCtrl = "Volume";
                         }
-                        str2 = UiText.RightAlign(str2, this.m_pformAutom, right - 6);
-                        TextAt(canvas, 6, y, str2, false);
+                        strCtrl = UiText.RightAlign(strCtrl, this.m_pformAutom, right - 6);
+                        TextAt(canvas, 6, y, strCtrl, false);
                     }
                 }
                 int iParam = this.m_iParam;
@@ -791,7 +791,7 @@ namespace astudio
         public void SliderScroll(bool fDonePlaying)
         {
             int num;
-            int num2;
+            int wty;
             asUiCtrls.Slider vbar;
             bool fTouchModeOn;
             if (!this.m_fIgnoreEvents)
@@ -817,12 +817,12 @@ namespace astudio
                             }
                             // Write state 1 is a normal write; 3 also ends the pass at the end of
                             // playback.
-                            num2 = 1;
+                            wty = 1;
                             if (fDonePlaying)
                             {
-                                num2 = 3;
+                                wty = 3;
                             }
-                            AutomationUtil.AutoWrite(this.m_irgHandler, num, num2);
+                            AutomationUtil.AutoWrite(this.m_irgHandler, num, wty);
                         }
                         this.m_fTouchModeOn = fTouchModeOn;
                     }
@@ -848,16 +848,16 @@ namespace astudio
 
         public void RangeChange(TextBox txtMin, TextBox txtMax)
         {
-            string str2;
+            string strMax;
             int newMax;
             int max;
             string str;
             string strReg;
-            int num9;
+            int minLimit;
             int min;
             strReg = null;
             str = txtMin.Text;
-            str2 = txtMax.Text;
+            strMax = txtMax.Text;
             // Text typed with Enter can end in a carriage return; it is cut off and put back into
             // the box.
             int index = str.IndexOf("\r");
@@ -866,11 +866,11 @@ namespace astudio
                 str = StrUtl.Left(str, index);
                 txtMin.Text = str;
             }
-            int num8 = str2.IndexOf("\r");
-            if (num8 >= 0)
+            int indexMax = strMax.IndexOf("\r");
+            if (indexMax >= 0)
             {
-                str2 = StrUtl.Left(str2, num8);
-                txtMax.Text = str2;
+                strMax = StrUtl.Left(strMax, indexMax);
+                txtMax.Text = strMax;
             }
             // A minimum below the absolute limit is clamped to the absolute minimum.
             min = (int) UiPrompt.ValidNumber(str, this.m_minDataAbsolute, this.m_maxDataAbsolute);
@@ -879,7 +879,7 @@ namespace astudio
                 txtMin.Text = Convert.ToString(this.m_minDataAbsolute);
                 min = this.m_minDataAbsolute;
             }
-            newMax = (int) UiPrompt.ValidNumber(str2, this.m_minDataAbsolute, this.m_maxDataAbsolute);
+            newMax = (int) UiPrompt.ValidNumber(strMax, this.m_minDataAbsolute, this.m_maxDataAbsolute);
             // An invalid maximum goes to the absolute maximum, not the minimum.
             if (newMax < this.m_minDataAbsolute)
             {
@@ -890,10 +890,10 @@ namespace astudio
             // 127 give min 126 and max 127.
             if (min >= newMax)
             {
-                num9 = this.m_maxDataAbsolute - 1;
-                if (min >= num9)
+                minLimit = this.m_maxDataAbsolute - 1;
+                if (min >= minLimit)
                 {
-                    min = num9;
+                    min = minLimit;
                 }
                 newMax = min + 1;
                 txtMin.Text = Convert.ToString(min);
