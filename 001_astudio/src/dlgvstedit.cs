@@ -147,8 +147,8 @@ namespace astudio {
             int num = UiCtrl.ItemDataOfSelectedIndex(this.List1);
             string message = (DXUtil.VstFilterInfoStr(this.m_pvst, 0x30, num) + " ") + DXUtil.VstFilterInfoStr(this.m_pvst, 0x2f, num);
             this.LabelStatus.Text = message;
-            int num2;
-            float f = this.m_pvst.FilterInfoR4(0x2d, num, out num2);
+            int hr;
+            float f = this.m_pvst.FilterInfoR4(0x2d, num, out hr);
             UiCtrl.SetCtrlValue(this.SliderAnv, (int) (f * 100f));
         }
 
@@ -169,21 +169,21 @@ namespace astudio {
             // Each program is selected in turn to read its name. The one active on entry is saved
             // first and restored afterwards, because the loop leaves the last program selected.
             if (this.m_cPrograms > 0) {
-                int num3 = DXUtil.VstFilterInfoInt(pvst, 40);
+                int iProgCur = DXUtil.VstFilterInfoInt(pvst, 40);
                 this.ComboProgram.Items.Clear();
-                int num4 = 0;
-                int num5 = this.m_cPrograms - 1;
-                if (num4 <= num5) {
+                int iProg = 0;
+                int iProgMax = this.m_cPrograms - 1;
+                if (iProg <= iProgMax) {
                     do {
-                        pvst.SetFilterInfoInt(40, 0, num4);
+                        pvst.SetFilterInfoInt(40, 0, iProg);
                         string item = DXUtil.VstProgName(pvst);
                         UiCtrl.CtrlAddItem(this.ComboProgram, item);
-                        num4++;
+                        iProg++;
                     }
-                    while (num4 <= num5);
+                    while (iProg <= iProgMax);
                 }
-                pvst.SetFilterInfoInt(40, 0, num3);
-                this.ComboProgram.SelectedIndex = num3;
+                pvst.SetFilterInfoInt(40, 0, iProgCur);
+                this.ComboProgram.SelectedIndex = iProgCur;
             }
             else {
                 // With no programs, the program row is hidden and the list is moved up while
@@ -195,19 +195,19 @@ namespace astudio {
                 this.List1.Top = this.LabelProgram.Top;
             }
             this.List1.Items.Clear();
-            int num6 = 0;
-            int num7 = this.m_cParameters - 1;
-            if (num6 <= num7) {
+            int iParam = 0;
+            int iParamMax = this.m_cParameters - 1;
+            if (iParam <= iParamMax) {
                 do {
-                    string str2 = DXUtil.VstFilterInfoStr(pvst, 0x2e, num6);
+                    string strParam = DXUtil.VstFilterInfoStr(pvst, 0x2e, iParam);
                     // Parameters with empty names are skipped. Item data keeps the real index, so
                     // the gaps do not shift later lookups.
-                    if (!string.IsNullOrEmpty(str2)) {
-                        UiCtrl.CtrlAddItem(this.List1, str2, num6);
+                    if (!string.IsNullOrEmpty(strParam)) {
+                        UiCtrl.CtrlAddItem(this.List1, strParam, iParam);
                     }
-                    num6++;
+                    iParam++;
                 }
-                while (num6 <= num7);
+                while (iParam <= iParamMax);
             }
             // The guard is lifted before selecting item 0, so that selection fills the status and
             // slider for the first parameter.
@@ -226,9 +226,9 @@ namespace astudio {
             int num;
             // Slider position 75 is sent as 0.75. The value is then read back so the display shows
             // what the effect kept.
-            float num2 = this.SliderAnv.Value / 100f;
+            float flValue = this.SliderAnv.Value / 100f;
             num = UiCtrl.ItemDataOfSelectedIndex(this.List1);
-            this.m_pvst.SetFilterInfoR4(0x2d, num, num2);
+            this.m_pvst.SetFilterInfoR4(0x2d, num, flValue);
             this.List1_Click();
         }
     }
