@@ -113,16 +113,16 @@ namespace astudio
         /// </summary>
         public DlgSynthForm()
         {
-            bool flag = false;
+            bool fConstructed = false;
             try
             {
                 this.InitializeComponent();
                 this.AfterConstructed();
-                flag = true;
+                fConstructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!fConstructed)
                 {
                     base.Dispose(true);
                 }
@@ -901,21 +901,21 @@ namespace astudio
             this.TextTranspose.Text = Convert.ToString(this.m_synth.Transpose);
             this.TextMsecLatency.Text = Convert.ToString(this.m_synth.MsecLatency);
             this.TextTranspose.SelectionLength = 100;
-            int num9 = this.m_synth.BankSelMethod;
+            int iBankSelMethod = this.m_synth.BankSelMethod;
             // A bank-select method of -1 hides the method label and combo; otherwise the combo
             // gets four fixed entries and the method value is used directly as the list index.
-            if (num9 != -1)
+            if (iBankSelMethod != -1)
             {
                 this.BankSelCombo.Items.Clear();
                 Localize1.CtrlAddItemIds(this.BankSelCombo, 0x184);
                 Localize1.CtrlAddItemIds(this.BankSelCombo, 0x185); 
                 Localize1.CtrlAddItemIds(this.BankSelCombo, 0x186);
                 Localize1.CtrlAddItemIds(this.BankSelCombo, 0x187);
-                UiCtrl.SetCtrlListIndex(this.BankSelCombo, num9);
+                UiCtrl.SetCtrlListIndex(this.BankSelCombo, iBankSelMethod);
 
             }
-            this.BankSelLabel.Visible = num9 != -1;
-            this.BankSelCombo.Visible = num9 != -1;
+            this.BankSelLabel.Visible = iBankSelMethod != -1;
+            this.BankSelCombo.Visible = iBankSelMethod != -1;
             this.CreateOrLoadBank.Visible = this.m_fIsVst;
             UiCtrl.SetCtrlListIndex(this.FamilyFilter, 0);
             this.m_iFamilyFilter = 0;
@@ -937,27 +937,27 @@ namespace astudio
             int iPort = SynthMgr.PortOfSynth(this.m_iSynth);
             if (SynthMgr.PortIsInternalSynth(iPort))
             {
-                int num2 = SynthMgr.PortDevice(iPort);
+                int iDevMidiOut = SynthMgr.PortDevice(iPort);
                 this.FrameInternal.Visible = true;
                 this.FrameChannels.Visible = true;
                 this.FrameChanProg.Visible = false;
-                this.Voices.Text = Convert.ToString(SynthMgr.MidiDevPropOutInt(num2, midiDeviceProp.midiAudioVoices, ref iPropValue));
-                this.Polyphony.Text = Convert.ToString(SynthMgr.MidiDevPropOutInt(num2, midiDeviceProp.midiAudioPolyphony, ref iPropValue));
-                int num5 = SynthMgr.MidiDevPropOutInt(num2, midiDeviceProp.midiAudioChannelMask, ref iPropValue);
+                this.Voices.Text = Convert.ToString(SynthMgr.MidiDevPropOutInt(iDevMidiOut, midiDeviceProp.midiAudioVoices, ref iPropValue));
+                this.Polyphony.Text = Convert.ToString(SynthMgr.MidiDevPropOutInt(iDevMidiOut, midiDeviceProp.midiAudioPolyphony, ref iPropValue));
+                int grfChan = SynthMgr.MidiDevPropOutInt(iDevMidiOut, midiDeviceProp.midiAudioChannelMask, ref iPropValue);
                 for (int i = 0; i <= 15; i++)
                 {
                     // Bit i of the channel mask maps to MIDI channel i+1; for example a mask of
                     // 0x0201 checks channels 1 and 10.
-                    bool flag = (1 << i & num5) != 0;
-                    UiCtrl.SetCheckBox(this.m_rgChanCheck[i], flag);
+                    bool fChan = (1 << i & grfChan) != 0;
+                    UiCtrl.SetCheckBox(this.m_rgChanCheck[i], fChan);
                     this.m_rgChanCheck[i].Visible = true;
                 }
-                int num6 = SynthMgr.MidiDevPropOutInt(num2, midiDeviceProp.midiAudioVolumeSupport, ref iPropValue);
-                bool fCheck = (num6 & 1) != 0;
+                int grfVolume = SynthMgr.MidiDevPropOutInt(iDevMidiOut, midiDeviceProp.midiAudioVolumeSupport, ref iPropValue);
+                bool fCheck = (grfVolume & 1) != 0;
                 UiCtrl.SetCheckBox(this.VolumeCheck, fCheck);
                 // Bit 0 of the volume-support value drives the Volume box and bit 1 the Left/Right
                 // Volume box; a value of 3 checks both.
-                bool f = ((num6 >> 1) & 1) != 0;
+                bool f = ((grfVolume >> 1) & 1) != 0;
                 UiCtrl.SetCheckBox(this.LRVolumeCheck, f);
             }
             else
@@ -969,20 +969,20 @@ namespace astudio
                 // Captions are set while events are ignored so SetChanBankProgLabelCaption skips
                 // the mixer repaint for each of the 16 labels during setup.
                 this.m_fIgnoreEvents = true;
-                int num3 = 0;
+                int iChan = 0;
                 // Each of the 16 channel-program labels is stacked 14 pixels apart, from top 15 up
-                // to top 225, so the loop runs exactly 16 times (15, 29, ..., 225) and num3 stays
+                // to top 225, so the loop runs exactly 16 times (15, 29, ..., 225) and iChan stays
                 // within 0..15. Changing the step or bounds changes how many labels are laid out
                 // and can index past the arrays.
                 for (int i = 15; i <= 0xe1; i += 14)
                 {
-                    this.m_rgChanCheck[num3].Visible = false;
-                    this.m_rgChanProgLabel[num3].Top = i;
-                    this.m_rgChanProgLabel[num3].Left = 3;
-                    this.m_rgChanProgLabel[num3].Width = 0x8f;
-                    this.m_rgChanProgLabel[num3].Height = 12;
-                    this.SetChanBankProgLabelCaption(num3);
-                    num3++;
+                    this.m_rgChanCheck[iChan].Visible = false;
+                    this.m_rgChanProgLabel[iChan].Top = i;
+                    this.m_rgChanProgLabel[iChan].Left = 3;
+                    this.m_rgChanProgLabel[iChan].Width = 0x8f;
+                    this.m_rgChanProgLabel[iChan].Height = 12;
+                    this.SetChanBankProgLabelCaption(iChan);
+                    iChan++;
                 }
                 this.m_fIgnoreEvents = false;
             }
@@ -999,9 +999,9 @@ namespace astudio
 
         private void CmdFind_Click()
         {
-            string str = DlgMsg.InputBox(RsrcUtl.StringRsrc(0xdd));
-            this.m_szFind = str;
-            if (!string.IsNullOrEmpty(str))
+            string szFind = DlgMsg.InputBox(RsrcUtl.StringRsrc(0xdd));
+            this.m_szFind = szFind;
+            if (!string.IsNullOrEmpty(szFind))
             {
                 this.CmdFindNext_Click();
             }
@@ -1036,8 +1036,8 @@ namespace astudio
                 // selection is -1, the loop can only stop on a match.
                 while (index != iPos)
                 {
-                    int num3 = UiCtrl.ItemDataOfIndex(this.PatchList, iPos);
-                    string patchName = this.m_synth.GetPatchName(num3);
+                    int patch = UiCtrl.ItemDataOfIndex(this.PatchList, iPos);
+                    string patchName = this.m_synth.GetPatchName(patch);
                     // Matching is case-sensitive and ordinal by culture rules of IndexOf; the name
                     // is tried first, then the description.
                     if (!string.IsNullOrEmpty(patchName) && (patchName.IndexOf(this.m_szFind) >= 0))
@@ -1045,7 +1045,7 @@ namespace astudio
                         fFound = true;
                         break;
                     }
-                    patchName = this.m_synth.GetPatchDescription(num3);
+                    patchName = this.m_synth.GetPatchDescription(patch);
                     if (!string.IsNullOrEmpty(patchName) && (patchName.IndexOf(this.m_szFind) >= 0))
                     {
                         fFound = true;
@@ -1085,10 +1085,10 @@ namespace astudio
                     {
                         iPos = 0;
                     }
-                    int num2 = iPos;
+                    int iItem = iPos;
                     do
                     {
-                        int patch = UiCtrl.ItemDataOfIndex(this.PatchList, num2);
+                        int patch = UiCtrl.ItemDataOfIndex(this.PatchList, iItem);
                         if (patch != -1)
                         {
                             // Each patch plays for 800 ms, then the list pauses 600 ms; if a note
@@ -1097,7 +1097,7 @@ namespace astudio
                             {
                                 break;
                             }
-                            UiCtrl.SetCtrlListIndex(this.PatchList, num2);
+                            UiCtrl.SetCtrlListIndex(this.PatchList, iItem);
                             // The wait and MyDoEvents let a second click on the button, or Close,
                             // reach CmdPlayAll_Click and clear m_fPlayAll; the check after it is
                             // what stops the loop.
@@ -1110,13 +1110,13 @@ namespace astudio
                         }
                         // The list is played from the selected entry around to just before it,
                         // wrapping to 0, so every entry is visited once per pass.
-                        num2++;
-                        if (num2 >= this.PatchList.Items.Count)
+                        iItem++;
+                        if (iItem >= this.PatchList.Items.Count)
                         {
-                            num2 = 0;
+                            iItem = 0;
                         }
                     }
-                    while (num2 != iPos);
+                    while (iItem != iPos);
                     if (!this.m_fPlayAll)
                     {
                         return;
@@ -1135,18 +1135,18 @@ namespace astudio
             this.CreateOrLoadBank.Enabled = true;
             // Index 0 of PatchList is not a real patch, so per-patch controls need an index above
             // 0 and list-wide buttons need more than one item.
-            bool flag = this.PatchList.SelectedIndex > 0;
-            this.CmdPlayNote.Enabled = flag;
-            flag = this.PatchList.Items.Count > 1;
-            this.CmdPlayAll.Enabled = flag;
-            flag = this.PatchList.Items.Count > 1;
-            this.CmdFind.Enabled = flag;
-            flag = this.PatchList.Items.Count > 1;
-            this.CmdFindNext.Enabled = flag;
-            flag = this.PatchList.SelectedIndex > 0;
-            this.FamilyAttr.Enabled = flag;
-            flag = this.PatchList.SelectedIndex > 0;
-            this.Notes.Enabled = flag;
+            bool fEnable = this.PatchList.SelectedIndex > 0;
+            this.CmdPlayNote.Enabled = fEnable;
+            fEnable = this.PatchList.Items.Count > 1;
+            this.CmdPlayAll.Enabled = fEnable;
+            fEnable = this.PatchList.Items.Count > 1;
+            this.CmdFind.Enabled = fEnable;
+            fEnable = this.PatchList.Items.Count > 1;
+            this.CmdFindNext.Enabled = fEnable;
+            fEnable = this.PatchList.SelectedIndex > 0;
+            this.FamilyAttr.Enabled = fEnable;
+            fEnable = this.PatchList.SelectedIndex > 0;
+            this.Notes.Enabled = fEnable;
         }
 
 
@@ -1296,8 +1296,8 @@ namespace astudio
                 {
                     this.Notes.Text = this.m_synth.GetPatchDescription(patch);
                     this.PatchName.Text = this.m_synth.GetPatchName(patch);
-                    int num2 = this.m_iFamilyPrev;
-                    int patchFamily = this.m_synth.GetPatchFamily(patch); this.m_iFamilyPrev = num2;
+                    int iFamilyPrev = this.m_iFamilyPrev;
+                    int patchFamily = this.m_synth.GetPatchFamily(patch); this.m_iFamilyPrev = iFamilyPrev;
                     // Patch numbers are shown 1-based; internal patch 0 shows as 1.
                     this.PatchNum.Text = Convert.ToString((int)(patch + 1));
                     this.FamilyAttr.SelectedIndex = patchFamily;
@@ -1378,10 +1378,10 @@ namespace astudio
         {
             // The caption has the 1-based channel, then the name of its bank/program; for example
             // channel index 9 shows "10 = ...".
-            string str = iChan + 1 + " = " + SynthMgr.GetBankProgName(this.m_iSynth, SynthMgr.GetSynthChanBankProg(this.m_iSynth, iChan));
-            if (str != this.m_rgChanProgLabel[iChan].Text)
+            string strCaption = iChan + 1 + " = " + SynthMgr.GetBankProgName(this.m_iSynth, SynthMgr.GetSynthChanBankProg(this.m_iSynth, iChan));
+            if (strCaption != this.m_rgChanProgLabel[iChan].Text)
             {
-                UiCtrl.SetCtrlCaption(this.m_rgChanProgLabel[iChan], str);
+                UiCtrl.SetCtrlCaption(this.m_rgChanProgLabel[iChan], strCaption);
                 // The mixer picture is repainted only for user changes, not while events are
                 // suppressed during setup.
                 if (!this.m_fIgnoreEvents)
@@ -1397,16 +1397,16 @@ namespace astudio
             this.m_iChan = index;
             this.ListBox.Left = this.m_rgChanProgLabel[index].Left + 13;
             UiCtrl.SetCtrlHeight(this.ListBox, 100);
-            int num2;
+            int topList;
             int height = this.ListBox.Height;
             // The drop-down list opens at the clicked label's top but is moved up when its bottom
             // would pass the frame, so it is never clipped below.
-            int num3 = num2 = this.m_rgChanProgLabel[index].Top;
-            if ((num3 + height) > this.FrameChanProg.Height)
+            int topLabel = topList = this.m_rgChanProgLabel[index].Top;
+            if ((topLabel + height) > this.FrameChanProg.Height)
             {
-                num2 = this.FrameChanProg.Height - height;
+                topList = this.FrameChanProg.Height - height;
             }
-            this.ListBox.Top = num2;
+            this.ListBox.Top = topList;
             this.ListBox.Visible = true;
             // Selecting the current program programmatically must not count as a user choice,
             // which would apply it and hide the list.
@@ -1422,10 +1422,10 @@ namespace astudio
             if (!this.m_fIgnoreEvents)
             {
             LogUtil1.LogControlClick(ListBox);
-            int num = UiCtrl.ItemDataOfSelectedIndex(this.ListBox);
+            int iBankProg = UiCtrl.ItemDataOfSelectedIndex(this.ListBox);
             // The label is only updated when the port accepted the new program; the list is closed
             // and the channel reset either way.
-            if (SynthMgr.SetPortChanBankProg(SynthMgr.PortOfSynth(this.m_iSynth), this.m_iChan, num, false))
+            if (SynthMgr.SetPortChanBankProg(SynthMgr.PortOfSynth(this.m_iSynth), this.m_iChan, iBankProg, false))
             {
                 this.SetChanBankProgLabelCaption(this.m_iChan);
             }
@@ -1477,10 +1477,10 @@ namespace astudio
             {
                 // ValidNumber is limited to -36..36 semitones; a result below -36 is taken as
                 // rejected input, and focus goes back with the change flag still set.
-                int num = (int) UiPrompt.ValidNumber(this.TextTranspose.Text, -36.0, 36.0);
-                if (num >= -36)
+                int iTranspose = (int) UiPrompt.ValidNumber(this.TextTranspose.Text, -36.0, 36.0);
+                if (iTranspose >= -36)
                 {
-                    this.m_synth.Transpose = num;
+                    this.m_synth.Transpose = iTranspose;
                     this.m_fTransposeChanged = false;
                 }
                 else
@@ -1491,16 +1491,16 @@ namespace astudio
         }
         private void TextMsecLatency_LostFocus(object sender, EventArgs e)
         {
-            int num = (int) UiPrompt.ValidNumber(this.TextMsecLatency.Text, 0.0, 2000.0);
+            int msecLatency = (int) UiPrompt.ValidNumber(this.TextMsecLatency.Text, 0.0, 2000.0);
             // Latency is limited to 0..2000 ms; a negative result is taken as rejected input and
             // refocuses the box.
-            if (num < 0)
+            if (msecLatency < 0)
             {
                 UiCtrl.SetCtrlFocus(this.TextMsecLatency);
             }
             else
             {
-                this.m_synth.MsecLatency = num;
+                this.m_synth.MsecLatency = msecLatency;
             }
         }
 
