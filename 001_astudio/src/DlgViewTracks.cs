@@ -97,16 +97,16 @@ namespace astudio
         /// </summary>
         public DlgViewTracks()
         {
-            bool flag = false;
+            bool fConstructed = false;
             try
             {
                 this.InitializeComponent();
                 this.AfterConstructed();
-                flag = true;
+                fConstructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!fConstructed)
                 {
                     base.Dispose(true);
                 }
@@ -368,27 +368,27 @@ namespace astudio
                 this.LabelTrackName_6,
                 this.LabelTrackName_7
             };
-            int num = 0;
+            int iView = 0;
             while (true)
             {
-                Button hideBtn = this.m_rgHideBtn[num];
-                hideBtn.Tag = num;
+                Button hideBtn = this.m_rgHideBtn[iView];
+                hideBtn.Tag = iView;
                 hideBtn.Size = new Size(49, 21);
                 hideBtn.Text = "Hide";
-                hideBtn.Visible = (num == 0);
+                hideBtn.Visible = (iView == 0);
                 hideBtn.Click += new System.EventHandler(this.HideBtn_Click);
-                Label label = this.m_rgLabelTrackName[num];
-                label.Visible = (num == 0);
+                Label label = this.m_rgLabelTrackName[iView];
+                label.Visible = (iView == 0);
                 label.Size = new Size(168, 16);
                 label.Text = "";
                 label.BorderStyle = BorderStyle.Fixed3D;
-                ComboBox combo = this.m_rgComboStaffStyle[num];
-                combo.Visible = (num == 0);
+                ComboBox combo = this.m_rgComboStaffStyle[iView];
+                combo.Visible = (iView == 0);
                 combo.Size = new Size(155, 21);
                 combo.Text = "";
                 combo.DropDownStyle = ComboBoxStyle.DropDownList;
-                num++;
-                if (num >= 8)
+                iView++;
+                if (iView >= 8)
                 {
                     break;
                 }
@@ -407,49 +407,49 @@ namespace astudio
             this.m_cViewMax = cViewMax;
             Array.Resize<int>(ref this.m_rgiTrack, cViewMax);
             // Setting the radio buttons and the check box below must not run their handlers, which
-            // write registry bits and clear the track list. UpdateCtrls clears this flag again.
+            // write registry bits and clear the track list. UpdateCtrls clears this fShowKybd again.
             this.m_fIgnoreEvents = true;
-            int num = 0;
+            int iView = 0;
             if (0 < cViewMax)
             {
                 do
                 {
-                    this.m_rgiTrack[num] = rgiTrack[num];
+                    this.m_rgiTrack[iView] = rgiTrack[iView];
                     if (!fAudio)
                     {
-                        SynthMgr.FillStyleCombo(this.m_rgComboStaffStyle[num]);
-                        UiCtrl.SetListIndexOfItemData(this.m_rgComboStaffStyle[num], TrkUtil.TrackStaffStyle(rgiTrack[num]));
+                        SynthMgr.FillStyleCombo(this.m_rgComboStaffStyle[iView]);
+                        UiCtrl.SetListIndexOfItemData(this.m_rgComboStaffStyle[iView], TrkUtil.TrackStaffStyle(rgiTrack[iView]));
                     }
-                    num++;
+                    iView++;
                 }
-                while (num < cViewMax);
+                while (iView < cViewMax);
             }
             // The keyboard check box is offered only for non-audio views in a multi-track mode,
             // which matches the rule in Option1_Click.
-            bool flag = !fAudio && RegUtilAs.TestRegBit(126);
-            this.CheckKybd.Visible = flag;
+            bool fShowKybd = !fAudio && RegUtilAs.TestRegBit(126);
+            this.CheckKybd.Visible = fShowKybd;
             // Bit 116 set means the keyboard is hidden, so the box shows its inverse.
             UiCtrl.SetCheckBox(this.CheckKybd, !RegUtilAs.TestRegBit(116));
-            int num2;
+            int grf;
             if (fAudio)
             {
                 // The kind passed to FillTrackCombo differs for audio views.
-                num2 = 4;
+                grf = 4;
             }
             else
             {
-                num2 = 1;
+                grf = 1;
             }
-            TrkUtil.FillTrackCombo(this.ComboTrackList, num2);
+            TrkUtil.FillTrackCombo(this.ComboTrackList, grf);
             this.Option1_OneTrack.Visible = true;
             this.Option1_AllTracks.Visible = true;
             this.Option1_SelectedTracks.Visible = true;
-            bool flag2 = !RegUtilAs.TestRegBit(126);
-            this.Option1_OneTrack.Checked = flag2;
-            bool flag3 = RegUtilAs.TestRegBit(126) && RegUtilAs.TestRegBit(123);
-            this.Option1_AllTracks.Checked = flag3;
-            bool flag4 = RegUtilAs.TestRegBit(126) && !RegUtilAs.TestRegBit(123);
-            this.Option1_SelectedTracks.Checked = flag4;
+            bool fOneTrack = !RegUtilAs.TestRegBit(126);
+            this.Option1_OneTrack.Checked = fOneTrack;
+            bool fAllTracks = RegUtilAs.TestRegBit(126) && RegUtilAs.TestRegBit(123);
+            this.Option1_AllTracks.Checked = fAllTracks;
+            bool fSelectedTracks = RegUtilAs.TestRegBit(126) && !RegUtilAs.TestRegBit(123);
+            this.Option1_SelectedTracks.Checked = fSelectedTracks;
             this.UpdateCtrls();
             this.m_fCancel = false;
             this.ShowDialog();
@@ -513,11 +513,11 @@ namespace astudio
             {
                 return;
             }
-            int num = this.m_rgiTrack[iView];
-            int num2 = UiCtrl.ItemDataOfIndex(this.m_rgComboStaffStyle[iView], selectedIndex);
-            if (num2 != TrkUtil.TrackStaffStyle(num))
+            int iTrack = this.m_rgiTrack[iView];
+            int iStyle = UiCtrl.ItemDataOfIndex(this.m_rgComboStaffStyle[iView], selectedIndex);
+            if (iStyle != TrkUtil.TrackStaffStyle(iTrack))
             {
-                TrkUtil.SetTrackStaffStyleEntireTrackNoPrompt(num, num2);
+                TrkUtil.SetTrackStaffStyleEntireTrackNoPrompt(iTrack, iStyle);
             }
         }
 
@@ -527,52 +527,52 @@ namespace astudio
             this.m_cViews = 0;
             // Rows of tracks are shown only in the "select which tracks" mode, which is bit 126
             // set and bit 123 clear, as written by Option1_Click.
-            bool flag = RegUtilAs.TestRegBit(126) && !RegUtilAs.TestRegBit(123);
-            int num = MDI.ScaleX(417);
-            int num2 = MDI.ScaleY(125);
+            bool fSelect = RegUtilAs.TestRegBit(126) && !RegUtilAs.TestRegBit(123);
+            int x = MDI.ScaleX(417);
+            int y = MDI.ScaleY(125);
             if (this.m_fAudio)
             {
-                num = MDI.ScaleX(254);
+                x = MDI.ScaleX(254);
             }
-            if (flag)
+            if (fSelect)
             {
-                num2 = MDI.ScaleY(320);
+                y = MDI.ScaleY(320);
             }
-            base.ClientSize = new Size(num, num2);
+            base.ClientSize = new Size(x, y);
             // Cancel is anchored 5 px from the bottom right of the resized client area and OK 5 px
             // to its left. Sizes are recomputed here, so layout follows the mode rather than the
             // designer positions.
-            num = -5 - this.CmdCancel.Width + num;
-            num2 = -5 - this.CmdCancel.Height + num2;
-            this.CmdCancel.Location = new Point(num, num2);
-            num = -5 - this.CmdOK.Width + num;
-            this.CmdOK.Location = new Point(num, num2);
-            this.CheckKybd.Location = new Point(MDI.ScaleX(73), num2);
-            int num3 = 0;
+            x = -5 - this.CmdCancel.Width + x;
+            y = -5 - this.CmdCancel.Height + y;
+            this.CmdCancel.Location = new Point(x, y);
+            x = -5 - this.CmdOK.Width + x;
+            this.CmdOK.Location = new Point(x, y);
+            this.CheckKybd.Location = new Point(MDI.ScaleX(73), y);
+            int iView = 0;
             if (0 < this.m_cViewMax)
             {
                 do
                 {
-                    int num4 = this.m_rgiTrack[num3];
+                    int iTrack = this.m_rgiTrack[iView];
                     // m_cViews ends one past the last filled slot. Slots are kept packed, so this
                     // is also the count of tracks shown.
-                    bool flag2 = num4 != -1 && flag;
-                    if (flag2)
+                    bool fShow = iTrack != -1 && fSelect;
+                    if (fShow)
                     {
-                        UiCtrl.SetCtrlCaption(this.m_rgLabelTrackName[num3], TrkUtil.TrackName(num4));
-                        this.m_cViews = num3 + 1;
+                        UiCtrl.SetCtrlCaption(this.m_rgLabelTrackName[iView], TrkUtil.TrackName(iTrack));
+                        this.m_cViews = iView + 1;
                     }
-                    this.m_rgLabelTrackName[num3].Visible = flag2;
-                    this.m_rgComboStaffStyle[num3].Visible = (flag2 && !this.m_fAudio);
-                    this.m_rgHideBtn[num3].Visible = flag2;
-                    num3++;
+                    this.m_rgLabelTrackName[iView].Visible = fShow;
+                    this.m_rgComboStaffStyle[iView].Visible = (fShow && !this.m_fAudio);
+                    this.m_rgHideBtn[iView].Visible = fShow;
+                    iView++;
                 }
-                while (num3 < this.m_cViewMax);
+                while (iView < this.m_cViewMax);
             }
             int cViews = this.m_cViews;
             // The "<add a track>" combo sits on the first empty row, and is hidden once all
             // m_cViewMax rows are used or outside the select mode.
-            if (cViews < this.m_cViewMax && flag)
+            if (cViews < this.m_cViewMax && fSelect)
             {
                 this.ComboTrackList.Top = this.m_rgLabelTrackName[cViews].Top - 3;
                 this.ComboTrackList.Visible = true;
@@ -606,22 +606,22 @@ namespace astudio
                 ErrMgr.DebugAssertFalseUlc(1404);
                 return;
             }
-            int num = UiCtrl.ItemDataOfIndex(this.ComboTrackList, selectedIndex);
-            int num2 = this.m_cViewMax;
-            if (0 < num2)
+            int iTrack = UiCtrl.ItemDataOfIndex(this.ComboTrackList, selectedIndex);
+            int cViewMax = this.m_cViewMax;
+            if (0 < cViewMax)
             {
                 int i = 0;
                 // Finds whether the chosen track is already shown. If so it is removed and the
                 // later slots shift up one, so picking a shown track moves it to the end instead
                 // of showing it twice.
-                while (i < this.m_cViewMax && this.m_rgiTrack[i] != num)
+                while (i < this.m_cViewMax && this.m_rgiTrack[i] != iTrack)
                 {
                     i++;
                 }
                 if (i < this.m_cViewMax)
                 {
                     int j = i;
-                    if (i < num2 - 1)
+                    if (i < cViewMax - 1)
                     {
                         do
                         {
@@ -646,10 +646,10 @@ namespace astudio
             }
             // The chosen track goes into the first free slot, so an existing track that was
             // removed above reappears as the last one shown.
-            this.m_rgiTrack[this.m_cViews] = num;
+            this.m_rgiTrack[this.m_cViews] = iTrack;
             if (!this.m_fAudio)
             {
-                UiCtrl.SetListIndexOfItemData(this.m_rgComboStaffStyle[this.m_cViews], TrkUtil.TrackStaffStyle(num));
+                UiCtrl.SetListIndexOfItemData(this.m_rgComboStaffStyle[this.m_cViews], TrkUtil.TrackStaffStyle(iTrack));
             }
             this.UpdateCtrls();
             // Resetting the selection raises SelectedIndexChanged again, and with index -1 that
@@ -663,33 +663,33 @@ namespace astudio
         {
             // Tag holds the row index set in AfterConstructed, which is what ties each Hide button
             // to its slot.
-            int num = (int)((Button)sender).Tag;
-            if (num < this.m_cViewMax - 1)
+            int iView = (int)((Button)sender).Tag;
+            if (iView < this.m_cViewMax - 1)
             {
-                int num2 = num + 1;
+                int iViewNext = iView + 1;
                 // Shifts the later slots up over the hidden one, carrying each style combo's
                 // selection along, and stops at the first empty slot (-1). For example, with
                 // tracks [5, 9, 2, -1] and row 1 hidden, the result is [5, 2, -1, -1].
                 do
                 {
                     int[] array = this.m_rgiTrack;
-                    if (array[num] == -1)
+                    if (array[iView] == -1)
                     {
                         break;
                     }
-                    array[num] = array[num2];
+                    array[iView] = array[iViewNext];
                     if (!this.m_fAudio)
                     {
-                        this.m_rgComboStaffStyle[num].SelectedIndex = this.m_rgComboStaffStyle[num2].SelectedIndex;
+                        this.m_rgComboStaffStyle[iView].SelectedIndex = this.m_rgComboStaffStyle[iViewNext].SelectedIndex;
                     }
-                    num++;
-                    num2++;
+                    iView++;
+                    iViewNext++;
                 }
-                while (num < this.m_cViewMax - 1);
+                while (iView < this.m_cViewMax - 1);
             }
             // The last slot that was reached is freed, so the shown tracks stay packed at the
             // front with -1 after them.
-            this.m_rgiTrack[num] = -1;
+            this.m_rgiTrack[iView] = -1;
             this.UpdateCtrls();
         }
 
@@ -729,31 +729,31 @@ namespace astudio
             // in the dialog are lost.
             if (radioButton != this.Option1_OneTrack)
             {
-                int num = 0;
+                int iView = 0;
                 if (0 < this.m_cViewMax)
                 {
                     do
                     {
-                        this.m_rgiTrack[num] = -1;
-                        num++;
+                        this.m_rgiTrack[iView] = -1;
+                        iView++;
                     }
-                    while (num < this.m_cViewMax);
+                    while (iView < this.m_cViewMax);
                 }
-                int num2 = Core.TrackActive();
-                if (num2 != -1)
+                int iTrackActive = Core.TrackActive();
+                if (iTrackActive != -1)
                 {
                     if (this.m_fAudio)
                     {
-                        if (TrkUtil.TrackKind(num2) == 2)
+                        if (TrkUtil.TrackKind(iTrackActive) == 2)
                         {
-                            this.m_rgiTrack[0] = num2;
+                            this.m_rgiTrack[0] = iTrackActive;
                         }
                     }
                     else
                     {
-                        if (TrkUtil.TrackKind(num2) == 0)
+                        if (TrkUtil.TrackKind(iTrackActive) == 0)
                         {
-                            this.m_rgiTrack[0] = num2;
+                            this.m_rgiTrack[0] = iTrackActive;
                         }
                     }
                 }
