@@ -33,14 +33,14 @@ namespace astudio {
         /// so its controls and handle are not left behind.
         /// </summary>
         public DlgNewPatch() {
-            bool flag = false;
+            bool fConstructed = false;
             try {
                 this.InitializeComponent();
                 this.AfterConstructed();
-                flag = true;
+                fConstructed = true;
             }
             finally {
-                if (flag == false) {
+                if (fConstructed == false) {
                     base.Dispose(true);
                 }
             }
@@ -162,24 +162,24 @@ namespace astudio {
         /// ShowDlg only hands them out after a successful close.
         /// </summary>
         private void OK_Click(object sender, EventArgs e) {
-            int num = (int) UiPrompt.ValidNumber(this.ProgNum.Text, (double) 1.0, (double) 128.0);
-            this.m_iProg = num;
+            int iProg = (int) UiPrompt.ValidNumber(this.ProgNum.Text, (double) 1.0, (double) 128.0);
+            this.m_iProg = iProg;
             // A result below 1 counts as a rejected program number.
-            if (num < 1) {
+            if (iProg < 1) {
                 UiCtrl.SetCtrlFocus(this.ProgNum);
             }
             else {
-                string text = this.PatchName.Text;
-                this.m_name = text;
-                if (string.IsNullOrEmpty(text)) {
+                string strName = this.PatchName.Text;
+                this.m_name = strName;
+                if (string.IsNullOrEmpty(strName)) {
                     UiCtrl.SetCtrlFocus(this.PatchName);
                     PageMgr.ErrSound();
                 }
                 else {
-                    int num2 = this.FamilyAttr.SelectedIndex;
-                    this.m_iFamily = num2;
+                    int iFamily = this.FamilyAttr.SelectedIndex;
+                    this.m_iFamily = iFamily;
                     // SelectedIndex is -1 while no family is chosen.
-                    if (num2 < 0) {
+                    if (iFamily < 0) {
                         UiCtrl.SetCtrlFocus(this.FamilyAttr);
                         PageMgr.ErrSound();
                     }
