@@ -303,34 +303,34 @@ namespace astudio
 			WaveConv.DecodeWfxFormat(rgbWfxFormat, ref this.m_cChannels, ref this.m_cBitsPerSample, ref this.m_cSamplesPerSecond);
 			this.SliderVol_0.Maximum=PageMgr.VolUserOfVol127(127);
 			this.SliderVol_1.Maximum=PageMgr.VolUserOfVol127(127);
-			// num is the running top edge. Each visible section is placed at num and then advances
+			// yTop is the running top edge. Each visible section is placed at yTop and then advances
 			// it, so hidden sections leave no gaps.
-			int num = this.FrameFormat.Top;
-			bool flag = (flagsShow >> 2 & 1) != 0;
-			this.FrameFormat.Visible=flag;
-			if (flag)
+			int yTop = this.FrameFormat.Top;
+			bool fShowFormat = (flagsShow >> 2 & 1) != 0;
+			this.FrameFormat.Visible=fShowFormat;
+			if (fShowFormat)
 			{
-				num=this.FrameFormat.Height + num;
+				yTop=this.FrameFormat.Height + yTop;
 			}
-			bool flag2 = (flagsShow >> 1 & 1) != 0;
-			this.FrameSrcFile.Visible=flag2;
-			if (flag2)
+			bool fShowSrcFile = (flagsShow >> 1 & 1) != 0;
+			this.FrameSrcFile.Visible=fShowSrcFile;
+			if (fShowSrcFile)
 			{
 				this.Text="Convert Format of an Audio File";
-				this.FrameSrcFile.Top=num;
-				num=this.FrameSrcFile.Height + num;
+				this.FrameSrcFile.Top=yTop;
+				yTop=this.FrameSrcFile.Height + yTop;
 			}
-			bool flag3 = (flagsShow >> 4 & 1) != 0;
-			this.FrameInputSource.Visible=flag3;
-			if (flag3)
+			bool fShowInputSource = (flagsShow >> 4 & 1) != 0;
+			this.FrameInputSource.Visible=fShowInputSource;
+			if (fShowInputSource)
 			{
-				this.FrameInputSource.Top=num;
+				this.FrameInputSource.Top=yTop;
 				if ((SHOWEXP.MixSrc & flagsShow & 3840) != 0)
 				{
 					this.FrameInputSource.Text="Mixer Source";
-					bool flag4 = Wvm.g_PlayCore == null;
-					this.ComboMlMixer.Visible=flag4;
-					if (flag4)
+					bool fShowMixerCombo = Wvm.g_PlayCore == null;
+					this.ComboMlMixer.Visible=fShowMixerCombo;
+					if (fShowMixerCombo)
 					{
 						MxlineUtil.FillAudioSrcCombo(this.ComboMlMixer, MxlineUtil.RecordingControl(), true);
 						MxlineUtil.SetIndexOfAudioSrcCombo(this.ComboMlMixer, MxlineUtil.GetNameOfMixerInputSource());
@@ -340,13 +340,13 @@ namespace astudio
 				else
 				{
 					this.FrameInputSource.Text="";
-					// Without a mixer source the combo row is hidden. num2 is how far the volume
+					// Without a mixer source the combo row is hidden. dyShift is how far the volume
 					// rows move up and the frame shrinks. With two sliders, the combo height is
 					// subtracted so the second slider takes the combo's row.
-					int num2 = ((Control)this.SliderVol_0).Top - this.ComboMlMixer.Top;
+					int dyShift = ((Control)this.SliderVol_0).Top - this.ComboMlMixer.Top;
 					if ((SHOWEXP.MixSynthAndWave & flagsShow & 3840) != 0)
 					{
-						num2-=this.ComboMlMixer.Height;
+						dyShift-=this.ComboMlMixer.Height;
 						((Control)this.SliderVol_1).Visible=true;
 						this.LabelRecVol_1.Visible=true;
 						this.TextTmp_1.Visible=true;
@@ -358,9 +358,9 @@ namespace astudio
 						((Control)this.SliderVol_0).Width=157;
 						((Control)this.SliderVol_1).Width=157;
 						vol=MxlineUtil.GetVolOfMixerInputSource(2);
-						int num3 = PageMgr.VolUserOfVol127(MxlineUtil.GetVolOfMixerInputSource(3));
-						UiCtrl.SetCtrlValue(this.SliderVol_1, num3);
-						this.SliderVolUpdate(this.SliderVol_1, num3);
+						int iVolUserWave = PageMgr.VolUserOfVol127(MxlineUtil.GetVolOfMixerInputSource(3));
+						UiCtrl.SetCtrlValue(this.SliderVol_1, iVolUserWave);
+						this.SliderVolUpdate(this.SliderVol_1, iVolUserWave);
 						fSecondSlider=true;
 					}
 					else if ((SHOWEXP.MixLineIn & flagsShow & 3840) != 0)
@@ -371,39 +371,39 @@ namespace astudio
 					{
 						vol=MxlineUtil.GetVolOfMixerInputSource(2);
 					}
-					((Control)this.SliderVol_0).Top=((Control)this.SliderVol_0).Top - num2;
-					((Control)this.SliderVol_1).Top=((Control)this.SliderVol_1).Top - num2;
-					this.LabelRecVol_0.Top=this.LabelRecVol_0.Top - num2;
-					this.LabelRecVol_1.Top=this.LabelRecVol_1.Top - num2;
-					this.TextTmp_0.Top=this.TextTmp_0.Top - num2;
-					this.TextTmp_1.Top=this.TextTmp_1.Top - num2;
-					this.FrameInputSource.Height=this.FrameInputSource.Height - num2;
+					((Control)this.SliderVol_0).Top=((Control)this.SliderVol_0).Top - dyShift;
+					((Control)this.SliderVol_1).Top=((Control)this.SliderVol_1).Top - dyShift;
+					this.LabelRecVol_0.Top=this.LabelRecVol_0.Top - dyShift;
+					this.LabelRecVol_1.Top=this.LabelRecVol_1.Top - dyShift;
+					this.TextTmp_0.Top=this.TextTmp_0.Top - dyShift;
+					this.TextTmp_1.Top=this.TextTmp_1.Top - dyShift;
+					this.FrameInputSource.Height=this.FrameInputSource.Height - dyShift;
 				}
-				int num4 = PageMgr.VolUserOfVol127(vol);
-				UiCtrl.SetCtrlValue(this.SliderVol_0, num4);
-				this.SliderVolUpdate(this.SliderVol_0, num4);
+				int iVolUser = PageMgr.VolUserOfVol127(vol);
+				UiCtrl.SetCtrlValue(this.SliderVol_0, iVolUser);
+				this.SliderVolUpdate(this.SliderVol_0, iVolUser);
 				PageMgr.ShowSliderWithText(this.SliderVol_0, this.TextTmp_0);
 				if (fSecondSlider)
 				{
 					PageMgr.ShowSliderWithText(this.SliderVol_1, this.TextTmp_1);
 				}
-				num=this.FrameInputSource.Height + num;
+				yTop=this.FrameInputSource.Height + yTop;
 			}
-			bool flag5 = (flagsShow & 1) != 0;
-			this.FrameDstFile.Visible=flag5;
-			if (flag5)
+			bool fShowDstFile = (flagsShow & 1) != 0;
+			this.FrameDstFile.Visible=fShowDstFile;
+			if (fShowDstFile)
 			{
-				this.FrameDstFile.Top=num;
-				num=this.FrameDstFile.Height + num;
+				this.FrameDstFile.Top=yTop;
+				yTop=this.FrameDstFile.Height + yTop;
 				// The maxima were already set from VolUserOfVol127(127) near the top of the
 				// method; this resets the same range.
 				this.SliderVol_0.Minimum=0;
 				this.SliderVol_1.Minimum=0;
-				int num5 = PageMgr.VolUserOfVol127(127);
-				this.SliderVol_0.Maximum=num5;
-				this.SliderVol_1.Maximum=num5;
+				int iVolUserMax = PageMgr.VolUserOfVol127(127);
+				this.SliderVol_0.Maximum=iVolUserMax;
+				this.SliderVol_1.Maximum=iVolUserMax;
 			}
-			this.CmdOK.Top=num + 7;
+			this.CmdOK.Top=yTop + 7;
 			this.CmdCancel.Top=this.CmdOK.Top;
 			Size clientSize = base.ClientSize;
 			base.ClientSize=new Size(clientSize.Width, this.CmdOK.Bottom + 7);
@@ -425,10 +425,10 @@ namespace astudio
 			this.m_strFullpathSrc=fullpathSrc;
 			this.m_strFullpathExport=fullpathExport;
 			this.m_fCancel=false;
-			// num only grows past FrameFormat.Top when at least one section is visible. With no
+			// yTop only grows past FrameFormat.Top when at least one section is visible. With no
 			// sections the dialog is not shown, and the values passed in go back to the caller
 			// unchanged.
-			if (num > this.FrameFormat.Top)
+			if (yTop > this.FrameFormat.Top)
 			{
 				// Scripted runs take the output path from the script, delete any existing file
 				// there, and return true. They skip the dialog, so the other ref arguments are not
@@ -461,9 +461,9 @@ namespace astudio
 		}
 		private void SliderVolUpdate(object sender, int iValNew)
 		{
-			bool flag = ((Slider)sender).Equals(this.SliderVol_0);
+			bool fFirstSlider = ((Slider)sender).Equals(this.SliderVol_0);
 			TextBox textBox;
-			if (flag)
+			if (fFirstSlider)
 			{
 				textBox=this.TextTmp_0;
 			}
@@ -481,7 +481,7 @@ namespace astudio
 			{
 				MxlineUtil.SetVolOfMixerInputSource(5, PageMgr.Vol127OfVolUser(iValNew));
 			}
-			else if (flag)
+			else if (fFirstSlider)
 			{
 				MxlineUtil.SetVolOfMixerInputSource(2, PageMgr.Vol127OfVolUser(iValNew));
 			}
