@@ -27,15 +27,15 @@ namespace astudio
 
         public DlgTrkProp()
         {
-            bool flag = false;
+            bool fInitDone = false;
             try
             {
                 this.InitializeComponent();
-                flag = true;
+                fInitDone = true;
             }
             finally
             {
-                if (!flag)
+                if (!fInitDone)
                 {
                     base.Dispose(true);
                 }
@@ -64,28 +64,28 @@ namespace astudio
         /// </summary>
         private void CmdOK_Click(object sender, EventArgs e)
         {
-            bool flag = false;
-            int num = SeqMgr.TicksPerQNote();
-            if (UiCtrl.TestCheckBox(this.checkEnableTriplets) && (num != ((num / 3) * 3)))
+            bool fBoxCleared = false;
+            int ticksPerQNote = SeqMgr.TicksPerQNote();
+            if (UiCtrl.TestCheckBox(this.checkEnableTriplets) && (ticksPerQNote != ((ticksPerQNote / 3) * 3)))
             {
                 PageMgr.WarningIfBadTicksPerQNote(14, -1);
                 UiCtrl.SetCheckBox(this.checkEnableTriplets, false);
-                flag = true;
+                fBoxCleared = true;
             }
-            if (UiCtrl.TestCheckBox(this.checkEnableQuintuplets) && (num != ((num / 5) * 5)))
+            if (UiCtrl.TestCheckBox(this.checkEnableQuintuplets) && (ticksPerQNote != ((ticksPerQNote / 5) * 5)))
             {
                 PageMgr.WarningIfBadTicksPerQNote(20, -1);
                 UiCtrl.SetCheckBox(this.checkEnableQuintuplets, false);
-                flag = true;
+                fBoxCleared = true;
             }
             // This branch chains into the close check. The dialog closes only when none of the
             // three tests failed, so the user sees which boxes were cleared.
-            if (UiCtrl.TestCheckBox(this.checkEnableSeptuplets) && (num != ((num / 7) * 7)))
+            if (UiCtrl.TestCheckBox(this.checkEnableSeptuplets) && (ticksPerQNote != ((ticksPerQNote / 7) * 7)))
             {
                 PageMgr.WarningIfBadTicksPerQNote(26, -1);
                 UiCtrl.SetCheckBox(this.checkEnableSeptuplets, false);
             }
-            else if (!flag)
+            else if (!fBoxCleared)
             {
                 base.Close();
             }
@@ -209,20 +209,20 @@ namespace astudio
             {
                 // The range is inclusive at both ends. With all tracks it runs from
                 // SeqMgr.g_fHideTrack1 + 1 up to g.Tracks.Count().
-                int num = iTrack;
-                int num2 = iTrack;
+                int iTrackFirst = iTrack;
+                int iTrackLast = iTrack;
                 if (UiCtrl.TestCheckBox(this.checkAllTracks))
                 {
-                    num = SeqMgr.g_fHideTrack1 + 1;
-                    num2 = g.Tracks.Count();
+                    iTrackFirst = SeqMgr.g_fHideTrack1 + 1;
+                    iTrackLast = g.Tracks.Count();
                 }
-                bool flag3 = !UiCtrl.TestCheckBox(this.checkEnableTriplets);
-                bool flag4 = !UiCtrl.TestCheckBox(this.checkEnableQuintuplets);
-                bool flag5 = !UiCtrl.TestCheckBox(this.checkEnableSeptuplets);
+                bool fNoTriplets = !UiCtrl.TestCheckBox(this.checkEnableTriplets);
+                bool fNoQuintuplets = !UiCtrl.TestCheckBox(this.checkEnableQuintuplets);
+                bool fNoSeptuplets = !UiCtrl.TestCheckBox(this.checkEnableSeptuplets);
                 // iTrack is reused as the loop counter, so the track passed in is no longer held
                 // after this.
-                iTrack = num;
-                if (num <= num2)
+                iTrack = iTrackFirst;
+                if (iTrackFirst <= iTrackLast)
                 {
                     do
                     {
@@ -236,19 +236,19 @@ namespace astudio
                             {
                                 TrkUtil.ToggleSwingSetting(iTrack);
                             }
-                            TrkUtil.SetTrackFlag(iTrack, 0x200, flag3);
-                            TrkUtil.SetTrackFlag(iTrack, 0x400, flag4);
-                            TrkUtil.SetTrackFlag(iTrack, 0x800, flag5);
+                            TrkUtil.SetTrackFlag(iTrack, 0x200, fNoTriplets);
+                            TrkUtil.SetTrackFlag(iTrack, 0x400, fNoQuintuplets);
+                            TrkUtil.SetTrackFlag(iTrack, 0x800, fNoSeptuplets);
                         }
                         iTrack++;
                     }
-                    while (iTrack <= num2);
+                    while (iTrack <= iTrackLast);
                 }
                 // The three disabled-states are also written once through RegUtilAs, whatever the
                 // track range.
-                RegUtilAs.SetRegBitTo(0xb5, flag3);
-                RegUtilAs.SetRegBitTo(0xb6, flag4);
-                RegUtilAs.SetRegBitTo(0xd1, flag5);
+                RegUtilAs.SetRegBitTo(0xb5, fNoTriplets);
+                RegUtilAs.SetRegBitTo(0xb6, fNoQuintuplets);
+                RegUtilAs.SetRegBitTo(0xd1, fNoSeptuplets);
                 // Open compose and staff views are refreshed so they show the new properties.
                 if (PageMgr.IsFormVisible(10))
                 {
