@@ -67,9 +67,9 @@ namespace astudio
         }
 
         private void DisposeComponents() {
-            System.ComponentModel.Container local0 = components;
-            if (null != local0)
-                local0.Dispose();
+            System.ComponentModel.Container container = components;
+            if (null != container)
+                container.Dispose();
         }
 
         // Clean up any resources being used.
@@ -152,11 +152,11 @@ namespace astudio
             const int C_FILTERS = 4;
             // This runs once per band, mirroring the four RegisterHandler calls made when the
             // window is shown.
-            uint local0 = C_FILTERS;
+            uint cHandlersLeft = C_FILTERS;
             do {
                 AutomationUtil.UnRegisterHandler(this);
-                local0--;
-            } while (local0 > 0);
+                cHandlersLeft--;
+            } while (cHandlersLeft > 0);
             DXUtil.NotifyPropertyWindowClosed(this);
             base.OnFormClosed(e);
             // Logged after base.OnFormClosed so the entry records the completed close.
@@ -217,9 +217,9 @@ namespace astudio
                     // automation itself.
                     if (!RecPlay.IsPlaying())
                         UpdateDevice();
-                    System.Windows.Forms.PictureBox local3 = Pict;
-                    if (null != local3)
-                        local3.Refresh();
+                    System.Windows.Forms.PictureBox pict = Pict;
+                    if (null != pict)
+                        pict.Refresh();
                     ShowHzDb();
                 }
             }
