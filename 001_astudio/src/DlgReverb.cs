@@ -55,9 +55,9 @@ namespace astudio
         }
 
         private void DisposeComponents() {
-            System.ComponentModel.IContainer local0 = components;
-            if (null != local0)
-                local0.Dispose();
+            System.ComponentModel.IContainer container = components;
+            if (null != container)
+                container.Dispose();
         }
 
         // Clean up any resources being used.
@@ -163,9 +163,9 @@ namespace astudio
                     // Intensity is the wet share of wet+dry as a percentage, e.g. wet 30 and dry
                     // 70 give 30. When both are zero the division is skipped and the slider keeps
                     // its previous value.
-                    int local0 = m_iWet + m_iDry;
-                    if (local0 > 0)
-                        SliderEchoRepeatCount.Value = m_iWet * 100 / local0;
+                    int iWetPlusDry = m_iWet + m_iDry;
+                    if (iWetPlusDry > 0)
+                        SliderEchoRepeatCount.Value = m_iWet * 100 / iWetPlusDry;
                 }
                 // m_eff is assigned before Show, because the slider handlers dereference it.
                 MDI.SetTopLeft(this, ptTopLeftDefault);
@@ -184,13 +184,13 @@ namespace astudio
         }
 
         private void Slider_Scroll(object sender, System.EventArgs e) {
-            System.Windows.Forms.TrackBar local0 = (System.Windows.Forms.TrackBar) sender;
+            System.Windows.Forms.TrackBar slider = (System.Windows.Forms.TrackBar) sender;
             IPARAM_Reverb iparm;
             // Any slider other than Intensity is treated as the Time slider.
-            iparm = local0 == SliderEchoRepeatCount ? IPARAM_Reverb.WETDRY_MIX : IPARAM_Reverb.REVERBTIME;
+            iparm = slider == SliderEchoRepeatCount ? IPARAM_Reverb.WETDRY_MIX : IPARAM_Reverb.REVERBTIME;
             // This sets the effect parameter directly for immediate feedback while dragging. The
             // props are only saved on mouse-up.
-            m_eff.iEff().SetParam((int)iparm, ScaleValue(local0.Value));
+            m_eff.iEff().SetParam((int)iparm, ScaleValue(slider.Value));
         }
 
         private void Slider_MouseUp(object sender, System.Windows.Forms.MouseEventArgs e) {
