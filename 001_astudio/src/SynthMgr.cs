@@ -506,8 +506,8 @@ namespace astudio
 				int iClass = IClassOfProgId(AsK.STR_PROGID_GENMIDI);
 				if (iClass != -1)
 				{
-					String str1 = "";
-					iSynth = SynthAddInstance(iClass, str1, 0, str1);
+					String strEmpty = "";
+					iSynth = SynthAddInstance(iClass, strEmpty, 0, strEmpty);
 				}
 			}
 	
@@ -787,13 +787,13 @@ namespace astudio
 				if (pvst != null)
 				{
 					String strVsti = pvst.Name;
-					String str2;
+					String strKind;
 					if (DXUtil.PortIsVstiFX(iPort))
-						str2 = "FX";
+						strKind = "FX";
 					else
-						str2 = "Synth";
+						strKind = "Synth";
 					int iSynthFirst = ISynthFirstOfPort(PortOfVst(pvst));
-					str = str + " VSTi n:" + strVsti + " s:" + Convert.ToString(iSynthFirst) + " p:" + Convert.ToString(PortOfVst(pvst)) + str2;
+					str = str + " VSTi n:" + strVsti + " s:" + Convert.ToString(iSynthFirst) + " p:" + Convert.ToString(PortOfVst(pvst)) + strKind;
 				}
 			}
 			
