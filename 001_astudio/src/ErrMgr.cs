@@ -516,8 +516,8 @@ namespace astudio
         public static void MsgInternalErr(int iLocationErrReport)
         {
             string email = AsK.G_STR_EMAIL;
-            string str2 = Convert.ToString(iLocationErrReport);
-            DlgMsg.ShowDlgMsg(RsrcUtl.StringRsrc2(413, str2, email), MessageBoxButtons.OK);
+            string strLocation = Convert.ToString(iLocationErrReport);
+            DlgMsg.ShowDlgMsg(RsrcUtl.StringRsrc2(413, strLocation, email), MessageBoxButtons.OK);
         }
         public static void MsgWarningFileFormat()
         {
