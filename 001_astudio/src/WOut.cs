@@ -183,7 +183,7 @@ namespace astudio
 		{
 			// Playback is paused around the change and resumed at the end only if this call paused
 			// it; the early returns below resume it the same way.
-			bool _temp_structOnly = RecPlay.DynPause(true);
+			bool fPaused = RecPlay.DynPause(true);
 
 			// SPECIAL CASE: -1 is used as flag to substitute current config. when needed
 			int iVolToUse = iVol127;
@@ -200,13 +200,13 @@ namespace astudio
 			// skipped when an ASIO player is active.
 			if (!MxlineUtil.SetVolAudioOut(iVolToUse)) {
 				if (m_piPlayWave == null || Wvm.g_PlayAsio != null) {
-					if (_temp_structOnly) RecPlay.DynPause(false);
+					if (fPaused) RecPlay.DynPause(false);
 					return;
 				}
 				if (Wvm.WaveOutDeviceCount() > 0) {
 					bool fOpenLocalForGetDefault = !(IsOpen() || Wvm.g_PlayCore != null);
 					if (fOpenLocalForGetDefault && !Open(768)) {
-						if (_temp_structOnly) RecPlay.DynPause(false);
+						if (fPaused) RecPlay.DynPause(false);
 						return;
 					}
 					// Inverse of the read mapping: 0 gives -32768 and 127 gives about 32766, so
@@ -219,7 +219,7 @@ namespace astudio
 					}
 				}
 			}
-			if (_temp_structOnly) RecPlay.DynPause(false);
+			if (fPaused) RecPlay.DynPause(false);
 		}
 		
 		public static int GetVolInternalSynth(bool fFromDevice)
@@ -238,7 +238,7 @@ namespace astudio
 		public static void SetVolInternalSynth(int iVol127)
 		{
 			int iVolToUse;
-			bool _temp_structOnly = RecPlay.DynPause(true);  // Avoid extraneous messages
+			bool fPaused = RecPlay.DynPause(true);  // Avoid extraneous messages
 			// SPECIAL CASE: -1 is used as flag to substitute current config. when needed
 			iVolToUse = iVol127;
 			if (iVol127 < 0) {
@@ -263,7 +263,7 @@ namespace astudio
 			// The resolved value is written to the synth before the volume controls are refreshed.
 			SynthMgr.GetSetVolInternalSynth(ref iVolToUse, true);
 			g.Core.UpdateVolCtrls(false);
-			if (_temp_structOnly) RecPlay.DynPause(false);
+			if (fPaused) RecPlay.DynPause(false);
 		}
 	}
 }
