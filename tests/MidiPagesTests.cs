@@ -191,21 +191,11 @@ public class MidiPagesTests : IDisposable
 	public void SpMidiApplyKeepsTheSongsGmSysex()
 	{
 		SPMidi.InsertGmOrDlsSysex(false);
-		var timer = new Timer { Interval = 200 };
-		timer.Tick += (s, e) => {
-			foreach (DlgSpMid dlg in Application.OpenForms.OfType<DlgSpMid>().Where(f => f.Visible).ToList())
-			{
-				timer.Stop();
-				((Button)Field(dlg, "CmdAnalyze")).PerformClick();
-				((Button)Field(dlg, "CmdApply")).PerformClick();
-			}
-		};
-		timer.Start();
-		try {
-			MDI.DoMenu(g.MENU_VIEW, g.VIEW_SpLog);
-		} finally {
-			timer.Dispose();
-		}
+		TrackJobTests.Answer<DlgSpMid>(dlg => {
+			((Button)Field(dlg, "CmdAnalyze")).PerformClick();
+			((Button)Field(dlg, "CmdApply")).PerformClick();
+		});
+		MDI.DoMenu(g.MENU_VIEW, g.VIEW_SpLog);
 		Assert.NotNull(SPMidi.FindGmOrDlsSysex());
 		SeqMgr.SetSeqModifiedTo(false);
 	}

@@ -279,9 +279,7 @@ public class SynthLibTests
 		int iTrack = SeqMgr.g_fHideTrack1 + 1;
 		TrkUtil.SetSynthBankProg(iTrack, TrkUtil.TrackSynth(iTrack), -1);
 		int iBankProg = TrkUtil.TrackBankProg(iTrack, false);
-		var timer = new Timer { Interval = 200 };
-		timer.Tick += (s, e) => { foreach (DlgSelInstr f in Application.OpenForms.OfType<DlgSelInstr>().ToList()) f.Close(); };
-		timer.Start();
+		TrackJobTests.Answer<DlgSelInstr>(f => f.Close());
 		try
 		{
 			SynthMgr.PromptTrackSynthBankProg(iTrack, -1, -1);
@@ -290,10 +288,10 @@ public class SynthLibTests
 		}
 		finally
 		{
-			timer.Dispose();
 			SeqMgr.SetSeqModifiedTo(false);
 		}
 	}
+
 	// The synth's patch form, Find Next from the first row for a name no patch holds: it stops where it began, with a warning.
 	[Fact]
 	public void FindNextWithNoMatchComesBackToTheFirstRow()
