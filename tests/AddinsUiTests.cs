@@ -342,3 +342,21 @@ public class AccessoryMenuTests
 		Assert.Contains("optional Print-Sheet accessory.", strMsg);
 	}
 }
+
+// The studio object the program hands to add-ins (AddinMgr.g_studio), as an add-in calls it.
+[Collection("Program")]
+public class StudioTests
+{
+	[Fact]
+	public void TrackProgReadsBackTheProgramSet()
+	{
+		SeqMgr.SetSeqModifiedTo(false);
+		SeqMgr.FileNew();
+		while (g.Tracks.Count() <= SeqMgr.g_fHideTrack1 + 1)
+			SeqMgr.InsertTrack(SeqMgr.InsertAtEndOfList);
+		int iTrack = SeqMgr.g_fHideTrack1 + 1;
+		AddinMgr.g_studio.SetTrackProg(iTrack, 40, 0);
+		Assert.Equal(40, AddinMgr.g_studio.TrackProg(iTrack));
+		SeqMgr.SetSeqModifiedTo(false);
+	}
+}

@@ -954,14 +954,11 @@ namespace astudio {
 
     public virtual int TrackProg(int iTrack)
     {
-        int b;
-        // Returns 1 when the track has any non-zero bank and program value, 0 otherwise, rather
-        // than the program number.
-        if (TrkUtil.TrackBankProg(iTrack) == 0)
-            b = 0;
-        else
-            b = 1;
-        return b;
+        int iBank = 0, iProg = 0;
+        // The program number of the track's bank and program value (-1 when it has none), as
+        // SetTrackProg stores it.
+        TrkUtil.DecodeBankProg(TrkUtil.TrackBankProg(iTrack), ref iBank, ref iProg);
+        return iProg;
     }
 
     public virtual void SetTrackProg(int iTrack, int iProg, int iChan)
