@@ -118,6 +118,18 @@ public class MidiPagesTests : IDisposable
 		Assert.Contains("903C40", Log());
 	}
 
+	// Track > Create > Audio Track turns the external port's local control on (no synth to echo the keyboard to);
+	// the MIDI track picked again in the track list turns it off (controller 122, channel 1).
+	[Fact]
+	public void PickingMidiTrackAfterAudioTrackTurnsLocalControlOff()
+	{
+		int iTrack = Core.TrackActive();
+		File.Delete(m_strLog);
+		MDI.DoMenu((int)AsBase.MenuBarId.ICreateTrack, 4);		// Audio Track
+		g.Core.ComboTrack.SelectedIndex = AsBase.UiCtrl.IndexOfItemData(g.Core.ComboTrack, iTrack);
+		Assert.Matches("B07A7F[\\s\\S]* B07A00", Log());
+	}
+
 	// A note or controller learned for a MIDI macro fires its action: action 1 is Record.
 	[Fact]
 	public void MidiMacroLearnedEventsFireTheirAction()

@@ -451,9 +451,9 @@ public partial class SynthMgr
 				}
 				MidiOutEvent(iPort, MIDICONTROL | MM_CTRL_LocalControlOnOff, i, MM_CTRL_LocalControlOnOff, setVal, 0);	// the controller in the kind, as MidiOutEvent reads it
 				if (fOn)
-					maskLocalControlOn = maskLocalControlOn & ~mask;
-				else
 					maskLocalControlOn = maskLocalControlOn | mask;
+				else
+					maskLocalControlOn = maskLocalControlOn & ~mask;
 				maskLocalControlOnKnown = maskLocalControlOnKnown | mask;
 			}
 			// The masks are copied into locals and written back as a whole, because m_rgPortOut
