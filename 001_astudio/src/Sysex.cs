@@ -12,7 +12,7 @@ namespace astudio {
 			String s;
 			s = null;
 			// Bytes 0 to 3 are read, so shorter parameters give null.
-			if(strParm.Length>4)
+			if(strParm.Length>=4)
 			{
 				int iRegLo, iState, iRegHi, iParmOn;
 
@@ -187,8 +187,9 @@ namespace astudio {
 			// Values whose low two bits are zero, such as 0 or 4, give null.
 			if((iParm & 0x03) > 0)
 			{
-				rgbParm = new byte[1];
-				rgbParm[0] = (byte)iParm;
+				rgbParm = new byte[2];
+				rgbParm[0] = 0x09;	// General MIDI sub-ID
+				rgbParm[1] = (byte)iParm;
 				return RgbNonRealtime(rgbParm);
 			}
 			return null;
@@ -198,12 +199,16 @@ namespace astudio {
 		**  low 7 bits first.
 		**/
 		public static byte[] RgbMasterVol(int iVol) {
-			byte[] rgbParm;
-			rgbParm = new byte[2];
-			// 16383 gives 7F 7F; 8192 gives 00 40.
-			rgbParm[0] = (byte)(iVol & 0x7f);
-			rgbParm[1] = (byte)((iVol>>7) & 0x7f);
-			return RgbNonRealtime(rgbParm);
+			byte[] rgbParm, rgb;
+			rgbParm = new byte[4];
+			// Device Control sub-IDs 04 01, then the volume: 16383 gives 7F 7F; 8192 gives 00 40.
+			rgbParm[0] = 0x04;
+			rgbParm[1] = 0x01;
+			rgbParm[2] = (byte)(iVol & 0x7f);
+			rgbParm[3] = (byte)((iVol>>7) & 0x7f);
+			rgb = RgbNonRealtime(rgbParm);
+			rgb[1] = 0x7f;	// Universal Real Time
+			return rgb;
 		}
 
 		/** Get next number in SysEx text: Skip delimiters (space, CR, LF)
