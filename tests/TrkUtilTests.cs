@@ -519,6 +519,27 @@ public class SongFileTests : IDisposable
 		return strPath;
 	}
 
+	// File > Open of a format-0 song: its hidden first track gets a GM reset (F0 7E 7F 09 01 F7, one F0) only if the song had one
+	[Fact]
+	public void Format0SongGetsAGmResetOnlyIfItHadOne()
+	{
+		Func<bool, string[]> open = fGm => {
+			var rgbTrk = new System.Collections.Generic.List<byte> { 0, 0xFF, 0x51, 3, 0x07, 0xA1, 0x20 };
+			if (fGm)
+				rgbTrk.AddRange(new byte[] { 0, 0xF0, 5, 0x7E, 0x7F, 0x09, 0x01, 0xF7 });
+			rgbTrk.AddRange(new byte[] { 0, 0x90, 60, 100, 0, 0x91, 48, 100, 0x83, 0x60, 0x80, 60, 0, 0, 0x81, 48, 0, 0, 0xFF, 0x2F, 0 });
+			string strPath = Path.Combine(m_dir, fGm ? "gm0.mid" : "plain0.mid");
+			File.WriteAllBytes(strPath, new byte[] { 0x4D, 0x54, 0x68, 0x64, 0, 0, 0, 6, 0, 0, 0, 1, 1, 0xE0, 0x4D, 0x54, 0x72, 0x6B, 0, 0, 0, (byte)rgbTrk.Count }.Concat(rgbTrk).ToArray());
+			SeqMgr.FileOpenSong(strPath);
+			var rgs = new System.Collections.Generic.List<string>();
+			for (MidiEvent ev = TrkUtil.TrackFirstEventOf1(g.Tracks[1], 0xF000); ev != null; ev = TrkUtil.EvAdvanceToNext(ref ev, 0xF000) ? ev : null)
+				rgs.Add(string.Concat(TrkUtil.RgbParmOfEvent(ev).Select(b => b.ToString("X2"))));
+			return rgs.ToArray();
+		};
+		Assert.Equal(new[] { "7E7F0901F7" }, open(true).Distinct());
+		Assert.Empty(open(false));
+	}
+
 	[Fact]
 	public unsafe void SavedSongReopensEqualAndMergeAddsTheOtherSongsTracks()
 	{

@@ -321,10 +321,11 @@ namespace astudio
 		}
 
 		// Copies the events of trkSrc in [ticksFirst, ticksLast) to trkDst, moved to start at ticksDest;
-		// notes only between iNoteLow and iNoteHigh, each note with its note-off. cMerged gets the count.
+		// notes only between iNoteLow and iNoteHigh, each note with its note-off. iGmReset gets the kind of the last
+		// General MIDI reset taken (Sysex.Gm1On, GmOff, Gm2On), else 0, as SeqMgr.CreateInvisibleFirstTrack reads it.
 		// Loop-back events (PMSG_TrackLoop) go with MT_LoopBacks, and with MT_RenderLoops each renders its
 		// loop there through LoopMgr; MT_KeepModified leaves the song's modified state to the caller.
-		public static void MergeTrack1(ITrack trkSrc, ITrack trkDst, int ticksFirst, int ticksLast, int ticksDest, int iNoteLow, int iNoteHigh, int reserved, int flags, ref int cMerged)
+		public static void MergeTrack1(ITrack trkSrc, ITrack trkDst, int ticksFirst, int ticksLast, int ticksDest, int iNoteLow, int iNoteHigh, int reserved, int flags, ref int iGmReset)
 		{
 			if (trkSrc == null || trkDst == null)
 				return;
@@ -371,7 +372,8 @@ namespace astudio
 				rgDst = DropUnmatchedOffs(rgDst);
 			}
 			PutRawEvents(trkDst, MergeRaw(new List<RawEv>[] { rgDst, rgCopy }));
-			cMerged = rgCopy.Count;
+			RawEv evGm = rgCopy.FindLast(ev => ev.body.Length > 5 && ev.body[0] == 0xF0 && ev.body[2] == 0x7E && ev.body[4] == 0x09);
+			iGmReset = evGm.body == null ? 0 : evGm.body[5] & 3;
 			if ((flags & MT_RenderLoops) != 0)
 				RenderLoopBacks(trkSrc, ticksFirst, ticksLast, shift);
 			if (g.Seq != null && (flags & MT_KeepModified) == 0)

@@ -469,8 +469,10 @@ namespace astudio
 				rgb.Add(0xFF);
 				rgb.Add((byte)(kind & 0xFF));
 			}
-			PutVlq(rgb, rgbData.Length);
-			rgb.AddRange(rgbData);
+			// a whole system exclusive message (F0 ... F7, as Sysex.RgbGmReset gives it) has its F0 as the status above
+			int ib = kind == 0xF000 && rgbData.Length > 0 && rgbData[0] == 0xF0 ? 1 : 0;
+			PutVlq(rgb, rgbData.Length - ib);
+			rgb.AddRange(new ArraySegment<byte>(rgbData, ib, rgbData.Length - ib));
 			return rgb.ToArray();
 		}
 
