@@ -242,8 +242,9 @@ namespace astudio
 
 				Core.SetSensitivityVisible(true);
 				PosMgr.SetStepMode(true);
-				// Steps one position forward each time the page is shown, with step mode already
-				// on.
+				// With step mode already on, the staff or tablature steps to the next note when the
+				// position is not at a note's start; a note starting there keeps the position, so
+				// showing the page again moves nothing.
 				PosMgr.AdvanceOneStep(1);
 				Kybd.MouseUpToReleaseKey(true);
 

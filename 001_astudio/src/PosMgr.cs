@@ -602,7 +602,8 @@ namespace astudio
 		/// <param name="flags"> Advance flags.  One is to include the note at the top</param>
 		public static void AdvanceOneStep(int flags)
 		{
-			// With the staff view, the selection is advanced by a right-arrow key. Otherwise, the
+			// With the staff view, the selection is advanced by a right-arrow key. Otherwise, a
+			// note-on after the current tick is stepped to; from a note-on at the current tick, the
 			// next note-on with a greater tick is searched for, wrapping to the start of the track
 			// once; after a second miss, nothing changes.
 			MidiEvent ev = null;
@@ -646,6 +647,12 @@ namespace astudio
 							ticksFound = 0;
 							if (ev != null)
 								ticksFound = ev.GetTicks(out ticks);
+							// A note-on after the current tick is the next note itself.
+							if (ev != null && ticksFound > m_ticksPos)
+							{
+								SetPosTicksFlags(ticksFound, 0);
+								return;
+							}
 
 							// Advance to next event and loop whole track if necessary
 							bool fCycled = false;
