@@ -134,6 +134,31 @@ public class PlaybackTests : IDisposable
 		Assert.InRange(rg.Count(str => str == "F8"), 20, 40);
 	}
 
+	// DlgSync as a slave with "external device controls start/stop" on the MIDI in port: that port's Start starts the armed
+	// Play, its Stop stops it
+	[Fact]
+	public void SyncSlaveStartsAndStopsOnTheChosenMidiInPortsStartAndStop()
+	{
+		SeqMgr.FileOpenSong(WriteSong());
+		int mode = SyncMode.Get();
+		SyncMode.Set(0x81);
+		SyncMode.UpdateIfChanged();
+		SynthMgr.SetMidiInSyncMaster(0);	// as DlgSync's OK with the port chosen
+		PosMgr.SetPosTicks(0);
+		g.Core.TapeBtnClick(Core.TAPEBTN_PLAY);
+		Func<int, int> ticksAfter = msec => { var sw = System.Diagnostics.Stopwatch.StartNew(); WaitWhile(() => sw.ElapsedMilliseconds < msec); return PosMgr.ClkPosTicks(); };
+		g.Core.Handle_MidiEvent(0, 0, 0xFA);	// as the engine hands on what the port delivers
+		int ticksStarted = ticksAfter(300);
+		g.Core.Handle_MidiEvent(0, 0, 0xFC);
+		int ticksStopped = ticksAfter(100);
+		int ticksLater = ticksAfter(300);
+		SynthMgr.SetMidiInSyncMaster(-1);
+		SyncMode.Set(mode);
+		SyncMode.UpdateIfChanged();
+		Assert.InRange(ticksStarted, 200, 400);	// 300 ms at 120 bpm, 480 a quarter
+		Assert.Equal(ticksStopped, ticksLater);
+	}
+
 	// The Metronome page's Advanced button reads "<< Less" while it shows the advanced tabs, "Advanced >>" after hiding them
 	[Fact]
 	public void MetronomeAdvancedButtonTellsWhatItDoes()

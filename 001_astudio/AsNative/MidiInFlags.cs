@@ -9,7 +9,7 @@ namespace AsNative
 {
 	public enum MidiInFlags
 	{
-		kfInDevIn = 16,
-		kfInDevRestartMaster = 32,
+		kfInDevIn = 2,
+		kfInDevRestartMaster = 1,
 	}
 }
