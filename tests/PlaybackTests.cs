@@ -139,6 +139,7 @@ public class PlaybackTests : IDisposable
 	[Fact]
 	public void SyncSlaveStartsAndStopsOnTheChosenMidiInPortsStartAndStop()
 	{
+		Assert.True(SynthMgr.MidiInEnabled());	// the default MIDI in port, as the start enables it: DlgSync takes slave mode
 		SeqMgr.FileOpenSong(WriteSong());
 		int mode = SyncMode.Get();
 		SyncMode.Set(0x81);

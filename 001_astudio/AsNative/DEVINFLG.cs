@@ -9,8 +9,8 @@ namespace AsNative
 {
 	public enum DEVINFLG
 	{
-		DEVINFLG_DevDoRecord = 2,
-		DEVINFLG_DevEnable = 4,
+		DEVINFLG_DevDoRecord = 4,
+		DEVINFLG_DevEnable = 2,
 		DEVINFLG_DoAdjustForLatency = 8,
 	}
 }
