@@ -128,8 +128,8 @@ namespace astudio
                         } else if (iCmd == 0xfc00) {
                             if (fSlaveUs) {
                                 // Stop is answered by stopping playback and arming it again:
-                                // as a clock slave StartPlaying only waits for the next START.
-                                // Only when already playing and the sync mode says to respond.
+                                // as a clock slave StartPlaying only waits for the next START. This
+                                // happens only when already playing and the sync mode says to respond.
                                 if (RecPlay.IsPlaying() && SyncMode.RespondToSlaveStartStop()) {
                                     RecPlay.StopButton();
                                     RecPlay.StartPlaying();
