@@ -125,15 +125,22 @@ public class AddinsUiTests
 [Collection("Program")]
 public class MenuPagesTests
 {
-	// A song opened with no active track (as from the command line): the Composer activates its
-	// first track, stays shown and is ticked in the View menu.
-	[Fact]
-	public void ComposerItemShowsComposerWhenNoTrackIsActive()
+	// File > New with at least one track after the hidden first one; that track is returned
+	internal static int NewSongTrack()
 	{
 		SeqMgr.SetSeqModifiedTo(false);
 		SeqMgr.FileNew();
 		while (g.Tracks.Count() <= SeqMgr.g_fHideTrack1 + 1)
 			SeqMgr.InsertTrack(SeqMgr.InsertAtEndOfList);
+		return SeqMgr.g_fHideTrack1 + 1;
+	}
+
+	// A song opened with no active track (as from the command line): the Composer activates its
+	// first track, stays shown and is ticked in the View menu.
+	[Fact]
+	public void ComposerItemShowsComposerWhenNoTrackIsActive()
+	{
+		NewSongTrack();
 		SeqMgr.SetSeqModifiedTo(false);
 		MDI.DoMenu(g.MENU_VIEW, 0);			// Mixer
 		g.Core.SetTrackActive(-1);
@@ -260,11 +267,7 @@ public class MenuPagesTests
 	[Fact]
 	public void ShowingPageOverTablatureStepsToTheNextNoteNotPastIt()
 	{
-		SeqMgr.SetSeqModifiedTo(false);
-		SeqMgr.FileNew();
-		while (g.Tracks.Count() <= SeqMgr.g_fHideTrack1 + 1)
-			SeqMgr.InsertTrack(SeqMgr.InsertAtEndOfList);
-		int iTrack = SeqMgr.g_fHideTrack1 + 1, tq = SeqMgr.TicksPerQNote();
+		int iTrack = NewSongTrack(), tq = SeqMgr.TicksPerQNote();
 		TrkUtil.NoteInsert(iTrack, 60, tq, tq / 2, 100, 0);
 		TrkUtil.NoteInsert(iTrack, 62, 2 * tq, tq / 2, 100, 0);
 		SeqMgr.SetSeqModifiedTo(false);
@@ -328,11 +331,7 @@ public class ShortcutKeysTests
 		RegUtilAs.ClearRegBit(90);		// settings that never held the shortcuts
 		SkMgr.Init();
 		g.Core.Show();
-		SeqMgr.SetSeqModifiedTo(false);
-		SeqMgr.FileNew();
-		while (g.Tracks.Count() <= SeqMgr.g_fHideTrack1 + 1)
-			SeqMgr.InsertTrack(SeqMgr.InsertAtEndOfList);
-		TrkUtil.NoteInsert(SeqMgr.g_fHideTrack1 + 1, 60, 0, 1920, 100, 0);
+		TrkUtil.NoteInsert(MenuPagesTests.NewSongTrack(), 60, 0, 1920, 100, 0);
 		PosMgr.SetPosTicks(0);
 		try
 		{
@@ -385,11 +384,7 @@ public class StudioTests
 	[Fact]
 	public void TrackProgReadsBackTheProgramSet()
 	{
-		SeqMgr.SetSeqModifiedTo(false);
-		SeqMgr.FileNew();
-		while (g.Tracks.Count() <= SeqMgr.g_fHideTrack1 + 1)
-			SeqMgr.InsertTrack(SeqMgr.InsertAtEndOfList);
-		int iTrack = SeqMgr.g_fHideTrack1 + 1;
+		int iTrack = MenuPagesTests.NewSongTrack();
 		AddinMgr.g_studio.SetTrackProg(iTrack, 40, 0);
 		Assert.Equal(40, AddinMgr.g_studio.TrackProg(iTrack));
 		SeqMgr.SetSeqModifiedTo(false);

@@ -59,6 +59,12 @@ public class PlaybackTests : IDisposable
 		}
 	}
 
+	static void WaitMsec(int msec)
+	{
+		var sw = System.Diagnostics.Stopwatch.StartNew();
+		WaitWhile(() => sw.ElapsedMilliseconds < msec);
+	}
+
 	List<string[]> LogLines()
 	{
 		string strLog = Path.Combine(m_dir, "out.log");
@@ -91,8 +97,7 @@ public class PlaybackTests : IDisposable
 		RecPlay.StartEndTimesChanged();
 		PosMgr.SetPosTicks(0);
 		RecPlay.PlayButton();
-		var sw = System.Diagnostics.Stopwatch.StartNew();
-		WaitWhile(() => sw.ElapsedMilliseconds < 1250);	// three loops; the log is read after, not while the port writes it
+		WaitMsec(1250);	// three loops; the log is read after, not while the port writes it
 		RecPlay.StopButton();
 		var rg = LogLines().Where(rgs => rgs[2].StartsWith("9")).ToList();
 		Assert.Equal(new[] { "913050", "913050", "913050" }, rg.Select(rgs => rgs[2]));
@@ -147,7 +152,7 @@ public class PlaybackTests : IDisposable
 		SynthMgr.SetMidiInSyncMaster(0);	// as DlgSync's OK with the port chosen
 		PosMgr.SetPosTicks(0);
 		g.Core.TapeBtnClick(Core.TAPEBTN_PLAY);
-		Func<int, int> ticksAfter = msec => { var sw = System.Diagnostics.Stopwatch.StartNew(); WaitWhile(() => sw.ElapsedMilliseconds < msec); return PosMgr.ClkPosTicks(); };
+		Func<int, int> ticksAfter = msec => { WaitMsec(msec); return PosMgr.ClkPosTicks(); };
 		g.Core.Handle_MidiEvent(0, 0, 0xFA);	// as the engine hands on what the port delivers
 		int ticksStarted = ticksAfter(300);
 		g.Core.Handle_MidiEvent(0, 0, 0xFC);
@@ -229,8 +234,7 @@ public class PlaybackTests : IDisposable
 		Action<string> click = str => typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic)
 			.Invoke(met.Controls.Find(str, true)[0], new object[] { EventArgs.Empty });
 		Func<List<string[]>> clicksAfterWait = () => {
-			var sw = System.Diagnostics.Stopwatch.StartNew();
-			WaitWhile(() => sw.ElapsedMilliseconds < 1200);
+			WaitMsec(1200);
 			return LogLines().Where(rgs => rgs[2].StartsWith("99")).ToList();
 		};
 		click("CheckOn");
